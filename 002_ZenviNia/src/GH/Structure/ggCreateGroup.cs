@@ -1,0 +1,120 @@
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using ZenviNia.Structure;
+using System;
+using Grasshopper.Kernel.Parameters;
+using Rhino.Geometry;
+using System.Collections.Generic;
+using ZenviNia.Structure.StructLists;
+
+namespace ZenviNia.GH.Structure
+{
+    public class ggCreateGroup : ggGHCompStructureElement
+    {
+        List<StructList> avl = new List<StructList>();
+        public ggCreateGroup()
+            : base(ComponentResources.prefix + "Create Group", "ggClosedPath", "Generate a path as ")
+        { }
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddGenericParameter("Path", "Path", "Path", GH_ParamAccess.item);
+        }
+        public override GH_Exposure Exposure
+        {
+            get
+            {
+                return GH_Exposure.septenary;
+            }
+        }
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddTextParameter("Name", "Name", "Name", GH_ParamAccess.item);
+            pManager.AddGenericParameter("Contents", "Contents", "ggNode,IStructLine or StructArea Objects", GH_ParamAccess.list);
+        }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            string sName = "";
+            List<IGH_Goo> contents = new List<IGH_Goo>();
+            // The name is read only when the contents list arrives; otherwise the group keeps an
+            // empty name.
+            if (DA.GetDataList(1, contents))
+                DA.GetData(0, ref sName);
+            StructList sl = new StructList { Name = sName };
+            StructureAnalysisModel m = null;
+            foreach (IGH_Goo goo in contents)
+            {
+                // Null items are skipped without a message; items of any other type raise an error
+                // but do not stop the loop.
+                if (goo == null)
+                    continue;
+                StructureAnalysisModel m1 = null;
+                if (goo is ggNode)
+                {
+                    sl.Nodes.Add((goo as ggNode).Value);
+                    m1 = (goo as ggNode).Value.Model;
+                }
+                else if (goo is ggStructLine)
+                {
+                    StructLineElement ggfe = (goo as ggStructLine).Value as StructLineElement;
+                    sl.Elements.Add(ggfe);
+                    m1 = ggfe.Model;
+                }
+                else if (goo is ggStructArea)
+                {
+                    StructAreaElement ggsa = (goo as ggStructArea).Value as StructAreaElement;
+                    sl.Areas.Add(ggsa);
+                    m1 = ggsa.Model;
+                }
+                else
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid StructuralGoo input");
+                    continue;
+                }
+                // All contents must share one model ID; the first item with a model fixes it, and
+                // a mismatch stops the solve before anything is registered.
+                if (m == null)
+                    m = m1;
+                else if (m.ID != m1.ID)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Different IStructureAnalysisModels");
+                    return;
+                }
+            }
+            // Reached when contents are empty or hold no recognised items, since no model could be
+            // found.
+            if (m == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No Model data found");
+                return;
+            }
+            // The group number is taken from the model's own list registry just before it is
+            // added, so it depends on which groups the model already holds.
+            sl.List = m.Data.StructuralLists.NextNumber(1);
+            sl.StructModel = m;
+
+            m.Data.StructuralLists.Add(sl);
+            // Kept so that ClearData can remove this group from the model again.
+            avl.Add(sl);
+
+            DA.SetData(0, new GH_List(sl));
+        }
+        public override void ClearData()
+        {
+            // Every group created since the last clear is removed from its model before the list
+            // is emptied, so recomputing does not leave stale groups behind.
+            foreach (StructList sl in avl)
+                sl.StructModel.Data.StructuralLists.Remove(sl.List, true);
+            avl.Clear();
+            base.ClearData();
+        }
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
+        {
+            return base.Write(writer);
+        }
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("4f39b596-f204-44b7-8b53-fe559e98bbeb"); }
+        }
+        protected override System.Drawing.Bitmap Icon { get { return ComponentResources.closedpath; } }
+    }
+}
