@@ -66,7 +66,7 @@ namespace ZenviNia.GH
 		}
 
 		private Guid m_iid = Guid.Empty;
-		internal ggUniqueIds uniqueIds = new ggUniqueIds();
+		internal ggGuidPair uniqueIds = new ggGuidPair();
 
 		public ggGuidComp(string sName, string sAbbreviation, string sDescription, string sCategory, string sSubCategory) : base(sName, sAbbreviation, sDescription, sCategory, sSubCategory) { }
 		#region I/O

@@ -45,5 +45,18 @@ namespace ZenviNia.GH
         internal string mName = "";
         internal List<Guid> mGuidList = new List<Guid>();
         public ggGuidPair() { }
+        // ggGuidComp keeps its ids in this list under the names below: Index is the next position
+        // to hand out, LastCount the high-water mark, SavedCount the mark the stored text was made
+        // at, and Serialized that text.
+        internal List<Guid> Guids => mGuidList;
+        internal int Index { get => mRegistered; set => mRegistered = value; }
+        internal int LastCount { get => mUsing; set => mUsing = value; }
+        internal int SavedCount { get => mVerified; set => mVerified = value; }
+        internal string Serialized = "";
+        internal void Clear() { resetAll(); Serialized = ""; }
+        /// <summary>
+        /// Drops the ids this solve did not draw; the stored text is made again on the next write.
+        /// </summary>
+        internal void minIds() { truncate(); Serialized = ""; }
     }
 }

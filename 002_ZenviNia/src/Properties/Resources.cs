@@ -215,5 +215,42 @@ namespace ZenviNia.Properties
                 return ((System.Drawing.Bitmap)(ResourceManager.GetObject("RUSASSet", resourceCulture)));
             }
         }
+        // Members below are read by the Grasshopper components. No .resx or image files come with the
+        // source, so every icon is one shared blank 24x24 placeholder made here.
+        private static System.Drawing.Bitmap blank;
+        internal static System.Drawing.Bitmap Blank => blank ?? (blank = new System.Drawing.Bitmap(24, 24));
+        /// <summary>Name prefix of the plug-in's own components.</summary>
+        internal static string ComponentPrefix => "ZenviNia ";
+        /// <summary>Name prefix of the components that build the LORVILOR analysis model.</summary>
+        internal static string sPrefixLorvilor => "LORVILOR ";
+        internal static System.Drawing.Bitmap ggBake => Blank;
+        internal static System.Drawing.Bitmap ggCreateIsoMaterialResults => Blank;
+        internal static System.Drawing.Bitmap ggDistributedLocalLoad => Blank;
+        internal static System.Drawing.Bitmap MultiNodeLoad => Blank;
+        internal static System.Drawing.Bitmap plq => Blank;
+        internal static System.Drawing.Bitmap qac => Blank;
+        internal static System.Drawing.Bitmap qad => Blank;
+        internal static System.Drawing.Bitmap qae => Blank;
+        internal static System.Drawing.Bitmap qaf => Blank;
+        internal static System.Drawing.Bitmap qag => Blank;
+        internal static System.Drawing.Bitmap qah => Blank;
+        internal static System.Drawing.Bitmap qai => Blank;
+        internal static System.Drawing.Bitmap qaj => Blank;
+        internal static System.Drawing.Bitmap qal => Blank;
+        internal static System.Drawing.Bitmap qan => Blank;
+        internal static System.Drawing.Bitmap qao => Blank;
+        internal static System.Drawing.Bitmap qap => Blank;
+        internal static System.Drawing.Bitmap qaq => Blank;
+        internal static System.Drawing.Bitmap qar => Blank;
+        internal static System.Drawing.Bitmap qaw => Blank;
+        internal static System.Drawing.Bitmap qax => Blank;
+        internal static System.Drawing.Bitmap qpl => Blank;
+        internal static System.Drawing.Bitmap s3d => Blank;
+        internal static System.Drawing.Bitmap SGCreateCase => Blank;
+        internal static System.Drawing.Bitmap wcs => Blank;
+        internal static System.Drawing.Bitmap ZenviNia24_Lorvilor => Blank;
+        internal static System.Drawing.Bitmap ZenviNia24_Lorvilor_Al => Blank;
+        internal static System.Drawing.Bitmap ZenviNia24_Lorvilor_Line => Blank;
+        internal static System.Drawing.Bitmap ZenviNia24_Lorvilor_Node => Blank;
     }
 }

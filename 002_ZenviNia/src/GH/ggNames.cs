@@ -1,0 +1,133 @@
+using System.Drawing;
+using System.Reflection;
+
+// Names, categories and texts the components are registered and labelled with. Icons are the shared
+// blank placeholder of Properties.Resources.
+namespace ZenviNia
+{
+    internal static class ggUtil
+    {
+        /// <summary>Name of the product as it is shown in Grasshopper.</summary>
+        internal static string OEMName => "ZenviNia";
+        /// <summary>Field text of a component made without its own name: the product name.</summary>
+        internal static string _template = "{0}";
+        internal static string MakeFieldString(string template) => string.Format(template, OEMName);
+        internal static string GetAssemblyVersionInfo(Assembly assembly) => assembly.GetName().Version.ToString();
+    }
+    internal static class ggConstants
+    {
+        internal static string Title = "ZenviNia structural analysis models for LORVILOR";
+    }
+    internal static class ggGlobalSettings
+    {
+        /// <summary>Default name of a baked analysis model.</summary>
+        internal static string aab = "Model";
+    }
+    internal static class PluginInfo
+    {
+        internal static string Name = ggUtil.OEMName;
+    }
+    internal static class Triggers
+    {
+        /// <summary>Name and nickname of the bake trigger parameter.</summary>
+        internal static string resourceGuid() => "Bake Structure";
+    }
+    internal static class seldaFenInfo
+    {
+        internal static string seldaFenACC = "seldaFen ";
+        internal static string seldaFenSubCategoryLoad = "Load";
+        internal static string seldaFenSubCategoryPrefix = "seldaFen ";
+        internal static Bitmap ggAssignLoadIcon => Properties.Resources.Blank;
+    }
+}
+
+namespace ZenviNia.GH
+{
+    internal static class CategoryNames
+    {
+        /// <summary>The Grasshopper tab of the plug-in's components, and its short name.</summary>
+        internal static string sm_gh = "ZenviNia";
+        internal static string sm_ghShortName = "ZN";
+    }
+    internal static class ggStorageKeys
+    {
+        /// <summary>Chunk of a component's container the ids are stored in (see MinimizeUniqueIdsExternal).</summary>
+        internal const string Chunk = "Storage";
+    }
+    internal static class ggGH
+    {
+        internal static string _ggAreaCategory_ = "Structural ";
+        internal static string _ggSubCategoryStructurePreprocess_ = "Structure Preprocess";
+        internal static string _ggSubCategoryLoads_ = "Loads";
+        internal static Bitmap _ggDefaultIcon_ => Properties.Resources.Blank;
+    }
+    internal static class ComponentInfo
+    {
+        internal static string NamePrefix => Properties.Resources.ComponentPrefix;
+        internal static string Category => CategoryNames.sm_gh;
+        internal static string SubCategory = "Analysis";
+        internal static Bitmap ComponentIcon => Properties.Resources.Blank;
+    }
+    internal static class ComponentResources
+    {
+        internal static string prefix => Properties.Resources.ComponentPrefix;
+        internal static string category => CategoryNames.sm_gh;
+        internal static string subCategory = "Element ";
+        internal static Bitmap closedpath => Properties.Resources.Blank;
+    }
+    internal static class GHResources
+    {
+        internal static string Prefix => Properties.Resources.sPrefixLorvilor;
+        internal static Bitmap LineIcon => Properties.Resources.Blank;
+    }
+    internal static class ggResource
+    {
+        internal static Bitmap seldaFenLineMdesh => Properties.Resources.Blank;
+        internal static Bitmap seldaFenLinePropsd => Properties.Resources.Blank;
+        internal static Bitmap seldaFenLocalcoordsd => Properties.Resources.Blank;
+        internal static Bitmap seldaFenSurfaceMeshd => Properties.Resources.Blank;
+    }
+    /// <summary>Labels of the LORVILOR bake, line, surface and volume components.</summary>
+    internal static class StringsGM
+    {
+        // Bake: model, path, force, scripts before and after.
+        internal const string gxM = "Model", gxN = "M", gxO = "Structural analysis model to write";
+        internal const string gyE = "Path", gyF = "P", gyG = "Folder or file the model is written to";
+        internal const string gyH = "Force", gyI = "F", gyg = "Write the model on every solution when true";
+        internal const string gfn = "Before", gyJ = "B", gyK = "Scripts run before the model is written";
+        internal const string gyL = "After", gyM = "A", gyN = "Scripts run after the model is written";
+        internal const string gya = "Model", bfo = "Path", bfs = "P", bfq = "Folder or file the model is written to";
+        internal const string bfv = "Force", bfr = "F", bfw = "Write the model on every solution when true";
+        internal const string bfx = "Scripts", bfp = "S", boi = "Scripts run after the model is written";
+        // Line: name, model, curve, mesh, merge and end-node flags, output line.
+        internal const string gxk = "Create ", gxl = "Line", gxm = "Model", gxn = "M";
+        internal const string gxq = "Curve", gxr = "C", gxu = "Mesh", gxo = "Msh", gxv = "Mesh information (i.e. LorvilorMesh)";
+        internal const string gxw = "Merge", gxx = "Merge P0", gxy = "P0", gxz = "Merge the start node with a node found within the model tolerance if true";
+        internal const string gxA = "Merge P1", gxB = "P1", gxC = "Merge the end node with a node found within the model tolerance if true";
+        internal const string gxD = "Line", gxE = "L", gxF = "The structural line created";
+        // Surfaces: name, model, brep, mesh, output surfaces.
+        internal const string gyb = "Model ", gyc = "Surfaces", gyd = "Model", gye = "M", gyf = "Structural analysis model the surfaces are added to";
+        internal const string gyk = "Brep", gyl = "B", gym = "M", gyn = "Surface mesh of the surfaces (optional)";
+        internal const string gyo = "Surfaces", gyp = "S";
+        // Volume: name, model, solid brep, mesh, output volume, error.
+        internal const string gxR = "Create ", gxS = "Volume", gxb = "Model", gxK = "M", gxp = "Structural analysis model the volume is added to";
+        internal const string gxT = "Brep", gxU = "B", gxV = "M", gxW = "Volume mesh of the volume (optional)";
+        internal const string gxX = "Volume", gxY = "V", gxZ = "The brep is not a closed solid";
+    }
+    /// <summary>Labels of the oldest LORVILOR bake component.</summary>
+    internal static class StringsGMHS
+    {
+        internal const string gcb = "Model", gce = "M", gct = "Structural analysis model to write";
+        internal const string gcw = "Path", gcx = "P", gcy = "Folder or file the model is written to";
+        internal const string gcz = "Path", gcA = "P", gcB = "Success", gcC = "OK";
+        internal const string gcD = "No analysis model given";
+    }
+    /// <summary>Outputs and messages of the LORVILOR bake components.</summary>
+    internal static class StringsGyO
+    {
+        internal const string gyP = "Path", gyQ = "P", bok = "Path", bol = "P", gyR = "Success", gfc = "OK";
+        internal const string gyS = "No analysis model given", boj = "No analysis model given";
+        /// <summary>A document path starting with this is taken relative to the folder of the saved canvas.</summary>
+        internal const string gyT = ".", goo = ".";
+    }
+}
