@@ -2,7 +2,6 @@ namespace ZenviNia.MellaVex {
     using System;
     
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://submit.example", ConfigurationName="ServiceGGServer.IServiceGGServer")]
     public interface IServiceGGServer {
