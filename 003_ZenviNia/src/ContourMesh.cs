@@ -27,7 +27,7 @@ internal class ContourMesh : StructObj
             for (int i = 0; i < meshes.Length; i++)
                 mesh.Append(meshes[i]);
             for (int i = 0; i < mesh.Vertices.Count; i++)
-                mesh.VertexColors.Add(valleBex.contourColour((maxZ - mesh.Vertices[i].Z) / diffZ));
+                mesh.VertexColors.Add(ggBasic.contourColour((maxZ - mesh.Vertices[i].Z) / diffZ));
         }
         // Moves the coloured mesh back from plane coordinates to world space.
         mesh.Transform(Transform.ChangeBasis(plane, Plane.WorldXY));

@@ -23,23 +23,23 @@ class ExportableAnalysisCase : StructAnalysisCase
 
     internal ExportableAnalysisCase(string name)
     {
-        mName = name;
+        Name = name;
     }
 
     internal void WriteTo(System.IO.TextWriter writer, ModelWriter cat)
     {
         // Spaces in the case name are replaced by underscores for the set name, while the raw name
         // is still used in the Name and partname fields.
-        string name = $"ggSet Name = {mName.Replace(" ", "_")}";
+        string name = $"ggSet Name = {Name.Replace(" ", "_")}";
         // The all-case opens a section, whereas any other case creates and selects its own load
         // case before items are listed.
         if (IsAllCase == true)
         {
-            writer.WriteLine($"newsection / partname={mName};");
+            writer.WriteLine($"newsection / partname={Name};");
         }
         else
         {
-            writer.WriteLine($"ggSet Type = NewLoadcase {name} Name = {mName};");
+            writer.WriteLine($"ggSet Type = NewLoadcase {name} Name = {Name};");
             if (this is ModelAnalysisCase)
                 writer.WriteLine($"ggSet Type = {name};");
             writer.WriteLine($"ggSet Type = {name} Function = r ;");
@@ -47,7 +47,7 @@ class ExportableAnalysisCase : StructAnalysisCase
         // Loads go out before geometry, material and support sets, so they follow the case header
         // directly.
         foreach (LoadCaseExport load in Loads)
-            load.WriteLoads(mName, writer, cat);
+            load.WriteLoads(Name, writer, cat);
         foreach (KeyValuePair<LorvilorGeometryLine, HashSet<EdgeLine>> kvp in LineMembersByGeometry)
         {
             // Empty groups are skipped so no definition is written for a key with no members.

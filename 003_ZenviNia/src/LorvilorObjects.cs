@@ -178,7 +178,7 @@ internal class AnalysisFace : StructArea
   {
     // The face registers itself in the model before any edges are created, so its Index is fixed
     // once the constructor returns.
-    Index = sam.AnalysisModel.Areas.NextIndex(1);
+    Index = sam.AnalysisModel.Areas.NextFreeId(1);
     bool added = sam.AnalysisModel.Areas.Add(this);
 
     double dTol = sam.LengthTolerance;
@@ -203,7 +203,7 @@ internal class AnalysisFace : StructArea
               StructNode nodeE = brepNodes[vertexnd.VertexIndex];
               // Distinct vertices that resolved to the same node mean the edge collapses to one
               // point; a short edge is dropped and a longer one aborts the export.
-              if (nodeS.ID == nodeE.ID)
+              if (nodeS.Index == nodeE.Index)
               {
                 line = null;
                 // might be a tiny line - ignore this.
@@ -223,7 +223,7 @@ internal class AnalysisFace : StructArea
                 // edge within tolerance, so coincident edges from other breps are not duplicated.
                 foreach (EdgeLine li in nodeS.elements)
                 {
-                  if (li.GetOtherNode(nodeS.ID) == nodeE.ID && CurveUtilities.Overlaps(crv, li.CentLine, dTol, true))
+                  if (li.GetOtherNode(nodeS.Index) == nodeE.Index && CurveUtilities.Overlaps(crv, li.CentLine, dTol, true))
                   {
                     line = li;
                     break;
@@ -231,7 +231,7 @@ internal class AnalysisFace : StructArea
                 }
                 if (line == null)
                 {
-                  int lineid = sam.AnalysisModel.Lines.NextIndex(1);
+                  int lineid = sam.AnalysisModel.Lines.NextFreeId(1);
                   Curve clone = null;
                   // Almost straight edges are replaced by a straight line between the node points,
                   // so the line ends exactly on the shared nodes.
@@ -341,10 +341,10 @@ internal class AnalysisFace : StructArea
       bool removed = element.Faces.Remove(this);
       if (element.Faces.Count == 0)
       {
-        Host.AnalysisModel.RemoveLine(element.ID);
+        Host.AnalysisModel.RemoveLine(element.Index);
       }
     }
-    Host.AnalysisModel.Areas.RemoveIndex(Index, false);
+    Host.AnalysisModel.Areas.removeNullIndex(Index, false);
   }
 
   internal override Brep CreatePlanarBrep(ref Curve boundary)
@@ -355,7 +355,7 @@ internal class AnalysisFace : StructArea
   public override string ToString()
   {
     string sType = bFlat ? "Flat" : "Doubly Curved";
-    return "AREA: (" + sType + string.Join(" ", LineSegments.Select(x => x.ID));
+    return "AREA: (" + sType + string.Join(" ", LineSegments.Select(x => x.Index));
   }
 
 }
@@ -370,9 +370,9 @@ internal class EdgeLine : StructLine
   internal EdgeLine(int ID, Curve line, StructNode nodeStart, StructNode nodeEnd) : base(ID)
   {
     this.BaseCurve = line;
-    this.NodeIds = new int[] { nodeStart.ID, nodeEnd.ID };
+    this.NodeIds = new int[] { nodeStart.Index, nodeEnd.Index };
     StructureModelBuilder model = nodeStart.Host.AnalysisModel;
-    Index = model.Lines.NextIndex(ID);
+    Index = model.Lines.NextFreeId(ID);
     model.AddLine(this);
   }
 
@@ -475,7 +475,7 @@ internal class EdgeLine : StructLine
       {
         if ((Math.Abs(AngleDegrees) > 1e-5))
         {
-          writer.WriteLine("	LOCAL ORIENTATION 1 REF PSTYPE 0 0 1 " + AngleDegrees.ToString(ZenviNia.valleBex.niDOT));
+          writer.WriteLine("	LOCAL ORIENTATION 1 REF PSTYPE 0 0 1 " + AngleDegrees.ToString(ZenviNia.ggBasic.niDOT));
         }
       }
       writer.WriteLine("	MATERIAL " + sMat + " REF " + Reference + " ORIENT 1");
@@ -526,14 +526,14 @@ internal class EdgeLine : StructLine
     }
     double radius = arc.Radius * unitScale;
     // The arc radius is scaled into output units before it is written.
-    writer.WriteLine("	INTERPOLATION WEIGHTS 2 POINTS " + radius.ToString(ZenviNia.valleBex.niDOT) + " " + "1e+012");
+    writer.WriteLine("	INTERPOLATION WEIGHTS 2 POINTS " + radius.ToString(ZenviNia.ggBasic.niDOT) + " " + "1e+012");
     writer.WriteLine("	POINTS 2");
     Point3d pt = arc.StartPoint * unitScale;
-    writer.WriteLine("		CEND " + pt.X.ToString(ZenviNia.valleBex.niDOT) + " " + pt.Y.ToString(ZenviNia.valleBex.niDOT) + " " + pt.Z.ToString(ZenviNia.valleBex.niDOT) + " ");
+    writer.WriteLine("		CEND " + pt.X.ToString(ZenviNia.ggBasic.niDOT) + " " + pt.Y.ToString(ZenviNia.ggBasic.niDOT) + " " + pt.Z.ToString(ZenviNia.ggBasic.niDOT) + " ");
     pt = arc.MidPoint * unitScale;
-    writer.WriteLine("		CEND " + pt.X.ToString(ZenviNia.valleBex.niDOT) + " " + pt.Y.ToString(ZenviNia.valleBex.niDOT) + " " + pt.Z.ToString(ZenviNia.valleBex.niDOT) + " ");
+    writer.WriteLine("		CEND " + pt.X.ToString(ZenviNia.ggBasic.niDOT) + " " + pt.Y.ToString(ZenviNia.ggBasic.niDOT) + " " + pt.Z.ToString(ZenviNia.ggBasic.niDOT) + " ");
     pt = arc.EndPoint * unitScale;
-    writer.WriteLine("		CEND " + pt.X.ToString(ZenviNia.valleBex.niDOT) + " " + pt.Y.ToString(ZenviNia.valleBex.niDOT) + " " + pt.Z.ToString(ZenviNia.valleBex.niDOT) + " ");
+    writer.WriteLine("		CEND " + pt.X.ToString(ZenviNia.ggBasic.niDOT) + " " + pt.Y.ToString(ZenviNia.ggBasic.niDOT) + " " + pt.Z.ToString(ZenviNia.ggBasic.niDOT) + " ");
     writer.WriteLine("	END NURBS ");
   }
 

@@ -20,8 +20,8 @@ class ModelWriter
     // writer so their coordinates come out in those units.
     UnitScale = StructureAnalysisModel.GetLengthScaleFactor(units);
     }
-  internal string NodeLabel(StructNode node) { return StringTable.ppk(21189) + node.cpk.ToString(); }
-  internal string GeometryItemLabel(EdgeLine edge) { return StringTable.ppk(21202) + edge.cpk.ToString(); }
+  internal string NodeLabel(StructNode node) { return StringTable.ppk(21189) + node.Index.ToString(); }
+  internal string GeometryItemLabel(EdgeLine edge) { return StringTable.ppk(21202) + edge.Index.ToString(); }
   internal string WriteMaterial(TextWriter textWriter, StructMaterial m)
     {
     string re;

@@ -21,15 +21,15 @@ class StructVolume : StructObj
     {
         writer.WriteLine("VOLUME FACES {");
         foreach (AnalysisFace face in Faces)
-            writer.WriteLine("  FACE " + face.mID.ToString() + ",");
+            writer.WriteLine("  FACE " + face.Index.ToString() + ",");
         writer.WriteLine("}");
         writer.WriteLine("VOLUME {");
         writer.WriteLine("  TYPE = SOLID");
-        writer.WriteLine("  ID = " + mID.ToString() + ";");
+        writer.WriteLine("  ID = " + Index.ToString() + ";");
         writer.WriteLine("}");
         // The label is set only while writing, so sets naming this volume by label should be
         // written after its definition.
-        mLabel = "Volume" + mID.ToString();
+        mLabel = "Volume" + Index.ToString();
         writer.WriteLine("VOLUME NAME = " + mLabel + ";");
         writer.WriteLine("END VOLUME");
         writer.WriteLine("");

@@ -149,7 +149,7 @@ internal class StructureModelBuilder
 		StructNode node = FindNode(point);
 		if (node == null)
 		{
-			node = new StructNode(Nodes.NextIndex(1), point);
+			node = new StructNode(Nodes.NextFreeId(1), point);
 			AddNode(node);
 		}
 		return node;
@@ -189,7 +189,7 @@ internal class StructureModelBuilder
 		// nextId is moved to the first free index at or above it, the node takes that index, and
 		// nextId ends one past it; for example nextId 5 with 5 taken but 6 free gives a node 6 and
 		// leaves nextId at 7.
-		nextId = Nodes.NextIndex(nextId);
+		nextId = Nodes.NextFreeId(nextId);
 		StructNode node = new StructNode(nextId++, point);
 		AddNode(node);
 		return node;
@@ -223,7 +223,7 @@ internal class StructureModelBuilder
 		StructNode node = FindSecondaryNode(point);
 		if (node == null)
 		{
-			node = new StructNode(SecondaryNodes.NextIndex(1), point);
+			node = new StructNode(SecondaryNodes.NextFreeId(1), point);
 			AddSecondaryNode(node);
 		}
 		return node;
@@ -243,9 +243,9 @@ internal class StructureModelBuilder
 			return node;
 
 		created = true;
-		nextId = SecondaryNodes.NextIndex(nextId);
+		nextId = SecondaryNodes.NextFreeId(nextId);
 		node = new StructNode(nextId, point);
-		nextId = SecondaryNodes.NextIndex(nextId);
+		nextId = SecondaryNodes.NextFreeId(nextId);
 		AddSecondaryNode(node);
 		return node;
 	}
@@ -256,7 +256,7 @@ internal class StructureModelBuilder
 	}
 	internal StructNode CreateSecondaryNode(Rhino.Geometry.Point3d point, ref int nextId)
 	{
-		nextId = SecondaryNodes.NextIndex(nextId);
+		nextId = SecondaryNodes.NextFreeId(nextId);
 		StructNode node = new StructNode(nextId++, point);
 		AddSecondaryNode(node);
 		return node;
@@ -270,7 +270,7 @@ internal class StructureModelBuilder
 		// always has a non-empty name.
 		string sectionName = string.IsNullOrEmpty(name) && profile != null ? profile.Name : name;
 		if (string.IsNullOrEmpty(sectionName))
-			sectionName = (profile == null ? "Unknown Section " + PropSections.NextIndex(1).ToString() : "IfcProfileDef " + profile.StepId.ToString());
+			sectionName = (profile == null ? "Unknown Section " + PropSections.NextFreeId(1).ToString() : "IfcProfileDef " + profile.StepId.ToString());
 		StructMaterial structMaterial = null;
 		if (material == null)
 		{
@@ -278,7 +278,7 @@ internal class StructureModelBuilder
 			structMaterial = Materials.getByName(names);
 			if (structMaterial == null)
 			{
-				structMaterial = new StructMaterialElasticIso(Materials.NextIndex(1), names, 0, 0, 0, 0, 0, 0);
+				structMaterial = new StructMaterialElasticIso(Materials.NextFreeId(1), names, 0, 0, 0, 0, 0, 0);
 				Materials.Add(structMaterial);
 			}
 		}
@@ -293,7 +293,7 @@ internal class StructureModelBuilder
 			if (existing != null && string.Compare(existing.Name, sectionName, true) == 0 && existing.mMatIndex == structMaterial.Index)
 				return existing;
 		}
-		StructPropSec section = new StructPropSec(PropSections.NextIndex(1), sectionName, structMaterial.Name);
+		StructPropSec section = new StructPropSec(PropSections.NextFreeId(1), sectionName, structMaterial.Name);
 		section.mMatIndex = structMaterial.Index;
 		section.BaseProperties = baseProperties;
 		section.ParseOnInit = false;
@@ -397,7 +397,7 @@ internal class StructureModelBuilder
 		}
 		if (nodeIndex == null)
 			nodeIndex = new SpatialIndex(this, true);
-		node.Model = AnalysisModel;
+		node.Host = AnalysisModel;
 		nodeIndex.InsertNode(node);
 		return Nodes.Add(node);
 	}

@@ -24,8 +24,8 @@ class StructureModelImporter
     {
         Model = model;
         // Node and support counters both start from the same lookup.
-        NextNodeId = Model.AnalysisModel.clb.caw(1); NextSupportId = Model.AnalysisModel.clb.caw(1);
-        NextLoadId = Model.AnalysisModel.clh.caw(1); NextLoadCaseId = Model.AnalysisModel.clj.caw(1); NextElementId = Model.AnalysisModel.ckx.caw(1);
+        NextNodeId = Model.AnalysisModel.clb.NextFreeId(1); NextSupportId = Model.AnalysisModel.clb.NextFreeId(1);
+        NextLoadId = Model.AnalysisModel.clh.NextFreeId(1); NextLoadCaseId = Model.AnalysisModel.clj.NextFreeId(1); NextElementId = Model.AnalysisModel.ckx.NextFreeId(1);
     }
     internal int ImportCurvesAndPoints(RhinoDoc doc)
     {
@@ -37,7 +37,7 @@ class StructureModelImporter
         int defaultProperty = ZenviNia.Structure.StructureModel.DocOptions.ahk, defaultAttribute = ZenviNia.Structure.StructureModel.DocOptions.ahl;
         // IDs are re-read from the model on each run so the prompt defaults follow the current
         // model, not the values from construction time.
-        NextElementId = Model.AnalysisModel.ckx.caw(1); NextNodeId = Model.AnalysisModel.clb.caw(1);
+        NextElementId = Model.AnalysisModel.ckx.NextFreeId(1); NextNodeId = Model.AnalysisModel.clb.NextFreeId(1);
         OptionInteger iret = new OptionInteger(NextElementId), inode = new OptionInteger(NextNodeId), iiter = new OptionInteger(defaultProperty), idig = new OptionInteger(defaultAttribute);
         OptionDouble ptol = new OptionDouble(pointTolerance), vtol = new OptionDouble(tolerance);
         GetObject pModel = new GetObject();  pModel.SubObjectSelect = false; pModel.GeometryFilter = ObjectType.Point | ObjectType.Curve;
@@ -68,7 +68,7 @@ class StructureModelImporter
                 Curve curve = getCurves.Object(ct).Curve(); curve.Transform(xfrom); extraCurves.Add(curve);
             }
         }
-        ZenviNia.BranoRia.Instance.eventWatcher.anu();
+        ZenviNia.BranoRia.Instance.eventWatcher.StopWatching();
         // closestTol converts the displayed tolerance back into the units of the transformed
         // geometry.
         double closestTol = tolerance * scaleFrom, absTol = doc.ModelAbsoluteTolerance;
@@ -182,7 +182,7 @@ class StructureModelImporter
                 if (struc != null)
                 {
                     propertyId = struc.propId;
-                    attribute = struc.cpl;
+                    attribute = struc.mGroup;
                     rotation = struc.RotationAngleCore;
                     orient = struc.orientNode;
                 }
@@ -201,11 +201,11 @@ class StructureModelImporter
                 // Consecutive parameters can resolve to the same node, for example an overlap
                 // whose Min and Max coincide or two curves crossing at one spot. No element is
                 // made between a node and itself, so zero-length beams never appear.
-                if (next.cpk != start.cpk)
+                if (next.Index != start.Index)
                 {
-                    ZenviNia.Structure.Elements.StructElem struc = new ZenviNia.Structure.Elements.StructElem(NextElementId++, propertyId, start.cpk, next.cpk);
+                    ZenviNia.Structure.Elements.StructElem struc = new ZenviNia.Structure.Elements.StructElem(NextElementId++, propertyId, start.Index, next.Index);
                     struc.OrientNode = orient; struc.RotationAngle = rotation;
-                    struc.cpl = attribute; struc.OrientNode = orient; struc.RotationAngle = rotation;
+                    struc.mGroup = attribute; struc.OrientNode = orient; struc.RotationAngle = rotation;
                     Model.AnalysisModel.cmp(struc);
                     struc.__n7097acaff887f30a1ada2cdc(elementLayer);
                     text += struc.ToString() + StringTable.ppk(32040);
@@ -230,10 +230,10 @@ class StructureModelImporter
                     endNode.WriteToRhinoDoc(doc);
                     text += endNode.ToString() + StringTable.ppk(32040);
                 }
-                if (start.cpk != endNode.cpk)
+                if (start.Index != endNode.Index)
                 {
-                    ZenviNia.Structure.Elements.StructElem struc = new ZenviNia.Structure.Elements.StructElem(NextElementId++, propertyId, start.cpk, endNode.cpk);
-                    struc.cpl = attribute; struc.OrientNode = orient; struc.RotationAngle = rotation;
+                    ZenviNia.Structure.Elements.StructElem struc = new ZenviNia.Structure.Elements.StructElem(NextElementId++, propertyId, start.Index, endNode.Index);
+                    struc.mGroup = attribute; struc.OrientNode = orient; struc.RotationAngle = rotation;
                     Model.AnalysisModel.cmp(struc);
                     struc.__n7097acaff887f30a1ada2cdc(elementLayer);
                     struc.__n63af4b98098c7671d356ce63(doc);
@@ -244,8 +244,8 @@ class StructureModelImporter
         // The clipboard text starts with the model description, followed by every node and element
         // created in this run.
         System.Windows.Forms.Clipboard.SetText(text);
-        ZenviNia.valleBex.printMessage(StringTable.ppk(32091));
-        RhinoDoc.ActiveDoc.Views.Redraw(); ZenviNia.BranoRia.Instance.eventWatcher.ant(false); return 0;
+        ZenviNia.ggBasic.printMessage(StringTable.ppk(32091));
+        RhinoDoc.ActiveDoc.Views.Redraw(); ZenviNia.BranoRia.Instance.eventWatcher.SetWatching(false); return 0;
     }
     private void InitializeUnitTolerances()
     {
@@ -314,12 +314,12 @@ class StructureModelImporter
             node.Guid = pointObject.Id;
             userString = node.ToString();
             attributes.SetUserString(ZenviNia.Structure.StructureAnalysisModel.ElementUserStringKey, userString);
-            attributes.Name = ZenviNia.Structure.StructureAnalysisModel.AnalysisLayerNameKey + StringTable.ppk(31625) + node.cpk.ToString();
+            attributes.Name = ZenviNia.Structure.StructureAnalysisModel.AnalysisLayerNameKey + StringTable.ppk(31625) + node.Index.ToString();
             text += userString + StringTable.ppk(31623);
             sam.AnalysisModel.cmq(node);
             RhinoDoc.ActiveDoc.Objects.ModifyAttributes(pointObject.Id, attributes, true);
         }
-        ZenviNia.valleBex.printMessage(StringTable.ppk(31630));
+        ZenviNia.ggBasic.printMessage(StringTable.ppk(31630));
         System.Windows.Forms.Clipboard.SetText(text); RhinoDoc.ActiveDoc.Views.Redraw();
         return 0;
     }
@@ -361,7 +361,7 @@ class StructureModelImporter
         PointObjectSet secondRow = new PointObjectSet(setpts2);
         List<Point3d> l1 = firstRow.bhg(ZenviNia.Structure.StructureModel.DocOptions.agj), l2 = secondRow.bhg(ZenviNia.Structure.StructureModel.DocOptions.agj);
         // Both rows must have the same number of points after ordering, or nothing is generated.
-        if (l1.Count != l2.Count) { ZenviNia.valleBex.printMessage(StringTable.ppk(30003)); return Result.Failure; }
+        if (l1.Count != l2.Count) { ZenviNia.ggBasic.printMessage(StringTable.ppk(30003)); return Result.Failure; }
         Point3d ta = l1[0]; double d1 = ta.DistanceTo(l2[0]);
         // The second row is reversed when its last point is closer to the first row's first point
         // than its own first point is. This keeps the rows running the same way so the quads do
@@ -407,11 +407,11 @@ class StructureModelImporter
         {
             // Node order goes around the quad (first row i, i+1, then second row i+1, i) so the
             // element outline does not cross itself.
-            int[] nodes = new int[] { ln1[i + 0].cpk, ln1[i + 1].cpk, ln2[i + 1].cpk, ln2[i].cpk };
-            ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(FirstIDnewElem++, propertyId, nodes); element.cpl = Elem_reinf_Att;
+            int[] nodes = new int[] { ln1[i + 0].Index, ln1[i + 1].Index, ln2[i + 1].Index, ln2[i].Index };
+            ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(FirstIDnewElem++, propertyId, nodes); element.mGroup = Elem_reinf_Att;
             s += element.ToString() + StringTable.ppk(29980);
         }
-        System.Windows.Forms.Clipboard.SetText(s); ZenviNia.valleBex.printMessage(StringTable.ppk(29982));
+        System.Windows.Forms.Clipboard.SetText(s); ZenviNia.ggBasic.printMessage(StringTable.ppk(29982));
         return Result.Success;
     }
     internal int ImportMeshAsElements()
@@ -428,14 +428,14 @@ class StructureModelImporter
         tolerance = oTolerance.CurrentValue; ZenviNia.Structure.StructureModel.DocOptions.agj = tolerance * scaleFrom;
         propertyId = oProperty.CurrentValue; ZenviNia.Structure.StructureModel.DocOptions.ahk = propertyId;
         attribute = pmaxno.CurrentValue; ZenviNia.Structure.StructureModel.DocOptions.ahl = attribute;
-        System.Globalization.NumberFormatInfo oldFormat = ZenviNia.valleBex.ni;
+        System.Globalization.NumberFormatInfo oldFormat = ZenviNia.ggBasic.ni;
         // When the option is off, the shared number format switches to comma decimals for the
         // generated text. It is restored to the saved format before returning.
-        if (!AppConfig.afq.bDOT) ZenviNia.valleBex.ni = ZenviNia.valleBex.niCOMMA;
+        if (!AppConfig.mSettings.bDOT) ZenviNia.ggBasic.ni = ZenviNia.ggBasic.niCOMMA;
         tolerance *= scaleFrom;
         Mesh mesh1 = findnodes.Object(0).Object().Geometry as Mesh;
         mesh1.Transform(ZenviNia.SolviFen.SolviFen.mXformFromCAD);
-        int lc = mesh1.Vertices.Count, nextId = Model.AnalysisModel.clb.caw(1);
+        int lc = mesh1.Vertices.Count, nextId = Model.AnalysisModel.clb.NextFreeId(1);
         String s = "";
         List<int> linode = new List<int>(lc);
         for (int i = 0; i < lc; i++)
@@ -448,14 +448,14 @@ class StructureModelImporter
                 n1 = new ZenviNia.Structure.StructNode(nextId, point);
                 // nextId advances only when a vertex has no existing node, so vertices already in
                 // the model keep their node IDs.
-                nextId = Model.AnalysisModel.clb.caw(nextId + 1);
+                nextId = Model.AnalysisModel.clb.NextFreeId(nextId + 1);
             }
             s += n1.ToString() + StringTable.ppk(29175);
             // linode maps the mesh vertex index to the node ID, which lets faces reference nodes
             // through face.A..D.
-            linode.Add(n1.cpk);
+            linode.Add(n1.Index);
         }
-        nextId = Model.AnalysisModel.ckx.caw(1);
+        nextId = Model.AnalysisModel.ckx.NextFreeId(1);
         for (int i = 0; i < mesh1.Faces.Count; i++)
         {
             MeshFace face = mesh1.Faces.GetFace(i);
@@ -480,25 +480,25 @@ class StructureModelImporter
                     {
                         ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[3] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.caw(nextId + 1);
+                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
                         element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[1], nodes[2], nodes[3] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.caw(nextId + 1);
+                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
                     }
                     else
                     {
                         ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[2] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.caw(nextId + 1);
+                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
                         element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[2], nodes[3], nodes[0] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.caw(nextId + 1);
+                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
                     }
                 }
                 else
                 {
                     ZenviNia.Structure.Elements.StructElem quad = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, nodes);
-                    quad.cpl = attribute; nextId = Model.AnalysisModel.ckx.caw(nextId + 1);
+                    quad.mGroup = attribute; nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
                     s += quad.ToString() + StringTable.ppk(29175);
                 }
             }
@@ -506,13 +506,13 @@ class StructureModelImporter
             {
                 int[] nodes = new int[3];
                 nodes[0] = linode[face.A]; nodes[1] = linode[face.B]; nodes[2] = linode[face.C];
-                ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, nodes); element.cpl = attribute; 
-                nextId = Model.AnalysisModel.ckx.caw(nextId + 1);
+                ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, nodes); element.mGroup = attribute; 
+                nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
                 s += element.ToString() + StringTable.ppk(29175);
             }
         }
         System.Windows.Forms.Clipboard.SetText(s);
-        ZenviNia.valleBex.printMessage(StringTable.ppk(29238));
-        RhinoDoc.ActiveDoc.Views.Redraw(); ZenviNia.BranoRia.Instance.eventWatcher.ant(false); ZenviNia.valleBex.ni = oldFormat; return 0;
+        ZenviNia.ggBasic.printMessage(StringTable.ppk(29238));
+        RhinoDoc.ActiveDoc.Views.Redraw(); ZenviNia.BranoRia.Instance.eventWatcher.SetWatching(false); ZenviNia.ggBasic.ni = oldFormat; return 0;
     }
 }

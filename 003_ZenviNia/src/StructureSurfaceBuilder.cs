@@ -59,7 +59,7 @@ internal class StructureSurfaceBuilder
         MergeLoops = mergeLoops;
         for (int i = 0; i < beams.Count; i++)
         {
-            StructElem element = model.AnalysisModel.Elements[beams[i].ID];
+            StructElem element = model.AnalysisModel.Elements[beams[i].Index];
             int j = element.nodeIds[0];
             if (Model.AnalysisModel.Nodes[j] == null)
                 Model.AnalysisModel.Nodes.Add(model.AnalysisModel.Nodes[j]);

@@ -62,8 +62,8 @@ namespace ZenviNia.GH
                 if (RhinoDoc.ActiveDoc != null)
                     SolviFen.SolviFen.setScales(RhinoDoc.ActiveDoc);
                 RHINOEventWatcher wacher = new RHINOEventWatcher();
-                wacher.addDocEvent();
-                wacher.CommandChanged(true);
+                wacher.updateGlobalTransform();
+                wacher.SetWatching(true);
                 Guid yak = PluginIds.ID;
                 PlugIn.GetInstalledPlugInFolders();
                 PlugInInfo yetiPlugin = PlugIn.GetPlugInInfo(yak);

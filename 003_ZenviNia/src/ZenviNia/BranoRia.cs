@@ -78,7 +78,7 @@ namespace ZenviNia
     internal bool InitializeEventWatcher()
     {
       eventWatcher.updateGlobalTransform();
-      eventWatcher.SunAdjust(true);
+      eventWatcher.SetWatching(true);
       return true;
     }
 
@@ -93,7 +93,7 @@ namespace ZenviNia
           if (Structure.StructureModel.DocOptions.mTolerance == 0)
             Structure.StructureModel.DocOptions.mTolerance = 0.001;
           if (Structure.StructureModel.DocOptions.mUIUpdate)
-            BranoRia.Instance.eventWatcher.SunAdjust();
+            BranoRia.Instance.eventWatcher.IsWatching();
         }
       }
       catch (Exception e)
@@ -184,7 +184,7 @@ namespace ZenviNia
     /// </summary>
     public int disableEventWatcher()
     {
-      if(!Instance.eventWatcher.SunAdjust())
+      if(!Instance.eventWatcher.IsWatching())
         return 3;
       return 0;
     }

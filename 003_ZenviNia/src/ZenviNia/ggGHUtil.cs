@@ -28,11 +28,11 @@ namespace ZenviNia
             mLicenseDialogueOnce = false;
             // Even when the dialog is suppressed, the once flag has already been cleared above, so
             // turning suppression off later does not bring the dialog back.
-            if (!AppConfig.mProps.bSuppressLicense)
+            if (!AppConfig.mSettings.bSuppressLicense)
                 MessageBox.Show("This plugin (" + AppInfo.LicenseMessage + ")",
                     "Licensing", MessageBoxButtons.OK);
         }
-        public static bool LicenseSuppression { get { return AppConfig.mProps.bSuppressLicense; } set { AppConfig.mProps.bSuppressLicense = value; } }
+        public static bool LicenseSuppression { get { return AppConfig.mSettings.bSuppressLicense; } set { AppConfig.mSettings.bSuppressLicense = value; } }
         
         public static void changeDatabase(UInt64 id)
         {
@@ -54,7 +54,7 @@ namespace ZenviNia
         {
             string message = "";
             LicenseManager.LicenseStatus ret = LicenseManager.ValidateWithoutRefresh(ref message);
-            if (ret != LicenseManager.LicenseStatus.VALID)
+            if (ret != LicenseManager.LicenseStatus.Valid)
             {
                 // The license dialog is shown only on the first failure, because LicenseMessage
                 // clears mLicenseDialogueOnce. Every failure still throws.
@@ -71,7 +71,7 @@ namespace ZenviNia
         {
             string message = "";
             LicenseManager.LicenseStatus ret = LicenseManager.ValidateLicenseWithRetry(ref message);
-            if (ret != LicenseManager.LicenseStatus.VALID)
+            if (ret != LicenseManager.LicenseStatus.Valid)
             {
                 if (mLicenseDialogueOnce)
                     LicenseMessage();
@@ -103,7 +103,7 @@ namespace ZenviNia
         
         public static bool BakeFromIFC(DatabaseIfc db, bool independent, string filePath, IfcStructuralAnalysisModel.ConvertFromIfcOptions options, ref string log)
         {
-                if (LicenseManager.ValidateWithoutRefresh(ref log) != LicenseManager.LicenseStatus.VALID)
+                if (LicenseManager.ValidateWithoutRefresh(ref log) != LicenseManager.LicenseStatus.Valid)
                     return false;
                 // A model that is not independent is built from a copy of the active model, so the
                 // import is added to its content.
@@ -153,7 +153,7 @@ namespace ZenviNia
         }
         public static IStructNode duplicateNode(IStructNode node)
         {
-            StructNode n = ActiveModel.AnalysisModel.Nodes[node.ID];
+            StructNode n = ActiveModel.AnalysisModel.Nodes[node.Index];
             // The copy comes from the model's stored node when one exists, otherwise from the node
             // passed in.
             return n == null ? new StructNode(node) : new StructNode(n);
@@ -168,7 +168,7 @@ namespace ZenviNia
             // Layers are created once, on the first bake, before any object is written to them.
             if (!StructureModel.Exporter.LayersCreated)
                 StructureModel.Exporter.CreateLayers(ActiveModel, true, false);
-            StructNode n = ActiveModel.AnalysisModel.Nodes[node.ID];
+            StructNode n = ActiveModel.AnalysisModel.Nodes[node.Index];
             if (n == null)
             {
                 n = new StructNode(node);
@@ -178,7 +178,7 @@ namespace ZenviNia
             // that node.
             n.Point = node.Point;
             n.WriteToRhinoDoc(rhinoDoc);
-            BranoRia.Instance.eventWatcher.Watching = watching;
+            BranoRia.Instance.eventWatcher.SetWatching(watching);
             return n.Guid;
         }
         public static IStructNode Node(int index) { return ActiveModel.AnalysisModel.Nodes[index]; }
@@ -224,7 +224,7 @@ namespace ZenviNia
 
         public static IStructNode duplicatePoint(IStructNode node)
         {
-            StructNode n = ActiveModel.AnalysisModel.SecondaryNodes[node.ID];
+            StructNode n = ActiveModel.AnalysisModel.SecondaryNodes[node.Index];
             if (n == null)
             {
                 return new StructNode(node);
@@ -235,7 +235,7 @@ namespace ZenviNia
         public static Guid bakePoint(Rhino.RhinoDoc rhinoDoc, Structure.IStructNode node)
         {
             bool watching = BranoRia.Instance.eventWatcher.IsWatching();
-            StructNode n = ActiveModel.AnalysisModel.SecondaryNodes[node.ID];
+            StructNode n = ActiveModel.AnalysisModel.SecondaryNodes[node.Index];
             if (n == null)
             {
                 n = new StructNode(node);
@@ -280,7 +280,7 @@ namespace ZenviNia
             double scale = ZenviNia.SolviFen.SolviFen.GetUnitScale();
             // The element ID is the next free ID at or above atts.mLowID, with 1 as the lowest.
             // The three negative numbers passed here are replaced by the node IDs set later.
-            StructElem ret = new StructElem(ActiveModel.AnalysisModel.Elements.NextId(Math.Max(1, atts.mLowID)), -1, -2, -3);
+            StructElem ret = new StructElem(ActiveModel.AnalysisModel.Elements.NextFreeId(Math.Max(1, atts.mLowID)), -1, -2, -3);
             ret.Guid = atts.mGlobalID;
 
             int i1 = nodeIDOne;
@@ -305,7 +305,7 @@ namespace ZenviNia
                     // scaleToSI true multiplies it by mScaleFromCAD, so it reaches the node search
                     // in the model's own units.
                     n1 = allocateNode(pt1, null, loCASENode, atts.coincidenceTolerance*ZenviNia.SolviFen.SolviFen.mScaleToCAD, true);
-                    i1 = n1.mIndex;
+                    i1 = n1.Index;
                     Point3d v1 = n1.RawPoint;
                     // When the allocated node was merged with an existing node within tolerance,
                     // the gap between the requested point and that node is kept as the end offset
@@ -328,7 +328,7 @@ namespace ZenviNia
                 {
                     Point3d pn2 = scale * pt2;
                     n2 = allocateNode(pt2, null, loCASENode, atts.coincidenceTolerance * ZenviNia.SolviFen.SolviFen.mScaleToCAD, true);
-                    i2 = n2.mIndex;
+                    i2 = n2.Index;
                     Point3d v2 = n2.RawPoint;
                     if (v2.DistanceTo(pn2) > eps * ZenviNia.SolviFen.SolviFen.mScaleFromCAD)
                         vT = pn2 - v2;
@@ -352,14 +352,14 @@ namespace ZenviNia
             {
                 Point3d p = cl.PointAtStart;
                 n1 = allocateNode(p, null, loCASENode, atts.coincidenceTolerance * ZenviNia.SolviFen.SolviFen.mScaleToCAD, true);
-                i1 = n1.mIndex;
+                i1 = n1.Index;
                 Point3d v1 = n1.RawPoint;
                 p *= ZenviNia.SolviFen.SolviFen.mScaleFromCAD;
                 if (v1.DistanceTo(p) > eps * ZenviNia.SolviFen.SolviFen.mScaleFromCAD)
                     vO = p - v1;
                 p = cl.PointAtEnd;
                 n2 = allocateNode(p, null, loCASENode, atts.coincidenceTolerance*ZenviNia.SolviFen.SolviFen.mScaleToCAD, true);
-                i2 = n2.mIndex;
+                i2 = n2.Index;
                 v1 = n2.RawPoint;
                 p *= ZenviNia.SolviFen.SolviFen.mScaleFromCAD;
                 if (v1.DistanceTo(p) > eps * ZenviNia.SolviFen.SolviFen.mScaleFromCAD)
@@ -426,7 +426,7 @@ namespace ZenviNia
         }
         public static Structure.Elements.IStructBeam duplicateBeam(Structure.Elements.IStructBeam elem)
         {
-            StructElem e = ActiveModel.AnalysisModel.Elements[elem.ID];
+            StructElem e = ActiveModel.AnalysisModel.Elements[elem.Index];
             return e == null ? new StructElem(elem as IStructElement) : new StructElem(e);
         }
         public static StructNode TransformNode(Structure.IStructNode node, int loNode, Transform xform, double tol)
@@ -434,7 +434,7 @@ namespace ZenviNia
             LicenseExceptionIO();
             try
             {
-            StructNode sn = ActiveModel.AnalysisModel.Nodes[node.ID];
+            StructNode sn = ActiveModel.AnalysisModel.Nodes[node.Index];
             // The stored point is taken back to drawing space, moved by the user transform there,
             // then returned to model space, because xform is given in drawing coordinates. Because
             // allocateNode is then called with scaleToSI false, the point is not scaled a second
@@ -460,7 +460,7 @@ namespace ZenviNia
                 StructElem ret = new StructElem(sb);
                 // The copy gets a new ID at or above loId, so the source element stays in the
                 // model and both exist afterwards.
-                ret.mIndex = ActiveModel.AnalysisModel.Elements.NextId(loId);
+                ret.Index = ActiveModel.AnalysisModel.Elements.NextFreeId(loId);
                 if (group > 0)
                     ret.mLayerIndex = group;
                 StructNode sn1 = ActiveModel.AnalysisModel.Nodes[ret.nodeIds[0]];
@@ -510,7 +510,7 @@ namespace ZenviNia
         {
             bool watching = BranoRia.Instance.eventWatcher.IsWatching();
             BranoRia.Instance.eventWatcher.StopWatching();
-            StructElem e = ActiveModel.AnalysisModel.Elements[elem.ID];
+            StructElem e = ActiveModel.AnalysisModel.Elements[elem.Index];
             if(e == null)
             {
                 e = new StructElem(elem);
@@ -534,7 +534,7 @@ namespace ZenviNia
                 }
                 e.BakeVirtualSectionGeometry(rhinoDoc);
             }
-            BranoRia.Instance.eventWatcher.Watching = watching;
+            BranoRia.Instance.eventWatcher.SetWatching(watching);
             return e.Guid;
         }
         public static void releaseElement(int id)
@@ -553,13 +553,13 @@ namespace ZenviNia
         }
         public static Structure.IStructLine duplicateLine(Structure.IStructLine line)
         {
-            EdgeLine n = ActiveModel.AnalysisModel.Lines[line.ID];
+            EdgeLine n = ActiveModel.AnalysisModel.Lines[line.Index];
             return n == null ? new EdgeLine(line) : new EdgeLine((Structure.IStructLine)n);
         }
         public static Guid bakeLine(Rhino.RhinoDoc rhinoDoc, Structure.IStructLine elem)
         {
             bool watching = BranoRia.Instance.eventWatcher.IsWatching();
-            EdgeLine e = ActiveModel.AnalysisModel.Lines[elem.ID];
+            EdgeLine e = ActiveModel.AnalysisModel.Lines[elem.Index];
             if (e == null)
             {
                 e = new EdgeLine(elem);
@@ -574,7 +574,7 @@ namespace ZenviNia
             sn1 = ActiveModel.AnalysisModel.Nodes[e.NodeIds[1]];
             if (sn1 != null)
                 bakeNode(rhinoDoc, sn1);
-            BranoRia.Instance.eventWatcher.Watching = watching;
+            BranoRia.Instance.eventWatcher.SetWatching(watching);
 
             return e.Guid;
         }
@@ -585,7 +585,7 @@ namespace ZenviNia
         public static Guid bakeArea(Structure.IStructArea area)
         {
             bool watching = BranoRia.Instance.eventWatcher.IsWatching();
-            StructArea sa = ActiveModel.AnalysisModel.Areas[area.ID];
+            StructArea sa = ActiveModel.AnalysisModel.Areas[area.Index];
             if(sa == null)
             {
                 sa = new StructArea(area);
@@ -604,7 +604,7 @@ namespace ZenviNia
         public static Guid bakeFE(Rhino.RhinoDoc rhinoDoc, IStructFiniteElement elem)
         {
             bool watching = BranoRia.Instance.eventWatcher.IsWatching();
-            StructElem e = ActiveModel.AnalysisModel.Elements[elem.ID];
+            StructElem e = ActiveModel.AnalysisModel.Elements[elem.Index];
             if(e == null)
             {
                 e = new StructElem((IStructElement)elem);
@@ -624,7 +624,7 @@ namespace ZenviNia
             {
                 e.BakeVirtualSectionGeometry(rhinoDoc);
             }
-            BranoRia.Instance.eventWatcher.Watching = watching;
+            BranoRia.Instance.eventWatcher.SetWatching(watching);
             return e.Guid;
         }
         public static void releaseList(int id)
@@ -651,7 +651,7 @@ namespace ZenviNia
             for (int i = 0; i < ret.Count; i++)
             {
                 StructLoad e = ret[i];
-                e.mIndex = id++;
+                e.Index = id++;
                 ActiveModel.AnalysisModel.Loads.Add(e);
                 rets.Add(e);
             }
@@ -693,7 +693,7 @@ namespace ZenviNia
             }
 
             StructPropSec ret = new StructPropSec(ActiveModel.AnalysisModel.PropSections.NextFreeId(prms.LoId), name, material.mDescription) { mColour = prms.Color };
-            ret.mMatIndex = material.mIndex;
+            ret.mMatIndex = material.Index;
             // A given profile is used directly. SetProperties is tried only when the profile is
             // null, and the section is added only if that succeeds, otherwise null is returned.
             if (profile != null)
@@ -775,7 +775,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, StructSpringMatrix matrix, double damping)
         {
             LicenseException();
-            int id = ActiveModel.AnalysisModel.Springs.NextId(loid);
+            int id = ActiveModel.AnalysisModel.Springs.NextFreeId(loid);
             // A missing name becomes "Unnamed" plus the new ID, for example "Unnamed 7".
             string n = string.IsNullOrEmpty(name) ? "Unnamed " + id.ToString() : name;
             var ret = new StructPropSpring(id, n, col, axis, matrix, damping);
@@ -785,7 +785,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, double posLockUP, double negLockUp, double stiffness, double damping)
         {
             LicenseException();
-            int id = ActiveModel.AnalysisModel.Springs.NextId(loid);
+            int id = ActiveModel.AnalysisModel.Springs.NextFreeId(loid);
             string n = string.IsNullOrEmpty(name) ? "Unnamed Lock " + id.ToString() : name;
             var ret = new StructPropSpring(id, n, col, axis, StructPropSpring.TYPE.LOCKUP, posLockUP, negLockUp, stiffness, damping);
             ActiveModel.AnalysisModel.Springs.Add(ret);
@@ -794,7 +794,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, StructPropSpring.AXIALTYPE type, double stiffness, double damping)
         {
             LicenseException();
-            int id = ActiveModel.AnalysisModel.Springs.NextId(loid);
+            int id = ActiveModel.AnalysisModel.Springs.NextFreeId(loid);
             StructPropSpring.TYPE t;
             switch(type)
             {
@@ -811,7 +811,7 @@ namespace ZenviNia
         public static StructObj allocateSpringProp(int loid, string name, System.Drawing.Color col, int axis, bool translational, double x, double y, double z, double damping)
         {
             LicenseException();
-            int id = ActiveModel.AnalysisModel.Springs.NextId(loid);
+            int id = ActiveModel.AnalysisModel.Springs.NextFreeId(loid);
             string n = string.IsNullOrEmpty(name) ? "Unnamed " + id.ToString() : name;
             var ret = new StructPropSpring(id, n, col, axis, translational, 0, x, 0, y, 0, z, damping);
             ActiveModel.AnalysisModel.Springs.Add(ret);
@@ -820,7 +820,7 @@ namespace ZenviNia
         public static StructObj allocateSpringPropGeneral(int loid, string name, System.Drawing.Color col, int axis, double x, double y, double z, double xx, double yy, double zz, double damping)
         {
             LicenseException();
-            int id = ActiveModel.AnalysisModel.Springs.NextId(loid);
+            int id = ActiveModel.AnalysisModel.Springs.NextFreeId(loid);
             string n = string.IsNullOrEmpty(name) ? "Unnamed General " + id.ToString() : name;
             var ret = new StructPropSpring(id, n, col, axis, StructPropSpring.TYPE.GENERAL, x, 0, y, 0, z, 0, xx, 0, yy, 0, zz, 0, damping);
             ActiveModel.AnalysisModel.Springs.Add(ret);
@@ -832,8 +832,8 @@ namespace ZenviNia
             StructPropSpring n = spring;
             // The spring passed in is renumbered and added itself, not copied, so the caller's
             // object gets the new ID.
-            int id = ActiveModel.AnalysisModel.Springs.NextId(Math.Max(1,spring.mIndex));
-            n.mIndex = id;
+            int id = ActiveModel.AnalysisModel.Springs.NextFreeId(Math.Max(1,spring.Index));
+            n.Index = id;
             ActiveModel.AnalysisModel.Springs.Add(spring);
             return spring;
         }
@@ -843,24 +843,24 @@ namespace ZenviNia
             LicenseException();
             // An index of 0 means not numbered yet; the material gets the next free ID. Any other
             // index is kept as given.
-            if(sm.mIndex == 0)
+            if(sm.Index == 0)
             {
                 StructMaterial mat = sm;
-                int id = ActiveModel.AnalysisModel.Materials.NextId(1);
-                mat.mIndex = id;
+                int id = ActiveModel.AnalysisModel.Materials.NextFreeId(1);
+                mat.Index = id;
             }
             ActiveModel.AnalysisModel.Materials.Add(sm);
             // The status is set after adding, on the same object that is now held by the model.
             if (isReference)
                 sm.Status = StructObj.STATUS.EXTERNAL;
-            return sm.mIndex;
+            return sm.Index;
         }
         public static void releaseMaterial(int id) { ActiveModel.AnalysisModel.Materials.removeNullIndex(id, false); }
         public static int allocate2dProp(Struct2DProp p, int loID)
         {
             LicenseException();
-            int id = ActiveModel.AnalysisModel.Props2D.NextId(loID);
-            p.mIndex = id;
+            int id = ActiveModel.AnalysisModel.Props2D.NextFreeId(loID);
+            p.Index = id;
             ActiveModel.AnalysisModel.Props2D.Add(p);
             return id;
         }
@@ -868,14 +868,14 @@ namespace ZenviNia
         {
             LicenseException();
             // As with materials, index 0 is taken as not numbered yet.
-            if (p.mIndex == 0)
-                p.mIndex = ActiveModel.AnalysisModel.Props2D.NextId(1);
+            if (p.Index == 0)
+                p.Index = ActiveModel.AnalysisModel.Props2D.NextFreeId(1);
             ActiveModel.AnalysisModel.Props2D.Add(p);
         }
         public static Struct2DProp allocate2dPropByRef(string name)
         {
             LicenseException();
-            int id = ActiveModel.AnalysisModel.Props2D.NextId(1);
+            int id = ActiveModel.AnalysisModel.Props2D.NextFreeId(1);
             Struct2DProp ret = new Struct2DProp(id, name);
             ret.Status = StructObj.STATUS.EXTERNAL;
             ActiveModel.AnalysisModel.Props2D.Add(ret);
@@ -940,13 +940,13 @@ namespace ZenviNia
         public static StructArea allocateArea(Struct2DProp prop, Rhino.Geometry.Polyline perim)
         {
             string message = "";
-            if (LicenseManager.ValidateLicenseWithRetry(ref message) != LicenseManager.LicenseStatus.VALID)
+            if (LicenseManager.ValidateLicenseWithRetry(ref message) != LicenseManager.LicenseStatus.Valid)
             {
                 if (mLicenseDialogueOnce)
                     LicenseMessage();
                 return null;
             }
-            int id = ActiveModel.AnalysisModel.Areas.NextId(1);
+            int id = ActiveModel.AnalysisModel.Areas.NextFreeId(1);
             StructArea ret = new StructArea(id, prop.ID, perim, ActiveModel);
             // The area is stored at its new ID by the indexer. A license failure returns null
             // instead of throwing, unlike the other allocate methods.

@@ -217,7 +217,7 @@ namespace ZenviNia.Ifc
             // A nonzero iProp means a 2D property already exists, so the lookup and creation below
             // are skipped.
             if (ifcLayerSet != null && ifcLayerSet.mProp != null)
-                iProp = ifcLayerSet.mProp.cpk;
+                iProp = ifcLayerSet.mProp.Index;
             if (iProp == 0)
             {
                 IfcMaterial ifcMaterial = null;
@@ -247,7 +247,7 @@ namespace ZenviNia.Ifc
                 thickness *= dtm.ScaleSI;
                 if (ifcMaterial != null)
                 {
-                    iMaterial = ifcMaterial.mStructMaterial.cpk;
+                    iMaterial = ifcMaterial.mStructMaterial.Index;
                     // Props2D is scanned from 1 to Last, and empty slots are skipped. A match
                     // needs the same name ignoring case, the same material index, and a thickness
                     // within tol.
@@ -261,7 +261,7 @@ namespace ZenviNia.Ifc
                         {
                             if (string.Compare(surfName, p.Name, true) == 0 && p.mMatIndex == iMaterial && Math.Abs(p.mThickness - thickness) < tol)
                             {
-                                iProp = p.cpk;
+                                iProp = p.Index;
                                 break;
                             }
                         }
@@ -353,7 +353,7 @@ namespace ZenviNia.Ifc
                         for (int i = 0; i < m.Vertices.Count; i++)
                         {
                             Point3f p = m.Vertices[i];
-                            nodes.Add(spacer.FindOrCreateNode(dScale * new Point3d(p.X, p.Y, p.Z), ref iCount, out dummy).cpk);
+                            nodes.Add(spacer.FindOrCreateNode(dScale * new Point3d(p.X, p.Y, p.Z), ref iCount, out dummy).Index);
                         }
                         // Each mesh face records the current iStart and then advances it with caw.
                         // 4 faces record 4 indices.
@@ -380,7 +380,7 @@ namespace ZenviNia.Ifc
                                     List<int> nodes = new List<int>();
                                     for (int i = 0; i < poly.Count; i++)
                                     {
-                                        nodes.Add(spacer.FindOrAddNode(poly[i]).cpk);
+                                        nodes.Add(spacer.FindOrAddNode(poly[i]).Index);
                                     }
                                     FaceIndices.Add(iStart);
                                     iStart = model.cjm.Elements.caw(iStart);

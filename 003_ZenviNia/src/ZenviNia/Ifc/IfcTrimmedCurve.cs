@@ -439,15 +439,15 @@ namespace ZenviNia.Ifc
 					double parstart = mTrim1.ParameterValue * anglefactor, parend = mTrim2.ParameterValue * anglefactor;
 					// Values above a full turn lose whole turns; negative values are kept as they
 					// are.
-					if (parstart > valleBex.TWOPI)
+					if (parstart > ggBasic.TWOPI)
 					{
-						int cnt = (int)Math.Floor(parstart / valleBex.TWOPI);
-						parstart -= cnt * valleBex.TWOPI;
+						int cnt = (int)Math.Floor(parstart / ggBasic.TWOPI);
+						parstart -= cnt * ggBasic.TWOPI;
 					}
-					if (parend > valleBex.TWOPI)
+					if (parend > ggBasic.TWOPI)
 					{
-						int cnt = (int)Math.Floor(parend / valleBex.TWOPI);
-						parend -= cnt * valleBex.TWOPI;
+						int cnt = (int)Math.Floor(parend / ggBasic.TWOPI);
+						parend -= cnt * ggBasic.TWOPI;
 					}
 					if (parstart < tol && parend < tol)
 						return true;
@@ -587,9 +587,9 @@ namespace ZenviNia.Ifc
 		/// </summary>
 		double ShiftRadians(double parameter)
 		{
-			if (Math.Abs(parameter) < valleBex.TWOPI) return parameter;
-			int cnt = (int)Math.Floor(parameter / valleBex.TWOPI);
-			return parameter - cnt * valleBex.TWOPI;
+			if (Math.Abs(parameter) < ggBasic.TWOPI) return parameter;
+			int cnt = (int)Math.Floor(parameter / ggBasic.TWOPI);
+			return parameter - cnt * ggBasic.TWOPI;
 		}
 		internal bool TryGetArc(out Arc arc, double tol)
 		{
@@ -609,19 +609,19 @@ namespace ZenviNia.Ifc
 				{
 					parstart = ShiftRadians(parstart * anglefactor);
 					parend = ShiftRadians(parend * anglefactor);
-					if (Math.Abs(parstart - valleBex.TWOPI) < tol2 && Math.Abs(parend) < tol2)
+					if (Math.Abs(parstart - ggBasic.TWOPI) < tol2 && Math.Abs(parend) < tol2)
 					{
-						arc = new Arc(ic.Circle, valleBex.TWOPI);
+						arc = new Arc(ic.Circle, ggBasic.TWOPI);
 						return true;
 					}
-					if (Math.Abs(parend - valleBex.TWOPI) < tol2 && Math.Abs(parstart) < tol2)
+					if (Math.Abs(parend - ggBasic.TWOPI) < tol2 && Math.Abs(parstart) < tol2)
 					{
-						arc = new Arc(ic.Circle, valleBex.TWOPI);
+						arc = new Arc(ic.Circle, ggBasic.TWOPI);
 						return true;
 					}
 					if (Math.Abs(parstart) < tol2 && Math.Abs(parend) < tol2)
 					{ 
-						arc = new Arc(ic.Circle, valleBex.TWOPI);
+						arc = new Arc(ic.Circle, ggBasic.TWOPI);
 						return true;
 					}
 					if (Math.Abs(parstart) < tol2 && parend > tol2)
@@ -634,7 +634,7 @@ namespace ZenviNia.Ifc
 							// clockwise arc to parend spans 2π minus parend.
 							Circle circle = ic.Circle;
 							circle.Reverse();
-							arc = new Arc(circle, new Interval(0, valleBex.TWOPI - parend));
+							arc = new Arc(circle, new Interval(0, ggBasic.TWOPI - parend));
 						}
 					}
 					else
@@ -644,7 +644,7 @@ namespace ZenviNia.Ifc
 						// at parameter 0 serves as that point.
 						Point3d midpoint = Point3d.Unset;
 						if (Math.Abs(parend) < tol2 && parstart > tol2)
-							midpoint = ic.PointAtParameter(mSenseAgreement ? (valleBex.TWOPI + parstart) / 2 : parstart / 2);
+							midpoint = ic.PointAtParameter(mSenseAgreement ? (ggBasic.TWOPI + parstart) / 2 : parstart / 2);
 						else if(parstart < parend)
 							midpoint = mSenseAgreement ? ic.PointAtParameter((parstart + parend) / 2) : c;
 						else
@@ -659,7 +659,7 @@ namespace ZenviNia.Ifc
 				if (pStart.DistanceTo(c) < tol && pEnd.DistanceTo(c) < tol)
 				{
 					Plane plane = ic.Plane();
-					arc = new Arc(plane, plane.Origin.DistanceTo(pStart), valleBex.TWOPI);
+					arc = new Arc(plane, plane.Origin.DistanceTo(pStart), ggBasic.TWOPI);
 					return true;
 				}
 				Circle circStart = ic.Circle;
@@ -670,13 +670,13 @@ namespace ZenviNia.Ifc
 					if (Math.Abs(parstart) < tol2 && parend > tol2)
 					{
 						circStart.ClosestParameter(pEnd, out parend);
-						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? parend / 2 : (parend + valleBex.TWOPI) / 2), pEnd);
+						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? parend / 2 : (parend + ggBasic.TWOPI) / 2), pEnd);
 						return true;
 					}
 					if (Math.Abs(parend) < tol2 && parstart > tol2)
 					{
 						circStart.ClosestParameter(pStart, out parstart);
-						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? (parstart + valleBex.TWOPI) / 2 : parstart / 2), pEnd);
+						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? (parstart + ggBasic.TWOPI) / 2 : parstart / 2), pEnd);
 						return true;
 					}
 				}
@@ -684,13 +684,13 @@ namespace ZenviNia.Ifc
 				circStart.ClosestParameter(pEnd, out parend);
 				Point3d midPoint = Point3d.Unset;
 				if (pStart.DistanceTo(c) < tol)
-					midPoint = ic.PointAtParameter(mSenseAgreement ? parend / 2 : (valleBex.TWOPI + parend) / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? parend / 2 : (ggBasic.TWOPI + parend) / 2);
 				else if (pEnd.DistanceTo(c) < tol)
-					midPoint = ic.PointAtParameter(mSenseAgreement ? (valleBex.TWOPI + parstart) / 2 : parstart / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? (ggBasic.TWOPI + parstart) / 2 : parstart / 2);
 				else if (parstart < parend)
-					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + parend) / 2 : (parend + valleBex.TWOPI) / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + parend) / 2 : (parend + ggBasic.TWOPI) / 2);
 				else
-					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + valleBex.TWOPI) / 2 : (parstart + parend) / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + ggBasic.TWOPI) / 2 : (parstart + parend) / 2);
 
 				arc = new Arc(pStart, midPoint, pEnd);
 				return true;

@@ -114,8 +114,8 @@ namespace ZenviNia.Structure
             storey = true;
             gridMode = GRID.PLANE_CORNER;
             mSimpleTribAreas = true;
-            this.StructNum = num;
-            this.StructName = name;
+            this.Index = num;
+            this.Name = name;
             surfaceType = type;
         }
 
@@ -145,7 +145,7 @@ namespace ZenviNia.Structure
             // Stored exactly as given, bypassing the delimiter wrapping that the Elements setter
             // applies.
             surface.elementsLabel = fields[5];
-            surface.tolerance = double.Parse(fields[6], valleBex.ni);
+            surface.tolerance = double.Parse(fields[6], ggBasic.ni);
             // Field 7 looks like SPAN_suffix. A value with no underscore makes spanFields[1]
             // throw, and the comparison is case-sensitive.
             string[] spanFields = fields[7].Split(new char[] { '_' });
@@ -154,7 +154,7 @@ namespace ZenviNia.Structure
             Enum.TryParse<SPAN>(spanFields[0], true, out surface.spanMode);
             if (string.Compare(spanFields[1], StringTable.Get(31393)) == 0)
                 surface.mSimpleTribAreas = false;
-            surface.rotation = double.Parse(fields[8], valleBex.ni);
+            surface.rotation = double.Parse(fields[8], ggBasic.ni);
             // On an unknown name gridMode becomes LEGACY, the zero value, rather than staying
             // PLANE_CORNER. Fields after 9, such as the below and above levels, are not read.
             Enum.TryParse<GRID>(fields[9], true, out surface.gridMode);

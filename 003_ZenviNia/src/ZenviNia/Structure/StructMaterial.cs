@@ -54,7 +54,7 @@ namespace ZenviNia.Structure
         /// </summary>
         public StructMaterial(MaterialTypes type)
         {
-            mName = type.ToString();
+            Name = type.ToString();
             IsCatalouge = true;
             materialType = type;
         }
@@ -137,7 +137,7 @@ namespace ZenviNia.Structure
             else
                 return arg;
         }
-        public override string ToString() { return mName; }
+        public override string ToString() { return Name; }
 
         /// <summary>
         /// Materials are shared through dd.MaterialsByName. A second call with the same resulting
@@ -146,7 +146,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal IfcMaterial ToIfcMaterial(DatabaseIfc db, StructureModel.TypeCache dd)
         {
-            string name = Host.PrimaryCache.getUniqueName(mName);
+            string name = Host.PrimaryCache.getUniqueName(Name);
             IfcMaterial mtrl;
             if (dd.MaterialsByName.TryGetValue(name, out mtrl))
                 return mtrl;

@@ -41,7 +41,7 @@ namespace ZenviNia.Structure
         {
             if (arrText == null)
                 return null;
-            if (string.Compare(FieldParser.NormalizeKeyword(arrText[0]), "ELASTIC_ISO", true) == 0)
+            if (string.Compare(FieldParser.GetKeyword(arrText[0]), "ELASTIC_ISO", true) == 0)
                 return new StructMaterialElasticIso(int.Parse(arrText[1]), arrText[3], double.Parse(arrText[4], ggBasic.ci), double.Parse(arrText[5], ggBasic.ci), double.Parse(arrText[6], ggBasic.ci), double.Parse(arrText[7], ggBasic.ci), double.Parse(arrText[8], ggBasic.ci), double.Parse(arrText[9], ggBasic.ci), double.Parse(arrText[10], ggBasic.ci), double.Parse(arrText[11], ggBasic.ci), double.Parse(arrText[12], ggBasic.ci), double.Parse(arrText[13], ggBasic.ci)) { descriptionText = arrText[2] };
             return null;
         }

@@ -20,6 +20,6 @@ namespace ZenviNia.Structure
         /// G is stored as given; no isotropic value is derived from it.
         /// </summary>
         public StructMaterialFabric(int id, string Name, double Ex, double Ey, double ν, double G, bool compression)
-        { mId = id; mName = Name;  modulusX = Ex;  modulusY = Ey; poissonRatio = ν; shearModulus = G;  allowsCompression = compression; }
+        { Index = id; this.Name = Name;  modulusX = Ex;  modulusY = Ey; poissonRatio = ν; shearModulus = G;  allowsCompression = compression; }
     }
 }

@@ -96,7 +96,7 @@ namespace ZenviNia.Structure
         /// moved as well.
         /// </summary>
         internal StructNode(int ID, Point3d node) : base(ID) { RawPoint = new Point3d(node.X, node.Y, node.Z); }
-        internal StructNode(int ID, string name, Point3d node) : this(ID, node) { mName = name; }
+        internal StructNode(int ID, string name, Point3d node) : this(ID, node) { Name = name; }
         internal StructNode(int ID) : this(ID, new Point3d()) { }
         /// <summary>
         /// Restraint and support are duplicated here too, so the caller's instances can be reused
@@ -104,7 +104,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal StructNode(int ID, Point3d node, int ConstraintAxisVal, StructNodeRestraint restraint, StructNodeSupport support)
         {
-            mId = ID; RawPoint = node;
+            Index = ID; RawPoint = node;
             if (restraint != null)
                 nodeRestraint = restraint.Duplicate();
             if (support != null)
@@ -122,8 +122,8 @@ namespace ZenviNia.Structure
                 return;
             if (!string.IsNullOrEmpty(nodeAttr.Name))
             {
-                mName = nodeAttr.Name.Replace('_', ' ');
-                mName = mName.Replace('Y', ' ');
+                Name = nodeAttr.Name.Replace('_', ' ');
+                Name = Name.Replace('Y', ' ');
             }
             if (nodeAttr.Restraint != null)
                 nodeRestraint = nodeAttr.Restraint.Duplicate();
@@ -131,7 +131,7 @@ namespace ZenviNia.Structure
                 springProp = nodeAttr.SpringProp;
             if (nodeAttr.SupportStiffness != null)
                 nodeSupport = nodeAttr.SupportStiffness.Duplicate();
-            mColor = nodeAttr.Color;
+            mColour = nodeAttr.Color;
             constraintAxis = nodeAttr.ConstraintAxis;
         }
         new internal static StructNode Parse(StructureAnalysisModel m, string str) { return FromFields(m, getFields(str)); }
@@ -153,7 +153,7 @@ namespace ZenviNia.Structure
             return n;
         }
 
-        public override string ToString()  { return "NODE" + " " + mId.ToString() + " " + RawPoint.X.ToString() + " " + RawPoint.Y.ToString() + " " + RawPoint.Z.ToString(); }
+        public override string ToString()  { return "NODE" + " " + Index.ToString() + " " + RawPoint.X.ToString() + " " + RawPoint.Y.ToString() + " " + RawPoint.Z.ToString(); }
 
         protected string restraintToString()
         {
@@ -176,7 +176,7 @@ namespace ZenviNia.Structure
         /// Falls back to a generated name from the layer key and the id, for example
         /// "&lt;key&gt;node-12".
         /// </summary>
-        public override string genName() { if (!string.IsNullOrEmpty(mName)) return mName; return StructureAnalysisModel.AnalysisLayerNameKey + "node-" + mId.ToString(); }
+        public override string genName() { if (!string.IsNullOrEmpty(Name)) return Name; return StructureAnalysisModel.AnalysisLayerNameKey + "node-" + Index.ToString(); }
         public override string genNamePref() { return StructureAnalysisModel.AnalysisLayerNameKey + "node"; }
 
         /// <summary>
@@ -197,10 +197,10 @@ namespace ZenviNia.Structure
             attr.LayerIndex = StructureModel.Exporter.mNodeLayer.LayerIndex;
 
             // Color.Empty means no colour of its own, so the point keeps its layer colour.
-            if (mColor != System.Drawing.Color.Empty)
+            if (mColour != System.Drawing.Color.Empty)
             {
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
-                attr.ObjectColor = mColor;
+                attr.ObjectColor = mColour;
             }
             setUserStrings(attr);
             attr.SetUserString(StructObj.ObjectTypeKey, "Struct");
@@ -217,13 +217,13 @@ namespace ZenviNia.Structure
         public override bool deleteObj(bool removeHigher)
         {
             if (Host != null)
-                Host.AnalysisModel.deleteNode(mId, false);
+                Host.AnalysisModel.deleteNode(Index, false);
             return base.deleteObj(removeHigher);
         }
         public override bool deleteObj()
         {
             if (Host != null)
-                Host.AnalysisModel.deleteNode(mId, false);
+                Host.AnalysisModel.deleteNode(Index, false);
             return base.deleteObj();
         }
 
@@ -267,7 +267,7 @@ namespace ZenviNia.Structure
             // restraint exports no condition.
             if(nodeRestraint != null && (nodeRestraint.X || nodeRestraint.Y || nodeRestraint.Z || nodeRestraint.XX || nodeRestraint.YY || nodeRestraint.ZZ))
             {
-				bnc = new IfcBoundaryNodeCondition(db) { Name = mName };
+				bnc = new IfcBoundaryNodeCondition(db) { Name = Name };
 				if(nodeRestraint.X)
 					bnc.TranslationalStiffnessX = new IfcTranslationalStiffnessSelect(nodeRestraint.X);
 				if(nodeRestraint.Y)
@@ -305,7 +305,7 @@ namespace ZenviNia.Structure
             Point3d pt = RawPoint;
             // Built at RawPoint, in model units rather than drawing units. The id goes into
             // Description, and the connection is also kept in ifcConnection.
-            ifcConnection = new IfcStructuralPointConnection(sam, new IfcVertexPoint(db, pt, contributingResults), mId, contributingResults) { Guid = Guid, Name = mName, Description = mId.ToString(), AppliedCondition = bnc };
+            ifcConnection = new IfcStructuralPointConnection(sam, new IfcVertexPoint(db, pt, contributingResults), Index, contributingResults) { Guid = Guid, Name = Name, Description = Index.ToString(), AppliedCondition = bnc };
             return ifcConnection;
         }
 

@@ -43,7 +43,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal StructPolyLine(int num, string name, Polyline p)
         {
-            this.StructNum = num;
+            this.Index = num;
             this.name = name;
             geometry = new Polyline();
             for (int i = 0; i < p.Count; i++)
@@ -52,7 +52,7 @@ namespace ZenviNia.Structure
 
         internal StructPolyLine(int num, string name, Polyline p, int index, Color col, LineKind type)
         {
-            this.StructNum = num;
+            this.Index = num;
             this.name = name;
             priority = index;
             kind = type;
@@ -96,13 +96,13 @@ namespace ZenviNia.Structure
                             // When the decimal separator differs from this character, that
                             // character is also used as a splitter, so it can separate coordinates
                             // without clashing with decimals.
-                            if (valleBex.ni.NumberDecimalSeparator != StringTable.Get(31964))
+                            if (ggBasic.ni.NumberDecimalSeparator != StringTable.Get(31964))
                                 delim += StringTable.Get(31964);
                             string[] xystr = fields[3].Split(delim.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
                             // Expects an even count of values; an odd count throws on the missing
                             // Y. The scale argument is not applied on this branch.
                             for (int i = 0; i < xystr.Length; i += 2)
-                                p.Add(new Point3d(double.Parse(xystr[i], valleBex.ni), double.Parse(xystr[i + 1], valleBex.ni), 0));
+                                p.Add(new Point3d(double.Parse(xystr[i], ggBasic.ni), double.Parse(xystr[i + 1], ggBasic.ni), 0));
                             break;
                         default:
                             // Spread form: field 3 onward holds a point count, then X and Y
@@ -115,9 +115,9 @@ namespace ZenviNia.Structure
                             for (int i = 0; i < num;)
                             {
                                 for (; fields[offset] == ""; offset++) ;
-                                double x = double.Parse(fields[offset++], valleBex.ni) * scale;
+                                double x = double.Parse(fields[offset++], ggBasic.ni) * scale;
                                 for (; fields[offset] == ""; offset++) ;
-                                double y = double.Parse(fields[offset++], valleBex.ni) * scale;
+                                double y = double.Parse(fields[offset++], ggBasic.ni) * scale;
                                 Point3d pt = new Point3d(x, y, 0);
                                 p.Add(pt);
                                 i++;

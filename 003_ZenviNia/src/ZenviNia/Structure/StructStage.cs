@@ -25,7 +25,7 @@ namespace ZenviNia.Structure
         public StructStage(int ID, string name, Color color, string ListDef, double phi, int time, string listLock)
             : this(ID, name)
         {
-            mColor = color;
+            mColour = color;
             listDefinition = ListDef;
             phiFactor = phi;
             this.listLock = listLock;
@@ -41,12 +41,12 @@ namespace ZenviNia.Structure
         {
             if (arrText == null)
                 return null;
-            if (string.Compare(FieldParser.NormalizeKeyword(arrText[0]), "STAGE", true) != 0)
+            if (string.Compare(FieldParser.GetKeyword(arrText[0]), "STAGE", true) != 0)
                 return null;
             
             return null;
         }
 
-        public override string ToString() { return "STAGE" + " " + mId.ToString() + " " + mName; }
+        public override string ToString() { return "STAGE" + " " + Index.ToString() + " " + Name; }
     }
 }

@@ -28,7 +28,7 @@ namespace ZenviNia.Structure
         {
             if (arrText == null)
                 return null;
-            if (string.Compare(FieldParser.NormalizeKeyword(arrText[0]), "PROP", true) != 0)
+            if (string.Compare(FieldParser.GetKeyword(arrText[0]), "PROP", true) != 0)
                 return null;
             // Enum.Parse is case-sensitive here and throws on an unknown name. A '·' in the field
             // becomes a space before parsing.

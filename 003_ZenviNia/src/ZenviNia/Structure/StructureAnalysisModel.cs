@@ -492,14 +492,14 @@ namespace ZenviNia.Structure
 				{
 					// Gives each node the name "Node_" plus its id, e.g. id 12 gives "Node_12".
 					// Group and geometry lines elsewhere refer to nodes by these ids.
-					node.cpt = "Node_" + node.cpk;
+					node.mLabel = "Node_" + node.Index;
 					Point3d point3d = node.RawPoint * num;
 					streamWriter.WriteLine("#NODAL_CLOUD ATTRIBUTES");
 					streamWriter.WriteLine("#$USER DEFAULTS=YES");
-					streamWriter.WriteLine("#$USER PROPERTIES=\"Node_" + node.cpk + "\"");
+					streamWriter.WriteLine("#$USER PROPERTIES=\"Node_" + node.Index + "\"");
 					streamWriter.WriteLine("#$COORDINATES X=\"" + point3d.X + "\" Y=\"" + point3d.Y + "\" Z=\"" + point3d.Z + "\"");
 					streamWriter.WriteLine(StringTable.ppk(31680));
-					streamWriter.WriteLine("NCLD GEOMETRIC " + node.cpt + ",XYZ(1,2)=" + node.cpk + "#");
+					streamWriter.WriteLine("NCLD GEOMETRIC " + node.mLabel + ",XYZ(1,2)=" + node.Index + "#");
 					streamWriter.WriteLine(" #|YOUNGS=1.00E11 #|POISSON=0.0 #|#");
 				}
 			}
@@ -584,15 +584,15 @@ namespace ZenviNia.Structure
 					streamWriter.WriteLine("ASSIGN NAM_GRP \"");
 					foreach (StructNode node in structList.Nodes)
 					{
-						streamWriter.WriteLine("POINT " + node.cpk + ",#");
+						streamWriter.WriteLine("POINT " + node.Index + ",#");
 					}
 					foreach (EdgeLine edgeLine in structList.Members)
 					{
-						streamWriter.WriteLine("LINE " + edgeLine.cpk + ",#");
+						streamWriter.WriteLine("LINE " + edgeLine.Index + ",#");
 					}
 					foreach (AnalysisFace face in structList.Loads)
 					{
-						streamWriter.WriteLine("SURFACE " + face.cpk + ",#");
+						streamWriter.WriteLine("SURFACE " + face.Index + ",#");
 					}
 					// Closes the quoted id list opened by the ASSIGN line and names the group.
 					streamWriter.WriteLine("\" \"" + structList.Name + "\"#$USER RESOLVE=YES");
@@ -706,10 +706,10 @@ namespace ZenviNia.Structure
 			bool flag = false;
 			// Document event watching is suspended during the bake and resumed only if it was
 			// active on entry.
-			if (BranoRia.Instance.eventWatcher.anp)
+			if (BranoRia.Instance.eventWatcher.IsWatching())
 			{
 				flag = true;
-				BranoRia.Instance.eventWatcher.anu();
+				BranoRia.Instance.eventWatcher.StopWatching();
 			}
 			StructureModel.Exporter.cnx(this, true, false);
 			// Nodes are drawn only when the option is on and there is at least one primary or
@@ -769,7 +769,7 @@ namespace ZenviNia.Structure
 			}
 			if (flag)
 			{
-				BranoRia.Instance.eventWatcher.ant(true);
+				BranoRia.Instance.eventWatcher.SetWatching(true);
 			}
 			ggBasic.ni = nfOld;
 			return Result.Success;
@@ -829,9 +829,9 @@ namespace ZenviNia.Structure
 				{
 					continue;
 				}
-				// Nodes of elements with the cpp flag are recorded separately unless flagged nodes
+				// Nodes of elements with the mDummy flag are recorded separately unless flagged nodes
 				// are drawn anyway. In that case they count as used.
-				bool[] marks = (structElem.cpp && !StructureModel.DocOptions.ahn) ? flaggedNodes : usedNodes;
+				bool[] marks = (structElem.mDummy && !StructureModel.DocOptions.ahn) ? flaggedNodes : usedNodes;
 				foreach (int nodeId in structElem.nodeIds)
 				{
 					// Ids outside 0..last are ignored, which keeps a bad element from indexing
@@ -963,12 +963,12 @@ namespace ZenviNia.Structure
 					{
 						Point3d point3d = curve.PointAtStart;
 						Plane plane = new Plane(point3d, point3d + curve.TangentAt(curve.Domain.Min), point3d + new Vector3d(0.0, 0.0, 1.0));
-						string name = "Grid" + structGridLine.cpm;
+						string name = "Grid" + structGridLine.Name;
 						// A new named plane "Grid" plus the grid id is added only when that name
 						// is not already present.
 						if (doc.NamedConstructionPlanes.Find(name) < 0)
 						{
-							doc.NamedConstructionPlanes.Add("Grid" + structGridLine.cpm, plane);
+							doc.NamedConstructionPlanes.Add("Grid" + structGridLine.Name, plane);
 						}
 						else
 						{
@@ -1072,7 +1072,7 @@ namespace ZenviNia.Structure
 			for (int i = 1; i <= last; i++)
 			{
 				ZenviNia.Structure.Elements.StructElem structElem2 = AnalysisModel.Elements[i];
-				if (structElem2 == null || !structElem2.dhy() || structElem2.cpk == nodeIndex)
+				if (structElem2 == null || !structElem2.dhy() || structElem2.Index == nodeIndex)
 				{
 					continue;
 				}
@@ -1164,12 +1164,12 @@ namespace ZenviNia.Structure
 					if (structElem != null)
 					{
 						RhinoDoc.ActiveDoc.Objects.Show(rhinoObject, true);
-						ZenviNia.Structure.Elements.StructElem structElem2 = AnalysisModel.Elements[structElem.cpk];
+						ZenviNia.Structure.Elements.StructElem structElem2 = AnalysisModel.Elements[structElem.Index];
 						if (structElem2 != null)
 						{
 							// Also shows the drawn object held by the model's own element with the
 							// same id.
-							RhinoDoc.ActiveDoc.Objects.Show(structElem2.cps, true);
+							RhinoDoc.ActiveDoc.Objects.Show(structElem2.Guid, true);
 						}
 						continue;
 					}
@@ -1371,13 +1371,13 @@ namespace ZenviNia.Structure
 
 		internal bool BakeAndReport(RhinoDoc doc)
 		{
-			bool anp = BranoRia.Instance.eventWatcher.anp;
-			BranoRia.Instance.eventWatcher.anu();
+			bool anp = BranoRia.Instance.eventWatcher.IsWatching();
+			BranoRia.Instance.eventWatcher.StopWatching();
 			doc.Objects.UnselectAll();
 			UpdateAnalysisGeometry(doc);
 			if (anp)
 			{
-				BranoRia.Instance.eventWatcher.ant(true);
+				BranoRia.Instance.eventWatcher.SetWatching(true);
 			}
 			if (!StructureModel.DocOptions.ahi)
 			{
@@ -1425,10 +1425,10 @@ namespace ZenviNia.Structure
 				StructNode structNode2 = AnalysisModel.FindOrCreateNodeWithin(pointAtStart, ref pnIndex, num, out bool _);
 				// With skipConnected, a curve whose end nodes are already joined by an element is
 				// not added again.
-				if (!skipConnected || structNode.FindAttachedElement(structNode2.cpk) == null)
+				if (!skipConnected || structNode.FindAttachedElement(structNode2.Index) == null)
 				{
 					ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.did(stIndex++);
-					structElem.nodeIds = new int[2] { structNode.cpk, structNode2.cpk };
+					structElem.nodeIds = new int[2] { structNode.Index, structNode2.Index };
 					structElem.mAxisCurve = curve;
 					AnalysisModel.AddElement(structElem);
 				}

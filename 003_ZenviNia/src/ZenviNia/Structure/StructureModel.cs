@@ -71,8 +71,8 @@ namespace ZenviNia.Structure
             // The watcher's prior state is kept, so it is resumed at the end only if it was
             // running before this call. Suspending it keeps the deletes and adds below from
             // raising document events back into the model.
-            bool wasEnabled = BranoRia.Instance.eventWatcher.Enabled;
-            BranoRia.Instance.eventWatcher.Suspend();
+            bool wasEnabled = BranoRia.Instance.eventWatcher.IsWatching();
+            BranoRia.Instance.eventWatcher.StopWatching();
             // A null propertyIds is treated as an empty set.
             List<int> propIds = new List<int>();
             if (propertyIds != null)
@@ -218,7 +218,7 @@ namespace ZenviNia.Structure
                 }
             }
             if (wasEnabled)
-                BranoRia.Instance.eventWatcher.Resume(true);
+                BranoRia.Instance.eventWatcher.SetWatching(true);
             return true;
         }
 

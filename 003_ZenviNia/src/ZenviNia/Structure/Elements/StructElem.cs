@@ -84,7 +84,7 @@ namespace ZenviNia.Structure.Elements
                     for(int i=0; i<num; i++)
                     {
                         // The face is dropped as soon as any node is missing.
-                        StructNode n = cpv.AnalysisModel.clb[nodeIds[i]];
+                        StructNode n = Host.AnalysisModel.clb[nodeIds[i]];
                         if (n == null)
                             return null;
                         m.Vertices.Add(n.RawPoint);
@@ -219,16 +219,16 @@ namespace ZenviNia.Structure.Elements
             // entries. The order is nodes, then property, group, material, orientation node,
             // angle, offsets, releases, cardinal point and section transform.
             int pos = 6;
-            cpk = int.Parse(fields[1]);
+            Index = int.Parse(fields[1]);
             if (!string.IsNullOrEmpty(fields[2]))
             {
                 // A GUID field that cannot be parsed is ignored, and the default GUID is kept.
                 try { Guid = new Guid(fields[2]); } 
                 catch (Exception) { }
             }
-            cpm = fields[3];
-            cpn = fields[4];
-            cpp = Convert.ToBoolean(int.Parse(fields[5]));
+            Name = fields[3];
+            mDescription = fields[4];
+            mDummy = Convert.ToBoolean(int.Parse(fields[5]));
             int count = int.Parse(fields[pos++]);
             if (count > 0)
             {
@@ -237,7 +237,7 @@ namespace ZenviNia.Structure.Elements
                     nodeIds[i] = int.Parse(fields[pos++]);
             }
             propId = int.Parse(fields[pos++]);
-            cpl = int.Parse(fields[pos++]);
+            mGroup = int.Parse(fields[pos++]);
             materialIndex = int.Parse(fields[pos++]);
             orientNode = int.Parse(fields[pos++]);
             RotationAngleCore = double.Parse(fields[pos++]);
@@ -391,11 +391,11 @@ namespace ZenviNia.Structure.Elements
             elemType = ELEMTYPE.CURVE;
             if (a == null)
                 return;
-            cpq = a.cqa;
-            cpl = a.mGroup;
+            mColour = a.mColour;
+            mGroup = a.mGroup;
             if (!string.IsNullOrEmpty(a.Name))
-                cpm = a.Name;
-            cpp = a.mDummy;
+                Name = a.Name;
+            mDummy = a.mDummy;
             // Offsets no longer than 0.0005 are ignored.
             if(a.offsetA.Length > 0.0005 || a.offsetB.Length > 0.0005)
             {
@@ -498,7 +498,7 @@ namespace ZenviNia.Structure.Elements
                 // unit. A missing node adds nothing but is still counted in the divisor.
                 for (int i = 0; i < cnt; i++)
                 {
-                    StructNode nd = cpv.AnalysisModel.clb[nodeIds[i]];
+                    StructNode nd = Host.AnalysisModel.clb[nodeIds[i]];
                     if (nd != null)
                         pt += nd.RawPoint;
                 }
@@ -536,15 +536,15 @@ namespace ZenviNia.Structure.Elements
         {
             if (IsArea())
             {
-                Struct2DProp prp = cpv.AnalysisModel.ckt[propId];
+                Struct2DProp prp = Host.AnalysisModel.ckt[propId];
 
-                StructNode nd = cpv.AnalysisModel.clb[nodeIds[0]];
+                StructNode nd = Host.AnalysisModel.clb[nodeIds[0]];
                 if (nd == null) return Plane.Unset;
                 Point3d p1 = nd.RawPoint;
-                nd = cpv.AnalysisModel.clb[nodeIds[1]];
+                nd = Host.AnalysisModel.clb[nodeIds[1]];
                 if (nd == null) return Plane.Unset;
                 Point3d p2 = nd.RawPoint;
-                nd = cpv.AnalysisModel.clb[nodeIds[2]];
+                nd = Host.AnalysisModel.clb[nodeIds[2]];
                 if (nd == null) return Plane.Unset;
                 Point3d p3 = nd.RawPoint;
                 Point3d p4 = p1;
@@ -553,7 +553,7 @@ namespace ZenviNia.Structure.Elements
                 bool quad = nodeIds.GetUpperBound(0) > 2 && (nodeCount == 0 || nodeCount > 3);
                 if (quad)
                 {
-                    nd = cpv.AnalysisModel.clb[nodeIds[3]];
+                    nd = Host.AnalysisModel.clb[nodeIds[3]];
                     if (nd != null)
                         p4 = nd.RawPoint;
                 }
@@ -598,7 +598,7 @@ namespace ZenviNia.Structure.Elements
 
                 if(prp != null && prp.czi)
                 {
-                    if (Math.Abs(Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(vz, Vector3d.XAxis))) > cpv.AngleCosineTolerance)
+                    if (Math.Abs(Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(vz, Vector3d.XAxis))) > Host.AngleCosineTolerance)
                     {
                         Vector3d vz2 = Vector3d.CrossProduct(vz, Vector3d.ZAxis);
                         Vector3d vy2 = Vector3d.CrossProduct(vz2, vz);
@@ -623,20 +623,20 @@ namespace ZenviNia.Structure.Elements
         {
             if (IsArea())
             {
-                StructNode nd = cpv.AnalysisModel.clb[nodeIds[0]];
+                StructNode nd = Host.AnalysisModel.clb[nodeIds[0]];
                 if (nd == null) return Plane.Unset;
                 Point3d p1 = nd.RawPoint;
-                nd = cpv.AnalysisModel.clb[nodeIds[1]];
+                nd = Host.AnalysisModel.clb[nodeIds[1]];
                 if (nd == null) return Plane.Unset;
                 Point3d p2 = nd.RawPoint;
-                nd = cpv.AnalysisModel.clb[nodeIds[2]];
+                nd = Host.AnalysisModel.clb[nodeIds[2]];
                 if (nd == null) return Plane.Unset;
                 Point3d p3 = nd.RawPoint;
                 Point3d p4 = p1;
                 bool quad = nodeIds.GetUpperBound(0) > 2 && (nodeCount == 0 || nodeCount > 3);
                 if (quad)
                 {
-                    nd = cpv.AnalysisModel.clb[nodeIds[3]];
+                    nd = Host.AnalysisModel.clb[nodeIds[3]];
                     if (nd != null)
                         p4 = nd.RawPoint;
                 }
@@ -676,7 +676,7 @@ namespace ZenviNia.Structure.Elements
                 Vector3d vz = Vector3d.CrossProduct(vx, vy);
                 Point3d p = GetLabelPoint();
 
-                if (Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vz)) > cpv.AngleCosineTolerance)
+                if (Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vz)) > Host.AngleCosineTolerance)
                 {
                     Vector3d vz2 = Vector3d.CrossProduct(vz, Vector3d.ZAxis);
                     vz2.Unitize();
@@ -721,22 +721,22 @@ namespace ZenviNia.Structure.Elements
         {
             if (IsArea())
             {
-                Struct2DProp prp = cpv.AnalysisModel.ckt[propId];
+                Struct2DProp prp = Host.AnalysisModel.ckt[propId];
 
-                StructNode nd = cpv.AnalysisModel.clb[nodeIds[0]];
+                StructNode nd = Host.AnalysisModel.clb[nodeIds[0]];
                 if (nd == null) return Plane.Unset;
                 Point3d p1 = nd.RawPoint;
-                nd = cpv.AnalysisModel.clb[nodeIds[1]];
+                nd = Host.AnalysisModel.clb[nodeIds[1]];
                 if (nd == null) return Plane.Unset;
                 Point3d p2 = nd.RawPoint;
-                nd = cpv.AnalysisModel.clb[nodeIds[2]];
+                nd = Host.AnalysisModel.clb[nodeIds[2]];
                 if (nd == null) return Plane.Unset;
                 Point3d p3 = nd.RawPoint;
                 Point3d p4 = p1;
                 bool quad = nodeIds.GetUpperBound(0) > 2 && (nodeCount == 0 || nodeCount > 3);
                 if (quad)
                 {
-                    nd = cpv.AnalysisModel.clb[nodeIds[3]];
+                    nd = Host.AnalysisModel.clb[nodeIds[3]];
                     if (nd != null)
                         p4 = nd.RawPoint;
                 }
@@ -795,7 +795,7 @@ namespace ZenviNia.Structure.Elements
 
                 // With the czi flag, the axes come from global Z, or from global X when the normal
                 // lies close to X.
-                if (Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vz)) > cpv.AngleCosineTolerance)
+                if (Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vz)) > Host.AngleCosineTolerance)
                 {
                     Vector3d vz2 = Vector3d.CrossProduct(vz, Vector3d.ZAxis);
                     vz2.Unitize();
@@ -835,7 +835,7 @@ namespace ZenviNia.Structure.Elements
                 // offset from the start overrides it.
                 if(orientNode > 0)
                 {
-                    StructNode n = cpv.AnalysisModel.clb[orientNode];
+                    StructNode n = Host.AnalysisModel.clb[orientNode];
                     if (n == null)
                         return p;
                     pt = n.RawPoint;
@@ -868,11 +868,11 @@ namespace ZenviNia.Structure.Elements
             {
                 if (nodeIds[0] == nodeIds[1])
                     return Line.Unset;
-                StructNode n1 = cpv.AnalysisModel.clb[nodeIds[0]];
+                StructNode n1 = Host.AnalysisModel.clb[nodeIds[0]];
                 if (n1 == null)
                     return Line.Unset;
                 p1 = n1.RawPoint;
-                n1 = cpv.AnalysisModel.clb[nodeIds[1]];
+                n1 = Host.AnalysisModel.clb[nodeIds[1]];
                 if (n1 == null)
                     return Line.Unset;
                 p2 = n1.RawPoint;
@@ -920,7 +920,7 @@ namespace ZenviNia.Structure.Elements
             Transform xf = GetOrientationTransform(1);
             if (xf.IsValid)
             {
-                StructPropSec sp = cpv.AnalysisModel.cks[propId];
+                StructPropSec sp = Host.AnalysisModel.cks[propId];
                 if (sp != null)
                 {
                     Plane p = OrientationPlane();
@@ -949,7 +949,7 @@ namespace ZenviNia.Structure.Elements
 
         protected virtual Brep getBrepWorker(bool accurate)
         {
-            StructPropSec prp = cpv.AnalysisModel.cks[propId];
+            StructPropSec prp = Host.AnalysisModel.cks[propId];
             if (prp == null) return null;
             Curve c = ElementCurve;
             Plane p = OrientationPlane();
@@ -986,7 +986,7 @@ namespace ZenviNia.Structure.Elements
                     Curve c = ElementCurve;
                     if (c != null)
                     {
-                        StructPropSec prp = cpv.AnalysisModel.cks[propId];
+                        StructPropSec prp = Host.AnalysisModel.cks[propId];
                         if (prp == null) return null;
                         Plane p = OrientationPlane();
                         double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD;
@@ -1049,7 +1049,7 @@ namespace ZenviNia.Structure.Elements
             int num = nodeIds.GetUpperBound(0);
             for (int i = 0; i <= num; i++)
             {
-                StructNode nd = cpv.AnalysisModel.clb[nodeIds[i]];
+                StructNode nd = Host.AnalysisModel.clb[nodeIds[i]];
                 if (nd == null)
                     return null;
                 pts.Add(nd.RawPoint);
@@ -1061,7 +1061,7 @@ namespace ZenviNia.Structure.Elements
         {
             if (i > nodeIds.GetUpperBound(0))
                 return Point3d.Unset;
-            return cpv.AnalysisModel.clb[nodeIds[i]].RawPoint;
+            return Host.AnalysisModel.clb[nodeIds[i]].RawPoint;
         }
 
         internal List<StructElem> GetMergeChain()
@@ -1081,8 +1081,8 @@ namespace ZenviNia.Structure.Elements
             if (c == null)
                 return new List<StructElem>();
             List<StructElem> chain = new List<StructElem>();
-            StructNode n1 = cpv.AnalysisModel.clb[nodeIds[0]];
-            StructNode n2 = cpv.AnalysisModel.clb[nodeIds[1]];
+            StructNode n1 = Host.AnalysisModel.clb[nodeIds[0]];
+            StructNode n2 = Host.AnalysisModel.clb[nodeIds[1]];
             Plane p = OrientationPlane();
             // Only the element where the search begins adds itself. Recursive calls add their
             // neighbours, so nothing is listed twice.
@@ -1102,13 +1102,13 @@ namespace ZenviNia.Structure.Elements
                 {
                     foreach (int i in n2.elementIndices)
                     {
-                        if (i != cpk)
+                        if (i != Index)
                         {
-                            StructElem eAfter = cpv.AnalysisModel.ckx[i];
+                            StructElem eAfter = Host.AnalysisModel.ckx[i];
                             // A candidate must share the section and must not be a dummy. It must
                             // also not already belong to a built element, so each member joins at
                             // most one chain.
-                            if (eAfter != null && eAfter.propId == propId && eAfter.builtElement == null && !eAfter.cpp)
+                            if (eAfter != null && eAfter.propId == propId && eAfter.builtElement == null && !eAfter.mDummy)
                             {
                                 LineCurve curve = eAfter.ElementCurve as LineCurve;
                                 if(curve != null)
@@ -1163,10 +1163,10 @@ namespace ZenviNia.Structure.Elements
                 {
                     foreach (int i in n1.elementIndices)
                     {
-                        if (i != cpk)
+                        if (i != Index)
                         {
-                            StructElem eAfter = cpv.AnalysisModel.ckx[i];
-                            if (eAfter != null && eAfter.propId == propId && eAfter.builtElement == null && !eAfter.cpp)
+                            StructElem eAfter = Host.AnalysisModel.ckx[i];
+                            if (eAfter != null && eAfter.propId == propId && eAfter.builtElement == null && !eAfter.mDummy)
                             {
                                 LineCurve curve = eAfter.ElementCurve as LineCurve;
                                 if (curve != null)
@@ -1228,11 +1228,11 @@ namespace ZenviNia.Structure.Elements
                     // An element whose two nodes are the same has no axis.
                     if (nodeIds[0] == nodeIds[1])
                         return null;
-                    StructNode n1 = cpv.AnalysisModel.clb[nodeIds[0]];
+                    StructNode n1 = Host.AnalysisModel.clb[nodeIds[0]];
                     if (n1 == null)
                         return null;
                     p1 = n1.RawPoint;
-                    n1 = cpv.AnalysisModel.clb[nodeIds[1]];
+                    n1 = Host.AnalysisModel.clb[nodeIds[1]];
                     if (n1 == null)
                         return null;
                     p2 = n1.RawPoint;
@@ -1260,7 +1260,7 @@ namespace ZenviNia.Structure.Elements
             List<Point3d> lstPts = new List<Point3d>(cnt);
             for(int i=0; i<cnt - 1; i++)
             {
-                StructNode nd = cpv.AnalysisModel.clb[nodes[i]];
+                StructNode nd = Host.AnalysisModel.clb[nodes[i]];
                 if (nd == null)
                     return null;
                 lstPts.Add(nd.RawPoint);
@@ -1270,7 +1270,7 @@ namespace ZenviNia.Structure.Elements
             int index = nodes[cnt - 1];
             if (index != 0 && index != nodes[cnt - 2])
             {
-                StructNode nd = cpv.AnalysisModel.clb[index];
+                StructNode nd = Host.AnalysisModel.clb[index];
                 if (nd == null)
                     return null;
                 lstPts.Add(nd.RawPoint);
@@ -1351,10 +1351,10 @@ namespace ZenviNia.Structure.Elements
             attr.Name = genName();
             // The tag records the range from the first to the last element drawn as one body,
             // which GetLinkedElementIds reads back.
-            attr.SetUserString(AttributeKeys.UserStringKey, "G:" + cpk.ToString() + ":" + va.ToString());
-            if (va != cpk)
+            attr.SetUserString(AttributeKeys.UserStringKey, "G:" + Index.ToString() + ":" + va.ToString());
+            if (va != Index)
             {
-                StructElem e = cpv.AnalysisModel.ckx[va];
+                StructElem e = Host.AnalysisModel.ckx[va];
                 if (e != null)
                 {
                     attr.Name = attr.Name + "-" + e.genName();
@@ -1366,13 +1366,13 @@ namespace ZenviNia.Structure.Elements
             }
             if (IsCurve())
             {
-                StructPropSec prp = cpv.AnalysisModel.cks[propId];
+                StructPropSec prp = Host.AnalysisModel.cks[propId];
                 if (prp != null)
                 {
                     attr.LayerIndex = prp.get3DLayer();
-                    if (prp.cpq != Color.Empty)
+                    if (prp.mColour != Color.Empty)
                     {
-                        attr.ObjectColor = prp.cpq;
+                        attr.ObjectColor = prp.mColour;
                         attr.ColorSource = ObjectColorSource.ColorFromObject;
                     }
                 }
@@ -1381,16 +1381,16 @@ namespace ZenviNia.Structure.Elements
             }
             else
             {
-                Struct2DProp prp = cpv.AnalysisModel.ckt.getByID(propId);
+                Struct2DProp prp = Host.AnalysisModel.ckt.getByID(propId);
                 if (prp != null)
                 {
                     attr.LayerIndex = prp.get3DLayer();
                 }
             }
             // The element's own colour is applied last, so it overrides the section colour.
-            if (cpq != Color.Empty)
+            if (mColour != Color.Empty)
             {
-                attr.ObjectColor = cpq;
+                attr.ObjectColor = mColour;
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
             }
             return attr;
@@ -1407,7 +1407,7 @@ namespace ZenviNia.Structure.Elements
         internal List<int> GetLinkedElementIds()
         {
             List<int> ints = new List<int>();
-            RhinoObject ro2 = RhinoDoc.ActiveDoc.Objects.Find(cps);
+            RhinoObject ro2 = RhinoDoc.ActiveDoc.Objects.Find(Guid);
             if (ro2 == null)
                 return null;
             string str = ro2.Attributes.GetUserString(AttributeKeys.UserStringKey);
@@ -1421,7 +1421,7 @@ namespace ZenviNia.Structure.Elements
                 // The range is inclusive, and this element is left out.
                 for(int i=i1; i<=i2; i++)
                 {
-                    if (i != cpk)
+                    if (i != Index)
                         ints.Add(i);
                 }
             }
@@ -1431,39 +1431,39 @@ namespace ZenviNia.Structure.Elements
         internal virtual int Add3DRepresentation(RhinoDoc dr)
         {
             if(IsExcluded)
-                return cpk;
-            if(cpp && !StructureModel.DocOptions.ahm)
-                return cpk;
+                return Index;
+            if(mDummy && !StructureModel.DocOptions.ahm)
+                return Index;
             EndCut startOffset = null;
             EndCut endOffset = null;
-            int lastElem = cpk;
+            int lastElem = Index;
             bool done = false;
             // The old representation is removed before the early returns below, so a dummy or
             // excluded case also clears any earlier geometry.
             DeleteRepresentation();
-            if (cpp) return cpk;
+            if (mDummy) return Index;
             if(IsVolume())
             {
-                return cpk;
+                return Index;
             }
             double tol = 0.0001;
             tol = dr.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD;
             if (IsArea())
             {
                 double thk = thickness;
-                ObjectAttributes attr = CreateAttributes(cpk);
+                ObjectAttributes attr = CreateAttributes(Index);
                 attr.LayerIndex = StructureModel.Exporter.cno.LayerIndex;
                 if (thk <= 0)
                 {
-                    Struct2DProp stProp = cpv.AnalysisModel.ckt.getByID(propId);
+                    Struct2DProp stProp = Host.AnalysisModel.ckt.getByID(propId);
                     if (stProp == null)
-                        return cpk;
+                        return Index;
                     thk = stProp.mThickness;
                     attr.LayerIndex = stProp.get3DLayer();
                     
                 }
                 if (thk <= 0)
-                    return cpk;
+                    return Index;
                 List<Point3d> pts2 = new List<Point3d>();
                 int cnt = 0;
                 if(nodeCount > 0)
@@ -1472,7 +1472,7 @@ namespace ZenviNia.Structure.Elements
                     cnt = nodeIds.GetUpperBound(0) + 1;
                 for(int i=0; i<cnt; i++)
                 {
-                    Point3d pt = cpv.AnalysisModel.clb[nodeIds[i]].RawPoint;
+                    Point3d pt = Host.AnalysisModel.clb[nodeIds[i]].RawPoint;
                     pts2.Add(pt);
                 }
                 Brep br = Brep.CreatePlanarBreps(new PolylineCurve(pts2), tol)[0];
@@ -1483,32 +1483,32 @@ namespace ZenviNia.Structure.Elements
                     if (thk > 0)
                         br = BrepThickener.aom(br, thk, tol);
                     br.Transform(SolviFen.SolviFen.mXformToCAD);
-                    cps = RhinoDoc.ActiveDoc.Objects.AddBrep(br, attr);
+                    Guid = RhinoDoc.ActiveDoc.Objects.AddBrep(br, attr);
                     RhinoObject ro = RhinoDoc.ActiveDoc.Objects.Find(Guid);
                     ObjectAttributes attr2 = ro.Attributes;
-                    attr2.SetUserString(AttributeKeys.TagKey, cps.ToString());
+                    attr2.SetUserString(AttributeKeys.TagKey, Guid.ToString());
                     attr2.LayerIndex = attr2.LayerIndex;
                     RhinoDoc.ActiveDoc.Objects.ModifyAttributes(ro, attr2, true);
-                    return cpk;
+                    return Index;
                 }
                 else
                 {
-                    ggBasic.printMessage("Failed to generate 3D representation of Structural Element with ID " + cpk.ToString() + ".");
-                    return cpk;
+                    ggBasic.printMessage("Failed to generate 3D representation of Structural Element with ID " + Index.ToString() + ".");
+                    return Index;
                 }
             }
             if (!IsCurve())
             {
-                return cpk;
+                return Index;
             }
-            StructPropSec prop = cpv.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.cks[propId];
             if (prop == null)
-                return cpk;
+                return Index;
             if (!prop.AnalysisFlags.dbo)
-                return cpk;
+                return Index;
             Curve axis = ElementCurve;
             if (axis == null)
-                return cpk;
+                return Index;
             
             if (!axis.IsLinear())
             {
@@ -1519,7 +1519,7 @@ namespace ZenviNia.Structure.Elements
             {
                 // The index of the last element sets a hard limit for the continuation scans
                 // below.
-                int elemSpanLimit = cpv.AnalysisModel.ckx.Last;
+                int elemSpanLimit = Host.AnalysisModel.ckx.Last;
                 if (!prop.AnalysisFlags.dbn)
                 {
                     StructElem nextElem;
@@ -1528,11 +1528,11 @@ namespace ZenviNia.Structure.Elements
                     // element after the first has its own representation deleted.
                     if (prop.AnalysisFlags.dbf && !StructureModel.DocOptions.aho && IsCurvedContinuation(this))
                     {
-                        nextElem = cpv.AnalysisModel.ckx[++lastElem];
+                        nextElem = Host.AnalysisModel.ckx[++lastElem];
                         while (lastElem < elemSpanLimit && IsCurvedContinuation(nextElem))
                         {
                             nextElem.DeleteRepresentation();
-                            nextElem = cpv.AnalysisModel.ckx[++lastElem];
+                            nextElem = Host.AnalysisModel.ckx[++lastElem];
                         }
                         nextElem.DeleteRepresentation();
                         if (prop.AnalysisFlags.dbg)
@@ -1540,9 +1540,9 @@ namespace ZenviNia.Structure.Elements
                             StructElem prevElem2 = this;
                             startOffset = prevElem2.GetEndCut(true);
                         }
-                        if (cpv.AnalysisModel.cks[cpv.AnalysisModel.ckx[lastElem].propId].AnalysisFlags.dbh)
+                        if (Host.AnalysisModel.cks[Host.AnalysisModel.ckx[lastElem].propId].AnalysisFlags.dbh)
                         {
-                            StructElem nextElem2 = cpv.AnalysisModel.ckx[lastElem];
+                            StructElem nextElem2 = Host.AnalysisModel.ckx[lastElem];
                             endOffset = nextElem2.GetEndCut(false);
                         }
                         AddLoftedRepresentation(dr, lastElem, startOffset, endOffset);
@@ -1551,7 +1551,7 @@ namespace ZenviNia.Structure.Elements
                     if(!done)
                     {
                         axis = ElementCurve;
-                        if (axis == null) return cpk;
+                        if (axis == null) return Index;
                         Vector3d v1 = axis.PointAtEnd - axis.PointAtStart;
                         v1.Unitize();
                         Point3d pt1 = axis.PointAtStart;
@@ -1560,14 +1560,14 @@ namespace ZenviNia.Structure.Elements
                         // one extrusion of the summed length.
                         if (IsStraightContinuation(this, pt1, v1, len))
                         {
-                            nextElem = cpv.AnalysisModel.ckx[++lastElem];
+                            nextElem = Host.AnalysisModel.ckx[++lastElem];
                             axis = nextElem.ElementCurve;
                             double l2 = axis.GetLength();
                             len += l2;
                             while (lastElem < elemSpanLimit && IsStraightContinuation(nextElem, pt1, v1, len))
                             {
                                 nextElem.DeleteRepresentation();
-                                nextElem = cpv.AnalysisModel.ckx[++lastElem];
+                                nextElem = Host.AnalysisModel.ckx[++lastElem];
                                 axis = nextElem.ElementCurve;
                                 len += axis.GetLength();
                             }
@@ -1577,7 +1577,7 @@ namespace ZenviNia.Structure.Elements
                                 StructElem prevElem2 = this;
                                 startOffset = prevElem2.GetEndCut(true);
                             }
-                            if (cpv.AnalysisModel.cks[cpv.AnalysisModel.ckx[lastElem].propId].AnalysisFlags.dbh)
+                            if (Host.AnalysisModel.cks[Host.AnalysisModel.ckx[lastElem].propId].AnalysisFlags.dbh)
                             {
                                 endOffset = GetEndCut(false);
                             }
@@ -1595,15 +1595,15 @@ namespace ZenviNia.Structure.Elements
             {
                 // Every element that was consumed has its analysis object tagged with the shared
                 // representation's id.
-                for(int i=cpk; i<=lastElem; i++)
+                for(int i=Index; i<=lastElem; i++)
                 {
-                    StructElem e = cpv.AnalysisModel.ckx[i];
-                    e.cps = cps; 
+                    StructElem e = Host.AnalysisModel.ckx[i];
+                    e.Guid = Guid; 
                     RhinoObject ro = dr.Objects.Find(e.Guid);
                     if (ro != null)
                     {
                         ObjectAttributes attr2 = ro.Attributes;
-                        attr2.SetUserString(AttributeKeys.TagKey, cps.ToString());
+                        attr2.SetUserString(AttributeKeys.TagKey, Guid.ToString());
                         attr2.LayerIndex = attr2.LayerIndex;
                         dr.Objects.ModifyAttributes(ro, attr2, true);
                     }
@@ -1616,7 +1616,7 @@ namespace ZenviNia.Structure.Elements
         protected Brep getSweptBrep( Curve cl, double tol)
         {
             {
-                StructPropSec p = cpv.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.cks[propId];
                 if (p == null)
                     return null;
                 Plane pl = OrientationPlane();
@@ -1628,12 +1628,12 @@ namespace ZenviNia.Structure.Elements
         private bool AddSingleRepresentation(RhinoDoc dr, Curve axis, double tol)
         {
             double scale = SolviFen.SolviFen.mScaleToCAD;
-            StructPropSec prop = cpv.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.cks[propId];
             if (prop == null)
                 return false;
 
             AnalysisResult pf = prop.AnalysisFlags;
-            ObjectAttributes attr = CreateAttributes(cpk);
+            ObjectAttributes attr = CreateAttributes(Index);
             attr.LayerIndex = prop.get3DLayer();
             double length;
             if (axis.IsLinear() == false)
@@ -1645,16 +1645,16 @@ namespace ZenviNia.Structure.Elements
                     return false;
                 g.Transform(SolviFen.SolviFen.mXformToCAD);
                 if (g as Mesh != null)
-                    cps = dr.Objects.AddMesh((Mesh)g, attr);
+                    Guid = dr.Objects.AddMesh((Mesh)g, attr);
                 else if (g as Brep != null)
-                    cps = dr.Objects.AddBrep((Brep)g, attr);
-                if (dr.Objects.Find(cps) != null)
+                    Guid = dr.Objects.AddBrep((Brep)g, attr);
+                if (dr.Objects.Find(Guid) != null)
                 {
                     RhinoObject ro = dr.Objects.Find(Guid);
                     if (ro != null)
                     {
                         ObjectAttributes attr2 = ro.Attributes.Duplicate();
-                        attr2.SetUserString(AttributeKeys.TagKey, cps.ToString());
+                        attr2.SetUserString(AttributeKeys.TagKey, Guid.ToString());
                         attr2.LayerIndex = attr2.LayerIndex;
                         dr.Objects.ModifyAttributes(ro, attr2, true);
                     }
@@ -1670,12 +1670,12 @@ namespace ZenviNia.Structure.Elements
             {
                 Mesh m = get3DRepresentation();
                 m.Transform(SolviFen.SolviFen.mXformToCAD);
-                cps = dr.Objects.AddMesh(m, attr);
-                if(dr.Objects.Find(cps) == null)
+                Guid = dr.Objects.AddMesh(m, attr);
+                if(dr.Objects.Find(Guid) == null)
                     return false;
                 RhinoObject ro = dr.Objects.Find(Guid);
                 ObjectAttributes attr2 = ro.Attributes.Duplicate();
-                attr2.SetUserString(AttributeKeys.TagKey, cps.ToString());
+                attr2.SetUserString(AttributeKeys.TagKey, Guid.ToString());
                 attr2.LayerIndex = attr2.LayerIndex;
                 dr.Objects.ModifyAttributes(ro, attr2, true);
                 return true;
@@ -1692,14 +1692,14 @@ namespace ZenviNia.Structure.Elements
                 endOffset = GetEndCut(false);
             }
             
-            cps = AddExtrusion(dr, length, startOffset, endOffset, attr, CardinalPoint);
-            if (dr.Objects.Find(cps) == null)
+            Guid = AddExtrusion(dr, length, startOffset, endOffset, attr, CardinalPoint);
+            if (dr.Objects.Find(Guid) == null)
                 return false;
             RhinoObject ro3 = RhinoDoc.ActiveDoc.Objects.Find(Guid);
             if (ro3 != null)
             {
                 ObjectAttributes attr3 = ro3.Attributes.Duplicate();
-                attr3.SetUserString(AttributeKeys.TagKey, cps.ToString());
+                attr3.SetUserString(AttributeKeys.TagKey, Guid.ToString());
                 attr3.LayerIndex = attr3.LayerIndex;
                 dr.Objects.ModifyAttributes(ro3, attr3, true);
             }
@@ -1712,25 +1712,25 @@ namespace ZenviNia.Structure.Elements
             double startLen;
             List<Point3d> pts = new List<Point3d>();
             int nd = nodeIds[0];
-            StructNode nd1 = cpv.AnalysisModel.clb[nd];
+            StructNode nd1 = Host.AnalysisModel.clb[nd];
             if (nd1 == null) return false;
             Point3d p = nd1.RawPoint;
             if (localAxes != null)
                 p = p + localAxes[0];
             pts.Add(p);
-            int i = cpk;
+            int i = Index;
             for (; i < last_elem_ptr; i++)
             {
-                StructElem e = cpv.AnalysisModel.ckx[i];
+                StructElem e = Host.AnalysisModel.ckx[i];
                 nd = e.nodeIds[1];
-                p = cpv.AnalysisModel.clb[nd].RawPoint;
+                p = Host.AnalysisModel.clb[nd].RawPoint;
                 if (e.localAxes != null)
                     p = p + e.localAxes[1];
                 pts.Add(p);
             }
-            StructElem e2 = cpv.AnalysisModel.ckx[i];
+            StructElem e2 = Host.AnalysisModel.ckx[i];
             nd = e2.nodeIds[1];
-            nd1 = cpv.AnalysisModel.clb[nd];
+            nd1 = Host.AnalysisModel.clb[nd];
             if (nd1 == null) return false;
             p = nd1.RawPoint;
             if (e2.localAxes != null)
@@ -1742,7 +1742,7 @@ namespace ZenviNia.Structure.Elements
 
             List<Curve> crvs = new List<Curve>();
             StructPropSec prop1 = null;
-            StructPropSec prop = cpv.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.cks[propId];
             
             startLen = prop.AnalysisFlags.dbk;
             if(start_offset != null)
@@ -1750,18 +1750,18 @@ namespace ZenviNia.Structure.Elements
             Curve c1 = c.DuplicateCurve();
             c1.Extend(CurveEnd.Start, startLen, CurveExtensionStyle.Smooth);
             Curve c0 = ElementCurve;
-            Curve c01 = cpv.AnalysisModel.ckx[cpk + 1].ElementCurve;
+            Curve c01 = Host.AnalysisModel.ckx[Index + 1].ElementCurve;
             Point3d p0Mid = c01.PointAt(c01.Domain.Mid);
             double tot = c0.PointAt(c0.Domain.Mid).DistanceTo(p0Mid);
-            double sub = c1.PointAtStart.DistanceTo(cpv.AnalysisModel.ckx[cpk + 1].ElementCurve.PointAt(0.5));
+            double sub = c1.PointAtStart.DistanceTo(Host.AnalysisModel.ckx[Index + 1].ElementCurve.PointAt(0.5));
             Curve cStart = null;
             StructBaseProperties sp = prop.BaseProperties;
-            e2 = cpv.AnalysisModel.ckx[cpk + 1];
-            if (e2.propId == prop.cpk)
+            e2 = Host.AnalysisModel.ckx[Index + 1];
+            if (e2.propId == prop.Index)
                 cStart = prop.GetOuterProfileCurve();
             else
             {
-                prop1 = cpv.AnalysisModel.cks[e2.propId];
+                prop1 = Host.AnalysisModel.cks[e2.propId];
                 StructBaseProperties sp2 = prop1.BaseProperties;
                 // The start profile is blended between this section and the next element's
                 // section. The ratio is the distance from the extended start to the next element's
@@ -1771,34 +1771,34 @@ namespace ZenviNia.Structure.Elements
             if (e2.mSectTransform.IsValid)
                 cStart.Transform(e2.mSectTransform);
             Point3d pt = Point3d.Unset;
-            StructNode n = cpv.AnalysisModel.clb[orientNode];
+            StructNode n = Host.AnalysisModel.clb[orientNode];
             if (n != null)
                 pt = n.RawPoint;
             Transform xfStart = Transform.ChangeBasis(GetPlaneAt(c1.Domain.Min, pt, c1), Plane.WorldXY);
             cStart.Transform(xfStart);
             crvs.Add(cStart);
 
-            Point3d prevPt = cpv.AnalysisModel.clb[nodeIds[0]].RawPoint;
+            Point3d prevPt = Host.AnalysisModel.clb[nodeIds[0]].RawPoint;
             // GetPlaneAt reads RotationAngleCore. The loop below overwrites it with each element's
             // angle, so the own value is saved here and restored after the end plane is built.
             double angPrev = RotationAngleCore;
             // One profile is placed at the parameter closest to the midpoint of each element in
             // the run, oriented by that element's own node and angle.
-            for (int i1 = cpk; i1 <= last_elem_ptr; i1++)
+            for (int i1 = Index; i1 <= last_elem_ptr; i1++)
             {
-                e2 = cpv.AnalysisModel.ckx[i1];
+                e2 = Host.AnalysisModel.ckx[i1];
                 RotationAngleCore = e2.RotationAngleCore;
-                nd1 = cpv.AnalysisModel.clb[e2.nodeIds[1]];
+                nd1 = Host.AnalysisModel.clb[e2.nodeIds[1]];
                 Point3d p1 = nd1.RawPoint;
                 if (e2.localAxes != null)
                     p1 = p1 + e2.localAxes[1];
                 Point3d pc = BasicOpenNurbs.calcMidPoint(prevPt, p1);
-                prop = cpv.AnalysisModel.cks[e2.propId];
+                prop = Host.AnalysisModel.cks[e2.propId];
                 Curve cm = prop.GetOuterProfileCurve();
                 if (e2.mSectTransform.IsValid)
                     cm.Transform(e2.mSectTransform);
                 pt = Point3d.Unset;
-                n = cpv.AnalysisModel.clb[e2.orientNode];
+                n = Host.AnalysisModel.clb[e2.orientNode];
                 if (n != null)
                     pt = n.RawPoint;
                 double t; c1.ClosestPoint(pc, out t);
@@ -1807,15 +1807,15 @@ namespace ZenviNia.Structure.Elements
                 crvs.Add(cm);
                 prevPt = p1;
             }
-            StructElem e3 = cpv.AnalysisModel.ckx[last_elem_ptr];
-            prop = cpv.AnalysisModel.cks[e3.propId];
+            StructElem e3 = Host.AnalysisModel.ckx[last_elem_ptr];
+            prop = Host.AnalysisModel.cks[e3.propId];
             double endLen2 = prop.AnalysisFlags.dbl;
             if(end_offset != null)
                 endLen2 += prop.BaseProperties.getWidth() / Math.Atan(end_offset.angle);
 
             c1.Extend(CurveEnd.End, endLen2, CurveExtensionStyle.Smooth);
             pt = Point3d.Unset;
-            n = cpv.AnalysisModel.clb[e3.orientNode];
+            n = Host.AnalysisModel.clb[e3.orientNode];
             if (n != null)
                 pt = n.RawPoint;
             RotationAngleCore = e3.RotationAngleCore;
@@ -1824,15 +1824,15 @@ namespace ZenviNia.Structure.Elements
             Transform xfEnd = Transform.ChangeBasis(pln, Plane.WorldXY);
             Point3d epc = c1.PointAtEnd;
             Point3d c10 = e3.ElementCurve.PointAt(0.5);
-            StructElem e1 = cpv.AnalysisModel.ckx[last_elem_ptr - 1];
+            StructElem e1 = Host.AnalysisModel.ckx[last_elem_ptr - 1];
             Point3d c11 = e1.ElementCurve.PointAt(0.5);
 
             tot = c10.DistanceTo(c11);
             sub = epc.DistanceTo(c11);
             sp = prop.BaseProperties;
-            prop1 = cpv.AnalysisModel.cks[e1.propId];
+            prop1 = Host.AnalysisModel.cks[e1.propId];
             Curve cEnd;
-            if (prop.cpk == prop1.cpk)
+            if (prop.Index == prop1.Index)
                 cEnd = prop.GetOuterProfileCurve().DuplicateCurve();
             else
             {
@@ -1869,35 +1869,35 @@ namespace ZenviNia.Structure.Elements
 
                 ObjectAttributes attr = CreateAttributes(last_elem_ptr);
 
-                cps = dr.Objects.AddBrep(brOut, attr);
+                Guid = dr.Objects.AddBrep(brOut, attr);
                 return true;
             }
 
-            ggBasic.printMessage("Failed to generate 3D brep of Structural Elements with ID " + cpk.ToString() + ".");
+            ggBasic.printMessage("Failed to generate 3D brep of Structural Elements with ID " + Index.ToString() + ".");
             return false;
         }
 
         internal bool AddExtendedRepresentation(RhinoDoc dr, int last_elem_ptr, EndCut start_offset, EndCut end_offset)
         {
             Curve axis = ElementCurve;
-            Point3d pt = cpv.AnalysisModel.ckx[last_elem_ptr].ElementCurve.PointAtEnd;
+            Point3d pt = Host.AnalysisModel.ckx[last_elem_ptr].ElementCurve.PointAtEnd;
             double len = pt.DistanceTo(axis.PointAtStart);
             ObjectAttributes attr = CreateAttributes(last_elem_ptr);
             if (StructureModel.DocOptions.aho)
             {
                 Transform xfUCS = GetOrientationTransform(1);
-                Mesh m = cpv.AnalysisModel.cks[propId].GetMesh(cardinalPoint);
+                Mesh m = Host.AnalysisModel.cks[propId].GetMesh(cardinalPoint);
                 if(m == null)
                     return false;
                 if (mSectTransform.IsValid)
                     m.Transform(mSectTransform);
                 m.Transform(xfUCS);
                 m.Transform(SolviFen.SolviFen.mXformToCAD);
-                cps = dr.Objects.AddMesh(m, attr);
+                Guid = dr.Objects.AddMesh(m, attr);
             }
             else
             {
-                cps = AddExtrusion(dr, len, start_offset, end_offset, attr, CardinalPoint);
+                Guid = AddExtrusion(dr, len, start_offset, end_offset, attr, CardinalPoint);
             }
             return true;
         }
@@ -1909,7 +1909,7 @@ namespace ZenviNia.Structure.Elements
             Transform xfUcs = GetOrientationTransform(1);
             if (!xfUcs.IsValid)
                 return null;
-            StructPropSec prop = cpv.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.cks[propId];
             prop.BaseProperties.extrapSect2d(prop.AnalysisFlags.dbm);
             // The same scaled section is used at both ends: dbm at the start and its reciprocal at
             // the end, with the end placed one element length along local X.
@@ -1926,7 +1926,7 @@ namespace ZenviNia.Structure.Elements
 
         internal Guid AddExtrusion(  RhinoDoc dr, double length, EndCut start_offset, EndCut end_offset, ObjectAttributes attr, IfcCardinalPointReference pos)
         {
-            StructPropSec prop = cpv.AnalysisModel.cks[this.propId];
+            StructPropSec prop = Host.AnalysisModel.cks[this.propId];
 
             double startOffsetLen = prop.AnalysisFlags.dbk * SolviFen.SolviFen.mScaleToCAD;
             double endOffsetLen = prop.AnalysisFlags.dbl * SolviFen.SolviFen.mScaleToCAD;
@@ -1973,7 +1973,7 @@ namespace ZenviNia.Structure.Elements
         internal Brep CreateClippedBrep(double length, EndCut start_offset, EndCut end_offset, bool ax)
         {
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD;
-            StructPropSec prp = cpv.AnalysisModel.cks[propId];
+            StructPropSec prp = Host.AnalysisModel.cks[propId];
             double startOffsetLen = prp.AnalysisFlags.dbk * SolviFen.SolviFen.mScaleToCAD;
             double endOffsetLen = prp.AnalysisFlags.dbl * SolviFen.SolviFen.mScaleToCAD;
             // Each mitred end is lengthened by width / atan(angle), scaled to the drawing unit, so
@@ -2052,18 +2052,18 @@ namespace ZenviNia.Structure.Elements
         /// </summary>
         internal static bool IsCurvedContinuation(StructElem e1)
         {
-            int ptr1 = e1.cpk;
-            int ptr2 = e1.cpv.AnalysisModel.ckx.Last;
+            int ptr1 = e1.Index;
+            int ptr2 = e1.Host.AnalysisModel.ckx.Last;
             if (ptr1 >= ptr2)
                 return false;
-            StructElem e2 = e1.cpv.AnalysisModel.ckx[e1.cpk + 1];
+            StructElem e2 = e1.Host.AnalysisModel.ckx[e1.Index + 1];
             if (e2 == null)
                 return false;
-            if (e2.cpp)
+            if (e2.mDummy)
                 return false;
             if (!e2.IsCurve())
                 return false;
-            StructPropSec prp2 = e1.cpv.AnalysisModel.cks[e2.propId];
+            StructPropSec prp2 = e1.Host.AnalysisModel.cks[e2.propId];
             if (prp2 == null)
                 return false;
             if (prp2.GetOuterProfileCurve() == null)
@@ -2078,7 +2078,7 @@ namespace ZenviNia.Structure.Elements
             // RevisionNumber.
             if (e1.nodeIds[1] != e2.nodeIds[0])
                 return false;
-            if (Math.Abs(e1.propId - e2.propId) > e1.cpv.RevisionNumber)
+            if (Math.Abs(e1.propId - e2.propId) > e1.Host.RevisionNumber)
                 return false;
             if (e1.mSectTransform != e2.mSectTransform)
                 return false;
@@ -2098,23 +2098,23 @@ namespace ZenviNia.Structure.Elements
         }
 
         /// <summary>
-        /// The loop body returns on its first pass, so only the element at cpk + 1 is ever tested.
+        /// The loop body returns on its first pass, so only the element at Index + 1 is ever tested.
         /// </summary>
         internal static bool IsStraightContinuation(StructElem e1, Point3d backbonePt, Vector3d v1, double backboneLen)
         {
-            int ptr1 = e1.cpk;
-            int ptr2 = e1.cpv.AnalysisModel.ckx.Last;
+            int ptr1 = e1.Index;
+            int ptr2 = e1.Host.AnalysisModel.ckx.Last;
 
             for (; ptr1 < ptr2; ptr1++)
             {
-                StructElem e2 = e1.cpv.AnalysisModel.ckx[e1.cpk + 1];
+                StructElem e2 = e1.Host.AnalysisModel.ckx[e1.Index + 1];
                 if (e2 == null)
                     return false;
-                if (e2.cpp)
+                if (e2.mDummy)
                     return false;
                 if (!e2.IsCurve())
                     return false;
-                StructPropSec prp2 = e1.cpv.AnalysisModel.cks[e2.propId];
+                StructPropSec prp2 = e1.Host.AnalysisModel.cks[e2.propId];
                 if (prp2 == null)
                     return false;
                 if (prp2.GetOuterProfileCurve() == null)
@@ -2160,9 +2160,9 @@ namespace ZenviNia.Structure.Elements
 
         public override string genName()
         {
-            if (!string.IsNullOrEmpty(cpm))
-                return cpm;
-            return StructureAnalysisModel.AnalysisLayerNameKey + "-" + GetTypeName() + "-" + cpk.ToString();
+            if (!string.IsNullOrEmpty(Name))
+                return Name;
+            return StructureAnalysisModel.AnalysisLayerNameKey + "-" + GetTypeName() + "-" + Index.ToString();
         }
 
         public override string genNamePref()
@@ -2174,7 +2174,7 @@ namespace ZenviNia.Structure.Elements
         {
             // Any earlier analysis object is deleted before a new one is added.
             RhinoDoc.ActiveDoc.Objects.Delete(Guid, true);
-            if (cpp)
+            if (mDummy)
             {
                 if (!StructureModel.DocOptions.ahm)
                     return false;
@@ -2182,17 +2182,17 @@ namespace ZenviNia.Structure.Elements
 
             ObjectAttributes attr = RhinoDoc.ActiveDoc.CreateDefaultAttributes();
             attr.LayerIndex = groupIndex;
-            cpy(attr);
+            setUserStrings(attr);
 
-            StructPropSec p = cpv.AnalysisModel.cks[propId];
-            if (p != null && p.cpq != Color.Empty)
+            StructPropSec p = Host.AnalysisModel.cks[propId];
+            if (p != null && p.mColour != Color.Empty)
             {
-                attr.ObjectColor = p.cpq;
+                attr.ObjectColor = p.mColour;
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
             }
-            if (cpq != Color.Empty)
+            if (mColour != Color.Empty)
             {
-                attr.ObjectColor = cpq;
+                attr.ObjectColor = mColour;
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
             }
 
@@ -2217,7 +2217,7 @@ namespace ZenviNia.Structure.Elements
                 }
                 else
                 {
-                    ggBasic.printMessage("Failed to generate Mesh for Element with ID " + cpk.ToString() + ".");
+                    ggBasic.printMessage("Failed to generate Mesh for Element with ID " + Index.ToString() + ".");
                     return false;
                 }
             }
@@ -2226,14 +2226,14 @@ namespace ZenviNia.Structure.Elements
                 Curve axis = ElementCurve;
                 if (axis == null)
                 {
-                    ggBasic.printMessage("ID of element " + cpk + " is empty, or degenerate - input definition is " + nodeIds[0] + " and " + nodeIds[1] + ".");
+                    ggBasic.printMessage("ID of element " + Index + " is empty, or degenerate - input definition is " + nodeIds[0] + " and " + nodeIds[1] + ".");
                     return false;
                 }
                 axis.Transform(SolviFen.SolviFen.mXformToCAD);
                 // An axis shorter than the model tolerance is not drawn.
                 if (axis.PointAtStart.DistanceTo(axis.PointAtEnd) < RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
                 {
-                    ggBasic.printMessage("ID of element " + cpk + " is empty, or coincident.");
+                    ggBasic.printMessage("ID of element " + Index + " is empty, or coincident.");
                     return false;
                 }
                 Guid = RhinoDoc.ActiveDoc.Objects.AddCurve(axis, attr);
@@ -2244,7 +2244,7 @@ namespace ZenviNia.Structure.Elements
         {
             if (!IsCurve())
             {
-                StructPropSec p = cpv.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.cks[propId];
                 if (p != null && p.GetOuterProfileCurve() != null)
                 {
                     Transform xfUCS = GetOrientationTransform(1);
@@ -2256,8 +2256,8 @@ namespace ZenviNia.Structure.Elements
                     g.Transform(xfUCS);
                     g.Transform(SolviFen.SolviFen.mXformToCAD);
                     ObjectAttributes attr = RhinoDoc.ActiveDoc.CreateDefaultAttributes();
-                    attr.Name = StructureAnalysisModel.AnalysisLayerNameKey + "-" + GetTypeName() + "-" + cpk.ToString() ;
-                    cps = RhinoDoc.ActiveDoc.Objects.AddBrep(g, attr);
+                    attr.Name = StructureAnalysisModel.AnalysisLayerNameKey + "-" + GetTypeName() + "-" + Index.ToString() ;
+                    Guid = RhinoDoc.ActiveDoc.Objects.AddBrep(g, attr);
                 }
             }
             return true;
@@ -2275,7 +2275,7 @@ namespace ZenviNia.Structure.Elements
             {
                 // The start cut uses the element with the previous index. It only applies when
                 // that element's end meets this element's start within tolerance.
-                StructElem e2 = cpv.AnalysisModel.ckx[cpk - 1];
+                StructElem e2 = Host.AnalysisModel.ckx[Index - 1];
                 if (e2 == null) return null;
                 Curve axis1 = e2.ElementCurve;
                 p1 = axis1.PointAtEnd;
@@ -2287,9 +2287,9 @@ namespace ZenviNia.Structure.Elements
             else
             {
                 // The last element in the table has no following element, so there is no end cut.
-                if (cpk >= cpv.AnalysisModel.ckx.Last)
+                if (Index >= Host.AnalysisModel.ckx.Last)
                     return null;
-                StructElem e2 = cpv.AnalysisModel.ckx[cpk + 1];
+                StructElem e2 = Host.AnalysisModel.ckx[Index + 1];
                 if (e2 == null)
                     return null;
                 p1 = axis.PointAtEnd;
@@ -2322,7 +2322,7 @@ namespace ZenviNia.Structure.Elements
 
         internal bool DeleteRepresentation()
         {
-            return RhinoDoc.ActiveDoc.Objects.Delete(cps, true);
+            return RhinoDoc.ActiveDoc.Objects.Delete(Guid, true);
         }
 
         public override bool deleteObj(bool removeHigher)
@@ -2338,10 +2338,10 @@ namespace ZenviNia.Structure.Elements
         }
         protected void setIfcAnalytic()
         {
-            if (!string.IsNullOrEmpty(cpm))
+            if (!string.IsNullOrEmpty(Name))
             {
-                ifcMember.Description = cpm;
-                ifcMember.Name = cpm;
+                ifcMember.Description = Name;
+                ifcMember.Name = Name;
             }
         }
 
@@ -2349,15 +2349,15 @@ namespace ZenviNia.Structure.Elements
         {
             if (builtElement != null)
                 return builtElement;
-            if (cpp)
+            if (mDummy)
                 return null;
             DatabaseIfc m = host.dtm;
             if (IsCurve())
             {
-                StructPropSec p = cpv.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.cks[propId];
                 if (p == null)
                 {
-                    ggBasic.printMessage("StructElem " + cpk.ToString() + " Does not reference a named section: " + cpm);
+                    ggBasic.printMessage("StructElem " + Index.ToString() + " Does not reference a named section: " + Name);
                     return null;
                 }
                 if (!p.IsInitialised)
@@ -2385,11 +2385,11 @@ namespace ZenviNia.Structure.Elements
                 IfcMaterial mat = null;
                 if (materialIndex > 0)
                 {
-                    StructMaterial s1 = cpv.AnalysisModel.cli[materialIndex];
+                    StructMaterial s1 = Host.AnalysisModel.cli[materialIndex];
                     if (s1 != null)
                         mat = s1.ToIfcMaterial(m, cm);
                 }
-                IfcMaterialProfileSet prof = p.GetMaterialProfileSet(m, cpv, mat, cm);
+                IfcMaterialProfileSet prof = p.GetMaterialProfileSet(m, Host, mat, cm);
                 if (!prof.fzw().Profile.GetType().IsSubclassOf(typeof(IfcProfileDef)))
                     return null;
                 Vector3d v2 = l.To - l.From;
@@ -2407,16 +2407,16 @@ namespace ZenviNia.Structure.Elements
                     IfcBeamType bt = null;
                     // Beam and column types are cached by section id, so all members with the same
                     // section share one type object.
-                    if(!cm.BeamTypes.TryGetValue(p.cpk, out bt))
+                    if(!cm.BeamTypes.TryGetValue(p.Index, out bt))
                     {
                         if (prof.mTaperEnd != null)
                         {
-                            bt = new IfcBeamType(m, p.cpm, IfcBeamTypeEnum.BEAM) { mTapering = prof };
+                            bt = new IfcBeamType(m, p.Name, IfcBeamTypeEnum.BEAM) { mTapering = prof };
                         }
                         else
-                            bt = new IfcBeamType(p.cpm, prof, IfcBeamTypeEnum.BEAM);
+                            bt = new IfcBeamType(p.Name, prof, IfcBeamTypeEnum.BEAM);
                         m.Context.AddDeclared(bt);
-                        cm.BeamTypes[p.cpk] = bt;
+                        cm.BeamTypes[p.Index] = bt;
                     }
                     
                     el = new IfcBeamStandardCase(host, bt, l, v1, pos, null, new List<int>()) { Guid = Guid, Name = Name };
@@ -2425,16 +2425,16 @@ namespace ZenviNia.Structure.Elements
                 else
                 {
                     IfcColumnType ct = null;
-                    if (!cm.ColumnTypes.TryGetValue(p.cpk, out ct))
+                    if (!cm.ColumnTypes.TryGetValue(p.Index, out ct))
                     {
                         if (prof.mTaperEnd != null)
                         {
-                            ct = new IfcColumnType(m, p.cpm, IfcColumnTypeEnum.COLUMN) { mTapering = prof };
+                            ct = new IfcColumnType(m, p.Name, IfcColumnTypeEnum.COLUMN) { mTapering = prof };
                         }
                         else
-                            ct = new IfcColumnType(p.cpm, prof, IfcColumnTypeEnum.COLUMN);
+                            ct = new IfcColumnType(p.Name, prof, IfcColumnTypeEnum.COLUMN);
                         m.Context.AddDeclared(ct);
-                        cm.ColumnTypes[p.cpk] = ct;
+                        cm.ColumnTypes[p.Index] = ct;
                     }
                     // The column axis is reversed when needed so that it always runs upward.
                     if(l.From.Z > l.To.Z)
@@ -2444,12 +2444,12 @@ namespace ZenviNia.Structure.Elements
                 // If a GUID is already stored in the element's field text, it is reused. Otherwise
                 // the new element keeps its own GUID. Either way, the GUID in use is written back
                 // into the field text.
-                string guidStr = FieldParser.cei(cpn, attributeName);
+                string guidStr = FieldParser.cei(mDescription, attributeName);
                 Guid gd = Guid.NewGuid();
                 if (!string.IsNullOrEmpty(guidStr) && Guid.TryParse(guidStr, out gd))
                     el.Guid = gd;
 
-                cpn = FieldParser.cek(cpn, attributeName, el.Guid.ToString());
+                mDescription = FieldParser.cek(mDescription, attributeName, el.Guid.ToString());
                 // Every member of a merged chain points to the same built element, which stops
                 // later chain searches from picking them up again.
                 if(se2.Count > 1)
@@ -2478,7 +2478,7 @@ namespace ZenviNia.Structure.Elements
                 Brep brep = CreateAreaBrep();
                 if (brep == null)
                     return null;
-                Struct2DProp p = cpv.AnalysisModel.ckt[propId];
+                Struct2DProp p = Host.AnalysisModel.ckt[propId];
                 if (p == null)
                     return null;
                 if (p.mThickness < m.Tolerance)
@@ -2490,14 +2490,14 @@ namespace ZenviNia.Structure.Elements
                     if (pl.Normal.IsParallelTo(Vector3d.ZAxis, Math.PI / 6) != 0)
                     {
                         IfcSlabType st = null;
-                        if(!cm.SlabTypes.TryGetValue(p.cpk, out st))
+                        if(!cm.SlabTypes.TryGetValue(p.Index, out st))
                         {
                             st = new IfcSlabType(m, p.Name, IfcSlabTypeEnum.FLOOR);
-                            StructMaterial mat = cpv.AnalysisModel.cli[p.mMatIndex];
+                            StructMaterial mat = Host.AnalysisModel.cli[p.mMatIndex];
                             IfcMaterial mt = (mat == null ? null : mat.ToIfcMaterial(m, cm));
                             IfcMaterialLayer ml = (mt == null ? new IfcMaterialLayer(m, p.mThickness, p.Name) : new IfcMaterialLayer(mt, p.mThickness, p.Name));
                             st.MaterialSelect = new IfcMaterialLayerSet(ml, p.Name);
-                            cm.SlabTypes[p.cpk] = st;
+                            cm.SlabTypes[p.Index] = st;
                         }
 
                         IfcRepresentationItem.ConvertCurveOptions cco = new IfcRepresentationItem.ConvertCurveOptions(m);
@@ -2510,14 +2510,14 @@ namespace ZenviNia.Structure.Elements
                     else if(pl.Normal.IsPerpendicularTo(Vector3d.ZAxis, Math.PI / 6) && nodeIds.Length == 4)
                     {
                         IfcWallType st = null;
-                        if (!cm.WallTypes.TryGetValue(p.cpk, out st))
+                        if (!cm.WallTypes.TryGetValue(p.Index, out st))
                         {
                             st = new IfcWallType(m, p.Name, IfcWallTypeEnum.STANDARD);
-                            StructMaterial mat = cpv.AnalysisModel.cli[p.mMatIndex];
+                            StructMaterial mat = Host.AnalysisModel.cli[p.mMatIndex];
                             IfcMaterial mt = (mat == null ? null : mat.ToIfcMaterial(m, cm));
                             IfcMaterialLayer ml = (mt == null ? new IfcMaterialLayer(m, p.mThickness, p.Name) : new IfcMaterialLayer(mt, p.mThickness, p.Name));
                             st.MaterialSelect = new IfcMaterialLayerSet(ml, p.Name);
-                            cm.WallTypes[p.cpk] = st;
+                            cm.WallTypes[p.Index] = st;
                         }
 
                         List<Point3d> pts = nodeIds.ToList().ConvertAll(GetNodePosition);
@@ -2548,12 +2548,12 @@ namespace ZenviNia.Structure.Elements
 
         private StructNode GetNode(int i)
         {
-            return cpv.AnalysisModel.clb[i];
+            return Host.AnalysisModel.clb[i];
         }
 
         private Point3d GetNodePosition(int i)
         {
-            return cpv.AnalysisModel.clb[i].RawPoint;
+            return Host.AnalysisModel.clb[i].RawPoint;
         }
 
         internal virtual IfcRepresentationItem GetIfcRepresentation(DatabaseIfc a, List<IfcStyleAssignmentSelect> b)
@@ -2563,12 +2563,12 @@ namespace ZenviNia.Structure.Elements
 
         private IfcVertexPoint GetVertexPoint(int i)
         {
-            return cpv.AnalysisModel.clb[i].ifcConnection.Vertex;
+            return Host.AnalysisModel.clb[i].ifcConnection.Vertex;
         }
 
         internal virtual IfcStructuralMember ToIfcStructuralMember(IfcStructuralAnalysisModel model, StructureAnalysisModel.ConvertToIfcOptions op, StructureModel.TypeCache cache)
         {
-            if(cpp)
+            if(mDummy)
             {
                 if (op.IgnoreDummyElements)
                     return null;
@@ -2577,14 +2577,14 @@ namespace ZenviNia.Structure.Elements
             {
                 if (nodeIds[0] == nodeIds[1])
                 {
-                    ggBasic.printMessage("Structural Element " + cpk.ToString() + " has same start and end node " + ToString());
+                    ggBasic.printMessage("Structural Element " + Index.ToString() + " has same start and end node " + ToString());
                     return null;
                 }
-                StructNode nd1 = cpv.AnalysisModel.clb[nodeIds[0]];
-                StructNode nd2 = cpv.AnalysisModel.clb[nodeIds[1]];
+                StructNode nd1 = Host.AnalysisModel.clb[nodeIds[0]];
+                StructNode nd2 = Host.AnalysisModel.clb[nodeIds[1]];
                 if (nd1 == null || nd2 == null)
                     return null;
-                StructPropSec p = cpv.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.cks[propId];
                 Line l = GetAnalysisLine();
 
                 Plane pl = OrientationPlane();
@@ -2611,15 +2611,15 @@ namespace ZenviNia.Structure.Elements
                 IfcMaterial mat = null;
                 if (materialIndex > 0)
                 {
-                    StructMaterial s1 = cpv.AnalysisModel.cli[materialIndex];
+                    StructMaterial s1 = Host.AnalysisModel.cli[materialIndex];
                     if (s1 != null)
                         mat = s1.ToIfcMaterial(model.dtm, cache);
                 }
                 IfcMaterialProfileSet prof = null;
                 if (p != null)
-                    prof = p.GetMaterialProfileSet(model.dtm, cpv, mat, cache);
+                    prof = p.GetMaterialProfileSet(model.dtm, Host, mat, cache);
                 Vector3d v1 = (pl.IsValid ? pl.ZAxis : Vector3d.ZAxis);
-                IfcStructuralCurveMember bsc = new IfcStructuralCurveMember(model, nd1.ifcConnection, att1, nd2.ifcConnection, att2, prof == null ? null : prof.MaterialProfiles[0], v1, cpk);
+                IfcStructuralCurveMember bsc = new IfcStructuralCurveMember(model, nd1.ifcConnection, att1, nd2.ifcConnection, att2, prof == null ? null : prof.MaterialProfiles[0], v1, Index);
                 ifcMember = bsc;
                 bsc.PredefinedType = GetIfcMemberType(ref type);
                 if (!string.IsNullOrEmpty(type))
@@ -2645,19 +2645,19 @@ namespace ZenviNia.Structure.Elements
             StructMaterial mat = null;
             if (materialIndex > 0)
             {
-                mat = cpv.AnalysisModel.cli[materialIndex];
+                mat = Host.AnalysisModel.cli[materialIndex];
             }
             double thk = thickness;
             double tol = 0.000001;
             IfcFace fc = new IfcFace( pts, shellPos);
-            Struct2DProp p = cpv.AnalysisModel.ckt[propId];
+            Struct2DProp p = Host.AnalysisModel.ckt[propId];
             if (p != null)
             {
                 // Load-type area properties are not exported as structural members.
                 if (p.czc == Struct2DProp.PROP2DTYPE.LOAD)
                     return null;
                 if(mat == null && p.mMatIndex > 0)
-                    mat = cpv.AnalysisModel.cli[p.mMatIndex];
+                    mat = Host.AnalysisModel.cli[p.mMatIndex];
                 // Thickness is taken from the element first, then from the property's cze, then
                 // from the property's thickness, whichever is first above 1e-6.
                 if (thk < tol)
@@ -2668,7 +2668,7 @@ namespace ZenviNia.Structure.Elements
             IfcMaterial im = null;
             if(mat != null)
                 im = mat.ToIfcMaterial(model.dtm, cm);
-            IfcStructuralSurfaceMember bsm = new IfcStructuralSurfaceMember(model, fc, IfcStructuralSurfaceMemberTypeEnum.SHELL, thk, im, cpk, shellPos) { Guid = Guid };
+            IfcStructuralSurfaceMember bsm = new IfcStructuralSurfaceMember(model, fc, IfcStructuralSurfaceMemberTypeEnum.SHELL, thk, im, Index, shellPos) { Guid = Guid };
             ifcMember = bsm;
             setIfcAnalytic();
             return bsm;
@@ -2676,7 +2676,7 @@ namespace ZenviNia.Structure.Elements
 
         internal IfcBuiltElement ToIfcWall(IfcProduct host, IfcStructuralSurfaceMember bsm, StructureModel.TypeCache cm, List<IfcStructuralSurfaceMember.abt> lst)
         {
-            Struct2DProp pr = cpv.AnalysisModel.ckt[propId];
+            Struct2DProp pr = Host.AnalysisModel.ckt[propId];
             Struct2dPropLoad pr2 = pr as Struct2dPropLoad;
             double tol = host.dtm.Tolerance;
             if (pr2 != null)
@@ -2758,13 +2758,13 @@ namespace ZenviNia.Structure.Elements
                                 }
                             }
                             IfcWallType st = null;
-                            if (!cm.WallTypes.TryGetValue(pr.cpk, out st))
+                            if (!cm.WallTypes.TryGetValue(pr.Index, out st))
                             {
                                 IfcMaterialLayer ml = pr.czo(host.Database, cm);
                                 if (ml == null)
                                     return null;
                                 st = new IfcWallType(pr.Name, new IfcMaterialLayerSet(ml, ""), IfcWallTypeEnum.STANDARD);
-                                cm.WallTypes[pr.cpk] = st;
+                                cm.WallTypes[pr.Index] = st;
                             }
                             IfcWallStandardCase wsc = new IfcWallStandardCase(host, st, new Line(pt1, pt2), len, -pr.mThickness / 2, true, null);
                             // The wall is attached through AddMember. The method itself returns
@@ -2861,8 +2861,8 @@ namespace ZenviNia.Structure.Elements
                 }
                 if (releases != null)
                     m.releases = releases;
-                m.cpq = cqa;
-                m.cpm = Name;
+                m.mColour = mColour;
+                m.Name = Name;
             }
         }
 

@@ -49,7 +49,7 @@ namespace ZenviNia.Structure.Elements
         /// <summary>Reference to structural property</summary>
         public int PropID { get { return propId; } set { propId = value; } }
         /// <summary>Reference to structural group</summary>
-        public int GroupID { get { return cpl; } set { cpl = value; } }
+        public int GroupID { get { return mGroup; } set { mGroup = value; } }
         /// <summary>
         /// RotationAngle reads 0 when the stored value is NaN, but this core value returns the raw
         /// stored field.
@@ -58,7 +58,7 @@ namespace ZenviNia.Structure.Elements
         /// <summary>Default constructor</summary>
         public StructElementBase() { nodeIds = new int[] { -1, -2 }; }
         /// <summary>Constructor from id</summary>
-        internal StructElementBase(int id) { cpk = id; }
+        internal StructElementBase(int id) { Index = id; }
         /// <summary>Constructor from parameters</summary>
         internal StructElementBase(StructElementBase e) : base(e)
         {

@@ -104,7 +104,7 @@ namespace ZenviNia.Structure.Elements
             if (substrs == null)
                 return null;
             int cnt = 0;
-            String.Compare(FieldParser.cdp(substrs[cnt]), "JOINT", true);
+            String.Compare(FieldParser.GetKeyword(substrs[cnt]), "JOINT", true);
             return null;
         }
         /// <summary>

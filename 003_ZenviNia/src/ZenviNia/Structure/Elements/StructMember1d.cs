@@ -123,7 +123,7 @@ namespace ZenviNia.Structure.Elements
                 return null;
             int cnt = 0;
             // Returns null whatever it is given; the compare result is ignored.
-            String.Compare(FieldParser.cdo(substrs[0], ref cnt), "MEMBER", true);
+            String.Compare(FieldParser.GetKeyword(substrs[0], ref cnt), "MEMBER", true);
             return null;
         }
 

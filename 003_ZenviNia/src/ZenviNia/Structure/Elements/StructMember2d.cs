@@ -134,7 +134,7 @@ namespace ZenviNia.Structure.Elements
             // A null or empty name in the attributes leaves the current name unchanged, unlike
             // every other field here, which is always overwritten.
             if (string.IsNullOrEmpty(atts.Name) == false)
-                this.mName = atts.Name;
+                this.Name = atts.Name;
             this.OffsetZ = atts.mOffZ;
             this.OffsetAutoInternal = atts.mOffAutoInternal;
             AnalysisType = atts.mAnalysisType2d;
@@ -178,15 +178,15 @@ namespace ZenviNia.Structure.Elements
             {
                 // The perimeter is required and is dereferenced without a check; voids, lines and
                 // points may be null and then stay empty.
-                perimeterIds = perimeter.ConvertAll(node => node.ID);
+                perimeterIds = perimeter.ConvertAll(node => node.Index);
                 if (voids != null)
                     foreach (List<StructNode> nodes in voids)
-                        voidIds.Add(nodes.ConvertAll(node => node.ID));
+                        voidIds.Add(nodes.ConvertAll(node => node.Index));
                 if (lines != null)
                     foreach (List<StructNode> nodes in lines)
-                        lineIds.Add(nodes.ConvertAll(node => node.ID));
+                        lineIds.Add(nodes.ConvertAll(node => node.Index));
                 if (points != null)
-                    pointIds = points.ConvertAll(node => node.ID);
+                    pointIds = points.ConvertAll(node => node.Index);
             }
             /// <summary>
             /// Returns a string that represents the current object.
@@ -268,7 +268,7 @@ namespace ZenviNia.Structure.Elements
             public NodeList(IEnumerable<StructNode> list)
             {
                 this.AddRange(list);
-                idText = string.Join(", ", list.Select(node => node.ID));
+                idText = string.Join(", ", list.Select(node => node.Index));
             }
             /// <summary>
             /// Returns a string that represents the current object.

@@ -246,7 +246,7 @@ namespace ZenviNia.Structure.Props
         {
             // The whole section is restored from the single string that the serialisation method
             // stores under this key.
-            initFromFields(FieldParser.cdw(info.GetString(StructureAnalysisModel.ElementUserStringKey)));
+            initFromFields(getFields(info.GetString(StructureAnalysisModel.ElementUserStringKey)));
         }
         [SecurityPermissionAttribute(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.SerializationFormatter)]
         public void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -302,7 +302,7 @@ namespace ZenviNia.Structure.Props
                     // non-number throws out of this method.
                     string[] vals = str.Substring(i).Split(",".ToCharArray());
 
-                    AnalysisFlags.dbj = new Vector3d(double.Parse(vals[0], valleBex.niDOT), double.Parse(vals[1], valleBex.niDOT), double.Parse(vals[2], valleBex.niDOT));
+                    AnalysisFlags.dbj = new Vector3d(double.Parse(vals[0], ggBasic.niDOT), double.Parse(vals[1], ggBasic.niDOT), double.Parse(vals[2], ggBasic.niDOT));
                     
                 } 
             }
@@ -312,13 +312,13 @@ namespace ZenviNia.Structure.Props
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbk = valleBex.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.dbk = ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             i = str.IndexOf("TAPER", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbl = valleBex.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.dbl = ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             if (str.IndexOf("FIX", StringComparison.InvariantCultureIgnoreCase) >= 0)
                 AnalysisFlags.dbf = true;
@@ -336,13 +336,13 @@ namespace ZenviNia.Structure.Props
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbk = -1 * valleBex.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.dbk = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             i = str.IndexOf("RELABOVE", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbl = -1 * valleBex.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.dbl = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             // This value sets the lofted end scale in the block definition; only 4 characters are
             // skipped past the match.
@@ -350,7 +350,7 @@ namespace ZenviNia.Structure.Props
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbm = valleBex.extractInitialNumber(str.Substring(i + 4), ref d);
+                AnalysisFlags.dbm = ggBasic.extractInitialNumber(str.Substring(i + 4), ref d);
             }
             if (str.IndexOf("SHOWAXIS", StringComparison.InvariantCultureIgnoreCase) >= 0)
                 AnalysisFlags.dbn = true;
@@ -368,7 +368,7 @@ namespace ZenviNia.Structure.Props
                     if (BaseProperties != null)
                         BaseProperties.genGeomXSect(false, 0.0001);
                     else
-                        valleBex.printMessage("Unknown definition of section " + miId.ToString() + ": " + Definition);
+                        ggBasic.printMessage("Unknown definition of section " + miId.ToString() + ": " + Definition);
                 }
                 catch (Exception) { }
             }
@@ -381,7 +381,7 @@ namespace ZenviNia.Structure.Props
         {
             if (words == null)
                 return null;
-            string first = FieldParser.cdp(words[0]);
+            string first = FieldParser.GetKeyword(words[0]);
             // Member and continuation records are read directly; any other record must have the
             // expected first keyword and include a continuation field, or null is returned.
             if (string.Compare(first, "MEMBER", true) == 0 || string.Compare(first, StringTable.ppk(27511), true) == 0 || string.Compare(first, "CONTINUE", true) == 0)
@@ -419,7 +419,7 @@ namespace ZenviNia.Structure.Props
             int k = arrText.Count;
             if (k < 1)
                 return;
-            string first = FieldParser.cdp(arrText[0]);
+            string first = FieldParser.GetKeyword(arrText[0]);
             if (string.Compare(first, StringTable.ppk(27479), true) != 0)
             {
                 if (string.Compare(first, "CONTINUE", true) == 0)
@@ -435,7 +435,7 @@ namespace ZenviNia.Structure.Props
                         definitionText = arrText[index++];
                         mPrincipal = (ACCEPT)Enum.Parse(typeof(ACCEPT), arrText[index++]);
                         SectionType = (TYPE)Enum.Parse(typeof(TYPE), arrText[index++]);
-                        Cost = double.Parse(arrText[index++], valleBex.ni);
+                        Cost = double.Parse(arrText[index++], ggBasic.ni);
                         if (index < k)
                         {
                             if (string.Compare(arrText[index++], "EXTRUDE", true) == 0)
@@ -446,18 +446,18 @@ namespace ZenviNia.Structure.Props
                                     BaseProperties = new StructBaseProperties();
                                     BaseProperties.mIsExplicit = true;
                                 }
-                                BaseProperties.A = double.Parse(arrText[index++], valleBex.ni);
-                                BaseProperties.Iyy = double.Parse(arrText[index++], valleBex.ni);
-                                BaseProperties.Izz = double.Parse(arrText[index++], valleBex.ni);
-                                BaseProperties.It = double.Parse(arrText[index++], valleBex.ni);
-                                BaseProperties.Asy = BaseProperties.A * double.Parse(arrText[index++], valleBex.ni);
-                                BaseProperties.Asz = BaseProperties.A * double.Parse(arrText[index++], valleBex.ni);
+                                BaseProperties.A = double.Parse(arrText[index++], ggBasic.ni);
+                                BaseProperties.Iyy = double.Parse(arrText[index++], ggBasic.ni);
+                                BaseProperties.Izz = double.Parse(arrText[index++], ggBasic.ni);
+                                BaseProperties.It = double.Parse(arrText[index++], ggBasic.ni);
+                                BaseProperties.Asy = BaseProperties.A * double.Parse(arrText[index++], ggBasic.ni);
+                                BaseProperties.Asz = BaseProperties.A * double.Parse(arrText[index++], ggBasic.ni);
                             }
                         }
                     }
                     catch (Exception) { }
                 }
-                else if (string.Compare(FieldParser.cdp(arrText[0]), "SECTION", true) == 0)
+                else if (string.Compare(FieldParser.GetKeyword(arrText[0]), "SECTION", true) == 0)
                 {
 
                     miId = int.Parse(arrText[index++]);
@@ -465,7 +465,7 @@ namespace ZenviNia.Structure.Props
                     mStrMaterial = StructMaterial.CreateFromName(arrText[index++]).Title;
                     definitionText = arrText[index++];
                     SectionType = (TYPE)Enum.Parse(typeof(TYPE), arrText[index++]);
-                    Cost = double.Parse(arrText[index++], valleBex.ni);
+                    Cost = double.Parse(arrText[index++], ggBasic.ni);
                     if (index < k)
                     {
                         mIsExplicit = true;
@@ -474,12 +474,12 @@ namespace ZenviNia.Structure.Props
                             BaseProperties = new StructBaseProperties();
                             BaseProperties.mIsExplicit = true;
                         }
-                        BaseProperties.A = double.Parse(arrText[index++], valleBex.ni);
-                        BaseProperties.Iyy = double.Parse(arrText[index++], valleBex.ni);
-                        BaseProperties.Izz = double.Parse(arrText[index++], valleBex.ni);
-                        BaseProperties.It = double.Parse(arrText[index++], valleBex.ni);
-                        BaseProperties.Asy = BaseProperties.A * double.Parse(arrText[index++], valleBex.ni);
-                        BaseProperties.Asz = BaseProperties.A * double.Parse(arrText[index++], valleBex.ni);
+                        BaseProperties.A = double.Parse(arrText[index++], ggBasic.ni);
+                        BaseProperties.Iyy = double.Parse(arrText[index++], ggBasic.ni);
+                        BaseProperties.Izz = double.Parse(arrText[index++], ggBasic.ni);
+                        BaseProperties.It = double.Parse(arrText[index++], ggBasic.ni);
+                        BaseProperties.Asy = BaseProperties.A * double.Parse(arrText[index++], ggBasic.ni);
+                        BaseProperties.Asz = BaseProperties.A * double.Parse(arrText[index++], ggBasic.ni);
                     }
                 }
             }
@@ -715,7 +715,7 @@ namespace ZenviNia.Structure.Props
             
             // The added object is turned into the block on the section's layer; the definition is
             // then looked up again by name.
-            SolviFen.SolviFen.alk(obj, name, ipList);
+            SolviFen.SolviFen.CreateBlock(obj, name, ipList);
             mInstance = RhinoDoc.ActiveDoc.InstanceDefinitions.Find(name, true);
             return mInstance;
         }
@@ -1248,8 +1248,8 @@ namespace ZenviNia.Structure.Props
             {
                 // Only the area, inertia, torsion and shear factors are written; mass, factor and
                 // weight are not.
-                return Area.ToString(valleBex.ni) + "," + I1.ToString(valleBex.ni) + "," + I2.ToString(valleBex.ni)
-                    + "," + J.ToString(valleBex.ni) + "," + Shear1.ToString(valleBex.ni) + "," + Shear2.ToString(valleBex.ni);
+                return Area.ToString(ggBasic.ni) + "," + I1.ToString(ggBasic.ni) + "," + I2.ToString(ggBasic.ni)
+                    + "," + J.ToString(ggBasic.ni) + "," + Shear1.ToString(ggBasic.ni) + "," + Shear2.ToString(ggBasic.ni);
             }
             /// <summary>
             /// The copy leaves mass, factor and weight at their default of 1.

@@ -12,7 +12,7 @@ namespace ZenviNia.Structure.StructLists {
 		internal List<EdgeLine> Members = new List<EdgeLine>();
 		internal List<AnalysisFace> Loads = new List<AnalysisFace>();
 
-		public override string ToString() { return cpm + (Nodes.Count > 0 ? "Nodes " + Nodes.Count.ToString() + ": " : "") + (Members.Count > 0 ? "Elements " + Members.Count.ToString() + ": " : "") + (Loads.Count > 0 ? "DisplacementLegots " + Loads.Count.ToString() + ": " : ""); }
+		public override string ToString() { return Name + (Nodes.Count > 0 ? "Nodes " + Nodes.Count.ToString() + ": " : "") + (Members.Count > 0 ? "Elements " + Members.Count.ToString() + ": " : "") + (Loads.Count > 0 ? "DisplacementLegots " + Loads.Count.ToString() + ": " : ""); }
 
 		internal void AddMemberGroup(ZenviNia.Ifc.IfcStructuralAnalysisModel a) {
 			List<ZenviNia.Ifc.IfcStructuralMember> b = new List<ZenviNia.Ifc.IfcStructuralMember>();
