@@ -32,7 +32,7 @@ namespace ZenviNia.Ifc
       /// </summary>
       public override string StepClassName { get { return (this is IfcArbitraryProfileDefWithVoids && (this as IfcArbitraryProfileDefWithVoids).InnerCurves.Count == 0 ? "IFCARBITRARYCLOSEDPROFILEDEF" : base.StepClassName); } }
 
-      internal override void LoadFromJson(JObject jObj) { base.LoadFromJson(jObj); OuterCurve = Database.ParseJsonObject<IfcBoundedCurve>(jObj["OuterCurve"] as JObject); }
+      internal override void ReadJson(JObject jObj) { base.ReadJson(jObj); OuterCurve = Database.ParseJsonObject<IfcBoundedCurve>(jObj["OuterCurve"] as JObject); }
 
       protected override void setJSON(JObject obj, BaseClassIfc host, BaseClassIfc.SetJsonOptions options)
       {
@@ -44,40 +44,40 @@ namespace ZenviNia.Ifc
       {
          // The outer curve's id must follow the base attributes, which is the order setParameter
          // reads them back.
-         return base.BuildStringSTEP(release) + "," + mOuterCurve.StepId.ToString();
+         return base.BuildStringSTEP(release) + ",#" + mOuterCurve.StepId.ToString();
       }
 
-      internal override void setParameter(string str, ref int pos, ReleaseVersion schema, int nPar, ConcurrentDictionary<int, BaseClassIfc> parsedEntities)
+      internal override void Parse(string str, ref int pos, ReleaseVersion schema, int nPar, ConcurrentDictionary<int, BaseClassIfc> parsedEntities)
       {
-         base.setParameter(str, ref pos, schema, nPar, parsedEntities);
+         base.Parse(str, ref pos, schema, nPar, parsedEntities);
          // The outer curve is read as a link to an entity already in parsedEntities. If that
          // entity has not been parsed yet, the dictionary indexer throws.
          mOuterCurve = parsedEntities[ParserSTEP.StripLink(str, ref pos, nPar)] as IfcCurve;
       }
-      internal override void setAttributeFromXml(XmlElement element)
+      internal override void ParseXml(XmlElement element)
       {
-         base.setAttributeFromXml(element);
+         base.ParseXml(element);
          foreach (XmlNode x in element.ChildNodes)
          {
             if (string.Compare(x.Name, "OuterCurve") == 0)
                OuterCurve = Database.ParseXml<IfcBoundedCurve>(x as XmlElement);
          }
       }
-      internal override void SaveToXml(XmlElement root, BaseClassIfc host, Dictionary<string, XmlElement> mapMats)
+      internal override void WriteXml(XmlElement root, BaseClassIfc host, Dictionary<string, XmlElement> mapMats)
       {
-         base.SaveToXml(root, host, mapMats);
-         root.AppendChild(OuterCurve.CreateElement(root.OwnerDocument, "OuterCurve", this, mapMats));
+         base.WriteXml(root, host, mapMats);
+         root.AppendChild(OuterCurve.GetXml(root.OwnerDocument, "OuterCurve", this, mapMats));
       }
 
-      internal override bool IsEquivalentTo(BaseClassIfc e, double factor)
+      internal override bool IsEquivalent(BaseClassIfc e, double factor)
       {
          if (e is IfcArbitraryClosedProfileDef x)
          {
             // When both profiles hold the same curve object, the geometric curve comparison is
             // skipped.
-            if (ReferenceEquals(x.mOuterCurve, mOuterCurve)) return base.IsEquivalentTo(e, factor);
-            if (!OuterCurve.IsEquivalentTo(x.OuterCurve, factor)) return false;
-            return base.IsEquivalentTo(e, factor);
+            if (ReferenceEquals(x.mOuterCurve, mOuterCurve)) return base.IsEquivalent(e, factor);
+            if (!OuterCurve.IsEquivalent(x.OuterCurve, factor)) return false;
+            return base.IsEquivalent(e, factor);
          }
          return false;
       }
@@ -325,7 +325,7 @@ namespace ZenviNia.Ifc
                pCrv.Append(curve);
                Point3d start = curve.PointAtStart;
                // Gaps are closed only after a segment whose transition is not Discontinuous.
-               if (last.Transition != TransitionCode.Discontinuous)
+               if (last.Transition != IfcTransitionCode.DISCONTINUOUS)
                {
                   if (test.DistanceTo(start) > t)
                   {

@@ -312,7 +312,7 @@ namespace ZenviNia.Ifc
 					return list;
 				}
 				if (t == typeof(Guid)) return IfcGloballyUniqueId.Parse(token.ToString());
-				if (t.IsEnum || typeof(IStepValue).IsAssignableFrom(t) || t.IsInterface) return FromStep(t, t.IsEnum ? token.ToString() : token.ToString(), mDb.mEntities);
+				if (t.IsEnum || typeof(IStepValue).IsAssignableFrom(t) || t.IsInterface) return FromStep(t, token.ToString(), new Dictionary<int, BaseClassIfc>());
 				return token.ToObject(t);
 			}
 			public override void F<T>(string name, ref T value)
@@ -340,7 +340,7 @@ namespace ZenviNia.Ifc
 			{
 				if (string.Compare(name, mName, true) != 0) return;
 				Type t = typeof(T);
-				value = (T)(t == typeof(string) ? mValue : FromStep(t, t.IsEnum ? mValue : mValue, new Dictionary<int, BaseClassIfc>()));
+				value = (T)(t == typeof(string) ? mValue : FromStep(t, mValue, new Dictionary<int, BaseClassIfc>()));
 			}
 		}
 		#endregion
@@ -714,6 +714,11 @@ namespace ZenviNia.Ifc
 	public static class IfcDateTime
 	{
 		public static string FormatSTEP(DateTime dt) { return dt.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture); }
+	}
+
+	internal static class JTokenExtensions
+	{
+		internal static T GetValue<T>(this JToken token) { return token.ToObject<T>(); }
 	}
 
 	internal static class IfcKeyWordsExt

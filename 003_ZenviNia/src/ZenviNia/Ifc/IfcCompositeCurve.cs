@@ -73,7 +73,7 @@ namespace ZenviNia.Ifc
             return "(" + string.Join(",", Segments.ConvertAll(x => "#" + x.StepId.ToString())) + ")," + ParserIfc.LogicalToString(mSelfIntersect); 
         }
 
-        internal override void ParseStep(string strDef, ref int nIndex, ReleaseVersion release, int nCurrent , ConcurrentDictionary<int, BaseClassIfc> dictionary )
+        internal override void Parse(string strDef, ref int nIndex, ReleaseVersion release, int nCurrent , ConcurrentDictionary<int, BaseClassIfc> dictionary )
         {
             // Under IFC5 these two subtypes read no segment list here. Otherwise a reference
             // missing from the dictionary throws, and one to a non-segment adds a null entry.
@@ -103,16 +103,16 @@ namespace ZenviNia.Ifc
             if (inxml.HasAttribute("self_intersect"))
                 Enum.TryParse(inxml.Attributes["self_intersect"].Value, ignoreCase: true, out mSelfIntersect);
         }
-        internal override void AppendXml(XmlElement parent, BaseClassIfc host, Dictionary<string, XmlElement> dictionary)
+        internal override void WriteXml(XmlElement parent, BaseClassIfc host, Dictionary<string, XmlElement> dictionary)
         {
-            base.AppendXml(parent, host, dictionary);
+            base.WriteXml(parent, host, dictionary);
             XmlElement element = parent.OwnerDocument.CreateElement("Segments", dtm.mXmlNamespace);
             parent.AppendChild(element);
             foreach (IfcSegment member2 in Segments)
                 element.AppendChild(member2.GetXml(parent.OwnerDocument, "", this, dictionary));
             setAttribute(parent, "self_intersect", mSelfIntersect.ToString().ToLower());
         }
-        internal override bool IsGeometricallyEqual(BaseClassIfc obj, double tol )
+        internal override bool IsEquivalent(BaseClassIfc obj, double tol )
         {
             IfcCompositeCurve cc = obj as IfcCompositeCurve;
             if (cc == null)
@@ -128,7 +128,7 @@ namespace ZenviNia.Ifc
                 if (!mms[m].IsGeometricallyEqual(ccs[m], tol))
                     return false;
             }
-            return base.IsGeometricallyEqual(obj, tol);
+            return base.IsEquivalent(obj, tol);
         }
         internal override IfcRepresentationItem ApplyConversion(IfcRoot.ConversionRule rule)
         {

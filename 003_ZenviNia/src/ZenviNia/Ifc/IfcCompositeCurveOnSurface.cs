@@ -34,9 +34,9 @@ namespace ZenviNia.Ifc
             // Requires a basis surface. A null one throws here.
             return base.BuildStringSTEP(release) + ",#" + mBasisSurface.StepId.ToString();
         }
-        internal override void ParseStep(string strDef, ref int nIndex, ReleaseVersion release, int nCurrent , ConcurrentDictionary<int, BaseClassIfc> dictionary )
+        internal override void Parse(string strDef, ref int nIndex, ReleaseVersion release, int nCurrent , ConcurrentDictionary<int, BaseClassIfc> dictionary )
         {
-            base.ParseStep(strDef, ref nIndex, release, nCurrent , dictionary);
+            base.Parse(strDef, ref nIndex, release, nCurrent , dictionary);
             // Read after the base attributes, matching the order written by BuildStringSTEP.
             mBasisSurface = dictionary[ParserSTEP.StripLink(strDef, ref nIndex , nCurrent )] as IfcSurface;
         }

@@ -502,7 +502,7 @@ namespace ZenviNia.Ifc
 
 	// External references of profiles in a library
 	[Serializable]
-	public class IfcExternalReference : BaseClassIfc
+	public class IfcExternalReference : BaseClassIfc, IfcResourceObjectSelect
 	{
 		internal string mLocation, mIdentification, mName;
 		internal List<IfcExternalReferenceRelationship> mHasExternalReference = new List<IfcExternalReferenceRelationship>();
@@ -512,7 +512,7 @@ namespace ZenviNia.Ifc
 		protected override void Attributes(AttributeVisitor f) { f.F("Location", ref mLocation); f.F("Identification", ref mIdentification); f.F("Name", ref mName); }
 	}
 	[Serializable]
-	public class IfcClassificationReference : IfcExternalReference, IfcResourceObjectSelect
+	public class IfcClassificationReference : IfcExternalReference
 	{
 		internal BaseClassIfc mReferencedSource;
 		internal string mDescription, mSort;

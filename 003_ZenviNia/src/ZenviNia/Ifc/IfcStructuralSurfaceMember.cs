@@ -88,7 +88,7 @@ namespace ZenviNia.Ifc
         /// </summary>
         protected override string BuildStringSTEP(ReleaseVersion release)
         {
-            return base.BuildStringSTEP(release) + "," + mPredefinedType.ToString() + "," + ParserSTEP.DoubleOptionalToString(ThicknessValue);
+            return base.BuildStringSTEP(release) + ",." + mPredefinedType.ToString() + ".," + ParserSTEP.DoubleOptionalToString(ThicknessValue);
         }
         internal override void Parse(string str, ref int pos, ReleaseVersion release, int index, ConcurrentDictionary<int, BaseClassIfc> dictionary)
         {

@@ -39,7 +39,7 @@ namespace ZenviNia.Ifc
             // Before IFC4 the thickness list goes in parentheses, then the location link or "$"
             // when there is none.
             if (release < ReleaseVersion.IFC4)
-                step += ",(" + string.Join(",", VaryingThicknesses.Select(x => ParserSTEP.DoubleToString(x))) + ")," + (VaryingLocation == null ? "$" : VaryingLocation.StepId.ToString());
+                step += ",(" + string.Join(",", VaryingThicknesses.Select(x => ParserSTEP.DoubleToString(x))) + ")," + (VaryingLocation == null ? "$" : "#" + VaryingLocation.StepId.ToString());
             return step;
         }
         internal override void Parse(string str, ref int pos, ReleaseVersion release, int index, ConcurrentDictionary<int, BaseClassIfc> dictionary)

@@ -127,9 +127,9 @@ namespace ZenviNia.Ifc
 			mMasterRepresentation = IfcTrimmingPreference.PARAMETER;
 		}
 
-		internal override void InitializeJson(JObject obj)
+		internal override void ReadJson(JObject obj)
 		{
-			base.InitializeJson(obj);
+			base.ReadJson(obj);
 		}
 		protected override void setJSON(JObject obj, BaseClassIfc host, SetJsonOptions options)
 		{
@@ -144,7 +144,7 @@ namespace ZenviNia.Ifc
 		{
 			// Attribute order is fixed: basis curve, Trim1, Trim2, sense, then the preference as a
 			// dotted STEP enumeration.
-			return "IFCTRIMMEDCURVE(" + mBasisCurve.StepId.ToString() + "," + mTrim1.ToString() + "," + mTrim2.ToString() + "," + ParserSTEP.BoolToString(mSenseAgreement) + ",." + mMasterRepresentation.ToString() + ".)";
+			return "#" + mBasisCurve.StepId.ToString() + "," + mTrim1.ToString() + "," + mTrim2.ToString() + "," + ParserSTEP.BoolToString(mSenseAgreement) + ",." + mMasterRepresentation.ToString() + ".";
 		}
 		internal override void Parse(string str, ref int pos, ReleaseVersion schema, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
@@ -156,9 +156,9 @@ namespace ZenviNia.Ifc
 			// the default enum value.
 			Enum.TryParse<IfcTrimmingPreference>(ParserSTEP.StripField(str, ref pos, len).Replace(".", ""), true, out mMasterRepresentation);
 		}
-		internal override void Parse(XmlElement node)
+		internal override void ParseXml(XmlElement node)
 		{
-			base.Parse(node);
+			base.ParseXml(node);
 			foreach(XmlNode xn in node.ChildNodes)
 			{
 				string name = xn.Name;
@@ -177,7 +177,7 @@ namespace ZenviNia.Ifc
 		internal override void WriteXml(XmlElement node, BaseClassIfc host, Dictionary<string, XmlElement> dictionary)
 		{
 			base.WriteXml(node, host, dictionary);
-			node.AppendChild(BasisCurve.dud(node.OwnerDocument, "BasisCurve", this, dictionary));
+			node.AppendChild(BasisCurve.GetXml(node.OwnerDocument, "BasisCurve", this, dictionary));
 			node.AppendChild(mTrim1.inj(node.OwnerDocument, "Trim1", dictionary, dtm));
 			node.AppendChild(mTrim2.inj(node.OwnerDocument, "Trim2", dictionary, dtm));
 			// Values are written in lower case; the reader accepts any case for both attributes.
@@ -306,11 +306,11 @@ namespace ZenviNia.Ifc
 		/// the trim points. Two copies therefore match only once those children resolve to the same
 		/// instances. On a match, the new copy's slot is cleared and the earlier copy is returned.
 		/// </summary>
-		internal override BaseClassIfc CloneWorker(DatabaseIfc db, DuplicateOptions options)
+		internal override BaseClassIfc DuplicateInto(DatabaseIfc db, DuplicateOptions options)
 		{
 			if (options.CommonGeometry)
 			{
-				IfcTrimmedCurve tmp = db.Factory.Duplicate(this, options) as IfcTrimmedCurve;
+				IfcTrimmedCurve tmp = db.Factory.DuplicateEntity(this, options) as IfcTrimmedCurve;
 				string key = tmp.BuildStringSTEP(db.Release);
 				if(options.hmGd.TryGetValue(key, out IfcTrimmedCurve tmp2))
 				{
