@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 /// Application settings, kept in a file in the user's application data folder (mAppSetDef) and
 /// read from it at start.
 /// </summary>
-internal static class AppConfig
+public static class AppConfig
 {
     /// <summary>
     /// The settings kept in the settings file.
