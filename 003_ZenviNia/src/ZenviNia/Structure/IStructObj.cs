@@ -33,37 +33,3 @@ namespace ZenviNia.Structure
     {
     }
 }
-
-namespace ZenviNia.Structure.Elements
-{
-    /// <summary>
-    /// A beam element of the analysis model.
-    /// </summary>
-    public interface IStructBeam : IStructObj
-    {
-    }
-}
-
-namespace ZenviNia.Structure.StructLoads
-{
-    /// <summary>
-    /// A load that acts along a direction.
-    /// </summary>
-    public interface IStructLoadDirected : IStructObj
-    {
-    }
-
-    /// <summary>
-    /// A load spread over a length or an area.
-    /// </summary>
-    public interface IStructDistributedLoad : IStructObj
-    {
-    }
-
-    /// <summary>
-    /// A load acting at a point.
-    /// </summary>
-    public interface IStructPointLoad : IStructObj
-    {
-    }
-}

@@ -1,0 +1,11 @@
+using ZenviNia.Structure;
+
+namespace ZenviNia.Structure.Elements
+{
+    /// <summary>
+    /// A beam element of the analysis model.
+    /// </summary>
+    public interface IStructBeam : IStructObj
+    {
+    }
+}
