@@ -127,9 +127,9 @@ namespace ZenviNia.Ifc
 			mMasterRepresentation = IfcTrimmingPreference.PARAMETER;
 		}
 
-		internal override void InitializeJson(JObject obj)
+		internal override void ReadJson(JObject obj)
 		{
-			base.InitializeJson(obj);
+			base.ReadJson(obj);
 		}
 		protected override void setJSON(JObject obj, BaseClassIfc host, SetJsonOptions options)
 		{
@@ -144,7 +144,7 @@ namespace ZenviNia.Ifc
 		{
 			// Attribute order is fixed: basis curve, Trim1, Trim2, sense, then the preference as a
 			// dotted STEP enumeration.
-			return "IFCTRIMMEDCURVE(" + mBasisCurve.StepId.ToString() + "," + mTrim1.ToString() + "," + mTrim2.ToString() + "," + ParserSTEP.BoolToString(mSenseAgreement) + ",." + mMasterRepresentation.ToString() + ".)";
+			return "#" + mBasisCurve.StepId.ToString() + "," + mTrim1.ToString() + "," + mTrim2.ToString() + "," + ParserSTEP.BoolToString(mSenseAgreement) + ",." + mMasterRepresentation.ToString() + ".";
 		}
 		internal override void Parse(string str, ref int pos, ReleaseVersion schema, int len, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
@@ -156,9 +156,9 @@ namespace ZenviNia.Ifc
 			// the default enum value.
 			Enum.TryParse<IfcTrimmingPreference>(ParserSTEP.StripField(str, ref pos, len).Replace(".", ""), true, out mMasterRepresentation);
 		}
-		internal override void Parse(XmlElement node)
+		internal override void ParseXml(XmlElement node)
 		{
-			base.Parse(node);
+			base.ParseXml(node);
 			foreach(XmlNode xn in node.ChildNodes)
 			{
 				string name = xn.Name;
@@ -177,7 +177,7 @@ namespace ZenviNia.Ifc
 		internal override void WriteXml(XmlElement node, BaseClassIfc host, Dictionary<string, XmlElement> dictionary)
 		{
 			base.WriteXml(node, host, dictionary);
-			node.AppendChild(BasisCurve.dud(node.OwnerDocument, "BasisCurve", this, dictionary));
+			node.AppendChild(BasisCurve.GetXml(node.OwnerDocument, "BasisCurve", this, dictionary));
 			node.AppendChild(mTrim1.inj(node.OwnerDocument, "Trim1", dictionary, dtm));
 			node.AppendChild(mTrim2.inj(node.OwnerDocument, "Trim2", dictionary, dtm));
 			// Values are written in lower case; the reader accepts any case for both attributes.
@@ -306,11 +306,11 @@ namespace ZenviNia.Ifc
 		/// the trim points. Two copies therefore match only once those children resolve to the same
 		/// instances. On a match, the new copy's slot is cleared and the earlier copy is returned.
 		/// </summary>
-		internal override BaseClassIfc CloneWorker(DatabaseIfc db, DuplicateOptions options)
+		internal override BaseClassIfc DuplicateInto(DatabaseIfc db, DuplicateOptions options)
 		{
 			if (options.CommonGeometry)
 			{
-				IfcTrimmedCurve tmp = db.Factory.Duplicate(this, options) as IfcTrimmedCurve;
+				IfcTrimmedCurve tmp = db.Factory.DuplicateEntity(this, options) as IfcTrimmedCurve;
 				string key = tmp.BuildStringSTEP(db.Release);
 				if(options.hmGd.TryGetValue(key, out IfcTrimmedCurve tmp2))
 				{
@@ -439,15 +439,15 @@ namespace ZenviNia.Ifc
 					double parstart = mTrim1.ParameterValue * anglefactor, parend = mTrim2.ParameterValue * anglefactor;
 					// Values above a full turn lose whole turns; negative values are kept as they
 					// are.
-					if (parstart > valleBex.TWOPI)
+					if (parstart > ggBasic.TWOPI)
 					{
-						int cnt = (int)Math.Floor(parstart / valleBex.TWOPI);
-						parstart -= cnt * valleBex.TWOPI;
+						int cnt = (int)Math.Floor(parstart / ggBasic.TWOPI);
+						parstart -= cnt * ggBasic.TWOPI;
 					}
-					if (parend > valleBex.TWOPI)
+					if (parend > ggBasic.TWOPI)
 					{
-						int cnt = (int)Math.Floor(parend / valleBex.TWOPI);
-						parend -= cnt * valleBex.TWOPI;
+						int cnt = (int)Math.Floor(parend / ggBasic.TWOPI);
+						parend -= cnt * ggBasic.TWOPI;
 					}
 					if (parstart < tol && parend < tol)
 						return true;
@@ -587,9 +587,9 @@ namespace ZenviNia.Ifc
 		/// </summary>
 		double ShiftRadians(double parameter)
 		{
-			if (Math.Abs(parameter) < valleBex.TWOPI) return parameter;
-			int cnt = (int)Math.Floor(parameter / valleBex.TWOPI);
-			return parameter - cnt * valleBex.TWOPI;
+			if (Math.Abs(parameter) < ggBasic.TWOPI) return parameter;
+			int cnt = (int)Math.Floor(parameter / ggBasic.TWOPI);
+			return parameter - cnt * ggBasic.TWOPI;
 		}
 		internal bool TryGetArc(out Arc arc, double tol)
 		{
@@ -609,19 +609,19 @@ namespace ZenviNia.Ifc
 				{
 					parstart = ShiftRadians(parstart * anglefactor);
 					parend = ShiftRadians(parend * anglefactor);
-					if (Math.Abs(parstart - valleBex.TWOPI) < tol2 && Math.Abs(parend) < tol2)
+					if (Math.Abs(parstart - ggBasic.TWOPI) < tol2 && Math.Abs(parend) < tol2)
 					{
-						arc = new Arc(ic.Circle, valleBex.TWOPI);
+						arc = new Arc(ic.Circle, ggBasic.TWOPI);
 						return true;
 					}
-					if (Math.Abs(parend - valleBex.TWOPI) < tol2 && Math.Abs(parstart) < tol2)
+					if (Math.Abs(parend - ggBasic.TWOPI) < tol2 && Math.Abs(parstart) < tol2)
 					{
-						arc = new Arc(ic.Circle, valleBex.TWOPI);
+						arc = new Arc(ic.Circle, ggBasic.TWOPI);
 						return true;
 					}
 					if (Math.Abs(parstart) < tol2 && Math.Abs(parend) < tol2)
 					{ 
-						arc = new Arc(ic.Circle, valleBex.TWOPI);
+						arc = new Arc(ic.Circle, ggBasic.TWOPI);
 						return true;
 					}
 					if (Math.Abs(parstart) < tol2 && parend > tol2)
@@ -634,7 +634,7 @@ namespace ZenviNia.Ifc
 							// clockwise arc to parend spans 2π minus parend.
 							Circle circle = ic.Circle;
 							circle.Reverse();
-							arc = new Arc(circle, new Interval(0, valleBex.TWOPI - parend));
+							arc = new Arc(circle, new Interval(0, ggBasic.TWOPI - parend));
 						}
 					}
 					else
@@ -644,7 +644,7 @@ namespace ZenviNia.Ifc
 						// at parameter 0 serves as that point.
 						Point3d midpoint = Point3d.Unset;
 						if (Math.Abs(parend) < tol2 && parstart > tol2)
-							midpoint = ic.PointAtParameter(mSenseAgreement ? (valleBex.TWOPI + parstart) / 2 : parstart / 2);
+							midpoint = ic.PointAtParameter(mSenseAgreement ? (ggBasic.TWOPI + parstart) / 2 : parstart / 2);
 						else if(parstart < parend)
 							midpoint = mSenseAgreement ? ic.PointAtParameter((parstart + parend) / 2) : c;
 						else
@@ -659,7 +659,7 @@ namespace ZenviNia.Ifc
 				if (pStart.DistanceTo(c) < tol && pEnd.DistanceTo(c) < tol)
 				{
 					Plane plane = ic.Plane();
-					arc = new Arc(plane, plane.Origin.DistanceTo(pStart), valleBex.TWOPI);
+					arc = new Arc(plane, plane.Origin.DistanceTo(pStart), ggBasic.TWOPI);
 					return true;
 				}
 				Circle circStart = ic.Circle;
@@ -670,13 +670,13 @@ namespace ZenviNia.Ifc
 					if (Math.Abs(parstart) < tol2 && parend > tol2)
 					{
 						circStart.ClosestParameter(pEnd, out parend);
-						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? parend / 2 : (parend + valleBex.TWOPI) / 2), pEnd);
+						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? parend / 2 : (parend + ggBasic.TWOPI) / 2), pEnd);
 						return true;
 					}
 					if (Math.Abs(parend) < tol2 && parstart > tol2)
 					{
 						circStart.ClosestParameter(pStart, out parstart);
-						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? (parstart + valleBex.TWOPI) / 2 : parstart / 2), pEnd);
+						arc = new Arc(pStart, ic.PointAtParameter(mSenseAgreement ? (parstart + ggBasic.TWOPI) / 2 : parstart / 2), pEnd);
 						return true;
 					}
 				}
@@ -684,13 +684,13 @@ namespace ZenviNia.Ifc
 				circStart.ClosestParameter(pEnd, out parend);
 				Point3d midPoint = Point3d.Unset;
 				if (pStart.DistanceTo(c) < tol)
-					midPoint = ic.PointAtParameter(mSenseAgreement ? parend / 2 : (valleBex.TWOPI + parend) / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? parend / 2 : (ggBasic.TWOPI + parend) / 2);
 				else if (pEnd.DistanceTo(c) < tol)
-					midPoint = ic.PointAtParameter(mSenseAgreement ? (valleBex.TWOPI + parstart) / 2 : parstart / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? (ggBasic.TWOPI + parstart) / 2 : parstart / 2);
 				else if (parstart < parend)
-					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + parend) / 2 : (parend + valleBex.TWOPI) / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + parend) / 2 : (parend + ggBasic.TWOPI) / 2);
 				else
-					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + valleBex.TWOPI) / 2 : (parstart + parend) / 2);
+					midPoint = ic.PointAtParameter(mSenseAgreement ? (parstart + ggBasic.TWOPI) / 2 : (parstart + parend) / 2);
 
 				arc = new Arc(pStart, midPoint, pEnd);
 				return true;
