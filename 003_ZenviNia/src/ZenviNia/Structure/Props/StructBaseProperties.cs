@@ -904,7 +904,7 @@ namespace ZenviNia.Structure.Props
             else if (prof is IfcLShapeProfileDef)
             {
                 IfcLShapeProfileDef l = prof as IfcLShapeProfileDef;
-                return new StructAngleProperties(name, l.mDepth * scale, l.mWidth * scale, l.mThickness * scale, l.mThickness * scale) { cui = l.mFilletRadius * scale, cuj = l.mEdgeRadius * scale };
+                return new StructAngleProperties(name, l.mDepth * scale, l.mWidth * scale, l.mThickness * scale, l.mThickness * scale) { r = l.mFilletRadius * scale, er = l.mEdgeRadius * scale };
             }
             else if (prof is IfcRectangleHollowProfileDef)
             {

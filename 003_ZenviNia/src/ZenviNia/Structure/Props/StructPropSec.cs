@@ -830,14 +830,14 @@ namespace ZenviNia.Structure.Props
             if (sbp is StructTapIProperties)
             {
                 StructTapIProperties stap = (sbp as StructTapIProperties);
-                BaseProperties = new StructTapIProperties(stap.Title, stap.CentreOffsetY, stap.tf1, stap.tw2, stap.tf2, stap.b2, stap.T1, stap.d2);
+                BaseProperties = new StructTapIProperties(stap.Title, stap.h, stap.bt, stap.bb, stap.tw1, stap.tw2, stap.tft, stap.tfb);
                 definitionText = BaseProperties.ToString();
                 return true;
             }
             if (sbp is StructTapTeeProperties)
             {
                 StructTapTeeProperties stap = (sbp as StructTapTeeProperties);
-                BaseProperties = new StructTapTeeProperties(strName, stap.CentreOffsetY, stap.CentreOffsetZ, stap.tw2, stap.tf2, stap.od2);
+                BaseProperties = new StructTapTeeProperties(strName, stap.h, stap.b, stap.tw1, stap.tw2, stap.tf);
                 definitionText = BaseProperties.ToString();
                 return true;
             }
