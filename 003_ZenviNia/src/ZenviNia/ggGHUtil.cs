@@ -947,7 +947,7 @@ namespace ZenviNia
                 return null;
             }
             int id = ActiveModel.AnalysisModel.Areas.NextFreeId(1);
-            StructArea ret = new StructArea(id, prop.ID, perim, ActiveModel);
+            StructArea ret = new StructArea(id, prop.Index, perim, ActiveModel);
             // The area is stored at its new ID by the indexer. A license failure returns null
             // instead of throwing, unlike the other allocate methods.
             ActiveModel.AnalysisModel.Areas[id] = ret;

@@ -90,7 +90,7 @@ namespace ZenviNia.Structure.Props
                     initSection(true);
                 if (BaseProperties == null)
                     return null;
-                return BaseProperties.CreateProfileDef(new Ifc.DatabaseIfc(false, ModelView.Ifc4NotAssigned), Title, 1, new List<int>());
+                return BaseProperties.CreateProfileDef(new Ifc.DatabaseIfc(false, ModelView.Ifc4NotAssigned), Name, 1, new List<int>());
             }
         }
         internal StructBaseProperties BaseProperties;
@@ -179,7 +179,7 @@ namespace ZenviNia.Structure.Props
             : this(i, n, m)
         {
             initFillets();
-            Description = StringTable.ppk(30373);
+            mDescription = StringTable.ppk(30373);
             mIsExplicit = true;
             BaseProperties = new StructBaseProperties(n, A, yy, zz, J, sy * A, sz * A);
         }
@@ -259,13 +259,13 @@ namespace ZenviNia.Structure.Props
         }
         public virtual void initSection(bool genGeometry)
         {
-            string str = Title;
+            string str = Name;
             // Initialised is set only when geometry is requested, so a later geometry call still
             // runs the section build after an attribute-only call.
             IsInitialised = genGeometry;
             // A negative id or explicit properties stop here, so no title keywords are read and no
             // geometry is built for them.
-            if (miId < 0)
+            if (Index < 0)
                 return;
             if (mIsExplicit)
                 return;
@@ -368,7 +368,7 @@ namespace ZenviNia.Structure.Props
                     if (BaseProperties != null)
                         BaseProperties.genGeomXSect(false, 0.0001);
                     else
-                        ggBasic.printMessage("Unknown definition of section " + miId.ToString() + ": " + Definition);
+                        ggBasic.printMessage("Unknown definition of section " + Index.ToString() + ": " + Definition);
                 }
                 catch (Exception) { }
             }
@@ -401,8 +401,8 @@ namespace ZenviNia.Structure.Props
                     // The continuation starts at the "CONTINUE" field; the id comes from field 1
                     // and the title from field 3 of the outer record, so those must exist.
                     StructPropSec cont = ParseFromList(newWords.GetRange(i, words.Count - i));
-                    cont.miId = int.Parse(words[1]);
-                    cont.Title = words[3];
+                    cont.Index = int.Parse(words[1]);
+                    cont.Name = words[3];
                     return cont;
                 }
             }
@@ -424,8 +424,8 @@ namespace ZenviNia.Structure.Props
             {
                 if (string.Compare(first, "CONTINUE", true) == 0)
                 {
-                    miId = int.Parse(arrText[index++]);
-                    Title = arrText[index++];
+                    Index = int.Parse(arrText[index++]);
+                    Name = arrText[index++];
                     // Two fields are skipped before the definition text in a continuation record.
                     index += 2;
                     // Any missing or malformed field in a continuation record stops reading
@@ -460,9 +460,9 @@ namespace ZenviNia.Structure.Props
                 else if (string.Compare(FieldParser.GetKeyword(arrText[0]), "SECTION", true) == 0)
                 {
 
-                    miId = int.Parse(arrText[index++]);
-                    Title = arrText[index++];
-                    mStrMaterial = StructMaterial.CreateFromName(arrText[index++]).Title;
+                    Index = int.Parse(arrText[index++]);
+                    Name = arrText[index++];
+                    mStrMaterial = StructMaterial.CreateFromName(arrText[index++]).Name;
                     definitionText = arrText[index++];
                     SectionType = (TYPE)Enum.Parse(typeof(TYPE), arrText[index++]);
                     Cost = double.Parse(arrText[index++], ggBasic.ni);
@@ -505,16 +505,16 @@ namespace ZenviNia.Structure.Props
             Ifc.IfcMaterialProfileSet mps;
             // Profile sets are cached per section id, so each section exports one shared set per
             // type cache.
-            if (!sm.MaterialProfileSets.TryGetValue(miId, out mps))
+            if (!sm.MaterialProfileSets.TryGetValue(Index, out mps))
             {
                 mps = CreateMaterialProfileSet(db, m, material, sm);
-                sm.MaterialProfileSets[miId] = mps;
+                sm.MaterialProfileSets[Index] = mps;
             }
             return mps;
         }
         virtual internal Ifc.IfcMaterialProfileSet CreateMaterialProfileSet(Ifc.DatabaseIfc db, StructureAnalysisModel m, Ifc.IfcMaterial material, StructureModel.TypeCache sm)
         {
-            return new Ifc.IfcMaterialProfileSet(Title, CreateMaterialProfile(db, m, material, sm));
+            return new Ifc.IfcMaterialProfileSet(Name, CreateMaterialProfile(db, m, material, sm));
         }
         internal Ifc.IfcMaterialProfile CreateMaterialProfile(Ifc.DatabaseIfc db, StructureAnalysisModel m, Ifc.IfcMaterial oMaterial, StructureModel.TypeCache sm)
         {
@@ -522,8 +522,8 @@ namespace ZenviNia.Structure.Props
                 initSection(false);
             if (oMaterial == null)
                 oMaterial = getMaterial(db, m, sm);
-            string id = miId.ToString();
-            string strProfileName = (BaseProperties == null || string.IsNullOrEmpty(BaseProperties.Title) ? Title : BaseProperties.Title);
+            string id = Index.ToString();
+            string strProfileName = (BaseProperties == null || string.IsNullOrEmpty(BaseProperties.Title) ? Name : BaseProperties.Title);
             strProfileName = m.SecondaryCache.bxa(strProfileName.ToLower());
             // The profile is scaled into the database's units by dividing by its scale to SI.
             Ifc.IfcProfileDef prof = BaseProperties == null? null : BaseProperties.CreateProfileDef(db, strProfileName, 1.0 / db.ScaleSI, new List<int>());
@@ -552,7 +552,7 @@ namespace ZenviNia.Structure.Props
                 if (BaseProperties.Asz > 0)
                     ppm.ShearAreaZ = BaseProperties.Asz;
             }
-            return new Ifc.IfcMaterialProfile(db) { Name = Title, Description = id, Material = oMaterial, Profile = prof };
+            return new Ifc.IfcMaterialProfile(db) { Name = Name, Description = id, Material = oMaterial, Profile = prof };
         }
         protected override string genName(int prefixLength)
         {
@@ -563,7 +563,7 @@ namespace ZenviNia.Structure.Props
             // Character 124 is the bar separator. The key names the block definition, so any
             // change to the title, definition, insert point, cap or mesh gives a different block.
             char sep = (char)124;
-            string ret = LORVILOR_Definition + sep + StringTable.ppk(24766) + miId.ToString() + sep + Title.Replace("\\", "_") + sep + Definition + sep + mInsertPoint.ToString();
+            string ret = LORVILOR_Definition + sep + StringTable.ppk(24766) + Index.ToString() + sep + Name.Replace("\\", "_") + sep + Definition + sep + mInsertPoint.ToString();
             if (!capped)
                 ret += sep + "NOCAP";
             if (Mesh)
@@ -1180,7 +1180,7 @@ namespace ZenviNia.Structure.Props
                 // The digit count of the highest id sets the layer name padding; for example, 250
                 // gives 2.
                 int maxDigits = (int)Math.Floor(Math.Log10(Math.Max(Host.AnalysisModel.cks.Last, 1)));
-                mInd3DLayer = SolviFen.SolviFen.findLayer(genName(maxDigits).Replace("content", "").Replace("_n_", ""), StructureModel.Exporter.cno, true, model).LayerIndex;
+                mInd3DLayer = SolviFen.SolviFen.findLayer(genName(maxDigits).Replace("content", "").Replace("_n_", ""), StructureModel.Exporter.cno, true, mColour).LayerIndex;
             }
             return mInd3DLayer;
         }
