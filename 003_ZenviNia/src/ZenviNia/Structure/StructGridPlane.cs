@@ -118,8 +118,8 @@ namespace ZenviNia.Structure
             tolerance = 0.01;
             storey = true;
             gridMode = GRID.PLANE_CORNER;
-            this.StructNum = num;
-            this.StructName = name;
+            this.mId = num;
+            this.mName = name;
             gridIndex = f;
             elevation = el;
         }

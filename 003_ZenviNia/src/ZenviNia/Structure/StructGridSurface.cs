@@ -114,8 +114,8 @@ namespace ZenviNia.Structure
             storey = true;
             gridMode = GRID.PLANE_CORNER;
             mSimpleTribAreas = true;
-            this.StructNum = num;
-            this.StructName = name;
+            this.mId = num;
+            this.mName = name;
             surfaceType = type;
         }
 

@@ -310,15 +310,15 @@ namespace ZenviNia.Structure
         }
 
         /// <summary>
-        /// Returns the first element, in elementIndices order, whose die(caseId) is true, or null.
+        /// Returns the first element, in elementIndices order, whose ContainsNode(caseId) is true, or null.
         /// This needs a Host, and each index must be valid in mElement.
         /// </summary>
         internal ZenviNia.Structure.Elements.StructElem FindAttachedElement(int caseId)
         {
             foreach (int el in elementIndices)
             {
-                ZenviNia.Structure.Elements.StructElem elem = Host.AnalysisModel.mElement[el];
-                if (elem != null && elem.die(caseId))
+                ZenviNia.Structure.Elements.StructElem elem = Host.AnalysisModel.Elements[el];
+                if (elem != null && elem.ContainsNode(caseId))
                     return elem;
             }
             return null;

@@ -43,7 +43,7 @@ namespace ZenviNia.Structure
         /// </summary>
         internal StructPolyLine(int num, string name, Polyline p)
         {
-            this.StructNum = num;
+            this.mId = num;
             this.name = name;
             geometry = new Polyline();
             for (int i = 0; i < p.Count; i++)
@@ -52,7 +52,7 @@ namespace ZenviNia.Structure
 
         internal StructPolyLine(int num, string name, Polyline p, int index, Color col, LineKind type)
         {
-            this.StructNum = num;
+            this.mId = num;
             this.name = name;
             priority = index;
             kind = type;

@@ -9,6 +9,7 @@ using Rhino.Geometry;
 using ZenviNia.Geometry;
 using ZenviNia.Ifc;
 using ZenviNia.Structure.Props;
+using AXIS = ZenviNia.Structure.Elements.StructElem.OrientationAxis.AXIS;
 
 namespace ZenviNia.Structure.Elements
 {
@@ -2877,7 +2878,7 @@ namespace ZenviNia.Structure.Elements
             }
         }
 
-        internal class OrientationAxis
+        public class OrientationAxis
         {
             public enum AXIS { X, Y, Z, NEGX, NEGY, NEGZ, NA};
             internal AXIS mAxis = AXIS.NA;
