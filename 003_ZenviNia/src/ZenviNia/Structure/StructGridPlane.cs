@@ -118,8 +118,8 @@ namespace ZenviNia.Structure
             tolerance = 0.01;
             storey = true;
             gridMode = GRID.PLANE_CORNER;
-            this.mId = num;
-            this.mName = name;
+            this.Index = num;
+            this.Name = name;
             gridIndex = f;
             elevation = el;
         }
