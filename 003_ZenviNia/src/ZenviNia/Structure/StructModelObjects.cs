@@ -11,7 +11,6 @@ namespace ZenviNia.Structure
     public enum DIRECTION { X, Y, Z, XX, YY, ZZ }
     public enum STRUCTAXISTYPE { CART, CYL, SPH }
     public enum ACCEPT { NO, YES }
-    public enum ElemType { ELEMENT }
 
     // Base of the model objects that sit at shared positions (nodes, lines, areas) and may be merged when they coincide.
     [Serializable()]
@@ -20,7 +19,7 @@ namespace ZenviNia.Structure
         internal string Reference = "";
         public StructMergeableGeometry() { }
         internal StructMergeableGeometry(int id) : base(id) { }
-        internal StructMergeableGeometry(IStructNode node) : base(node.ID) { }
+        internal StructMergeableGeometry(IStructObj o) : base(o.Index) { }
         internal StructMergeableGeometry(StructMergeableGeometry g) : base(g) { Reference = g.Reference; }
     }
 
@@ -55,7 +54,7 @@ namespace ZenviNia.Structure
         internal LINETYPE LineType = LINETYPE.LINE;
         public StructLine() { }
         internal StructLine(int id) : base(id) { }
-        internal StructLine(IStructLine line) : base(line.ID)
+        internal StructLine(IStructLine line) : base(line.Index)
         {
             StructLine s = line as StructLine;
             if (s == null)
@@ -110,7 +109,7 @@ namespace ZenviNia.Structure
         internal int propId;
         internal Polyline perimeter;
         public StructArea() { }
-        internal StructArea(IStructArea area) : base(area.ID)
+        internal StructArea(IStructArea area) : base(area.Index)
         {
             StructArea s = area as StructArea;
             if (s == null)
@@ -255,7 +254,7 @@ namespace ZenviNia.Structure
         // Defines the link and returns its name; the name alone identifies it in the script.
         internal string WriteConstraint(TextWriter writer)
         {
-            string name = string.IsNullOrEmpty(Name) ? "Constraint" + ID.ToString() : Name.Replace(" ", "_");
+            string name = string.IsNullOrEmpty(Name) ? "Constraint" + Index.ToString() : Name.Replace(" ", "_");
             writer.WriteLine($"ggSet Type = NewConstraint Name = {name} DOF = {Tied};");
             return name;
         }

@@ -24,9 +24,6 @@ namespace ZenviNia.Structure.Elements
         /// </summary>
         internal StructElementRelease[] releases;
         internal bool isEnabled = true;
-        // Separator of the fields of an element record, as in the section definitions.
-        internal static readonly char[] chsep = { '|' };
-        internal static string ToString(ElemType type) { return type.ToString(); }
         // True when an end frees a degree of freedom or has a release stiffness.
         internal bool IsReleased { get { return releases != null && releases.Any(r => r != null && (r.x || r.y || r.z || r.xx || r.yy || r.zz || r.getStiffness().Any(k => k != 0))); } }
         /// <summary>Reference to node at start of element</summary>

@@ -10,10 +10,10 @@ namespace ZenviNia.Structure.Lorvilor
     {
         internal string cqk = "";
         protected StructBaseProperties _props;
-        internal LorvilorGeometryLine(string name, StructBaseProperties props) { cqk = name; mName = name; _props = props; Guid = Guid.NewGuid(); }
+        internal LorvilorGeometryLine(string name, StructBaseProperties props) { cqk = name; Name = name; _props = props; Guid = Guid.NewGuid(); }
         internal string WriteLorvilorLine(TextWriter tw, double scale, int id) { return write(tw, scale, id); }
         // Writes the attribute with the section values in the export length unit (area scale², inertia scale⁴) and returns its label.
-        internal virtual string write(TextWriter tw, double scale, int groupID)
+        internal override string write(TextWriter tw, double scale, int groupID)
         {
             string label = "GeometryLine" + groupID.ToString();
             string values = _props == null ? "" : $" A = {_props.A * scale * scale} Iyy = {_props.Iyy * Math.Pow(scale, 4)} Izz = {_props.Izz * Math.Pow(scale, 4)} J = {_props.It * Math.Pow(scale, 4)} Asy = {_props.Asy * scale * scale} Asz = {_props.Asz * scale * scale}";
@@ -25,11 +25,11 @@ namespace ZenviNia.Structure.Lorvilor
     // Surface geometry attribute of the analysis program: a named thickness in model units.
     public class LorvilorGeometrySurface : Struct2DProp
     {
-        internal LorvilorGeometrySurface(string name, double thickness) { mName = name; mThickness = thickness; Guid = Guid.NewGuid(); }
+        internal LorvilorGeometrySurface(string name, double thickness) { Name = name; mThickness = thickness; Guid = Guid.NewGuid(); }
         internal string WriteLorvilorSurface(TextWriter tw, double scale, int id)
         {
             string label = "GeometrySurface" + id.ToString();
-            tw.WriteLine($"ggSet Type = NewGeometrySurface Name = {label} Title = \"{mName}\" Thickness = {mThickness * scale};");
+            tw.WriteLine($"ggSet Type = NewGeometrySurface Name = {label} Title = \"{Name}\" Thickness = {mThickness * scale};");
             return label;
         }
     }
@@ -42,16 +42,16 @@ namespace ZenviNia.Structure.Lorvilor
         internal LineElementType elementType;
         internal int divisions;
         internal double size;
-        internal LorvilorMeshLine(string name) { mName = name; isReference = true; Guid = Guid.NewGuid(); }
+        internal LorvilorMeshLine(string name) { Name = name; isReference = true; Guid = Guid.NewGuid(); }
         internal LorvilorMeshLine(string name, bool linearDOF, LineElementType type, int divisions) : this(name) { isReference = false; this.linearDOF = linearDOF; elementType = type; this.divisions = divisions; }
         internal LorvilorMeshLine(string name, double size, bool isoParametric, LineElementType type) : this(name) { isReference = false; this.size = size; this.isoParametric = isoParametric; elementType = type; }
         internal string WriteMeshLine(TextWriter tw, double scale, int id)
         {
             if (isReference)
-                return mName;
+                return Name;
             string label = "MeshLine" + id.ToString();
             string spacing = divisions > 0 ? "Divisions = " + divisions.ToString() : "Size = " + (size * scale).ToString();
-            tw.WriteLine($"ggSet Type = NewLineMesh Name = {label} Title = \"{mName}\" Element = {elementType} {spacing} DOF = {(linearDOF ? "Linear" : "Quadratic")} Isoparametric = {(isoParametric ? "Yes" : "No")};");
+            tw.WriteLine($"ggSet Type = NewLineMesh Name = {label} Title = \"{Name}\" Element = {elementType} {spacing} DOF = {(linearDOF ? "Linear" : "Quadratic")} Isoparametric = {(isoParametric ? "Yes" : "No")};");
             return label;
         }
     }
@@ -63,11 +63,11 @@ namespace ZenviNia.Structure.Lorvilor
         internal bool reducedIntegration = true, linearDOF = true, regular = true;
         internal SurfaceElementType elementType = SurfaceElementType.ThickShell;
         internal LorvilorMeshSurface(string name, double size, bool reducedIntegration, SurfaceElementType type, bool linearDOF, bool regular)
-        { mName = name; this.size = size; this.reducedIntegration = reducedIntegration; elementType = type; this.linearDOF = linearDOF; this.regular = regular; Guid = Guid.NewGuid(); }
+        { Name = name; this.size = size; this.reducedIntegration = reducedIntegration; elementType = type; this.linearDOF = linearDOF; this.regular = regular; Guid = Guid.NewGuid(); }
         internal string WriteMeshSurface(TextWriter tw, double scale, int id)
         {
             string label = "MeshSurface" + id.ToString();
-            tw.WriteLine($"ggSet Type = NewSurfaceMesh Name = {label} Title = \"{mName}\" Element = {elementType} Size = {size * scale} Mesh = {(regular ? "Regular" : "Irregular")} Integration = {(reducedIntegration ? "Reduced" : "Full")} DOF = {(linearDOF ? "Linear" : "Quadratic")};");
+            tw.WriteLine($"ggSet Type = NewSurfaceMesh Name = {label} Title = \"{Name}\" Element = {elementType} Size = {size * scale} Mesh = {(regular ? "Regular" : "Irregular")} Integration = {(reducedIntegration ? "Reduced" : "Full")} DOF = {(linearDOF ? "Linear" : "Quadratic")};");
             return label;
         }
     }
@@ -88,11 +88,11 @@ namespace ZenviNia.Structure.Lorvilor
         internal VolumeElementType elementType = VolumeElementType.Stress;
         internal VolumeShapeType shape = VolumeShapeType.Tetrahedral;
         internal LorvilorMeshVolume(string name, double size, bool linearDOF, VolumeElementType type, VolumeShapeType shape)
-        { mName = name; this.size = size; this.linearDOF = linearDOF; elementType = type; this.shape = shape; Guid = Guid.NewGuid(); }
+        { Name = name; this.size = size; this.linearDOF = linearDOF; elementType = type; this.shape = shape; Guid = Guid.NewGuid(); }
         internal string WriteMeshVolume(TextWriter tw, double scale, int id)
         {
             string label = "MeshVolume" + id.ToString();
-            tw.WriteLine($"ggSet Type = NewVolumeMesh Name = {label} Title = \"{mName}\" Element = {elementType} Shape = {shape} Size = {size * scale} DOF = {(linearDOF ? "Linear" : "Quadratic")};");
+            tw.WriteLine($"ggSet Type = NewVolumeMesh Name = {label} Title = \"{Name}\" Element = {elementType} Shape = {shape} Size = {size * scale} DOF = {(linearDOF ? "Linear" : "Quadratic")};");
             return label;
         }
     }
@@ -103,13 +103,13 @@ namespace ZenviNia.Structure.Lorvilor
         internal StructNodeRestraint Restraint = new StructNodeRestraint();
         internal StructNodeSupport Springs;
         internal LorvilorNodeSupport(string name, StructNodeRestraint restraint, StructNodeSupport springs)
-        { mName = name; if (restraint != null) Restraint = restraint.Duplicate(); if (springs != null) Springs = springs.Duplicate(); Guid = Guid.NewGuid(); }
+        { Name = name; if (restraint != null) Restraint = restraint.Duplicate(); if (springs != null) Springs = springs.Duplicate(); Guid = Guid.NewGuid(); }
         // Translational stiffness is force per length and rotational stiffness force times length, so they take 1/scale and scale.
         internal string WriteLorvilorNode(TextWriter tw, double scale, int id)
         {
             string label = "Support" + id.ToString();
             string springs = Springs == null ? "" : $" Springs = {Springs.X / scale} {Springs.Y / scale} {Springs.Z / scale} {Springs.XX * scale} {Springs.YY * scale} {Springs.ZZ * scale}";
-            tw.WriteLine($"ggSet Type = NewSupport Name = {label} Title = \"{mName}\" Fixity = {Restraint}{springs};");
+            tw.WriteLine($"ggSet Type = NewSupport Name = {label} Title = \"{Name}\" Fixity = {Restraint}{springs};");
             return label;
         }
     }
