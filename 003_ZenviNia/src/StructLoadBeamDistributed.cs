@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ZenviNia;
 using ZenviNia.Ifc;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
@@ -30,14 +31,26 @@ internal class StructLoadBeamDistributed : StructLoadDist
     {
         if (strValues == null)
             return null;
+        // Thirteen fields are keyword, list, case, axis, projected (YES or NO), start factor,
+        // start X, Y, Z, end factor, end X, Y, Z; any other count has the name second.
         if (string.Compare(FieldParser.GetKeyword(strValues[0]), "SPRESP", true) == 0)
-            return null;
+        {
+            int i = strValues.Count == 13 ? 1 : 2, axis = 0;
+            AxisReference reference = ParseAxisReference(strValues[i + 2], ref axis);
+            StructLoadBeamDistributed load = new StructLoadBeamDistributed(strValues[i], int.Parse(strValues[i + 1]), reference == AxisReference.LOCAL, string.Compare(strValues[i + 3], "YES", true) == 0,
+                double.Parse(strValues[i + 4], valleBex.ni), new Vector3d(double.Parse(strValues[i + 5], valleBex.ni), double.Parse(strValues[i + 6], valleBex.ni), double.Parse(strValues[i + 7], valleBex.ni)),
+                double.Parse(strValues[i + 8], valleBex.ni), new Vector3d(double.Parse(strValues[i + 9], valleBex.ni), double.Parse(strValues[i + 10], valleBex.ni), double.Parse(strValues[i + 11], valleBex.ni)))
+            { Tag = FieldParser.GetTag(strValues[0]), mAxisRef = reference, AxisIndex = axis };
+            if (i == 2)
+                load.Name = strValues[1];
+            return load;
+        }
         return null;
     }
 
     internal override void AddToIfcLoadCase(IfcStructuralAnalysisModel model, IfcStructuralLoadCase loadCase)
     {
-        List<int> ifsMembers = null;
+        List<int> ifsMembers = ListIds();
         if (ifsMembers == null)
             return;
         bool globalAxis = true;
@@ -77,7 +90,7 @@ internal class StructLoadBeamDistributed : StructLoadDist
         for (int index = 0; index < ifsMembers.Count; ++index)
         {
             IfcStructuralLoadConfiguration loadConfiguration2 = loadConfiguration1;
-            StructElem element = Host.AnalysisModel.StructElements[ifsMembers[index]];
+            StructElem element = Host.AnalysisModel.Elements[ifsMembers[index]];
             // A negative factor is a fraction of member length, so -0.5 on a 6.0 long axis gives
             // 3.0; both ends are scaled when either is negative.
             if (StartFactor < 0 || EndFactor < 0)

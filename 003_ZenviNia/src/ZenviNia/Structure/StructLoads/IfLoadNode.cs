@@ -49,9 +49,19 @@ namespace ZenviNia.Structure.StructLoads
         {
             if (strValues == null)
                 return null;
-            // Both branches return null, so no record yields a node load.
+            // Ten fields are keyword, list, case, axis, force X, Y, Z and moment X, Y, Z; any other
+            // count has the name second and every later index shifted by one.
             if (string.Compare(FieldParser.GetKeyword(strValues[0]), StringTable.Get(28205), true) == 0)
-                return null;
+            {
+                int i = strValues.Count == 10 ? 1 : 2;
+                StructLoadNode load = new StructLoadNode(strValues[i], int.Parse(strValues[i + 1]), int.Parse(strValues[i + 2]),
+                    new Vector3d(double.Parse(strValues[i + 3], valleBex.ni), double.Parse(strValues[i + 4], valleBex.ni), double.Parse(strValues[i + 5], valleBex.ni)),
+                    new Vector3d(double.Parse(strValues[i + 6], valleBex.ni), double.Parse(strValues[i + 7], valleBex.ni), double.Parse(strValues[i + 8], valleBex.ni)))
+                { Tag = FieldParser.GetTag(strValues[0]) };
+                if (i == 2)
+                    load.Name = strValues[1];
+                return load;
+            }
             return null;
         }
         public override string ToString()
@@ -92,20 +102,20 @@ namespace ZenviNia.Structure.StructLoads
                 // Each translation or rotation component over 1e-6 is written on its own line;
                 // smaller ones are left out.
                 if (Math.Abs(Force.X) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " X ", Force.X.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " X " + Force.X.ToString(valleBex.niDOT));
                 if (Math.Abs(Force.Y) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " Y ", Force.Y.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " Y " + Force.Y.ToString(valleBex.niDOT));
                 if (Math.Abs(Force.Z) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " Z ", Force.Z.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " Z " + Force.Z.ToString(valleBex.niDOT));
             }
             if (Moment.IsValid && !Moment.IsZero)
             {
                 if (Math.Abs(Moment.X) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " RX ", Moment.X.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " RX " + Moment.X.ToString(valleBex.niDOT));
                 if (Math.Abs(Moment.Y) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " RY ", Moment.Y.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " RY " + Moment.Y.ToString(valleBex.niDOT));
                 if (Math.Abs(Moment.Z) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " RZ ", Moment.Z.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " RZ " + Moment.Z.ToString(valleBex.niDOT));
             }
             return FileLabel;
         }

@@ -26,15 +26,24 @@ namespace ZenviNia.Structure.StructLoads
         {
             if (strValues == null)
                 return null;
-            // The record is matched against its keyword case-insensitively, yet every branch
-            // returns null, so no record ever yields a point load.
+            // Eight fields are keyword, element, case, axis, position, X, Y, Z; any other count
+            // has the name second. An axis of "Basic" makes the load local.
             if(string.Compare(FieldParser.GetKeyword(strValues[0]), StringTable.Get(27921), true) == 0)
-                return null;
+            {
+                int i = strValues.Count == 8 ? 1 : 2, axis = 0;
+                AxisReference reference = ParseAxisReference(strValues[i + 2], ref axis);
+                StructLoadBeamPoint load = new StructLoadBeamPoint(int.Parse(strValues[i]), int.Parse(strValues[i + 1]), reference == AxisReference.LOCAL, double.Parse(strValues[i + 3], valleBex.ni),
+                    new Vector3d(double.Parse(strValues[i + 4], valleBex.ni), double.Parse(strValues[i + 5], valleBex.ni), double.Parse(strValues[i + 6], valleBex.ni)))
+                { Tag = FieldParser.GetTag(strValues[0]), mAxisRef = reference, AxisIndex = axis };
+                if (i == 2)
+                    load.Name = strValues[1];
+                return load;
+            }
             return null;
         }
         internal override void AddToIfcLoadCase(IfcStructuralAnalysisModel model, IfcStructuralLoadCase loadCase)
         {
-            List<int> ifsMembers = null;
+            List<int> ifsMembers = ListIds();
             if (ifsMembers == null)
                 return;
             bool globalAxis = true;
@@ -56,7 +65,7 @@ namespace ZenviNia.Structure.StructLoads
             for (int index = 0; index < ifsMembers.Count; ++index)
             {
                 IfcStructuralLoadConfiguration loadConfiguration = loadConfigs;
-                StructElem bmElem = Host.AnalysisModel.StructElements[ifsMembers[index]];
+                StructElem bmElem = Host.AnalysisModel.Elements[ifsMembers[index]];
                 IfcStructuralCurveMember owner = bmElem.ifcMember as IfcStructuralCurveMember;
                 if (owner != null)
                 {

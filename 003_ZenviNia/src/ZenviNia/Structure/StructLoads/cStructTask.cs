@@ -173,7 +173,7 @@ namespace ZenviNia.Structure.StructLoads
 			List<StructLoad> result = new List<StructLoad>();
 			// Scans every load in the host model, not this.loads, and keeps only those whose
 			// CaseId equals this case's id; null entries are skipped.
-			foreach (StructLoad load in Host.AnalysisModel.mLoads)
+			foreach (StructLoad load in Host.AnalysisModel.Loads)
 			{
 				if (load == null || mID != load.CaseId)
 					continue;
@@ -332,7 +332,7 @@ namespace ZenviNia.Structure.StructLoads
 						{
 							// The entry is looked up by id; a null entry is skipped rather than
 							// added.
-							StructLoadCase slc = Host.AnalysisModel.mLoadCaseDictionary[caseID];
+							StructLoadCase slc = Host.AnalysisModel.LoadCases[caseID];
 							if (slc != null)
 								ret.Add(new Tuple<double, StructLoadCase>(factor * sign, slc));
 						}
@@ -369,25 +369,27 @@ namespace ZenviNia.Structure.StructLoads
 
 	public class StructLoad : StructObj
 	{
-		internal string loadList;
+		internal string ElementList;
 		internal int CaseId;
 		internal double Magnitude;
+		internal string FileLabel = "", Tag = "";
+		internal int mLinkedID;
 		public StructLoad() : base() { }
 		protected StructLoad(string list, int caseID, double load)
 		{
-			loadList = list;
+			ElementList = list;
 			CaseId = caseID;
 			Magnitude = load;
 		}
 		protected StructLoad(StructLoad sl) : base(sl)
 		{
-			loadList = sl.loadList;
+			ElementList = sl.ElementList;
 			CaseId = sl.CaseId;
 			Magnitude = sl.Magnitude;
 		}
 		public StructLoadCase getLoadCase()
 		{
-			return Host.AnalysisModel.mLoadCaseDictionary[CaseId];
+			return Host.AnalysisModel.LoadCases[CaseId];
 		}
 		public double getLoad(double scaleFactor)
 		{
@@ -398,11 +400,11 @@ namespace ZenviNia.Structure.StructLoads
 		}
 		internal List<IfcStructuralPointConnection> GetPointConnections()
 		{
-			List<int> Points = new List<int>();
+			List<int> Points = ListIds();
 			List<IfcStructuralPointConnection> ret = new List<IfcStructuralPointConnection>(Points.Count);
 			foreach (int nodeIndex in Points)
 			{
-				StructNode n = Host.AnalysisModel.mNodeDictionary[nodeIndex];
+				StructNode n = Host.AnalysisModel.Nodes[nodeIndex];
 				if (n != null)
 					ret.Add(n.ifcConnection);
 			}
@@ -410,11 +412,20 @@ namespace ZenviNia.Structure.StructLoads
 		}
 		internal List<IfcStructuralCurveMember> GetCurveMembers()
 		{
-			return new List<IfcStructuralCurveMember>();
+			return ListIds().Select(i => Host.AnalysisModel.Elements[i]).Where(e => e != null).Select(e => e.ifcMember as IfcStructuralCurveMember).Where(m => m != null).ToList();
 		}
 		internal List<IfcStructuralSurfaceMember> GetSurfaceMembers()
 		{
-			return new List<IfcStructuralSurfaceMember>();
+			return ListIds().Select(i => Host.AnalysisModel.Elements[i]).Where(e => e != null).Select(e => e.ifcMember as IfcStructuralSurfaceMember).Where(m => m != null).ToList();
+		}
+		// The ids of the element list: whole numbers split by spaces, commas or semicolons.
+		internal List<int> ListIds()
+		{
+			List<int> ids = new List<int>();
+			foreach (string word in (ElementList ?? "").Split(new char[] { ' ', ',', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+				if (int.TryParse(word, out int id))
+					ids.Add(id);
+			return ids;
 		}
 	}
 	public abstract class StructLoadDist : StructLoad, IStructLoadDirected, IStructDistributedLoad
@@ -457,7 +468,7 @@ namespace ZenviNia.Structure.StructLoads
 			// model's axis dictionary by AxisIndex.
 			if (mAxisRef != AxisReference.LOCAL)
 				return new StructAxis(0, "TempFromGlobal", STRUCTAXISTYPE.CART, Plane.WorldXY);
-			return Host.AnalysisModel.mAxisDictionary[AxisIndex];
+			return Host.AnalysisModel.Axes[AxisIndex];
 		}
 	}
 	public class StructLoad2DFace : StructLoadDist
@@ -477,27 +488,27 @@ namespace ZenviNia.Structure.StructLoads
 			switch (mAxisRef)
 			{
 				case AxisReference.ELEMENT:
-					mScriptName = "L" + mName.Replace(";", "");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + mScriptName + " LOAD_CASE " + mName + "/");
+					FileLabel = "L" + mName.Replace(";", "");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + mName + "/");
 					// Numbers are formatted with ggBasic.niDOT so the script gets a fixed decimal
 					// format whatever the machine's locale.
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + mScriptName + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + FileLabel + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
 					break;
 				case AxisReference.LOCAL:
-					mScriptName = "L" + mName.Replace(";", "");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + mScriptName + " LOAD_CASE " + mName + "/");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + mScriptName + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
+					FileLabel = "L" + mName.Replace(";", "");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + mName + "/");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + FileLabel + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
 					break;
 				default:
-					mScriptName = "L" + mName.Replace(";", "");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + mScriptName + " LOAD_CASE " + mName + "/");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + mScriptName + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
+					FileLabel = "L" + mName.Replace(";", "");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + mName + "/");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + FileLabel + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
 					break;
 			}
 			// Always closes with the MEMBERS line, and returns the script name for later
 			// reference.
-			tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + mScriptName + " MEMBERS/");
-			return mScriptName;
+			tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + FileLabel + " MEMBERS/");
+			return FileLabel;
 		}
 		internal override void AddToIfcLoadCase(IfcStructuralAnalysisModel m, IfcStructuralLoadCase loadCase)
 		{
