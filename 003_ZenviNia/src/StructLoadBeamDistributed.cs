@@ -38,8 +38,8 @@ internal class StructLoadBeamDistributed : StructLoadDist
             int i = strValues.Count == 13 ? 1 : 2, axis = 0;
             AxisReference reference = ParseAxisReference(strValues[i + 2], ref axis);
             StructLoadBeamDistributed load = new StructLoadBeamDistributed(strValues[i], int.Parse(strValues[i + 1]), reference == AxisReference.LOCAL, string.Compare(strValues[i + 3], "YES", true) == 0,
-                double.Parse(strValues[i + 4], valleBex.ni), new Vector3d(double.Parse(strValues[i + 5], valleBex.ni), double.Parse(strValues[i + 6], valleBex.ni), double.Parse(strValues[i + 7], valleBex.ni)),
-                double.Parse(strValues[i + 8], valleBex.ni), new Vector3d(double.Parse(strValues[i + 9], valleBex.ni), double.Parse(strValues[i + 10], valleBex.ni), double.Parse(strValues[i + 11], valleBex.ni)))
+                double.Parse(strValues[i + 4], ggBasic.ni), new Vector3d(double.Parse(strValues[i + 5], ggBasic.ni), double.Parse(strValues[i + 6], ggBasic.ni), double.Parse(strValues[i + 7], ggBasic.ni)),
+                double.Parse(strValues[i + 8], ggBasic.ni), new Vector3d(double.Parse(strValues[i + 9], ggBasic.ni), double.Parse(strValues[i + 10], ggBasic.ni), double.Parse(strValues[i + 11], ggBasic.ni)))
             { Tag = FieldParser.GetTag(strValues[0]), mAxisRef = reference, AxisIndex = axis };
             if (i == 2)
                 load.Name = strValues[1];

@@ -55,8 +55,8 @@ namespace ZenviNia.Structure.StructLoads
             {
                 int i = strValues.Count == 10 ? 1 : 2;
                 StructLoadNode load = new StructLoadNode(strValues[i], int.Parse(strValues[i + 1]), int.Parse(strValues[i + 2]),
-                    new Vector3d(double.Parse(strValues[i + 3], valleBex.ni), double.Parse(strValues[i + 4], valleBex.ni), double.Parse(strValues[i + 5], valleBex.ni)),
-                    new Vector3d(double.Parse(strValues[i + 6], valleBex.ni), double.Parse(strValues[i + 7], valleBex.ni), double.Parse(strValues[i + 8], valleBex.ni)))
+                    new Vector3d(double.Parse(strValues[i + 3], ggBasic.ni), double.Parse(strValues[i + 4], ggBasic.ni), double.Parse(strValues[i + 5], ggBasic.ni)),
+                    new Vector3d(double.Parse(strValues[i + 6], ggBasic.ni), double.Parse(strValues[i + 7], ggBasic.ni), double.Parse(strValues[i + 8], ggBasic.ni)))
                 { Tag = FieldParser.GetTag(strValues[0]) };
                 if (i == 2)
                     load.Name = strValues[1];
@@ -75,12 +75,12 @@ namespace ZenviNia.Structure.StructLoads
             // file.
             FileLabel = StringTable.Get(28382) + ElementList.Replace(StringTable.Get(28465), "");
             tw.WriteLine(StringTable.Get(28608) + FileLabel + StringTable.Get(26661) + ElementList + StringTable.Get(26725) +
-                Force.X.ToString(valleBex.niDOT) + StringTable.Get(26703) +
-                Force.Y.ToString(valleBex.niDOT) + StringTable.Get(26704) +
-                Force.Z.ToString(valleBex.niDOT) + StringTable.Get(26703) +
-                Moment.X.ToString(valleBex.niDOT) + StringTable.Get(26703) +
-                Moment.Y.ToString(valleBex.niDOT) + StringTable.Get(26703) +
-                Moment.Z.ToString(valleBex.niDOT) + StringTable.Get(26712));
+                Force.X.ToString(ggBasic.niDOT) + StringTable.Get(26703) +
+                Force.Y.ToString(ggBasic.niDOT) + StringTable.Get(26704) +
+                Force.Z.ToString(ggBasic.niDOT) + StringTable.Get(26703) +
+                Moment.X.ToString(ggBasic.niDOT) + StringTable.Get(26703) +
+                Moment.Y.ToString(ggBasic.niDOT) + StringTable.Get(26703) +
+                Moment.Z.ToString(ggBasic.niDOT) + StringTable.Get(26712));
             return FileLabel;
         }
     }
@@ -102,20 +102,20 @@ namespace ZenviNia.Structure.StructLoads
                 // Each translation or rotation component over 1e-6 is written on its own line;
                 // smaller ones are left out.
                 if (Math.Abs(Force.X) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " X " + Force.X.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " X " + Force.X.ToString(ggBasic.niDOT));
                 if (Math.Abs(Force.Y) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " Y " + Force.Y.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " Y " + Force.Y.ToString(ggBasic.niDOT));
                 if (Math.Abs(Force.Z) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " Z " + Force.Z.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " Z " + Force.Z.ToString(ggBasic.niDOT));
             }
             if (Moment.IsValid && !Moment.IsZero)
             {
                 if (Math.Abs(Moment.X) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " RX " + Moment.X.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " RX " + Moment.X.ToString(ggBasic.niDOT));
                 if (Math.Abs(Moment.Y) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " RY " + Moment.Y.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " RY " + Moment.Y.ToString(ggBasic.niDOT));
                 if (Math.Abs(Moment.Z) > eps)
-                    tw.WriteLine("DISP NODE N" + FileLabel + " RZ " + Moment.Z.ToString(valleBex.niDOT));
+                    tw.WriteLine("DISP NODE N" + FileLabel + " RZ " + Moment.Z.ToString(ggBasic.niDOT));
             }
             return FileLabel;
         }

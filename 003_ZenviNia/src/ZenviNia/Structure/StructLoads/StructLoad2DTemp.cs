@@ -46,9 +46,9 @@ namespace ZenviNia.Structure.StructLoads
 		{
 			// Only Magnitude, the top or constant value, is sent; the bottom and other values are
 			// not.
-			IfcStructuralLoadTemperature slt = new IfcStructuralLoadTemperature(m.mIFCProject, Magnitude, 0, 0) { Name = mName };
+			IfcStructuralLoadTemperature slt = new IfcStructuralLoadTemperature(m.mIFCProject, Magnitude, 0, 0) { Name = Name };
 			// Written as a constant, global, non-projected load on the curve members.
-			loadCase.add(mName, GetCurveMembers(), slt, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
+			loadCase.add(Name, GetCurveMembers(), slt, true, false, IfcStructuralCurveActivityTypeEnum.CONST, new List<int>());
 		}
 	}
 }

@@ -32,8 +32,8 @@ namespace ZenviNia.Structure.StructLoads
             {
                 int i = strValues.Count == 8 ? 1 : 2, axis = 0;
                 AxisReference reference = ParseAxisReference(strValues[i + 2], ref axis);
-                StructLoadBeamPoint load = new StructLoadBeamPoint(int.Parse(strValues[i]), int.Parse(strValues[i + 1]), reference == AxisReference.LOCAL, double.Parse(strValues[i + 3], valleBex.ni),
-                    new Vector3d(double.Parse(strValues[i + 4], valleBex.ni), double.Parse(strValues[i + 5], valleBex.ni), double.Parse(strValues[i + 6], valleBex.ni)))
+                StructLoadBeamPoint load = new StructLoadBeamPoint(int.Parse(strValues[i]), int.Parse(strValues[i + 1]), reference == AxisReference.LOCAL, double.Parse(strValues[i + 3], ggBasic.ni),
+                    new Vector3d(double.Parse(strValues[i + 4], ggBasic.ni), double.Parse(strValues[i + 5], ggBasic.ni), double.Parse(strValues[i + 6], ggBasic.ni)))
                 { Tag = FieldParser.GetTag(strValues[0]), mAxisRef = reference, AxisIndex = axis };
                 if (i == 2)
                     load.Name = strValues[1];

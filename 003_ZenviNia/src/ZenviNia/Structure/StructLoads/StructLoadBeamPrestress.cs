@@ -31,10 +31,10 @@ namespace ZenviNia.Structure.StructLoads
             if (string.Compare(FieldParser.GetKeyword(strValues[0]), StringTable.Get(27855), true) == 0)
             {
                 if (strValues.Count == 4)
-                    return new StructLoadBeamPrestress(strValues[1], int.Parse(strValues[2]), double.Parse(strValues[3], valleBex.ni))
+                    return new StructLoadBeamPrestress(strValues[1], int.Parse(strValues[2]), double.Parse(strValues[3], ggBasic.ni))
                     { Tag = FieldParser.GetTag(strValues[0]) };
                 else
-                    return new StructLoadBeamPrestress(strValues[2], int.Parse(strValues[3]), double.Parse(strValues[4], valleBex.ni))
+                    return new StructLoadBeamPrestress(strValues[2], int.Parse(strValues[3]), double.Parse(strValues[4], ggBasic.ni))
                     {
                         Tag = FieldParser.GetTag(strValues[0]),
                         Name = strValues[1]

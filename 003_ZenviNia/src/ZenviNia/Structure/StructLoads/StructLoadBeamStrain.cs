@@ -27,10 +27,10 @@ namespace ZenviNia.Structure.StructLoads
                 // Four fields mean no name; otherwise the name sits in the second field and every
                 // later index shifts by one.
                 if (strValues.Count == 4)
-                    return new StructLoadBeamStrain(strValues[1], int.Parse(strValues[2]), double.Parse(strValues[3], valleBex.ni))
+                    return new StructLoadBeamStrain(strValues[1], int.Parse(strValues[2]), double.Parse(strValues[3], ggBasic.ni))
                     { Tag = FieldParser.GetTag(strValues[0]) };
                 else
-                    return new StructLoadBeamStrain(strValues[2], int.Parse(strValues[3]), double.Parse(strValues[4], valleBex.ni))
+                    return new StructLoadBeamStrain(strValues[2], int.Parse(strValues[3]), double.Parse(strValues[4], ggBasic.ni))
                     {
                         Tag = FieldParser.GetTag(strValues[0]),
                         Name = strValues[1]

@@ -60,21 +60,21 @@ namespace ZenviNia.Structure.StructLoads
                 // lists that differ only by that separator get the same label.
                 FileLabel = StringTable.Get(28257) + ElementList.Replace(StringTable.Get(28233), "");
                 tw.WriteLine(StringTable.Get(28288) + FileLabel + StringTable.Get(28300) + ElementList + StringTable.Get(28408) +
-                    LoadVector.X.ToString(valleBex.niDOT) + StringTable.Get(28377) +
-                    LoadVector.Y.ToString(valleBex.niDOT) + StringTable.Get(28377) +
-                    LoadVector.Z.ToString(valleBex.niDOT) + StringTable.Get(27204));
+                    LoadVector.X.ToString(ggBasic.niDOT) + StringTable.Get(28377) +
+                    LoadVector.Y.ToString(ggBasic.niDOT) + StringTable.Get(28377) +
+                    LoadVector.Z.ToString(ggBasic.niDOT) + StringTable.Get(27204));
             }
             else
             {
                 FileLabel = StringTable.Get(25822) + ElementList.Replace(StringTable.Get(28233), "");
                 tw.WriteLine(StringTable.Get(28288) + FileLabel + StringTable.Get(25910) + ElementList + StringTable.Get(25957) +
                     (_IsTotal ? StringTable.Get(26083) : StringTable.Get(25983)) + StringTable.Get(26093) +
-                    LoadVector.X.ToString(valleBex.niDOT) + StringTable.Get(28377) +
-                    LoadVector.Y.ToString(valleBex.niDOT) + StringTable.Get(28377) +
-                    LoadVector.Z.ToString(valleBex.niDOT) + StringTable.Get(28377) +
-                    _MomentUDL.X.ToString(valleBex.niDOT) + StringTable.Get(28377) +
-                    _MomentUDL.Y.ToString(valleBex.niDOT) + StringTable.Get(28377) +
-                    _MomentUDL.Z.ToString(valleBex.niDOT) + StringTable.Get(26097));
+                    LoadVector.X.ToString(ggBasic.niDOT) + StringTable.Get(28377) +
+                    LoadVector.Y.ToString(ggBasic.niDOT) + StringTable.Get(28377) +
+                    LoadVector.Z.ToString(ggBasic.niDOT) + StringTable.Get(28377) +
+                    _MomentUDL.X.ToString(ggBasic.niDOT) + StringTable.Get(28377) +
+                    _MomentUDL.Y.ToString(ggBasic.niDOT) + StringTable.Get(28377) +
+                    _MomentUDL.Z.ToString(ggBasic.niDOT) + StringTable.Get(26097));
             }
             return FileLabel;
         }

@@ -27,15 +27,15 @@ namespace ZenviNia.Structure.StructLoads
             int pos = 0;
             // pos receives a count parsed from the keyword field; 3 or more selects a layout with
             // the case at index 4 and the vector at 5 to 7.
-            if (string.Compare(FieldParser.GetKeywordAndCount(strValues[0], ref pos), StringTable.Get(28164), true) == 0)
+            if (string.Compare(FieldParser.GetKeyword(strValues[0], ref pos), StringTable.Get(28164), true) == 0)
             {
                 if (pos >= 3)
-                    return new StructLoadGravity(strValues[1], int.Parse(strValues[4]), new Vector3d(double.Parse(strValues[5], valleBex.ni), double.Parse(strValues[6], valleBex.ni), double.Parse(strValues[7], valleBex.ni)))
+                    return new StructLoadGravity(strValues[1], int.Parse(strValues[4]), new Vector3d(double.Parse(strValues[5], ggBasic.ni), double.Parse(strValues[6], ggBasic.ni), double.Parse(strValues[7], ggBasic.ni)))
                     { Tag = FieldParser.GetTag(strValues[0]) };
                 // Six fields mean keyword, list, case, then X, Y and Z with no name.
                 if (strValues.Count == 6)
-                    return new StructLoadGravity(strValues[1], int.Parse(strValues[2]), new Vector3d(double.Parse(strValues[3], valleBex.ni), double.Parse(strValues[4], valleBex.ni), double.Parse(strValues[5], valleBex.ni))) { Tag = FieldParser.GetTag(strValues[0]) };
-                return new StructLoadGravity(strValues[2], int.Parse(strValues[3]), new Vector3d(double.Parse(strValues[4], valleBex.ni), double.Parse(strValues[5], valleBex.ni), double.Parse(strValues[6], valleBex.ni)))
+                    return new StructLoadGravity(strValues[1], int.Parse(strValues[2]), new Vector3d(double.Parse(strValues[3], ggBasic.ni), double.Parse(strValues[4], ggBasic.ni), double.Parse(strValues[5], ggBasic.ni))) { Tag = FieldParser.GetTag(strValues[0]) };
+                return new StructLoadGravity(strValues[2], int.Parse(strValues[3]), new Vector3d(double.Parse(strValues[4], ggBasic.ni), double.Parse(strValues[5], ggBasic.ni), double.Parse(strValues[6], ggBasic.ni)))
                 {
                     Tag = FieldParser.GetTag(strValues[0]),
                     Name = strValues[1]

@@ -175,7 +175,7 @@ namespace ZenviNia.Structure.StructLoads
 			// CaseId equals this case's id; null entries are skipped.
 			foreach (StructLoad load in Host.AnalysisModel.Loads)
 			{
-				if (load == null || mID != load.CaseId)
+				if (load == null || Index != load.CaseId)
 					continue;
 				// Appends the short type name of each match to the caller's list, so types stays
 				// parallel to the returned list.
@@ -249,11 +249,11 @@ namespace ZenviNia.Structure.StructLoads
 		internal IfcStructuralLoadCase CreateIfcLoadCase(IfcStructuralAnalysisModel m)
 		{
 			StructLoadCase slc = this;
-			IfcStructuralLoadCase ifc = new IfcStructuralLoadCase(m, mName);
+			IfcStructuralLoadCase ifc = new IfcStructuralLoadCase(m, Name);
 			ifc.Guid = Guid;
 			// The numeric id is stored in Description so the case number is carried into the
 			// building-data model.
-			ifc.Description = mID.ToString();
+			ifc.Description = Index.ToString();
 			ifc.ActionType = ToActionType(mType);
 			ifc.ActionSource = ToActionSourceType(mType);
 			// Also kept on this object, so the load case is reachable from here after creation.
@@ -488,20 +488,20 @@ namespace ZenviNia.Structure.StructLoads
 			switch (mAxisRef)
 			{
 				case AxisReference.ELEMENT:
-					FileLabel = "L" + mName.Replace(";", "");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + mName + "/");
+					FileLabel = "L" + Name.Replace(";", "");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + Name + "/");
 					// Numbers are formatted with ggBasic.niDOT so the script gets a fixed decimal
 					// format whatever the machine's locale.
 					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + FileLabel + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
 					break;
 				case AxisReference.LOCAL:
-					FileLabel = "L" + mName.Replace(";", "");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + mName + "/");
+					FileLabel = "L" + Name.Replace(";", "");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + Name + "/");
 					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + FileLabel + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
 					break;
 				default:
-					FileLabel = "L" + mName.Replace(";", "");
-					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + mName + "/");
+					FileLabel = "L" + Name.Replace(";", "");
+					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE NEW_ " + FileLabel + " LOAD_CASE " + Name + "/");
 					tw.WriteLine("ADD/LOAD/APPLIED-DISTRIBUTED-FACE " + FileLabel + " DIR PX VAL " + LoadVector.X.ToString(ggBasic.niDOT) + " PY " + LoadVector.Y.ToString(ggBasic.niDOT) + " PZ " + LoadVector.Z.ToString(ggBasic.niDOT) + "/");
 					break;
 			}
@@ -515,7 +515,7 @@ namespace ZenviNia.Structure.StructLoads
 			Vector3d forces = LoadVector;
 			// The load is marked global only when the reference is GLOBAL, so ELEMENT, LOCAL and
 			// AXIS count as non-global.
-			loadCase.add(mName, GetSurfaceMembers(), new IfcStructuralLoadPlanarForce(m.mIFCProject) { Name = mName, PlanarForce = forces }, mAxisRef == AxisReference.GLOBAL, mProjected, new List<int>());
+			loadCase.add(Name, GetSurfaceMembers(), new IfcStructuralLoadPlanarForce(m.mIFCProject) { Name = Name, PlanarForce = forces }, mAxisRef == AxisReference.GLOBAL, mProjected, new List<int>());
 		}
 	}
 }
