@@ -85,7 +85,7 @@ namespace ZenviNia.Structure.Elements
                     for(int i=0; i<num; i++)
                     {
                         // The face is dropped as soon as any node is missing.
-                        StructNode n = Host.AnalysisModel.clb[nodeIds[i]];
+                        StructNode n = Host.AnalysisModel.Nodes[nodeIds[i]];
                         if (n == null)
                             return null;
                         m.Vertices.Add(n.RawPoint);
@@ -499,7 +499,7 @@ namespace ZenviNia.Structure.Elements
                 // unit. A missing node adds nothing but is still counted in the divisor.
                 for (int i = 0; i < cnt; i++)
                 {
-                    StructNode nd = Host.AnalysisModel.clb[nodeIds[i]];
+                    StructNode nd = Host.AnalysisModel.Nodes[nodeIds[i]];
                     if (nd != null)
                         pt += nd.RawPoint;
                 }
@@ -537,15 +537,15 @@ namespace ZenviNia.Structure.Elements
         {
             if (IsArea())
             {
-                Struct2DProp prp = Host.AnalysisModel.ckt[propId];
+                Struct2DProp prp = Host.AnalysisModel.Props2D[propId];
 
-                StructNode nd = Host.AnalysisModel.clb[nodeIds[0]];
+                StructNode nd = Host.AnalysisModel.Nodes[nodeIds[0]];
                 if (nd == null) return Plane.Unset;
                 Point3d p1 = nd.RawPoint;
-                nd = Host.AnalysisModel.clb[nodeIds[1]];
+                nd = Host.AnalysisModel.Nodes[nodeIds[1]];
                 if (nd == null) return Plane.Unset;
                 Point3d p2 = nd.RawPoint;
-                nd = Host.AnalysisModel.clb[nodeIds[2]];
+                nd = Host.AnalysisModel.Nodes[nodeIds[2]];
                 if (nd == null) return Plane.Unset;
                 Point3d p3 = nd.RawPoint;
                 Point3d p4 = p1;
@@ -554,7 +554,7 @@ namespace ZenviNia.Structure.Elements
                 bool quad = nodeIds.GetUpperBound(0) > 2 && (nodeCount == 0 || nodeCount > 3);
                 if (quad)
                 {
-                    nd = Host.AnalysisModel.clb[nodeIds[3]];
+                    nd = Host.AnalysisModel.Nodes[nodeIds[3]];
                     if (nd != null)
                         p4 = nd.RawPoint;
                 }
@@ -624,20 +624,20 @@ namespace ZenviNia.Structure.Elements
         {
             if (IsArea())
             {
-                StructNode nd = Host.AnalysisModel.clb[nodeIds[0]];
+                StructNode nd = Host.AnalysisModel.Nodes[nodeIds[0]];
                 if (nd == null) return Plane.Unset;
                 Point3d p1 = nd.RawPoint;
-                nd = Host.AnalysisModel.clb[nodeIds[1]];
+                nd = Host.AnalysisModel.Nodes[nodeIds[1]];
                 if (nd == null) return Plane.Unset;
                 Point3d p2 = nd.RawPoint;
-                nd = Host.AnalysisModel.clb[nodeIds[2]];
+                nd = Host.AnalysisModel.Nodes[nodeIds[2]];
                 if (nd == null) return Plane.Unset;
                 Point3d p3 = nd.RawPoint;
                 Point3d p4 = p1;
                 bool quad = nodeIds.GetUpperBound(0) > 2 && (nodeCount == 0 || nodeCount > 3);
                 if (quad)
                 {
-                    nd = Host.AnalysisModel.clb[nodeIds[3]];
+                    nd = Host.AnalysisModel.Nodes[nodeIds[3]];
                     if (nd != null)
                         p4 = nd.RawPoint;
                 }
@@ -722,22 +722,22 @@ namespace ZenviNia.Structure.Elements
         {
             if (IsArea())
             {
-                Struct2DProp prp = Host.AnalysisModel.ckt[propId];
+                Struct2DProp prp = Host.AnalysisModel.Props2D[propId];
 
-                StructNode nd = Host.AnalysisModel.clb[nodeIds[0]];
+                StructNode nd = Host.AnalysisModel.Nodes[nodeIds[0]];
                 if (nd == null) return Plane.Unset;
                 Point3d p1 = nd.RawPoint;
-                nd = Host.AnalysisModel.clb[nodeIds[1]];
+                nd = Host.AnalysisModel.Nodes[nodeIds[1]];
                 if (nd == null) return Plane.Unset;
                 Point3d p2 = nd.RawPoint;
-                nd = Host.AnalysisModel.clb[nodeIds[2]];
+                nd = Host.AnalysisModel.Nodes[nodeIds[2]];
                 if (nd == null) return Plane.Unset;
                 Point3d p3 = nd.RawPoint;
                 Point3d p4 = p1;
                 bool quad = nodeIds.GetUpperBound(0) > 2 && (nodeCount == 0 || nodeCount > 3);
                 if (quad)
                 {
-                    nd = Host.AnalysisModel.clb[nodeIds[3]];
+                    nd = Host.AnalysisModel.Nodes[nodeIds[3]];
                     if (nd != null)
                         p4 = nd.RawPoint;
                 }
@@ -836,7 +836,7 @@ namespace ZenviNia.Structure.Elements
                 // offset from the start overrides it.
                 if(orientNode > 0)
                 {
-                    StructNode n = Host.AnalysisModel.clb[orientNode];
+                    StructNode n = Host.AnalysisModel.Nodes[orientNode];
                     if (n == null)
                         return p;
                     pt = n.RawPoint;
@@ -869,11 +869,11 @@ namespace ZenviNia.Structure.Elements
             {
                 if (nodeIds[0] == nodeIds[1])
                     return Line.Unset;
-                StructNode n1 = Host.AnalysisModel.clb[nodeIds[0]];
+                StructNode n1 = Host.AnalysisModel.Nodes[nodeIds[0]];
                 if (n1 == null)
                     return Line.Unset;
                 p1 = n1.RawPoint;
-                n1 = Host.AnalysisModel.clb[nodeIds[1]];
+                n1 = Host.AnalysisModel.Nodes[nodeIds[1]];
                 if (n1 == null)
                     return Line.Unset;
                 p2 = n1.RawPoint;
@@ -921,7 +921,7 @@ namespace ZenviNia.Structure.Elements
             Transform xf = GetOrientationTransform(1);
             if (xf.IsValid)
             {
-                StructPropSec sp = Host.AnalysisModel.cks[propId];
+                StructPropSec sp = Host.AnalysisModel.PropSections[propId];
                 if (sp != null)
                 {
                     Plane p = OrientationPlane();
@@ -950,7 +950,7 @@ namespace ZenviNia.Structure.Elements
 
         protected virtual Brep getBrepWorker(bool accurate)
         {
-            StructPropSec prp = Host.AnalysisModel.cks[propId];
+            StructPropSec prp = Host.AnalysisModel.PropSections[propId];
             if (prp == null) return null;
             Curve c = ElementCurve;
             Plane p = OrientationPlane();
@@ -987,7 +987,7 @@ namespace ZenviNia.Structure.Elements
                     Curve c = ElementCurve;
                     if (c != null)
                     {
-                        StructPropSec prp = Host.AnalysisModel.cks[propId];
+                        StructPropSec prp = Host.AnalysisModel.PropSections[propId];
                         if (prp == null) return null;
                         Plane p = OrientationPlane();
                         double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD;
@@ -1050,7 +1050,7 @@ namespace ZenviNia.Structure.Elements
             int num = nodeIds.GetUpperBound(0);
             for (int i = 0; i <= num; i++)
             {
-                StructNode nd = Host.AnalysisModel.clb[nodeIds[i]];
+                StructNode nd = Host.AnalysisModel.Nodes[nodeIds[i]];
                 if (nd == null)
                     return null;
                 pts.Add(nd.RawPoint);
@@ -1062,7 +1062,7 @@ namespace ZenviNia.Structure.Elements
         {
             if (i > nodeIds.GetUpperBound(0))
                 return Point3d.Unset;
-            return Host.AnalysisModel.clb[nodeIds[i]].RawPoint;
+            return Host.AnalysisModel.Nodes[nodeIds[i]].RawPoint;
         }
 
         internal List<StructElem> GetMergeChain()
@@ -1082,8 +1082,8 @@ namespace ZenviNia.Structure.Elements
             if (c == null)
                 return new List<StructElem>();
             List<StructElem> chain = new List<StructElem>();
-            StructNode n1 = Host.AnalysisModel.clb[nodeIds[0]];
-            StructNode n2 = Host.AnalysisModel.clb[nodeIds[1]];
+            StructNode n1 = Host.AnalysisModel.Nodes[nodeIds[0]];
+            StructNode n2 = Host.AnalysisModel.Nodes[nodeIds[1]];
             Plane p = OrientationPlane();
             // Only the element where the search begins adds itself. Recursive calls add their
             // neighbours, so nothing is listed twice.
@@ -1105,7 +1105,7 @@ namespace ZenviNia.Structure.Elements
                     {
                         if (i != Index)
                         {
-                            StructElem eAfter = Host.AnalysisModel.ckx[i];
+                            StructElem eAfter = Host.AnalysisModel.Elements[i];
                             // A candidate must share the section and must not be a dummy. It must
                             // also not already belong to a built element, so each member joins at
                             // most one chain.
@@ -1166,7 +1166,7 @@ namespace ZenviNia.Structure.Elements
                     {
                         if (i != Index)
                         {
-                            StructElem eAfter = Host.AnalysisModel.ckx[i];
+                            StructElem eAfter = Host.AnalysisModel.Elements[i];
                             if (eAfter != null && eAfter.propId == propId && eAfter.builtElement == null && !eAfter.mDummy)
                             {
                                 LineCurve curve = eAfter.ElementCurve as LineCurve;
@@ -1229,11 +1229,11 @@ namespace ZenviNia.Structure.Elements
                     // An element whose two nodes are the same has no axis.
                     if (nodeIds[0] == nodeIds[1])
                         return null;
-                    StructNode n1 = Host.AnalysisModel.clb[nodeIds[0]];
+                    StructNode n1 = Host.AnalysisModel.Nodes[nodeIds[0]];
                     if (n1 == null)
                         return null;
                     p1 = n1.RawPoint;
-                    n1 = Host.AnalysisModel.clb[nodeIds[1]];
+                    n1 = Host.AnalysisModel.Nodes[nodeIds[1]];
                     if (n1 == null)
                         return null;
                     p2 = n1.RawPoint;
@@ -1261,7 +1261,7 @@ namespace ZenviNia.Structure.Elements
             List<Point3d> lstPts = new List<Point3d>(cnt);
             for(int i=0; i<cnt - 1; i++)
             {
-                StructNode nd = Host.AnalysisModel.clb[nodes[i]];
+                StructNode nd = Host.AnalysisModel.Nodes[nodes[i]];
                 if (nd == null)
                     return null;
                 lstPts.Add(nd.RawPoint);
@@ -1271,7 +1271,7 @@ namespace ZenviNia.Structure.Elements
             int index = nodes[cnt - 1];
             if (index != 0 && index != nodes[cnt - 2])
             {
-                StructNode nd = Host.AnalysisModel.clb[index];
+                StructNode nd = Host.AnalysisModel.Nodes[index];
                 if (nd == null)
                     return null;
                 lstPts.Add(nd.RawPoint);
@@ -1355,7 +1355,7 @@ namespace ZenviNia.Structure.Elements
             attr.SetUserString(AttributeKeys.UserStringKey, "G:" + Index.ToString() + ":" + va.ToString());
             if (va != Index)
             {
-                StructElem e = Host.AnalysisModel.ckx[va];
+                StructElem e = Host.AnalysisModel.Elements[va];
                 if (e != null)
                 {
                     attr.Name = attr.Name + "-" + e.genName();
@@ -1367,7 +1367,7 @@ namespace ZenviNia.Structure.Elements
             }
             if (IsCurve())
             {
-                StructPropSec prp = Host.AnalysisModel.cks[propId];
+                StructPropSec prp = Host.AnalysisModel.PropSections[propId];
                 if (prp != null)
                 {
                     attr.LayerIndex = prp.get3DLayer();
@@ -1382,7 +1382,7 @@ namespace ZenviNia.Structure.Elements
             }
             else
             {
-                Struct2DProp prp = Host.AnalysisModel.ckt.getByID(propId);
+                Struct2DProp prp = Host.AnalysisModel.Props2D.getByID(propId);
                 if (prp != null)
                 {
                     attr.LayerIndex = prp.get3DLayer();
@@ -1456,7 +1456,7 @@ namespace ZenviNia.Structure.Elements
                 attr.LayerIndex = StructureModel.Exporter.cno.LayerIndex;
                 if (thk <= 0)
                 {
-                    Struct2DProp stProp = Host.AnalysisModel.ckt.getByID(propId);
+                    Struct2DProp stProp = Host.AnalysisModel.Props2D.getByID(propId);
                     if (stProp == null)
                         return Index;
                     thk = stProp.mThickness;
@@ -1473,7 +1473,7 @@ namespace ZenviNia.Structure.Elements
                     cnt = nodeIds.GetUpperBound(0) + 1;
                 for(int i=0; i<cnt; i++)
                 {
-                    Point3d pt = Host.AnalysisModel.clb[nodeIds[i]].RawPoint;
+                    Point3d pt = Host.AnalysisModel.Nodes[nodeIds[i]].RawPoint;
                     pts2.Add(pt);
                 }
                 Brep br = Brep.CreatePlanarBreps(new PolylineCurve(pts2), tol)[0];
@@ -1502,7 +1502,7 @@ namespace ZenviNia.Structure.Elements
             {
                 return Index;
             }
-            StructPropSec prop = Host.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.PropSections[propId];
             if (prop == null)
                 return Index;
             if (!prop.AnalysisFlags.dbo)
@@ -1520,7 +1520,7 @@ namespace ZenviNia.Structure.Elements
             {
                 // The index of the last element sets a hard limit for the continuation scans
                 // below.
-                int elemSpanLimit = Host.AnalysisModel.ckx.Last;
+                int elemSpanLimit = Host.AnalysisModel.Elements.Last;
                 if (!prop.AnalysisFlags.dbn)
                 {
                     StructElem nextElem;
@@ -1529,11 +1529,11 @@ namespace ZenviNia.Structure.Elements
                     // element after the first has its own representation deleted.
                     if (prop.AnalysisFlags.dbf && !StructureModel.DocOptions.aho && IsCurvedContinuation(this))
                     {
-                        nextElem = Host.AnalysisModel.ckx[++lastElem];
+                        nextElem = Host.AnalysisModel.Elements[++lastElem];
                         while (lastElem < elemSpanLimit && IsCurvedContinuation(nextElem))
                         {
                             nextElem.DeleteRepresentation();
-                            nextElem = Host.AnalysisModel.ckx[++lastElem];
+                            nextElem = Host.AnalysisModel.Elements[++lastElem];
                         }
                         nextElem.DeleteRepresentation();
                         if (prop.AnalysisFlags.dbg)
@@ -1541,9 +1541,9 @@ namespace ZenviNia.Structure.Elements
                             StructElem prevElem2 = this;
                             startOffset = prevElem2.GetEndCut(true);
                         }
-                        if (Host.AnalysisModel.cks[Host.AnalysisModel.ckx[lastElem].propId].AnalysisFlags.dbh)
+                        if (Host.AnalysisModel.PropSections[Host.AnalysisModel.Elements[lastElem].propId].AnalysisFlags.dbh)
                         {
-                            StructElem nextElem2 = Host.AnalysisModel.ckx[lastElem];
+                            StructElem nextElem2 = Host.AnalysisModel.Elements[lastElem];
                             endOffset = nextElem2.GetEndCut(false);
                         }
                         AddLoftedRepresentation(dr, lastElem, startOffset, endOffset);
@@ -1561,14 +1561,14 @@ namespace ZenviNia.Structure.Elements
                         // one extrusion of the summed length.
                         if (IsStraightContinuation(this, pt1, v1, len))
                         {
-                            nextElem = Host.AnalysisModel.ckx[++lastElem];
+                            nextElem = Host.AnalysisModel.Elements[++lastElem];
                             axis = nextElem.ElementCurve;
                             double l2 = axis.GetLength();
                             len += l2;
                             while (lastElem < elemSpanLimit && IsStraightContinuation(nextElem, pt1, v1, len))
                             {
                                 nextElem.DeleteRepresentation();
-                                nextElem = Host.AnalysisModel.ckx[++lastElem];
+                                nextElem = Host.AnalysisModel.Elements[++lastElem];
                                 axis = nextElem.ElementCurve;
                                 len += axis.GetLength();
                             }
@@ -1578,7 +1578,7 @@ namespace ZenviNia.Structure.Elements
                                 StructElem prevElem2 = this;
                                 startOffset = prevElem2.GetEndCut(true);
                             }
-                            if (Host.AnalysisModel.cks[Host.AnalysisModel.ckx[lastElem].propId].AnalysisFlags.dbh)
+                            if (Host.AnalysisModel.PropSections[Host.AnalysisModel.Elements[lastElem].propId].AnalysisFlags.dbh)
                             {
                                 endOffset = GetEndCut(false);
                             }
@@ -1598,7 +1598,7 @@ namespace ZenviNia.Structure.Elements
                 // representation's id.
                 for(int i=Index; i<=lastElem; i++)
                 {
-                    StructElem e = Host.AnalysisModel.ckx[i];
+                    StructElem e = Host.AnalysisModel.Elements[i];
                     e.Guid = Guid; 
                     RhinoObject ro = dr.Objects.Find(e.Guid);
                     if (ro != null)
@@ -1617,7 +1617,7 @@ namespace ZenviNia.Structure.Elements
         protected Brep getSweptBrep( Curve cl, double tol)
         {
             {
-                StructPropSec p = Host.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.PropSections[propId];
                 if (p == null)
                     return null;
                 Plane pl = OrientationPlane();
@@ -1629,7 +1629,7 @@ namespace ZenviNia.Structure.Elements
         private bool AddSingleRepresentation(RhinoDoc dr, Curve axis, double tol)
         {
             double scale = SolviFen.SolviFen.mScaleToCAD;
-            StructPropSec prop = Host.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.PropSections[propId];
             if (prop == null)
                 return false;
 
@@ -1713,7 +1713,7 @@ namespace ZenviNia.Structure.Elements
             double startLen;
             List<Point3d> pts = new List<Point3d>();
             int nd = nodeIds[0];
-            StructNode nd1 = Host.AnalysisModel.clb[nd];
+            StructNode nd1 = Host.AnalysisModel.Nodes[nd];
             if (nd1 == null) return false;
             Point3d p = nd1.RawPoint;
             if (localAxes != null)
@@ -1722,16 +1722,16 @@ namespace ZenviNia.Structure.Elements
             int i = Index;
             for (; i < last_elem_ptr; i++)
             {
-                StructElem e = Host.AnalysisModel.ckx[i];
+                StructElem e = Host.AnalysisModel.Elements[i];
                 nd = e.nodeIds[1];
-                p = Host.AnalysisModel.clb[nd].RawPoint;
+                p = Host.AnalysisModel.Nodes[nd].RawPoint;
                 if (e.localAxes != null)
                     p = p + e.localAxes[1];
                 pts.Add(p);
             }
-            StructElem e2 = Host.AnalysisModel.ckx[i];
+            StructElem e2 = Host.AnalysisModel.Elements[i];
             nd = e2.nodeIds[1];
-            nd1 = Host.AnalysisModel.clb[nd];
+            nd1 = Host.AnalysisModel.Nodes[nd];
             if (nd1 == null) return false;
             p = nd1.RawPoint;
             if (e2.localAxes != null)
@@ -1743,7 +1743,7 @@ namespace ZenviNia.Structure.Elements
 
             List<Curve> crvs = new List<Curve>();
             StructPropSec prop1 = null;
-            StructPropSec prop = Host.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.PropSections[propId];
             
             startLen = prop.AnalysisFlags.dbk;
             if(start_offset != null)
@@ -1751,18 +1751,18 @@ namespace ZenviNia.Structure.Elements
             Curve c1 = c.DuplicateCurve();
             c1.Extend(CurveEnd.Start, startLen, CurveExtensionStyle.Smooth);
             Curve c0 = ElementCurve;
-            Curve c01 = Host.AnalysisModel.ckx[Index + 1].ElementCurve;
+            Curve c01 = Host.AnalysisModel.Elements[Index + 1].ElementCurve;
             Point3d p0Mid = c01.PointAt(c01.Domain.Mid);
             double tot = c0.PointAt(c0.Domain.Mid).DistanceTo(p0Mid);
-            double sub = c1.PointAtStart.DistanceTo(Host.AnalysisModel.ckx[Index + 1].ElementCurve.PointAt(0.5));
+            double sub = c1.PointAtStart.DistanceTo(Host.AnalysisModel.Elements[Index + 1].ElementCurve.PointAt(0.5));
             Curve cStart = null;
             StructBaseProperties sp = prop.BaseProperties;
-            e2 = Host.AnalysisModel.ckx[Index + 1];
+            e2 = Host.AnalysisModel.Elements[Index + 1];
             if (e2.propId == prop.Index)
                 cStart = prop.GetOuterProfileCurve();
             else
             {
-                prop1 = Host.AnalysisModel.cks[e2.propId];
+                prop1 = Host.AnalysisModel.PropSections[e2.propId];
                 StructBaseProperties sp2 = prop1.BaseProperties;
                 // The start profile is blended between this section and the next element's
                 // section. The ratio is the distance from the extended start to the next element's
@@ -1772,14 +1772,14 @@ namespace ZenviNia.Structure.Elements
             if (e2.mSectTransform.IsValid)
                 cStart.Transform(e2.mSectTransform);
             Point3d pt = Point3d.Unset;
-            StructNode n = Host.AnalysisModel.clb[orientNode];
+            StructNode n = Host.AnalysisModel.Nodes[orientNode];
             if (n != null)
                 pt = n.RawPoint;
             Transform xfStart = Transform.ChangeBasis(GetPlaneAt(c1.Domain.Min, pt, c1), Plane.WorldXY);
             cStart.Transform(xfStart);
             crvs.Add(cStart);
 
-            Point3d prevPt = Host.AnalysisModel.clb[nodeIds[0]].RawPoint;
+            Point3d prevPt = Host.AnalysisModel.Nodes[nodeIds[0]].RawPoint;
             // GetPlaneAt reads RotationAngleCore. The loop below overwrites it with each element's
             // angle, so the own value is saved here and restored after the end plane is built.
             double angPrev = RotationAngleCore;
@@ -1787,19 +1787,19 @@ namespace ZenviNia.Structure.Elements
             // the run, oriented by that element's own node and angle.
             for (int i1 = Index; i1 <= last_elem_ptr; i1++)
             {
-                e2 = Host.AnalysisModel.ckx[i1];
+                e2 = Host.AnalysisModel.Elements[i1];
                 RotationAngleCore = e2.RotationAngleCore;
-                nd1 = Host.AnalysisModel.clb[e2.nodeIds[1]];
+                nd1 = Host.AnalysisModel.Nodes[e2.nodeIds[1]];
                 Point3d p1 = nd1.RawPoint;
                 if (e2.localAxes != null)
                     p1 = p1 + e2.localAxes[1];
                 Point3d pc = BasicOpenNurbs.calcMidPoint(prevPt, p1);
-                prop = Host.AnalysisModel.cks[e2.propId];
+                prop = Host.AnalysisModel.PropSections[e2.propId];
                 Curve cm = prop.GetOuterProfileCurve();
                 if (e2.mSectTransform.IsValid)
                     cm.Transform(e2.mSectTransform);
                 pt = Point3d.Unset;
-                n = Host.AnalysisModel.clb[e2.orientNode];
+                n = Host.AnalysisModel.Nodes[e2.orientNode];
                 if (n != null)
                     pt = n.RawPoint;
                 double t; c1.ClosestPoint(pc, out t);
@@ -1808,15 +1808,15 @@ namespace ZenviNia.Structure.Elements
                 crvs.Add(cm);
                 prevPt = p1;
             }
-            StructElem e3 = Host.AnalysisModel.ckx[last_elem_ptr];
-            prop = Host.AnalysisModel.cks[e3.propId];
+            StructElem e3 = Host.AnalysisModel.Elements[last_elem_ptr];
+            prop = Host.AnalysisModel.PropSections[e3.propId];
             double endLen2 = prop.AnalysisFlags.dbl;
             if(end_offset != null)
                 endLen2 += prop.BaseProperties.getWidth() / Math.Atan(end_offset.angle);
 
             c1.Extend(CurveEnd.End, endLen2, CurveExtensionStyle.Smooth);
             pt = Point3d.Unset;
-            n = Host.AnalysisModel.clb[e3.orientNode];
+            n = Host.AnalysisModel.Nodes[e3.orientNode];
             if (n != null)
                 pt = n.RawPoint;
             RotationAngleCore = e3.RotationAngleCore;
@@ -1825,13 +1825,13 @@ namespace ZenviNia.Structure.Elements
             Transform xfEnd = Transform.ChangeBasis(pln, Plane.WorldXY);
             Point3d epc = c1.PointAtEnd;
             Point3d c10 = e3.ElementCurve.PointAt(0.5);
-            StructElem e1 = Host.AnalysisModel.ckx[last_elem_ptr - 1];
+            StructElem e1 = Host.AnalysisModel.Elements[last_elem_ptr - 1];
             Point3d c11 = e1.ElementCurve.PointAt(0.5);
 
             tot = c10.DistanceTo(c11);
             sub = epc.DistanceTo(c11);
             sp = prop.BaseProperties;
-            prop1 = Host.AnalysisModel.cks[e1.propId];
+            prop1 = Host.AnalysisModel.PropSections[e1.propId];
             Curve cEnd;
             if (prop.Index == prop1.Index)
                 cEnd = prop.GetOuterProfileCurve().DuplicateCurve();
@@ -1881,13 +1881,13 @@ namespace ZenviNia.Structure.Elements
         internal bool AddExtendedRepresentation(RhinoDoc dr, int last_elem_ptr, EndCut start_offset, EndCut end_offset)
         {
             Curve axis = ElementCurve;
-            Point3d pt = Host.AnalysisModel.ckx[last_elem_ptr].ElementCurve.PointAtEnd;
+            Point3d pt = Host.AnalysisModel.Elements[last_elem_ptr].ElementCurve.PointAtEnd;
             double len = pt.DistanceTo(axis.PointAtStart);
             ObjectAttributes attr = CreateAttributes(last_elem_ptr);
             if (StructureModel.DocOptions.aho)
             {
                 Transform xfUCS = GetOrientationTransform(1);
-                Mesh m = Host.AnalysisModel.cks[propId].GetMesh(cardinalPoint);
+                Mesh m = Host.AnalysisModel.PropSections[propId].GetMesh(cardinalPoint);
                 if(m == null)
                     return false;
                 if (mSectTransform.IsValid)
@@ -1910,7 +1910,7 @@ namespace ZenviNia.Structure.Elements
             Transform xfUcs = GetOrientationTransform(1);
             if (!xfUcs.IsValid)
                 return null;
-            StructPropSec prop = Host.AnalysisModel.cks[propId];
+            StructPropSec prop = Host.AnalysisModel.PropSections[propId];
             prop.BaseProperties.extrapSect2d(prop.AnalysisFlags.dbm);
             // The same scaled section is used at both ends: dbm at the start and its reciprocal at
             // the end, with the end placed one element length along local X.
@@ -1927,7 +1927,7 @@ namespace ZenviNia.Structure.Elements
 
         internal Guid AddExtrusion(  RhinoDoc dr, double length, EndCut start_offset, EndCut end_offset, ObjectAttributes attr, IfcCardinalPointReference pos)
         {
-            StructPropSec prop = Host.AnalysisModel.cks[this.propId];
+            StructPropSec prop = Host.AnalysisModel.PropSections[this.propId];
 
             double startOffsetLen = prop.AnalysisFlags.dbk * SolviFen.SolviFen.mScaleToCAD;
             double endOffsetLen = prop.AnalysisFlags.dbl * SolviFen.SolviFen.mScaleToCAD;
@@ -1974,7 +1974,7 @@ namespace ZenviNia.Structure.Elements
         internal Brep CreateClippedBrep(double length, EndCut start_offset, EndCut end_offset, bool ax)
         {
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD;
-            StructPropSec prp = Host.AnalysisModel.cks[propId];
+            StructPropSec prp = Host.AnalysisModel.PropSections[propId];
             double startOffsetLen = prp.AnalysisFlags.dbk * SolviFen.SolviFen.mScaleToCAD;
             double endOffsetLen = prp.AnalysisFlags.dbl * SolviFen.SolviFen.mScaleToCAD;
             // Each mitred end is lengthened by width / atan(angle), scaled to the drawing unit, so
@@ -2054,17 +2054,17 @@ namespace ZenviNia.Structure.Elements
         internal static bool IsCurvedContinuation(StructElem e1)
         {
             int ptr1 = e1.Index;
-            int ptr2 = e1.Host.AnalysisModel.ckx.Last;
+            int ptr2 = e1.Host.AnalysisModel.Elements.Last;
             if (ptr1 >= ptr2)
                 return false;
-            StructElem e2 = e1.Host.AnalysisModel.ckx[e1.Index + 1];
+            StructElem e2 = e1.Host.AnalysisModel.Elements[e1.Index + 1];
             if (e2 == null)
                 return false;
             if (e2.mDummy)
                 return false;
             if (!e2.IsCurve())
                 return false;
-            StructPropSec prp2 = e1.Host.AnalysisModel.cks[e2.propId];
+            StructPropSec prp2 = e1.Host.AnalysisModel.PropSections[e2.propId];
             if (prp2 == null)
                 return false;
             if (prp2.GetOuterProfileCurve() == null)
@@ -2104,18 +2104,18 @@ namespace ZenviNia.Structure.Elements
         internal static bool IsStraightContinuation(StructElem e1, Point3d backbonePt, Vector3d v1, double backboneLen)
         {
             int ptr1 = e1.Index;
-            int ptr2 = e1.Host.AnalysisModel.ckx.Last;
+            int ptr2 = e1.Host.AnalysisModel.Elements.Last;
 
             for (; ptr1 < ptr2; ptr1++)
             {
-                StructElem e2 = e1.Host.AnalysisModel.ckx[e1.Index + 1];
+                StructElem e2 = e1.Host.AnalysisModel.Elements[e1.Index + 1];
                 if (e2 == null)
                     return false;
                 if (e2.mDummy)
                     return false;
                 if (!e2.IsCurve())
                     return false;
-                StructPropSec prp2 = e1.Host.AnalysisModel.cks[e2.propId];
+                StructPropSec prp2 = e1.Host.AnalysisModel.PropSections[e2.propId];
                 if (prp2 == null)
                     return false;
                 if (prp2.GetOuterProfileCurve() == null)
@@ -2185,7 +2185,7 @@ namespace ZenviNia.Structure.Elements
             attr.LayerIndex = groupIndex;
             setUserStrings(attr);
 
-            StructPropSec p = Host.AnalysisModel.cks[propId];
+            StructPropSec p = Host.AnalysisModel.PropSections[propId];
             if (p != null && p.mColour != Color.Empty)
             {
                 attr.ObjectColor = p.mColour;
@@ -2245,7 +2245,7 @@ namespace ZenviNia.Structure.Elements
         {
             if (!IsCurve())
             {
-                StructPropSec p = Host.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.PropSections[propId];
                 if (p != null && p.GetOuterProfileCurve() != null)
                 {
                     Transform xfUCS = GetOrientationTransform(1);
@@ -2276,7 +2276,7 @@ namespace ZenviNia.Structure.Elements
             {
                 // The start cut uses the element with the previous index. It only applies when
                 // that element's end meets this element's start within tolerance.
-                StructElem e2 = Host.AnalysisModel.ckx[Index - 1];
+                StructElem e2 = Host.AnalysisModel.Elements[Index - 1];
                 if (e2 == null) return null;
                 Curve axis1 = e2.ElementCurve;
                 p1 = axis1.PointAtEnd;
@@ -2288,9 +2288,9 @@ namespace ZenviNia.Structure.Elements
             else
             {
                 // The last element in the table has no following element, so there is no end cut.
-                if (Index >= Host.AnalysisModel.ckx.Last)
+                if (Index >= Host.AnalysisModel.Elements.Last)
                     return null;
-                StructElem e2 = Host.AnalysisModel.ckx[Index + 1];
+                StructElem e2 = Host.AnalysisModel.Elements[Index + 1];
                 if (e2 == null)
                     return null;
                 p1 = axis.PointAtEnd;
@@ -2355,7 +2355,7 @@ namespace ZenviNia.Structure.Elements
             DatabaseIfc m = host.dtm;
             if (IsCurve())
             {
-                StructPropSec p = Host.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.PropSections[propId];
                 if (p == null)
                 {
                     ggBasic.printMessage("StructElem " + Index.ToString() + " Does not reference a named section: " + Name);
@@ -2386,7 +2386,7 @@ namespace ZenviNia.Structure.Elements
                 IfcMaterial mat = null;
                 if (materialIndex > 0)
                 {
-                    StructMaterial s1 = Host.AnalysisModel.cli[materialIndex];
+                    StructMaterial s1 = Host.AnalysisModel.Materials[materialIndex];
                     if (s1 != null)
                         mat = s1.ToIfcMaterial(m, cm);
                 }
@@ -2479,7 +2479,7 @@ namespace ZenviNia.Structure.Elements
                 Brep brep = CreateAreaBrep();
                 if (brep == null)
                     return null;
-                Struct2DProp p = Host.AnalysisModel.ckt[propId];
+                Struct2DProp p = Host.AnalysisModel.Props2D[propId];
                 if (p == null)
                     return null;
                 if (p.mThickness < m.Tolerance)
@@ -2494,7 +2494,7 @@ namespace ZenviNia.Structure.Elements
                         if(!cm.SlabTypes.TryGetValue(p.Index, out st))
                         {
                             st = new IfcSlabType(m, p.Name, IfcSlabTypeEnum.FLOOR);
-                            StructMaterial mat = Host.AnalysisModel.cli[p.mMatIndex];
+                            StructMaterial mat = Host.AnalysisModel.Materials[p.mMatIndex];
                             IfcMaterial mt = (mat == null ? null : mat.ToIfcMaterial(m, cm));
                             IfcMaterialLayer ml = (mt == null ? new IfcMaterialLayer(m, p.mThickness, p.Name) : new IfcMaterialLayer(mt, p.mThickness, p.Name));
                             st.MaterialSelect = new IfcMaterialLayerSet(ml, p.Name);
@@ -2514,7 +2514,7 @@ namespace ZenviNia.Structure.Elements
                         if (!cm.WallTypes.TryGetValue(p.Index, out st))
                         {
                             st = new IfcWallType(m, p.Name, IfcWallTypeEnum.STANDARD);
-                            StructMaterial mat = Host.AnalysisModel.cli[p.mMatIndex];
+                            StructMaterial mat = Host.AnalysisModel.Materials[p.mMatIndex];
                             IfcMaterial mt = (mat == null ? null : mat.ToIfcMaterial(m, cm));
                             IfcMaterialLayer ml = (mt == null ? new IfcMaterialLayer(m, p.mThickness, p.Name) : new IfcMaterialLayer(mt, p.mThickness, p.Name));
                             st.MaterialSelect = new IfcMaterialLayerSet(ml, p.Name);
@@ -2549,12 +2549,12 @@ namespace ZenviNia.Structure.Elements
 
         private StructNode GetNode(int i)
         {
-            return Host.AnalysisModel.clb[i];
+            return Host.AnalysisModel.Nodes[i];
         }
 
         private Point3d GetNodePosition(int i)
         {
-            return Host.AnalysisModel.clb[i].RawPoint;
+            return Host.AnalysisModel.Nodes[i].RawPoint;
         }
 
         internal virtual IfcRepresentationItem GetIfcRepresentation(DatabaseIfc a, List<IfcStyleAssignmentSelect> b)
@@ -2564,7 +2564,7 @@ namespace ZenviNia.Structure.Elements
 
         private IfcVertexPoint GetVertexPoint(int i)
         {
-            return Host.AnalysisModel.clb[i].ifcConnection.Vertex;
+            return Host.AnalysisModel.Nodes[i].ifcConnection.Vertex;
         }
 
         internal virtual IfcStructuralMember ToIfcStructuralMember(IfcStructuralAnalysisModel model, StructureAnalysisModel.ConvertToIfcOptions op, StructureModel.TypeCache cache)
@@ -2581,11 +2581,11 @@ namespace ZenviNia.Structure.Elements
                     ggBasic.printMessage("Structural Element " + Index.ToString() + " has same start and end node " + ToString());
                     return null;
                 }
-                StructNode nd1 = Host.AnalysisModel.clb[nodeIds[0]];
-                StructNode nd2 = Host.AnalysisModel.clb[nodeIds[1]];
+                StructNode nd1 = Host.AnalysisModel.Nodes[nodeIds[0]];
+                StructNode nd2 = Host.AnalysisModel.Nodes[nodeIds[1]];
                 if (nd1 == null || nd2 == null)
                     return null;
-                StructPropSec p = Host.AnalysisModel.cks[propId];
+                StructPropSec p = Host.AnalysisModel.PropSections[propId];
                 Line l = GetAnalysisLine();
 
                 Plane pl = OrientationPlane();
@@ -2612,7 +2612,7 @@ namespace ZenviNia.Structure.Elements
                 IfcMaterial mat = null;
                 if (materialIndex > 0)
                 {
-                    StructMaterial s1 = Host.AnalysisModel.cli[materialIndex];
+                    StructMaterial s1 = Host.AnalysisModel.Materials[materialIndex];
                     if (s1 != null)
                         mat = s1.ToIfcMaterial(model.dtm, cache);
                 }
@@ -2646,19 +2646,19 @@ namespace ZenviNia.Structure.Elements
             StructMaterial mat = null;
             if (materialIndex > 0)
             {
-                mat = Host.AnalysisModel.cli[materialIndex];
+                mat = Host.AnalysisModel.Materials[materialIndex];
             }
             double thk = thickness;
             double tol = 0.000001;
             IfcFace fc = new IfcFace( pts, shellPos);
-            Struct2DProp p = Host.AnalysisModel.ckt[propId];
+            Struct2DProp p = Host.AnalysisModel.Props2D[propId];
             if (p != null)
             {
                 // Load-type area properties are not exported as structural members.
                 if (p.czc == Struct2DProp.PROP2DTYPE.LOAD)
                     return null;
                 if(mat == null && p.mMatIndex > 0)
-                    mat = Host.AnalysisModel.cli[p.mMatIndex];
+                    mat = Host.AnalysisModel.Materials[p.mMatIndex];
                 // Thickness is taken from the element first, then from the property's cze, then
                 // from the property's thickness, whichever is first above 1e-6.
                 if (thk < tol)
@@ -2677,7 +2677,7 @@ namespace ZenviNia.Structure.Elements
 
         internal IfcBuiltElement ToIfcWall(IfcProduct host, IfcStructuralSurfaceMember bsm, StructureModel.TypeCache cm, List<IfcStructuralSurfaceMember.abt> lst)
         {
-            Struct2DProp pr = Host.AnalysisModel.ckt[propId];
+            Struct2DProp pr = Host.AnalysisModel.Props2D[propId];
             Struct2dPropLoad pr2 = pr as Struct2dPropLoad;
             double tol = host.dtm.Tolerance;
             if (pr2 != null)
