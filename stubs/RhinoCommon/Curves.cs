@@ -62,7 +62,7 @@ namespace Rhino.Geometry
     {
       var r = new List<KeyValuePair<double, Point3d>>();
       Interval d = Domain;
-      int n = 128;
+      int n = 256;
       for (int i = 0; i <= n; i++) { double t = d.ParameterAt((double)i / n); r.Add(new KeyValuePair<double, Point3d>(t, PointAt(t))); }
       return r;
     }
@@ -554,9 +554,9 @@ namespace Rhino.Geometry
       var r = new List<KeyValuePair<double, Point3d>>();
       var spans = knots.Distinct().ToList();
       for (int i = 0; i < spans.Count - 1; i++)
-        for (int j = i == 0 ? 0 : 1; j <= 32; j++)
+        for (int j = i == 0 ? 0 : 1; j <= 64; j++)
         {
-          double t = spans[i] + (spans[i + 1] - spans[i]) * j / 32;
+          double t = spans[i] + (spans[i + 1] - spans[i]) * j / 64;
           r.Add(new KeyValuePair<double, Point3d>(t, PointAt(t)));
         }
       return r;
