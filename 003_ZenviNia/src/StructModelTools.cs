@@ -107,7 +107,7 @@ internal static class StructModelTools
             if (mi != null)
             {
                 Point3d t2 = mi.RawPoint;
-                f[i] = new SurfaceNode(mi.Id, t2);
+                f[i] = new SurfaceNode(mi.Index, t2);
                 f[i].Guid = mi.Guid;
             }
         }
@@ -124,13 +124,13 @@ internal static class StructModelTools
                 // skipped, so that connection goes uncounted.
                 if (g > items)
                 {
-                    printMessage("Unable to locate Node " + g.ToString() + " for line element " + mi.Id.ToString() + StringTable.ppk(16920));
+                    printMessage("Unable to locate Node " + g.ToString() + " for line element " + mi.Index.ToString() + StringTable.ppk(16920));
                     continue;
                 }
                 SurfaceNode e = f[g];
                 if (e == null)
                 {
-                    printMessage("Unable to locate Node " + g.ToString() + " for line element " + mi.Id.ToString() + StringTable.ppk(16920));
+                    printMessage("Unable to locate Node " + g.ToString() + " for line element " + mi.Index.ToString() + StringTable.ppk(16920));
                     continue;
                 }
                 e.ConnectionCount++;
@@ -153,7 +153,7 @@ internal static class StructModelTools
         for (int i = 0; i < items + 1; i++)
         {
             StructNode n2 = an.AnalysisModel.Nodes[i];
-            if (n2 == null|| !n2.Included())
+            if (n2 == null)
                 continue;
             copy.AnalysisModel.AddNode(n2);
         }
@@ -162,9 +162,9 @@ internal static class StructModelTools
         for (int i = 0; i <= items; i++)
         {
             StructElem n = an.AnalysisModel.Elements[i];
-            if (n == null || !n.Included())
+            if (n == null || n.IsExcluded)
                 continue;
-            copy.AnalysisModel.AddElem(n);
+            copy.AnalysisModel.AddElement(n);
             int lim = n.nodeIds.GetUpperBound(0);
             for (int j = 0; j <= lim; j++)
             {
@@ -204,10 +204,10 @@ internal static class StructModelTools
                 // Picked curves are parsed only as elements, and only line elements are kept.
                 // Their end nodes come from the curve ends when not already added.
                 StructElem elem = StructElem.Parse(userString, an);
-                if (elem == null || !elem.IsLineElement())
+                if (elem == null || !elem.IsCurve())
                     continue;
                 elem.Guid = ro.Id;
-                result.AnalysisModel.AddElem(elem);
+                result.AnalysisModel.AddElement(elem);
                 Curve curve = ro.Geometry as Curve;
                 int nodeId = elem.nodeIds[0];
                 // The first element to reach a node id sets its position; later curves sharing
@@ -252,7 +252,7 @@ internal static class StructModelTools
                 if (elem != null)
                 {
                     elem.Guid = ro.Id;
-                    result.AnalysisModel.AddElem(elem);
+                    result.AnalysisModel.AddElement(elem);
                 }
             }
         }
@@ -309,8 +309,8 @@ internal static class StructModelTools
                 if (n2 == null)
                     continue;
                 // next ends up as the largest parsed node id, with a minimum of 1.
-                if (n2.Id > next)
-                    next = n2.Id;
+                if (n2.Index > next)
+                    next = n2.Index;
                 if (ro.Geometry is Rhino.Geometry.Point point)
                 {
                     Point3d pt = point.Location;
@@ -393,7 +393,7 @@ internal static class StructModelTools
                 // The block is built at unit length along world X, so scaling X by the length
                 // stretches it, e.g. 1 to 4.5 for a 4.5 long member.
                 Transform s = Transform.Scale(Plane.WorldXY, length, 1, 1);
-                Transform t = Transform.ChangeBasis(elem.GetSectionPlane(x.PointAtStart, x.PointAtEnd, v3), Plane.WorldXY);
+                Transform t = Transform.ChangeBasis(elem.GetPlane(x.PointAtStart, x.PointAtEnd, v3), Plane.WorldXY);
                 // Applied right to left: scale first, then map onto the section plane.
                 return RhinoDoc.ActiveDoc.Objects.AddInstanceObject(def.Index, t * s);
             }

@@ -24,8 +24,8 @@ class StructureModelImporter
     {
         Model = model;
         // Node and support counters both start from the same lookup.
-        NextNodeId = Model.AnalysisModel.clb.NextFreeId(1); NextSupportId = Model.AnalysisModel.clb.NextFreeId(1);
-        NextLoadId = Model.AnalysisModel.clh.NextFreeId(1); NextLoadCaseId = Model.AnalysisModel.clj.NextFreeId(1); NextElementId = Model.AnalysisModel.ckx.NextFreeId(1);
+        NextNodeId = Model.AnalysisModel.Nodes.NextFreeId(1); NextSupportId = Model.AnalysisModel.Nodes.NextFreeId(1);
+        NextLoadId = Model.AnalysisModel.Loads.NextFreeId(1); NextLoadCaseId = Model.AnalysisModel.LoadCases.NextFreeId(1); NextElementId = Model.AnalysisModel.Elements.NextFreeId(1);
     }
     internal int ImportCurvesAndPoints(RhinoDoc doc)
     {
@@ -37,7 +37,7 @@ class StructureModelImporter
         int defaultProperty = ZenviNia.Structure.StructureModel.DocOptions.ahk, defaultAttribute = ZenviNia.Structure.StructureModel.DocOptions.ahl;
         // IDs are re-read from the model on each run so the prompt defaults follow the current
         // model, not the values from construction time.
-        NextElementId = Model.AnalysisModel.ckx.NextFreeId(1); NextNodeId = Model.AnalysisModel.clb.NextFreeId(1);
+        NextElementId = Model.AnalysisModel.Elements.NextFreeId(1); NextNodeId = Model.AnalysisModel.Nodes.NextFreeId(1);
         OptionInteger iret = new OptionInteger(NextElementId), inode = new OptionInteger(NextNodeId), iiter = new OptionInteger(defaultProperty), idig = new OptionInteger(defaultAttribute);
         OptionDouble ptol = new OptionDouble(pointTolerance), vtol = new OptionDouble(tolerance);
         GetObject pModel = new GetObject();  pModel.SubObjectSelect = false; pModel.GeometryFilter = ObjectType.Point | ObjectType.Curve;
@@ -72,8 +72,8 @@ class StructureModelImporter
         // closestTol converts the displayed tolerance back into the units of the transformed
         // geometry.
         double closestTol = tolerance * scaleFrom, absTol = doc.ModelAbsoluteTolerance;
-        string text = Model.GetDescription(); ZenviNia.Structure.StructureModel.Exporter.cnx(Model, true, true);
-        int nodeLayer = ZenviNia.Structure.StructureModel.Exporter.cnq.LayerIndex; int elementLayer = ZenviNia.Structure.StructureModel.Exporter.cnp.LayerIndex;
+        string text = Model.GetDescription(); ZenviNia.Structure.StructureModel.Exporter.BuildLayers(Model, true, true);
+        int nodeLayer = ZenviNia.Structure.StructureModel.Exporter.NodeLayer.LayerIndex; int elementLayer = ZenviNia.Structure.StructureModel.Exporter.ElementLayer.LayerIndex;
         List<Curve> curves = new List<Curve>(); List<ObjRef> curveRefs = new List<ObjRef>(); List<Point3d> points = new List<Point3d>(); List<ObjRef> pointRefs = new List<ObjRef>();
         int count = pModel.ObjectCount;
         for (int i = 0; i < count; i++)
@@ -94,11 +94,11 @@ class StructureModelImporter
                     points.Add(location); pointRefs.Add(pModel.Object(i));
                     // Selected points get nodes before any curve is processed, so curve splits at
                     // those points find and reuse the same nodes.
-                    ZenviNia.Structure.StructNode node = Model.AnalysisModel.cmh(location);
+                    ZenviNia.Structure.StructNode node = Model.AnalysisModel.FindNode(location);
                     if (node == null)
                     {
                         node = new ZenviNia.Structure.StructNode(NextNodeId++, location);
-                        Model.AnalysisModel.cmq(node);
+                        Model.AnalysisModel.AddNode(node);
                         node.WriteToRhinoDoc(doc);
                         text += node.ToString() + StringTable.ppk(32040);
                     }
@@ -111,11 +111,11 @@ class StructureModelImporter
             Curve curve = curves[ci];
             List<double> parameters = new List<double>();
             Point3d point = curve.PointAtStart; double param = 0;
-            ZenviNia.Structure.StructNode start = Model.AnalysisModel.cmh(point);
+            ZenviNia.Structure.StructNode start = Model.AnalysisModel.FindNode(point);
             if (start == null)
             {
                 start = new ZenviNia.Structure.StructNode(NextNodeId++, point);
-                Model.AnalysisModel.cmq(start);
+                Model.AnalysisModel.AddNode(start);
                 start.WriteToRhinoDoc(doc);
                 text += start.ToString() + StringTable.ppk(32040);
             }
@@ -160,11 +160,11 @@ class StructureModelImporter
             if (parameters.Count > 0 && parameters[0] == curve.Domain.Min) index = 1;
             // The start node is looked up again because point was reset to the curve start after
             // the split search.
-            start = Model.AnalysisModel.cmh(point);
+            start = Model.AnalysisModel.FindNode(point);
             if (start == null)
             {
                 start = new ZenviNia.Structure.StructNode(NextNodeId++, point);
-                Model.AnalysisModel.cmq(start);
+                Model.AnalysisModel.AddNode(start);
                 start.WriteToRhinoDoc(doc);
                 text += start.ToString() + StringTable.ppk(32040);
             }
@@ -190,11 +190,11 @@ class StructureModelImporter
             while (index < parameters.Count)
             {
                 point = curve.PointAt(parameters[index]);
-                ZenviNia.Structure.StructNode next = Model.AnalysisModel.cmh(point);
+                ZenviNia.Structure.StructNode next = Model.AnalysisModel.FindNode(point);
                 if (next == null)
                 {
                     next = new ZenviNia.Structure.StructNode(NextNodeId++, point);
-                    Model.AnalysisModel.cmq(next);
+                    Model.AnalysisModel.AddNode(next);
                     next.WriteToRhinoDoc(doc);
                     text += next.ToString() + StringTable.ppk(32040);
                 }
@@ -206,8 +206,8 @@ class StructureModelImporter
                     ZenviNia.Structure.Elements.StructElem struc = new ZenviNia.Structure.Elements.StructElem(NextElementId++, propertyId, start.Index, next.Index);
                     struc.OrientNode = orient; struc.RotationAngle = rotation;
                     struc.mGroup = attribute; struc.OrientNode = orient; struc.RotationAngle = rotation;
-                    Model.AnalysisModel.cmp(struc);
-                    struc.__n7097acaff887f30a1ada2cdc(elementLayer);
+                    Model.AnalysisModel.AddElement(struc);
+                    struc.AddToDocument(elementLayer);
                     text += struc.ToString() + StringTable.ppk(32040);
                 }
                 // Elements are chained: each new segment starts at the node where the previous one
@@ -222,11 +222,11 @@ class StructureModelImporter
             if (end.DistanceTo(point) > closestTol)
             {
                 point = end;
-                ZenviNia.Structure.StructNode endNode = Model.AnalysisModel.cmh(point);
+                ZenviNia.Structure.StructNode endNode = Model.AnalysisModel.FindNode(point);
                 if (endNode == null)
                 {
                     endNode = new ZenviNia.Structure.StructNode(NextNodeId++, point);
-                    Model.AnalysisModel.cmq(endNode);
+                    Model.AnalysisModel.AddNode(endNode);
                     endNode.WriteToRhinoDoc(doc);
                     text += endNode.ToString() + StringTable.ppk(32040);
                 }
@@ -234,9 +234,9 @@ class StructureModelImporter
                 {
                     ZenviNia.Structure.Elements.StructElem struc = new ZenviNia.Structure.Elements.StructElem(NextElementId++, propertyId, start.Index, endNode.Index);
                     struc.mGroup = attribute; struc.OrientNode = orient; struc.RotationAngle = rotation;
-                    Model.AnalysisModel.cmp(struc);
-                    struc.__n7097acaff887f30a1ada2cdc(elementLayer);
-                    struc.__n63af4b98098c7671d356ce63(doc);
+                    Model.AnalysisModel.AddElement(struc);
+                    struc.AddToDocument(elementLayer);
+                    struc.Add3DRepresentation(doc);
                     text += struc.ToString() + StringTable.ppk(32040);
                 }
             }
@@ -263,7 +263,7 @@ class StructureModelImporter
         ZenviNia.Structure.StructureAnalysisModel sam = new ZenviNia.Structure.StructureAnalysisModel();
         GetInteger i_node = new GetInteger(); i_node.SetCommandPrompt(StringTable.ppk(32735));
         // sam is a fresh model here, so the default comes from it, not from Model.
-        i_node.SetDefaultInteger(sam.AnalysisModel.clb.Last + 1); i_node.Get();
+        i_node.SetDefaultInteger(sam.AnalysisModel.Nodes.Last + 1); i_node.Get();
         String text = "";
         int i_num = i_node.Number();
         for (int count = findnodes.ObjectCount, k = 0; k < count; k++)
@@ -305,7 +305,7 @@ class StructureModelImporter
             {
                 // Skips IDs already taken in sam. i_num is post-incremented, so the next free
                 // search starts after the ID just used.
-                while (sam.AnalysisModel.clb[i_num] != null) //continue trying until find id of node at a free node.
+                while (sam.AnalysisModel.Nodes[i_num] != null) //continue trying until find id of node at a free node.
                     i_num++;
                 node = new ZenviNia.Structure.StructNode(i_num++, location);
             }
@@ -316,7 +316,7 @@ class StructureModelImporter
             attributes.SetUserString(ZenviNia.Structure.StructureAnalysisModel.ElementUserStringKey, userString);
             attributes.Name = ZenviNia.Structure.StructureAnalysisModel.AnalysisLayerNameKey + StringTable.ppk(31625) + node.Index.ToString();
             text += userString + StringTable.ppk(31623);
-            sam.AnalysisModel.cmq(node);
+            sam.AnalysisModel.AddNode(node);
             RhinoDoc.ActiveDoc.Objects.ModifyAttributes(pointObject.Id, attributes, true);
         }
         ZenviNia.ggBasic.printMessage(StringTable.ppk(31630));
@@ -324,7 +324,7 @@ class StructureModelImporter
         return 0;
     }
     private ZenviNia.Structure.Elements.StructElem CreateTriangleElement(int elementId, int propertyId, int group, int node1, int node2, int node3, int layerIndex)
-    { ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(elementId, propertyId, new int[] { node1, node2, node3 }); Model.AnalysisModel.cmp(element); element.__n7097acaff887f30a1ada2cdc(layerIndex); return element; }
+    { ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(elementId, propertyId, new int[] { node1, node2, node3 }); Model.AnalysisModel.AddElement(element); element.AddToDocument(layerIndex); return element; }
     internal Result CreateElementsBetweenPointRows()
     {
         GetObject getpts = new GetObject(); getpts.GeometryFilter = ObjectType.Point;
@@ -333,7 +333,7 @@ class StructureModelImporter
         List<PointObject> setpts = new List<PointObject>(getpts.ObjectCount);
         for (int i = 0; i < getpts.ObjectCount; i++) { PointObject po = getpts.Object(i).Object() as PointObject; if (po != null) setpts.Add(po); }
         PointObjectSet firstRow = new PointObjectSet(setpts);
-        int FirstIDnewElem = Model.AnalysisModel.ckx.Last + 1, propertyId = 1, Elem_reinf_Att = 1;
+        int FirstIDnewElem = Model.AnalysisModel.Elements.Last + 1, propertyId = 1, Elem_reinf_Att = 1;
         GetObject pSubRein = new GetObject();
         pSubRein.GeometryFilter = ObjectType.Point;
         pSubRein.SetCommandPrompt(StringTable.ppk(29793));
@@ -369,7 +369,7 @@ class StructureModelImporter
         // reversed.
         ta = l1[0]; if(ta.DistanceTo(l2[l2.Count-1]) < d1)
             l2.Reverse();
-        int FirstID = Model.AnalysisModel.clb.Last + 1;
+        int FirstID = Model.AnalysisModel.Nodes.Last + 1;
         ZenviNia.Structure.StructNode n1 = null;
         String s = "";
         List<ZenviNia.Structure.StructNode> ln1 = new List<ZenviNia.Structure.StructNode>(), ln2 = new List<ZenviNia.Structure.StructNode>();
@@ -384,7 +384,7 @@ class StructureModelImporter
             if (n1 == null)
             {
                 n1 = new ZenviNia.Structure.StructNode(FirstID++, l1[i]);
-                Model.AnalysisModel.cmq(n1);
+                Model.AnalysisModel.AddNode(n1);
                 s += n1.ToString() + StringTable.ppk(29980);
             }
             ln1.Add(n1);
@@ -397,7 +397,7 @@ class StructureModelImporter
             if (n1 == null)
             {
                 n1 = new ZenviNia.Structure.StructNode(FirstID++, l2[i]);
-                Model.AnalysisModel.cmq(n1);
+                Model.AnalysisModel.AddNode(n1);
                 s += n1.ToString() + StringTable.ppk(29980);
             }
             ln2.Add(n1);
@@ -435,27 +435,27 @@ class StructureModelImporter
         tolerance *= scaleFrom;
         Mesh mesh1 = findnodes.Object(0).Object().Geometry as Mesh;
         mesh1.Transform(ZenviNia.SolviFen.SolviFen.mXformFromCAD);
-        int lc = mesh1.Vertices.Count, nextId = Model.AnalysisModel.clb.NextFreeId(1);
+        int lc = mesh1.Vertices.Count, nextId = Model.AnalysisModel.Nodes.NextFreeId(1);
         String s = "";
         List<int> linode = new List<int>(lc);
         for (int i = 0; i < lc; i++)
         {
             Point3f vertex = mesh1.Vertices[i];
             Point3d point = new Point3d(vertex.X, vertex.Y, vertex.Z);
-            ZenviNia.Structure.StructNode n1 = Model.AnalysisModel.cmh(point);
+            ZenviNia.Structure.StructNode n1 = Model.AnalysisModel.FindNode(point);
             if (n1 == null)
             {
                 n1 = new ZenviNia.Structure.StructNode(nextId, point);
                 // nextId advances only when a vertex has no existing node, so vertices already in
                 // the model keep their node IDs.
-                nextId = Model.AnalysisModel.clb.NextFreeId(nextId + 1);
+                nextId = Model.AnalysisModel.Nodes.NextFreeId(nextId + 1);
             }
             s += n1.ToString() + StringTable.ppk(29175);
             // linode maps the mesh vertex index to the node ID, which lets faces reference nodes
             // through face.A..D.
             linode.Add(n1.Index);
         }
-        nextId = Model.AnalysisModel.ckx.NextFreeId(1);
+        nextId = Model.AnalysisModel.Elements.NextFreeId(1);
         for (int i = 0; i < mesh1.Faces.Count; i++)
         {
             MeshFace face = mesh1.Faces.GetFace(i);
@@ -480,25 +480,25 @@ class StructureModelImporter
                     {
                         ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[3] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
+                        nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                         element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[1], nodes[2], nodes[3] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
+                        nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                     }
                     else
                     {
                         ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[2] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
+                        nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                         element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[2], nodes[3], nodes[0] });
                         s += element.ToString() + StringTable.ppk(29175);
-                        nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
+                        nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                     }
                 }
                 else
                 {
                     ZenviNia.Structure.Elements.StructElem quad = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, nodes);
-                    quad.mGroup = attribute; nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
+                    quad.mGroup = attribute; nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                     s += quad.ToString() + StringTable.ppk(29175);
                 }
             }
@@ -507,7 +507,7 @@ class StructureModelImporter
                 int[] nodes = new int[3];
                 nodes[0] = linode[face.A]; nodes[1] = linode[face.B]; nodes[2] = linode[face.C];
                 ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, nodes); element.mGroup = attribute; 
-                nextId = Model.AnalysisModel.ckx.NextFreeId(nextId + 1);
+                nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                 s += element.ToString() + StringTable.ppk(29175);
             }
         }

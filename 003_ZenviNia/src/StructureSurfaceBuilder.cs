@@ -53,7 +53,7 @@ internal class StructureSurfaceBuilder
     internal StructureSurfaceBuilder(List<IStructBeam> beams, StructureAnalysisModel model, bool includeReleased, bool build, bool mergeLoops, int maxLoopSize)
     {
         // The new model shares the source's info but starts with no nodes or elements.
-        Model = new StructureAnalysisModel(model.AnalysisModel.Info);
+        Model = new StructureAnalysisModel(model.AnalysisModel.ModelTolerance);
         IncludeReleased = includeReleased;
         MaxLoopSize = maxLoopSize;
         MergeLoops = mergeLoops;
@@ -96,7 +96,7 @@ internal class StructureSurfaceBuilder
             getCurve.SetCommandPrompt(StringTable.Get(29176));
             getCurve.GeometryFilter = ObjectType.Curve;
             getCurve.Get();
-            if (getCurve.CommandResult() == Result.Success)
+            if (getCurve.CommandResult() == Rhino.Commands.Result.Success)
                 SelectedCurve = getCurve.Object(0).Curve();
         }
         List<int> pickedNodes = new List<int>();
@@ -375,7 +375,7 @@ internal class StructureSurfaceBuilder
                 while (current.Index != node.Index)
                 {
                     points.Add(current.RawPoint);
-                    int linkIndex = current.ReturnLinkIndex(previous.Index);
+                    int linkIndex = current.NextLinkIndex(previous.Index);
                     current.States[linkIndex] = VisitState.Visited;
                     loopNodes.Add(current);
                     loopLinks.Add(linkIndex);
@@ -734,7 +734,7 @@ internal class StructureSurfaceBuilder
         List<List<Curve>> loops = TraceLoops(a, b);
         for (int i = 0; i < loops.Count; i++)
         {
-            Curve curve = CurveUtilities.Default.CreateLoopCurve(loops[i], a, b, tol, c, angleTol);
+            Curve curve = CurveUtilities.CreateLoopCurve(loops[i], a, b, tol, c, angleTol);
             if (curve != null)
                 curves.Add(curve);
         }
@@ -749,7 +749,7 @@ internal class StructureSurfaceBuilder
         List<List<Curve>> loops = TraceLoops(a, b);
         for (int i = 0; i < loops.Count; i++)
         {
-            Brep brep = CurveUtilities.Default.CreateLoopBrep(loops[i], a, b, tol, c, d, angleTol);
+            Brep brep = CurveUtilities.CreateLoopBrep(loops[i], a, b, tol, c, d, angleTol);
             if (brep != null)
                 breps.Add(brep);
         }

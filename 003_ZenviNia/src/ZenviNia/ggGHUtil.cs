@@ -166,8 +166,8 @@ namespace ZenviNia
             bool watching = BranoRia.Instance.eventWatcher.IsWatching();
             BranoRia.Instance.eventWatcher.StopWatching();
             // Layers are created once, on the first bake, before any object is written to them.
-            if (!StructureModel.Exporter.LayersCreated)
-                StructureModel.Exporter.CreateLayers(ActiveModel, true, false);
+            if (!StructureModel.Exporter.LayersInitialised)
+                StructureModel.Exporter.BuildLayers(ActiveModel, true, false);
             StructNode n = ActiveModel.AnalysisModel.Nodes[node.Index];
             if (n == null)
             {
@@ -242,8 +242,8 @@ namespace ZenviNia
                 ActiveModel.AnalysisModel.AddSecondaryNode(n);
             }
             n.Point = node.Point;
-            if (!StructureModel.Exporter.LayersCreated)
-                StructureModel.Exporter.CreateLayers(ActiveModel, true, false);
+            if (!StructureModel.Exporter.LayersInitialised)
+                StructureModel.Exporter.BuildLayers(ActiveModel, true, false);
             n.WriteToRhinoDoc(rhinoDoc);
             BranoRia.Instance.eventWatcher.SetWatching(watching);
             return n.Guid;
@@ -418,7 +418,7 @@ namespace ZenviNia
             // The orientation point is scaled like the end points. Without a valid point, loOffset
             // is used as the rotation angle instead of as an offset.
             if (ptOrient.IsValid)
-                ret.SetOrientation(ptOrient * scale, loOffset);
+                ret.SetOrientationPoint(ptOrient * scale, loOffset);
             else
                 ret.RotationAngleCore = loOffset;
             ret.setAtts(atts);
@@ -462,7 +462,7 @@ namespace ZenviNia
                 // model and both exist afterwards.
                 ret.Index = ActiveModel.AnalysisModel.Elements.NextFreeId(loId);
                 if (group > 0)
-                    ret.mLayerIndex = group;
+                    ret.mGroup = group;
                 StructNode sn1 = ActiveModel.AnalysisModel.Nodes[ret.nodeIds[0]];
                 if (sn1 == null)
                     return null;
@@ -474,12 +474,12 @@ namespace ZenviNia
                 // ptO1 holds the moved first end. It is the base for the orientation vector worked
                 // out below.
                 Point3d ptO1 = pt1;
-                ret.nodeIds[0] = TransformNode(sn1, loNode, xform, tol).ID;
+                ret.nodeIds[0] = TransformNode(sn1, loNode, xform, tol).Index;
 
                 StructNode sn2 = ActiveModel.AnalysisModel.Nodes[ret.nodeIds[1]];
                 if (sn2 == null)
                     return null;
-                ret.nodeIds[1] = TransformNode(sn2, loNode, xform, tol).ID;
+                ret.nodeIds[1] = TransformNode(sn2, loNode, xform, tol).Index;
                 ActiveModel.AnalysisModel.AddElement(ret);
 
                 // An orientation node is copied with the same transform, so its ID becomes the
@@ -487,7 +487,7 @@ namespace ZenviNia
                 if (ret.orientNode > 0)
                 {
                     StructNode o = ActiveModel.AnalysisModel.Nodes[ret.orientNode];
-                    ret.orientNode = TransformNode(o, loNode, xform, tol).ID;
+                    ret.orientNode = TransformNode(o, loNode, xform, tol).Index;
                 }
                 else
                 {
@@ -499,7 +499,7 @@ namespace ZenviNia
                     pt1.Transform(xform);
                     pt1 = ZenviNia.SolviFen.SolviFen.mScaleFromCAD * pt1;
                     Vector3d v1 = (pt1 - ptO1);
-                    ret.SetOrientation(v1, 0);
+                    ret.SetOrientationVector(v1, 0);
                 }
                 return ret;
             }
@@ -516,15 +516,15 @@ namespace ZenviNia
                 e = new StructElem(elem);
                 ActiveModel.AnalysisModel.AddElement(e);
             }
-            if (!StructureModel.Exporter.LayersCreated)
-                StructureModel.Exporter.CreateLayers(ActiveModel, true, false);
+            if (!StructureModel.Exporter.LayersInitialised)
+                StructureModel.Exporter.BuildLayers(ActiveModel, true, false);
             StructNode sn1 = ActiveModel.AnalysisModel.Nodes[e.nodeIds[0]];
             // Only end nodes that are not in the document yet are baked here, so nodes that are
             // already drawn are not written again.
             if (sn1 != null && !sn1.isInDocument) { bakeNode(rhinoDoc, sn1); }
             sn1 = ActiveModel.AnalysisModel.Nodes[e.nodeIds[1]];
             if (sn1 != null && !sn1.isInDocument) { bakeNode(rhinoDoc, sn1); }
-            e.BakeVirtualGeometry(StructureModel.Exporter.ElementLayer.LayerIndex);
+            e.AddToDocument(StructureModel.Exporter.ElementLayer.LayerIndex);
             if (StructureModel.DocOptions.mbBakeSectionProfiles)
             {
                 if(ActiveModel.AnalysisModel.PropSections[e.propId] == null)
@@ -532,7 +532,7 @@ namespace ZenviNia
                     StructPropSec p = new StructPropSec(ActiveModel.AnalysisModel.PropSections[e.propId]);
                     ActiveModel.AnalysisModel.PropSections.Add(p);
                 }
-                e.BakeVirtualSectionGeometry(rhinoDoc);
+                e.Add3DRepresentation(rhinoDoc);
             }
             BranoRia.Instance.eventWatcher.SetWatching(watching);
             return e.Guid;
@@ -565,8 +565,8 @@ namespace ZenviNia
                 e = new EdgeLine(elem);
                 ActiveModel.AnalysisModel.AddLine(e);
             }
-            if (!StructureModel.Exporter.LayersCreated)
-                StructureModel.Exporter.CreateLayers(ActiveModel, true, false);
+            if (!StructureModel.Exporter.LayersInitialised)
+                StructureModel.Exporter.BuildLayers(ActiveModel, true, false);
             e.AddCentreLineToDocument();
             StructNode sn1 = ActiveModel.AnalysisModel.Nodes[e.NodeIds[0]];
             if (sn1 != null)
@@ -591,8 +591,8 @@ namespace ZenviNia
                 sa = new StructArea(area);
                 ActiveModel.AnalysisModel.Areas.Add(sa);
             }
-            if (!StructureModel.Exporter.LayersCreated)
-                StructureModel.Exporter.CreateLayers(ActiveModel, true, false);
+            if (!StructureModel.Exporter.LayersInitialised)
+                StructureModel.Exporter.BuildLayers(ActiveModel, true, false);
             sa.AddToDocument();
             BranoRia.Instance.eventWatcher.SetWatching(watching);
             return sa.Guid;
@@ -610,9 +610,9 @@ namespace ZenviNia
                 e = new StructElem((IStructElement)elem);
                 ActiveModel.AnalysisModel.AddElement(e);
             }
-            if (!StructureModel.Exporter.LayersCreated)
-                StructureModel.Exporter.CreateLayers(ActiveModel, true, false);
-            e.BakeVirtualGeometry(StructureModel.Exporter.ElementLayer.LayerIndex);
+            if (!StructureModel.Exporter.LayersInitialised)
+                StructureModel.Exporter.BuildLayers(ActiveModel, true, false);
+            e.AddToDocument(StructureModel.Exporter.ElementLayer.LayerIndex);
             // GetUpperBound(0) is the last index, so every node of the finite element is baked,
             // whatever the number of nodes.
             for (int i = 0; i <= e.nodeIds.GetUpperBound(0); i++)
@@ -622,7 +622,7 @@ namespace ZenviNia
             }
             if(StructureModel.DocOptions.mbBakeSectionGeometry)
             {
-                e.BakeVirtualSectionGeometry(rhinoDoc);
+                e.Add3DRepresentation(rhinoDoc);
             }
             BranoRia.Instance.eventWatcher.SetWatching(watching);
             return e.Guid;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using ZenviNia.SolviFen;
+using AXIS = ZenviNia.Structure.Elements.StructElem.OrientationAxis.AXIS;
 
 namespace ZenviNia.Structure
 {
