@@ -6,10 +6,13 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using ZenviNia.Geometry;
 
+namespace ZenviNia.DSTV
+{
+    public enum ElementTypeEnum { BEAM }
+}
+
 namespace ZenviNia.Structure
 {
-    public enum DIRECTION { X, Y, Z, XX, YY, ZZ }
-    public enum STRUCTAXISTYPE { CART, CYL, SPH }
     public enum ACCEPT { NO, YES }
 
     // Base of the model objects that sit at shared positions (nodes, lines, areas) and may be merged when they coincide.
@@ -180,17 +183,6 @@ namespace ZenviNia.Structure
             attr.LayerIndex = StructureModel.Exporter.ElementLayer.LayerIndex;
             return doc.Objects.AddBrep(b, attr);
         }
-    }
-
-    // Local coordinate system of the model (plane in model units).
-    [Serializable()]
-    public class StructAxis : StructObj
-    {
-        internal STRUCTAXISTYPE axisType = STRUCTAXISTYPE.CART;
-        internal Plane plane = Plane.WorldXY;
-        public StructAxis() { }
-        internal StructAxis(int id, string name, STRUCTAXISTYPE type, Plane p) : base(id, name) { axisType = type; plane = p; }
-        public Plane Plane { get { return plane; } set { plane = value; } }
     }
 
     // Grid line in plan, a straight line from (x, y) of given length at angle theta1, or an arc of that radius

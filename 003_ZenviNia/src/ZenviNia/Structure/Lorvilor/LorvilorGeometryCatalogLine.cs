@@ -1,4 +1,3 @@
-using ZenviNia.Octree;
 using ZenviNia.Structure.Props;
 using System.IO;
 

@@ -3,7 +3,6 @@ using System.ServiceModel;
 using System.Runtime.Serialization;
 using System.Security.AccessControl;
 using Rhino.Collections;
-using ZenviNia.Structure.Base;
 using System.Runtime.CompilerServices;
 using Rhino.FileIO;
 
