@@ -45,7 +45,7 @@ internal class StructLayerSetup
         // With AppendModelName the analysis model name is part of every layer path, so each model
         // gets its own layer tree.
         if (StructureModel.DocOptions.AppendModelName)
-            name = StructureAnalysisModel.AnalysisLayerNameKey + StringTable.ppk(16881) + model.AnalysisModel.Name;
+            name = StructureAnalysisModel.AnalysisLayerNameKey + StringTable.ppk(16881) + model.AnalysisModel.Label;
 
         RootLayer = SolviFen.findLayer(name, null, showObjects);
         Color color = Color.FromArgb(200, 0, 0);
@@ -67,13 +67,13 @@ internal class StructLayerSetup
         visible = showObjects && model.AnalysisModel.Loads.Last > 0 && StructureModel.DocOptions.ShowLoads;
         LoadLayer = SolviFen.findLayer(name + StringTable.ppk(17238), RootLayer, visible);
 
-        visible = showObjects && model.AnalysisModel.Releases.Last > 0;
+        visible = showObjects && model.AnalysisModel.Attachments.Count > 0;
         ReleaseLayer = SolviFen.findLayer(name + StringTable.ppk(17319), RootLayer, visible);
 
-        visible = showObjects && model.AnalysisModel.Groups.Last > 0 && StructureModel.DocOptions.ShowGroups;
+        visible = showObjects && model.AnalysisModel.Lists.Last > 0 && StructureModel.DocOptions.ShowGroups;
         GroupLayer = SolviFen.findLayer(name + StringTable.ppk(17333), RootLayer, visible);
 
-        visible = showObjects && model.AnalysisModel.Details.Last > 0 && StructureModel.DocOptions.ShowDetails;
+        visible = showObjects && model.AnalysisModel.Misc.Last > 0 && StructureModel.DocOptions.ShowDetails;
         DetailLayer = SolviFen.findLayer(name + StringTable.ppk(17338), RootLayer, visible);
         return true;
     }

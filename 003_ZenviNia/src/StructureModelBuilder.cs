@@ -641,7 +641,7 @@ internal class StructureModelBuilder
 		for (int i = 1; i <= last; i++)
 		{
 			StructElem element = this.Elements[i];
-			if (element == null || !element.IsLinear() || element.Index == excludedIndex)
+			if (element == null || !element.IsCurve() || element.Index == excludedIndex)
 				continue;
 			Rhino.Geometry.Curve curve = element.ElementCurve;
 			if (element.nodeIds[0] == nodeId && curve.PointAtStart.DistanceTo(point) < StructureModel.DocOptions.PointTolerance)

@@ -684,13 +684,13 @@ namespace ZenviNia.Structure
 
 		internal int SetAnalysisLayerVisibility(bool isSet)
 		{
-			StructureModel.Exporter.cny(AnalysisLayerNameKey, false);
+			StructureModel.Exporter.ResolveRootLayer(AnalysisLayerNameKey, false);
 			StructureModelBuilder builder = AnalysisModel;
 			if (builder != null)
 			{
 				AnalysisModel.ResetAll(isSet);
 			}
-			StructureModel.Exporter.cnv = false;
+			StructureModel.Exporter.LayersInitialised = false;
 			return 0;
 		}
 
@@ -711,7 +711,7 @@ namespace ZenviNia.Structure
 				flag = true;
 				BranoRia.Instance.eventWatcher.StopWatching();
 			}
-			StructureModel.Exporter.cnx(this, true, false);
+			StructureModel.Exporter.BuildLayers(this, true, false);
 			// Nodes are drawn only when the option is on and there is at least one primary or
 			// secondary node.
 			if (StructureModel.DocOptions.afy && AnalysisModel.Nodes.Last + AnalysisModel.SecondaryNodes.Last > 0)
@@ -908,9 +908,9 @@ namespace ZenviNia.Structure
 				}
 				else
 				{
-					layerIndex = StructureModel.Exporter.cnp.LayerIndex;
+					layerIndex = StructureModel.Exporter.ElementLayer.LayerIndex;
 				}
-				structElem.__n7097acaff887f30a1ada2cdc(layerIndex);
+				structElem.AddToDocument(layerIndex);
 				if (!licensed)
 				{
 					count++;
@@ -943,7 +943,7 @@ namespace ZenviNia.Structure
 			int last = AnalysisModel.PolyLines.Last;
 			for (int i = 1; i <= last; i++)
 			{
-				AnalysisModel.PolyLines[i]?.AddToDocument(StructureModel.Exporter.cnr.LayerIndex);
+				AnalysisModel.PolyLines[i]?.AddToDocument(StructureModel.Exporter.ReleaseLayer.LayerIndex);
 			}
 			doc.Views.Redraw();
 			return true;
@@ -1014,23 +1014,23 @@ namespace ZenviNia.Structure
 					{
 						// Elements reporting dhz are drawn only when the agc option is set. Others
 						// are always drawn, and their return value becomes the loop index.
-						if (structElem.dhz())
+						if (structElem.IsArea())
 						{
 							if (StructureModel.DocOptions.agc)
 							{
-								structElem.__n63af4b98098c7671d356ce63(doc);
+								structElem.Add3DRepresentation(doc);
 							}
 						}
 						else
 						{
-							i = structElem.__n63af4b98098c7671d356ce63(doc);
+							i = structElem.Add3DRepresentation(doc);
 						}
 					}
 				}
 			}
 			if (StructureModel.DocOptions.ahq)
 			{
-				ZenviNia.SolviFen.SolviFen.contourSubLayers(StructureModel.Exporter.cno, true, 0.0, 1.0);
+				ZenviNia.SolviFen.SolviFen.contourSubLayers(StructureModel.Exporter.MemberLayer, true, 0.0, 1.0);
 			}
 			doc.Views.Redraw();
 			return true;
@@ -1072,7 +1072,7 @@ namespace ZenviNia.Structure
 			for (int i = 1; i <= last; i++)
 			{
 				ZenviNia.Structure.Elements.StructElem structElem2 = AnalysisModel.Elements[i];
-				if (structElem2 == null || !structElem2.dhy() || structElem2.Index == nodeIndex)
+				if (structElem2 == null || !structElem2.IsCurve() || structElem2.Index == nodeIndex)
 				{
 					continue;
 				}
@@ -1343,9 +1343,9 @@ namespace ZenviNia.Structure
 			if (StructureModel.DocOptions.ahj)
 			{
 				SetAnalysisLayerVisibility(isSet: false);
-				if (StructureModel.DocOptions.ahi && StructureModel.Exporter.cnn != null)
+				if (StructureModel.DocOptions.ahi && StructureModel.Exporter.RootLayer != null)
 				{
-					StructModelTools.DeleteLayerObjects(this, StructureModel.Exporter.cnn);
+					StructModelTools.DeleteLayerObjects(this, StructureModel.Exporter.RootLayer);
 				}
 				return true;
 			}
@@ -1427,7 +1427,7 @@ namespace ZenviNia.Structure
 				// not added again.
 				if (!skipConnected || structNode.FindAttachedElement(structNode2.Index) == null)
 				{
-					ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.did(stIndex++);
+					ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.CreatePlaceholder(stIndex++);
 					structElem.nodeIds = new int[2] { structNode.Index, structNode2.Index };
 					structElem.mAxisCurve = curve;
 					AnalysisModel.AddElement(structElem);
