@@ -54,7 +54,21 @@ namespace ZenviNia.Structure.Elements
 
         public override string ToString()
         {
-            return base.ToString();
+            // The tab-separated record Parse/initFromFields read back (the element's user string).
+            List<string> f = new List<string>() { ToString(ElemType.ELEMENT), Index.ToString(), Guid.ToString(), Name, mDescription, mDummy ? "1" : "0" };
+            int[] ns = nodeIds ?? new int[0];
+            f.Add(ns.Length.ToString());
+            f.AddRange(ns.Select(x => x.ToString()));
+            f.AddRange(new string[] { propId.ToString(), mGroup.ToString(), materialIndex.ToString(), orientNode.ToString(), RotationAngleCore.ToString() });
+            Vector3d[] axes = localAxes ?? new Vector3d[0];
+            f.Add(axes.Length.ToString());
+            f.AddRange(axes.Select(v => v.X.ToString("R", ggBasic.ci) + "," + v.Y.ToString("R", ggBasic.ci) + "," + v.Z.ToString("R", ggBasic.ci)));
+            StructElementRelease[] rls = releases ?? new StructElementRelease[0];
+            f.Add(rls.Length.ToString());
+            f.AddRange(rls.Select(r => r == null ? "FFFFFF" : (r.x ? "R" : "F") + (r.y ? "R" : "F") + (r.z ? "R" : "F") + (r.xx ? "R" : "F") + (r.yy ? "R" : "F") + (r.zz ? "R" : "F")));
+            f.Add(cardinalPoint.ToString());
+            f.Add(string.Join(",", Enumerable.Range(0, 16).Select(i => mSectTransform[i / 4, i % 4].ToString("R", ggBasic.ci))));
+            return string.Join(chsep.ToString(), f);
         }
 
         public StructElem(int id): base(id)
