@@ -194,7 +194,7 @@ namespace ZenviNia.Structure
             // Stored in model units; transformed into drawing space before it is drawn.
             pt.Transform(ZenviNia.SolviFen.SolviFen.mXformToCAD);
             ObjectAttributes attr = doc.CreateDefaultAttributes();
-            attr.LayerIndex = StructureModel.Exporter.mNodeLayer.LayerIndex;
+            attr.LayerIndex = StructureModel.Exporter.NodeLayer.LayerIndex;
 
             // Color.Empty means no colour of its own, so the point keeps its layer colour.
             if (mColour != System.Drawing.Color.Empty)
