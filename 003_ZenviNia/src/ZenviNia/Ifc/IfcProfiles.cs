@@ -5,6 +5,7 @@ using System.Linq;
 using Rhino.Geometry;
 using ZenviNia.STEP;
 using ZenviNia.Structure;
+using ZenviNia.Structure.Props;
 
 namespace ZenviNia.Ifc
 {

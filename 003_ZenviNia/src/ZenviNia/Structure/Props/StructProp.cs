@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Rhino.Geometry;
 using ZenviNia.Ifc;
 
 namespace ZenviNia.Structure.Props
@@ -36,6 +37,21 @@ namespace ZenviNia.Structure.Props
                 mat = mMatIndex > 0 ? m.AnalysisModel.Materials[mMatIndex] : m.AnalysisModel.Materials.getByName(mStrMaterial);
             return mat == null ? null : mat.ToIfcMaterial(db, sm);
         }
+    }
+
+    public enum ACCEPT { NO, YES }
+    // Analysis options a section reads from keywords in its name (StructPropSec.initSection).
+    [Serializable()]
+    public class AnalysisResult
+    {
+        internal bool dbd;              // ECCEN: eccentric member
+        internal bool dbi = true;       // eccentricity in local axes ('A' after ECCEN clears it)
+        internal Vector3d dbj = Vector3d.Zero; // eccentricity vector
+        internal double dbk, dbl;       // start and end extensions (TAPER, RELATIVE, RELABOVE)
+        internal bool dbe, dbf, dbg, dbh; // CONTINUOUS, FIX, INPLANE, REGION
+        internal double dbm = 1;        // CHORDRATIO: end section scale of a tapered member
+        internal bool dbn;              // SHOWAXIS
+        internal bool dbo = true;       // geometric non-linearity (NoNLgeom clears it)
     }
 
     // Property of 2D elements: thickness, material and kind.
@@ -80,7 +96,7 @@ namespace ZenviNia.Structure.Props
             if (mInd3DLayer < 0)
             {
                 int maxDigits = Host == null ? 0 : (int)Math.Floor(Math.Log10(Math.Max(Host.AnalysisModel.Props2D.Last, 1)));
-                mInd3DLayer = SolviFen.SolviFen.findLayer(genName(maxDigits).Replace("_n_", ""), StructureModel.Exporter.cno, true, mColour).LayerIndex;
+                mInd3DLayer = SolviFen.SolviFen.findLayer(genName(maxDigits).Replace("_n_", ""), StructureModel.Exporter.ModelLayer, true, mColour).LayerIndex;
             }
             return mInd3DLayer;
         }

@@ -1,6 +1,5 @@
 using ZenviNia.Ifc;
 using ZenviNia.Structure.Elements;
-using ZenviNia.Structure.Loads;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
@@ -524,7 +523,7 @@ namespace ZenviNia.Structure.Props
                 oMaterial = getMaterial(db, m, sm);
             string id = Index.ToString();
             string strProfileName = (BaseProperties == null || string.IsNullOrEmpty(BaseProperties.Title) ? Name : BaseProperties.Title);
-            strProfileName = m.SecondaryCache.bxa(strProfileName.ToLower());
+            strProfileName = m.SecondaryCache.Translate(strProfileName.ToLower());
             // The profile is scaled into the database's units by dividing by its scale to SI.
             Ifc.IfcProfileDef prof = BaseProperties == null? null : BaseProperties.CreateProfileDef(db, strProfileName, 1.0 / db.ScaleSI, new List<int>());
             // When no profile can be built, an empty named profile is used, except for IFC2x3
@@ -1100,7 +1099,7 @@ namespace ZenviNia.Structure.Props
             eSect.RotationAngleCore = orientationAngle;
             if (centerLine == null)
                 return null;
-            Plane dim = eSect.dim(centerLine.Domain.Min, referencePoint, centerLine);
+            Plane dim = eSect.GetPlaneAt(centerLine.Domain.Min, referencePoint, centerLine);
             Brep b = null;
             if (centerLine.IsLinear(param))
             {
@@ -1179,8 +1178,8 @@ namespace ZenviNia.Structure.Props
             {
                 // The digit count of the highest id sets the layer name padding; for example, 250
                 // gives 2.
-                int maxDigits = (int)Math.Floor(Math.Log10(Math.Max(Host.AnalysisModel.cks.Last, 1)));
-                mInd3DLayer = SolviFen.SolviFen.findLayer(genName(maxDigits).Replace("content", "").Replace("_n_", ""), StructureModel.Exporter.cno, true, mColour).LayerIndex;
+                int maxDigits = (int)Math.Floor(Math.Log10(Math.Max(Host.AnalysisModel.PropSections.Last, 1)));
+                mInd3DLayer = SolviFen.SolviFen.findLayer(genName(maxDigits).Replace("content", "").Replace("_n_", ""), StructureModel.Exporter.ModelLayer, true, mColour).LayerIndex;
             }
             return mInd3DLayer;
         }
