@@ -85,11 +85,14 @@ namespace Rhino.DocObjects
   public class Layer
   {
     internal Layer(int index, string name, Guid parentId) { LayerIndex = index; Name = name; ParentLayerId = parentId; }
-    internal Guid Id { get; } = Guid.NewGuid();
-    internal Guid ParentLayerId { get; }
+    public Layer() { LayerIndex = -1; }
+    public Guid Id { get; } = Guid.NewGuid();
+    public Guid ParentLayerId { get; set; }
     internal RhinoDoc Document { get; set; }
-    public int LayerIndex { get; }
-    public string Name { get; }
+    public int LayerIndex { get; internal set; }
+    public string Name { get; set; }
+    public System.Drawing.Color Color { get; set; } = System.Drawing.Color.Black;
+    public bool IsVisible { get; set; } = true;
     public Layer[] GetChildren()
     {
       var r = Document?.Layers.All.Where(l => l.ParentLayerId == Id).ToArray();
@@ -102,6 +105,9 @@ namespace Rhino.DocObjects
     internal InstanceDefinition(int index, string name) { Index = index; Name = name; }
     public int Index { get; }
     internal string Name { get; }
+    internal Point3d BasePoint;
+    internal GeometryBase[] Geometry;
+    internal ObjectAttributes[] Attributes;
   }
 
   public class ConstructionPlane
@@ -191,8 +197,17 @@ namespace Rhino.DocObjects.Tables
   public class LayerTable
   {
     readonly List<Layer> layers = new List<Layer>();
-    internal LayerTable(RhinoDoc doc) { layers.Add(new Layer(0, "Default", Guid.Empty) { Document = doc }); }
+    internal LayerTable(RhinoDoc doc) { this.doc = doc; layers.Add(new Layer(0, "Default", Guid.Empty) { Document = doc }); }
+    readonly RhinoDoc doc;
     internal IEnumerable<Layer> All => layers;
+    public Layer this[int index] => layers[index];
+    public Layer FindName(string layerName) => layers.FirstOrDefault(l => string.Equals(l.Name, layerName, StringComparison.OrdinalIgnoreCase));
+    public int Add(Layer layer)
+    {
+      layer.LayerIndex = layers.Count; layer.Document = doc;
+      layers.Add(layer);
+      return layer.LayerIndex;
+    }
     public int CurrentLayerIndex { get; internal set; }
     public Layer CurrentLayer => layers[CurrentLayerIndex];
   }
@@ -225,6 +240,13 @@ namespace Rhino.DocObjects.Tables
     readonly List<InstanceDefinition> definitions = new List<InstanceDefinition>();
     internal InstanceDefinitionTable() { }
     internal InstanceDefinition Get(int index) => index >= 0 && index < definitions.Count ? definitions[index] : null;
+    public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
+    {
+      if (Find(name, true) != null) return -1;
+      var def = new InstanceDefinition(definitions.Count, name) { BasePoint = basePoint, Geometry = geometry.Select(g => g.Duplicate()).ToArray(), Attributes = attributes.ToArray() };
+      definitions.Add(def);
+      return def.Index;
+    }
     public InstanceDefinition Find(string instanceDefinitionName, bool ignoreDeletedInstanceDefinitions)
       => definitions.FirstOrDefault(d => string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
   }

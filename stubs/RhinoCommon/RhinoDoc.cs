@@ -116,6 +116,7 @@ namespace Rhino
     // No viewports or main window: the stand-in host is a console program.
     public static bool IsRunningHeadless => true;
     public static void Write(string message) => Console.Write(message);
+    public static void WriteLine(string message) => Console.WriteLine(message);
 
     public static object GetPlugInObject(Guid pluginId) => PlugIn.Loaded(pluginId)?.GetPlugInObject();
 
