@@ -194,7 +194,7 @@ namespace ZenviNia.Structure
             // Stored in model units; transformed into drawing space before it is drawn.
             pt.Transform(ZenviNia.SolviFen.SolviFen.mXformToCAD);
             ObjectAttributes attr = doc.CreateDefaultAttributes();
-            attr.LayerIndex = StructureModel.Exporter.mNodeLayer.LayerIndex;
+            attr.LayerIndex = StructureModel.Exporter.NodeLayer.LayerIndex;
 
             // Color.Empty means no colour of its own, so the point keeps its layer colour.
             if (mColour != System.Drawing.Color.Empty)
@@ -310,15 +310,15 @@ namespace ZenviNia.Structure
         }
 
         /// <summary>
-        /// Returns the first element, in elementIndices order, whose die(caseId) is true, or null.
+        /// Returns the first element, in elementIndices order, whose ContainsNode(caseId) is true, or null.
         /// This needs a Host, and each index must be valid in mElement.
         /// </summary>
         internal ZenviNia.Structure.Elements.StructElem FindAttachedElement(int caseId)
         {
             foreach (int el in elementIndices)
             {
-                ZenviNia.Structure.Elements.StructElem elem = Host.AnalysisModel.mElement[el];
-                if (elem != null && elem.die(caseId))
+                ZenviNia.Structure.Elements.StructElem elem = Host.AnalysisModel.Elements[el];
+                if (elem != null && elem.ContainsNode(caseId))
                     return elem;
             }
             return null;
