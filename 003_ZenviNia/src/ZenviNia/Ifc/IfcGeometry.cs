@@ -301,9 +301,8 @@ namespace ZenviNia.Ifc
 		internal double mSemiAxis1, mSemiAxis2;
 		internal IfcEllipse() { }
 		protected override void Attributes(AttributeVisitor f) { base.Attributes(f); f.F("SemiAxis1", ref mSemiAxis1); f.F("SemiAxis2", ref mSemiAxis2); }
-		internal Ellipse Ellipse(bool world) { return new Ellipse(Plane(), mSemiAxis1, mSemiAxis2); }
 		internal override Point3d PointAtParameter(double t) { Plane p = Plane(); return p.Origin + mSemiAxis1 * Math.Cos(t) * p.XAxis + mSemiAxis2 * Math.Sin(t) * p.YAxis; }
-		internal override Curve ToCurve(double tol) { return Ellipse(true).ToNurbsCurve(); }
+		internal override Curve ToCurve(double tol) { return new PolylineCurve(Enumerable.Range(0, 65).Select(i => PointAtParameter(i * Math.PI / 32))); }
 	}
 	[Serializable]
 	public class IfcPolynomialCurve : IfcCurve

@@ -356,6 +356,7 @@ namespace ZenviNia.Ifc
 
 	// Materials
 	public interface IfcMaterialSelect { }
+	public interface IfcStyleAssignmentSelect { }
 	[Serializable]
 	public abstract class IfcMaterialDefinition : BaseClassIfc, IfcMaterialSelect
 	{

@@ -2346,7 +2346,7 @@ namespace ZenviNia.Structure.Elements
             }
         }
 
-        internal IfcBuiltElement ToIfcBuiltElement(IfcProduct host, StructureAnalysisModel.ConvertToIfcOptions op, StructureModel.TypeCache cm, List<IfcStructuralSurfaceMember.abt> lst)
+        internal IfcBuiltElement ToIfcBuiltElement(IfcProduct host, StructureAnalysisModel.ConvertToIfcOptions op, StructureModel.TypeCache cm, List<IfcStructuralSurfaceMember.StoreyFaceSets> lst)
         {
             if (builtElement != null)
                 return builtElement;
@@ -2675,7 +2675,7 @@ namespace ZenviNia.Structure.Elements
             return bsm;
         }
 
-        internal IfcBuiltElement ToIfcWall(IfcProduct host, IfcStructuralSurfaceMember bsm, StructureModel.TypeCache cm, List<IfcStructuralSurfaceMember.abt> lst)
+        internal IfcBuiltElement ToIfcWall(IfcProduct host, IfcStructuralSurfaceMember bsm, StructureModel.TypeCache cm, List<IfcStructuralSurfaceMember.StoreyFaceSets> lst)
         {
             Struct2DProp pr = Host.AnalysisModel.Props2D[propId];
             Struct2dPropLoad pr2 = pr as Struct2dPropLoad;
@@ -2700,22 +2700,22 @@ namespace ZenviNia.Structure.Elements
             {
                 foreach (IfcFace fc in fcs)
                 {
-                    IfcStructuralSurfaceMember.abt st = lst[0];
+                    IfcStructuralSurfaceMember.StoreyFaceSets st = lst[0];
                     for (int i = 1; i < lst.Count; i++)
                     {
                         // A horizontal face goes to the last storey whose elevation is no more
                         // than 1 above the face. The first storey is used when none qualifies.
-                        if (lst[i].ifr.Elevation > elev + 1)
+                        if (lst[i].Storey.Elevation > elev + 1)
                             break;
                         st = lst[i];
                     }
 
                     // Faces with the same 2D property on one storey are gathered into a single
                     // connected face set.
-                    if (!st.ift.ContainsKey(propId))
-                        st.ift.Add(propId, new IfcConnectedFaceSet(new List<IfcFace>() { fc }));
+                    if (!st.AboveFaceSets.ContainsKey(propId))
+                        st.AboveFaceSets.Add(propId, new IfcConnectedFaceSet(new List<IfcFace>() { fc }));
                     else
-                        st.ift[propId].CfsFaces.Add(fc);
+                        st.AboveFaceSets[propId].CfsFaces.Add(fc);
                 }
             }
             else if(vert)
