@@ -136,6 +136,22 @@ namespace ZenviNia
       return retVal;
     }
 
+    // Reads a model file (or the clipboard) into a new analysis model, which becomes the plug-in's
+    // model, and draws it into doc.
+    public bool openModel(Rhino.RhinoDoc doc, String file, bool fromFile, bool interactive)
+    {
+      try
+      {
+        analysisModel = new Structure.StructureAnalysisModel();
+        return analysisModel.bwl(doc, fromFile, interactive, file);
+      }
+      catch (Exception e)
+      {
+        ggBasic.printMessage("Failed to read model: " + e.Message);
+      }
+      return false;
+    }
+
     public int extractNodes()
     {
       return StructModelTools.CopyModelToClipboard(analysisModel);

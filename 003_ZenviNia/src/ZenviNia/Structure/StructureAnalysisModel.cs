@@ -626,6 +626,127 @@ namespace ZenviNia.Structure
 			streamWriter.Close();
 		}
 
+		// Reads a model file (or, without fromFile, the clipboard text) into this model and draws it
+		// into doc. Interactive runs show the import options first and may pick the file; a run
+		// that is not interactive needs the path. True when at least one record was read.
+		internal bool bwl(RhinoDoc doc, bool fromFile, bool interactive, string path)
+		{
+			if (interactive && !ShowBakeOptionsDialog(true, fromFile))
+			{
+				return false;
+			}
+			string text;
+			if (fromFile)
+			{
+				if (string.IsNullOrEmpty(path))
+				{
+					if (!interactive)
+					{
+						return false;
+					}
+					OpenFileDialog openFileDialog = new OpenFileDialog();
+					openFileDialog.Filter = ApplicationTitleKey + " (*." + ProjectNumberKey + ")|*." + ProjectNumberKey + "|All files (*.*)|*.*";
+					if (openFileDialog.ShowDialog() != DialogResult.OK)
+					{
+						return false;
+					}
+					path = openFileDialog.FileName;
+				}
+				text = File.ReadAllText(path);
+			}
+			else
+			{
+				text = Clipboard.GetText();
+			}
+			int read = ReadRecords(text.Split('\n'));
+			ggBasic.printMessage("Read " + read + " records from " + (fromFile ? path : "the clipboard"));
+			if (read > 0 && doc != null)
+			{
+				UpdateAnalysisGeometry(doc);
+			}
+			return read > 0;
+		}
+
+		// Hands each record to the parser of its keyword: nodes, elements, materials and sections,
+		// then the loads, case combinations and tasks, whose parsers give null for records not
+		// theirs. Blank lines and comments are skipped; a record no parser takes or that fails is
+		// reported and skipped. Returns the number of records read.
+		internal int ReadRecords(IEnumerable<string> records)
+		{
+			int read = 0;
+			int lineNumber = 0;
+			foreach (string record in records)
+			{
+				lineNumber++;
+				// Only the line end is cut, since a tab separated record may end in an empty field.
+				string line = record.TrimEnd('\r', '\n');
+				if (string.IsNullOrWhiteSpace(line) || line.TrimStart().StartsWith("#"))
+				{
+					continue;
+				}
+				try
+				{
+					if (ReadRecord(line))
+					{
+						read++;
+					}
+					else
+					{
+						ggBasic.printMessage("Line " + lineNumber + " not read: " + line);
+					}
+				}
+				catch (Exception ex)
+				{
+					ggBasic.printMessage("Line " + lineNumber + " not read (" + ex.Message + "): " + line);
+				}
+			}
+			return read;
+		}
+
+		private bool ReadRecord(string line)
+		{
+			List<string> fields = StructObj.getFields(line);
+			string keyword = FieldParser.GetKeyword(fields[0]);
+			if (string.Compare(keyword, "NODE", ignoreCase: true) == 0)
+			{
+				StructNode structNode = StructNode.FromFieldsScaled(this, fields, Scales.Length, 1.0);
+				return structNode != null && AnalysisModel.AddNode(structNode);
+			}
+			if (string.Compare(keyword, "ELEMENT", ignoreCase: true) == 0)
+			{
+				ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.Parse(line, this);
+				return structElem != null && AnalysisModel.AddElement(structElem);
+			}
+			StructMaterialElasticIso material = StructMaterialElasticIso.FromFields(fields);
+			if (material != null)
+			{
+				return AnalysisModel.Materials.Add(material);
+			}
+			ZenviNia.Structure.Props.StructPropSec structPropSec = ZenviNia.Structure.Props.StructPropSec.Parse(line);
+			if (structPropSec != null)
+			{
+				AnalysisModel.PropSections.Add(structPropSec);
+				return true;
+			}
+			foreach (Func<List<string>, ScaleFactors, ZenviNia.Structure.StructLoads.StructLoad> parse in loadParsers)
+			{
+				ZenviNia.Structure.StructLoads.StructLoad load = parse(fields, Scales);
+				if (load != null)
+				{
+					return AnalysisModel.Loads.Add(load);
+				}
+			}
+			ZenviNia.Structure.StructLoads.StructLoadCaseCombination combination = ZenviNia.Structure.StructLoads.StructLoadCaseCombination.FromFields(fields);
+			return combination != null && AnalysisModel.LoadCaseCombinations.Add(combination);
+		}
+
+		private static readonly Func<List<string>, ScaleFactors, ZenviNia.Structure.StructLoads.StructLoad>[] loadParsers = new Func<List<string>, ScaleFactors, ZenviNia.Structure.StructLoads.StructLoad>[]
+		{
+			ZenviNia.Structure.StructLoads.StructLoadNode.ParseFields, ZenviNia.Structure.StructLoads.StructLoadGravity.ParseFields, ZenviNia.Structure.StructLoads.StructLoadBeamPoint.ParseFields,
+			ZenviNia.Structure.StructLoads.StructLoadBeamPrestress.ParseFields, ZenviNia.Structure.StructLoads.StructLoadBeamStrain.ParseFields, ZenviNia.Structure.StructLoads.StructLoadBeamTemp.ParseFields,
+			ZenviNia.Structure.StructLoads.StructLoadSettlement.ParseFields, ZenviNia.Structure.StructLoads.StructLoad2DTemp.FromFields, ZenviNia.Structure.StructLoads.StructLoad2DFace.FromFields
+		};
+
 		internal bool ValidateBakeInput(List<string> selWords, StructObj.STATUS applyStatus, bool internalStat, ref List<string> restraints)
 		{
 			return false;

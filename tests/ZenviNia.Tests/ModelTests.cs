@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using Rhino;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Lorvilor;
+
+namespace ZenviNia.Tests
+{
+    public class ModelTests
+    {
+        [Fact]
+        public void PointsWithinToleranceShareOneNode()
+        {
+            StructureAnalysisModel model = new StructureAnalysisModel(0.001);
+            StructNode a = model.AnalysisModel.FindOrAddNode(new Point3d(1, 2, 3));
+            Assert.Same(a, model.AnalysisModel.FindOrAddNode(new Point3d(1 + model.ModelTolerance / 2, 2, 3)));
+            StructNode b = model.AnalysisModel.FindOrAddNode(new Point3d(1 + model.ModelTolerance * 2, 2, 3));
+            Assert.NotSame(a, b);
+            Assert.Equal(2, model.AnalysisModel.Nodes.Count(n => n != null));
+        }
+
+        [Fact]
+        public void ReportFileHoldsNodesBeamsSectionMaterialAndLoadCase()
+        {
+            StructureAnalysisModel model = new StructureAnalysisModel(0.001);
+            Point3d[] points = { new Point3d(0, 0, 0), new Point3d(0, 0, 3), new Point3d(4, 0, 3), new Point3d(4, 0, 0) };
+            StructNode[] nodes = points.Select(p => model.AnalysisModel.FindOrAddNode(p)).ToArray();
+            LorvilorGeometryLine section = new LorvilorGeometryLine("IPE 300", null);
+            StructMaterialElasticIso material = new StructMaterialElasticIso(1, "S355", 2.1E11, 0.3, 8.1E10, 7850, 1.2E-5, 0);
+            ExportableAnalysisCase analysis = new ExportableAnalysisCase("Design");
+            for (int i = 0; i < 3; i++)
+            {
+                EdgeLine beam = new EdgeLine(i + 1, new LineCurve(points[i], points[i + 1]), nodes[i], nodes[i + 1]);
+                new LineMemberRelation(analysis, section, beam);
+                new MaterialLineRelation(analysis, material, beam);
+            }
+            analysis.Loads.Add(new LoadCaseExport(1, "Dead"));
+            model.exportables.Add(analysis);
+            string path = Path.GetTempFileName();
+            model.WriteReportFile(path, null, null);
+            string text = File.ReadAllText(path);
+            File.Delete(path);
+            Assert.Contains("NCLD GEOMETRIC Node_4,XYZ(1,2)=4#", text);
+            Assert.Contains("#$COORDINATES X=\"4\" Y=\"0\" Z=\"3\"", text);
+            Assert.Contains("SURFACE LINE3 ATTACH NAME NODE 3 NODE 4", text);
+            Assert.Contains("Title = \"IPE 300\"", text);
+            Assert.Contains("S355", text);
+            Assert.Contains("FILE CONTENTS LOADID 'Dead' CASE 'Design'", text);
+        }
+
+        [Fact]
+        public void ModelFileRecordsGiveNodesElementsAndSections()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllLines(path, new[] {
+                "# portal",
+                "NODE 1 0 0 0", "NODE 2 0 0 3", "NODE 3 4 0 3",
+                string.Join("\t", "ELEMENT", "1", "", "Column", "", "0", "2", "1", "2", "1", "0", "1", "0", "0", "0", "0", "MID", ""),
+                string.Join("\t", "ELEMENT", "2", "", "Beam", "", "0", "2", "2", "3", "1", "0", "1", "0", "0", "0", "0", "MID", ""),
+                "CONTINUE,1,IPE 300,,,IPE300,YES,ROLLED,0",
+                "NODE 4 x 0 0" });
+            new BranoRia(null);
+            RhinoDoc doc = RhinoDoc.ActiveDoc;
+            StructureAnalysisModel model = new StructureAnalysisModel();
+            Assert.True(model.bwl(doc, true, false, path));
+            File.Delete(path);
+            StructureModelBuilder built = model.AnalysisModel;
+            Assert.Equal(3, built.Nodes.Count(n => n != null));
+            Assert.Equal(new Point3d(4, 0, 3), built.Nodes[3].RawPoint);
+            Assert.Equal(new[] { 2, 3 }, built.Elements[2].nodeIds);
+            Assert.Contains(2, built.Nodes[3].elementIndices);
+            Assert.Equal("IPE 300", built.PropSections[1].Name);
+            // Drawn into the document: the nodes on the node layer.
+            foreach (StructNode node in built.Nodes.Where(n => n != null))
+            {
+                Rhino.DocObjects.RhinoObject drawn = doc.Objects.Find(node.Guid);
+                Assert.Equal(node.RawPoint, ((Point)drawn.Geometry).Location);
+                Assert.Equal(StructureModel.Exporter.NodeLayer.LayerIndex, drawn.Attributes.LayerIndex);
+            }
+        }
+    }
+}
