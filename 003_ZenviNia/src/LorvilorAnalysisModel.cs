@@ -20,6 +20,7 @@ class ExportableAnalysisCase : StructAnalysisCase
     internal Dictionary<StructConstraint, HashSet<StructNode>> NodesByConstraint = new Dictionary<StructConstraint, HashSet<StructNode>>();
     internal Dictionary<MemberItem, HashSet<StructNode>> NodesByNodeSet = new Dictionary<MemberItem, HashSet<StructNode>>();
     internal List<LoadCaseExport> Loads = new List<LoadCaseExport>();
+    internal bool IsAllCase;
 
     internal ExportableAnalysisCase(string name)
     {

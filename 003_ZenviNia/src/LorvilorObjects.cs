@@ -1,6 +1,7 @@
 using ZenviNia.Structure;
 using ZenviNia.Structure.Lorvilor;
 using ZenviNia.Structure.StructLoads;
+using ZenviNia.Geometry;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 using System;
@@ -97,7 +98,7 @@ internal class AnalysisFace : StructArea
             {
               writer.WriteLine("LINE");
               writer.WriteLine("		ITEMS 1");
-              writer.WriteLine("			CURVE LINE " + lusasmeshline.ID.ToString() + " 1");
+              writer.WriteLine("			CURVE LINE " + lusasmeshline.Index.ToString() + " 1");
               NurbsCurve trimCurve = trim.TrimCurve.ToNurbsCurve();
               // The trim curve is reversed to follow the edge direction, and the reversal flag is
               // kept for the boundary items below.
@@ -108,7 +109,7 @@ internal class AnalysisFace : StructArea
               }
               EdgeLine.WriteNurbsCurve(writer, unitScale, trimCurve);
               writer.WriteLine("		END CURVE");
-              newEdges.Add(new Tuple<int, int>(lusasmeshline.ID, bReversed ? 0 : 1));
+              newEdges.Add(new Tuple<int, int>(lusasmeshline.Index, bReversed ? 0 : 1));
             }
           }
         }
@@ -561,6 +562,7 @@ internal class EdgeLine : StructLine
 internal class LoadCaseExport : StructLoadCase
 {
   internal bool isFlagged;
+  internal bool IsGeneral;
   internal Dictionary<StructLoadNode, HashSet<StructNode>> NodeLoads = new Dictionary<StructLoadNode, HashSet<StructNode>>();
   internal Dictionary<StructLoadBeamUDL, HashSet<EdgeLine>> BeamLoads = new Dictionary<StructLoadBeamUDL, HashSet<EdgeLine>>();
   internal Dictionary<StructLoad2DFace, HashSet<AnalysisFace>> FaceLoads = new Dictionary<StructLoad2DFace, HashSet<AnalysisFace>>();

@@ -112,12 +112,12 @@ internal class SpatialIndex
 			double ymin = y - RootHalfExtent, ymax = y + RootHalfExtent;
 			double zmin = z - RootHalfExtent, zmax = z + RootHalfExtent;
 			RootCell = new OctreeCell(xmin, xmax, ymin, ymax, zmin, zmax, this);
-			RootCell.AddNode(n.ID, x, y, z);
+			RootCell.AddNode(n.Index, x, y, z);
 		}
 		else if (LastCell != null && LastCell.ContainsPoint(x, y, z))
-			LastCell.AddNode(n.ID, x, y, z);
+			LastCell.AddNode(n.Index, x, y, z);
 		else if (RootCell.ContainsPoint(x, y, z))
-			RootCell.AddNode(n.ID, x, y, z);
+			RootCell.AddNode(n.Index, x, y, z);
 		else
 		{// expand root cell
 			// Each pass doubles the root along every axis and makes the old root one octant of the
@@ -278,7 +278,7 @@ internal class SpatialIndex
 			}
 			// Makes the new root route the insert into its octants, not into its own id list.
 			RootCell.IsSubdivided = true;
-			RootCell.AddNode(n.ID, x, y, z);
+			RootCell.AddNode(n.Index, x, y, z);
 		}
 	}
 	/// <summary>
@@ -289,7 +289,7 @@ internal class SpatialIndex
 	{
 		Point3d p = n.RawPoint;
 		if (RootCell != null && RootCell.ContainsPoint(p.X, p.Y, p.Z))
-			RootCell.RemoveNodeId(n.cxStructNodeId, p.X, p.Y, p.Z);
+			RootCell.RemoveNodeId(n.Index, p.X, p.Y, p.Z);
 	}
 }
 
@@ -729,7 +729,7 @@ internal class OctreeCell //AABB tree
 		if (pts.Count < mMap.MaxNodesPerCell)
 		{
 			for (int i = 0; i < pts.Count; i++)
-				NodeIds.Add(pts[i].cxStructNodeId);
+				NodeIds.Add(pts[i].Index);
 		}
 		else //SEGMENTATION
 		{

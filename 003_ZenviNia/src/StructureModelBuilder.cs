@@ -546,7 +546,7 @@ internal class StructureModelBuilder
 				Rhino.Geometry.Plane plane = axis.Plane;
 				// Only the origin is scaled to CAD units; the axis vectors are directions and need
 				// no scaling.
-				Rhino.RhinoDoc.ActiveDoc.NamedConstructionPlanes.Add(gridPlane.Label, new Rhino.Geometry.Plane(plane.Origin * SolviFen.SolviFen.mScaleToCAD, plane.XAxis, plane.YAxis));
+				Rhino.RhinoDoc.ActiveDoc.NamedConstructionPlanes.Add(gridPlane.mLabel, new Rhino.Geometry.Plane(plane.Origin * SolviFen.SolviFen.mScaleToCAD, plane.XAxis, plane.YAxis));
 			}
 		}
 		return true;

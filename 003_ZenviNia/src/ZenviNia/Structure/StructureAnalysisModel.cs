@@ -91,6 +91,18 @@ namespace ZenviNia.Structure
 				// Text with no entry comes back unchanged, not trimmed or lowercased.
 				return text;
 			}
+
+			// The first spelling seen of a name stands for every later one that differs only in
+			// case, surrounding spaces or accents, so those share one name.
+			internal string getUniqueName(string name)
+			{
+				string key = ggBasic.ASCII(name.ToLower().Trim());
+				if (!entries.TryGetValue(key, out string value))
+				{
+					entries[key] = value = name.Trim();
+				}
+				return value;
+			}
 		}
 
 		public class ConvertToIfcOptions

@@ -86,12 +86,12 @@ namespace ZenviNia.Structure
             string text = "";
             int Count = nodes.Count;
             for (int item = 0; item < Count; item++)
-                nodeIds.Add(nodes[item].index);
+                nodeIds.Add(nodes[item].Index);
             // Every element and member attached to a changed node is queued once. Contains keeps
             // the list free of duplicates, at the cost of a linear search per insert.
             for (int item = 0; item < Count; item++)
             {
-                var structNode_ = AnalysisModel.Nodes[nodes[item].index];
+                var structNode_ = AnalysisModel.Nodes[nodes[item].Index];
                 if (structNode_ != null)
                 {
                     int num_4 = structNode_.elementIndices.Count;
@@ -115,8 +115,8 @@ namespace ZenviNia.Structure
                 var Element = AnalysisModel.Elements[item];
                 // Elements that carry analysis results and use one of the given properties are
                 // redrawn even when none of their nodes changed.
-                if (Element != null && Element.hasAnalysisResults() && propIds.Contains(Element.propId) && !elementIndices.Contains(Element.index))
-                    elementIndices.Add(Element.index);
+                if (Element != null && Element.hasAnalysisResults() && propIds.Contains(Element.propId) && !elementIndices.Contains(Element.Index))
+                    elementIndices.Add(Element.Index);
             }
             // Count is fixed here, so indices appended inside this loop are not expanded again
             // through their own user strings.
@@ -145,7 +145,7 @@ namespace ZenviNia.Structure
                                 _RhinoDoc.Objects.Delete(guid, true);
                             }
                         }
-                        RhinoObject temp_object = _RhinoDoc.Objects.Find(StructElem_.ObjectId);
+                        RhinoObject temp_object = _RhinoDoc.Objects.Find(StructElem_.Guid);
                         if (temp_object != null)
                         {
                             text = temp_object.Attributes.GetUserString(AttributeKeys.UserStringKey);
@@ -214,7 +214,7 @@ namespace ZenviNia.Structure
                 {
                     var Element = AnalysisModel.Elements[i];
                     if (Element != null && elementIndices.Contains(i))
-                        i = Element.AddToDocument(_RhinoDoc);
+                        i = Element.Add3DRepresentation(_RhinoDoc);
                 }
             }
             if (wasEnabled)
