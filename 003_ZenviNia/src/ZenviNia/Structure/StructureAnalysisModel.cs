@@ -683,7 +683,7 @@ namespace ZenviNia.Structure
 		// then the loads, case combinations and tasks, whose parsers give null for records not
 		// theirs. Blank lines and comments are skipped; a record no parser takes or that fails is
 		// reported and skipped. Returns the number of records read.
-		internal int ReadRecords(IEnumerable<string> records)
+		private int ReadRecords(IEnumerable<string> records)
 		{
 			int read = 0;
 			int lineNumber = 0;
