@@ -91,6 +91,18 @@ namespace ZenviNia.Structure
 				// Text with no entry comes back unchanged, not trimmed or lowercased.
 				return text;
 			}
+
+			// The first spelling seen of a name stands for every later one that differs only in
+			// case, surrounding spaces or accents, so those share one name.
+			internal string getUniqueName(string name)
+			{
+				string key = ggBasic.ASCII(name.ToLower().Trim());
+				if (!entries.TryGetValue(key, out string value))
+				{
+					entries[key] = value = name.Trim();
+				}
+				return value;
+			}
 		}
 
 		public class ConvertToIfcOptions
@@ -626,6 +638,127 @@ namespace ZenviNia.Structure
 			streamWriter.Close();
 		}
 
+		// Reads a model file (or, without fromFile, the clipboard text) into this model and draws it
+		// into doc. Interactive runs show the import options first and may pick the file; a run
+		// that is not interactive needs the path. True when at least one record was read.
+		internal bool bwl(RhinoDoc doc, bool fromFile, bool interactive, string path)
+		{
+			if (interactive && !ShowBakeOptionsDialog(true, fromFile))
+			{
+				return false;
+			}
+			string text;
+			if (fromFile)
+			{
+				if (string.IsNullOrEmpty(path))
+				{
+					if (!interactive)
+					{
+						return false;
+					}
+					OpenFileDialog openFileDialog = new OpenFileDialog();
+					openFileDialog.Filter = ApplicationTitleKey + " (*." + ProjectNumberKey + ")|*." + ProjectNumberKey + "|All files (*.*)|*.*";
+					if (openFileDialog.ShowDialog() != DialogResult.OK)
+					{
+						return false;
+					}
+					path = openFileDialog.FileName;
+				}
+				text = File.ReadAllText(path);
+			}
+			else
+			{
+				text = Clipboard.GetText();
+			}
+			int read = ReadRecords(text.Split('\n'));
+			ggBasic.printMessage("Read " + read + " records from " + (fromFile ? path : "the clipboard"));
+			if (read > 0 && doc != null)
+			{
+				UpdateAnalysisGeometry(doc);
+			}
+			return read > 0;
+		}
+
+		// Hands each record to the parser of its keyword: nodes, elements, materials and sections,
+		// then the loads, case combinations and tasks, whose parsers give null for records not
+		// theirs. Blank lines and comments are skipped; a record no parser takes or that fails is
+		// reported and skipped. Returns the number of records read.
+		private int ReadRecords(IEnumerable<string> records)
+		{
+			int read = 0;
+			int lineNumber = 0;
+			foreach (string record in records)
+			{
+				lineNumber++;
+				// Only the line end is cut, since a tab separated record may end in an empty field.
+				string line = record.TrimEnd('\r', '\n');
+				if (string.IsNullOrWhiteSpace(line) || line.TrimStart().StartsWith("#"))
+				{
+					continue;
+				}
+				try
+				{
+					if (ReadRecord(line))
+					{
+						read++;
+					}
+					else
+					{
+						ggBasic.printMessage("Line " + lineNumber + " not read: " + line);
+					}
+				}
+				catch (Exception ex)
+				{
+					ggBasic.printMessage("Line " + lineNumber + " not read (" + ex.Message + "): " + line);
+				}
+			}
+			return read;
+		}
+
+		private bool ReadRecord(string line)
+		{
+			List<string> fields = StructObj.getFields(line);
+			string keyword = FieldParser.GetKeyword(fields[0]);
+			if (string.Compare(keyword, "NODE", ignoreCase: true) == 0)
+			{
+				StructNode structNode = StructNode.FromFieldsScaled(this, fields, Scales.Length, 1.0);
+				return structNode != null && AnalysisModel.AddNode(structNode);
+			}
+			if (string.Compare(keyword, "ELEMENT", ignoreCase: true) == 0)
+			{
+				ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.Parse(line, this);
+				return structElem != null && AnalysisModel.AddElement(structElem);
+			}
+			StructMaterialElasticIso material = StructMaterialElasticIso.FromFields(fields);
+			if (material != null)
+			{
+				return AnalysisModel.Materials.Add(material);
+			}
+			ZenviNia.Structure.Props.StructPropSec structPropSec = ZenviNia.Structure.Props.StructPropSec.Parse(line);
+			if (structPropSec != null)
+			{
+				AnalysisModel.PropSections.Add(structPropSec);
+				return true;
+			}
+			foreach (Func<List<string>, ScaleFactors, ZenviNia.Structure.StructLoads.StructLoad> parse in loadParsers)
+			{
+				ZenviNia.Structure.StructLoads.StructLoad load = parse(fields, Scales);
+				if (load != null)
+				{
+					return AnalysisModel.Loads.Add(load);
+				}
+			}
+			ZenviNia.Structure.StructLoads.StructLoadCaseCombination combination = ZenviNia.Structure.StructLoads.StructLoadCaseCombination.FromFields(fields);
+			return combination != null && AnalysisModel.LoadCaseCombinations.Add(combination);
+		}
+
+		private static readonly Func<List<string>, ScaleFactors, ZenviNia.Structure.StructLoads.StructLoad>[] loadParsers = new Func<List<string>, ScaleFactors, ZenviNia.Structure.StructLoads.StructLoad>[]
+		{
+			ZenviNia.Structure.StructLoads.StructLoadNode.ParseFields, ZenviNia.Structure.StructLoads.StructLoadGravity.ParseFields, ZenviNia.Structure.StructLoads.StructLoadBeamPoint.ParseFields,
+			ZenviNia.Structure.StructLoads.StructLoadBeamPrestress.ParseFields, ZenviNia.Structure.StructLoads.StructLoadBeamStrain.ParseFields, ZenviNia.Structure.StructLoads.StructLoadBeamTemp.ParseFields,
+			ZenviNia.Structure.StructLoads.StructLoadSettlement.ParseFields, ZenviNia.Structure.StructLoads.StructLoad2DTemp.FromFields, ZenviNia.Structure.StructLoads.StructLoad2DFace.FromFields
+		};
+
 		internal bool ValidateBakeInput(List<string> selWords, StructObj.STATUS applyStatus, bool internalStat, ref List<string> restraints)
 		{
 			return false;
@@ -684,13 +817,13 @@ namespace ZenviNia.Structure
 
 		internal int SetAnalysisLayerVisibility(bool isSet)
 		{
-			StructureModel.Exporter.cny(AnalysisLayerNameKey, false);
+			StructureModel.Exporter.ResolveRootLayer(AnalysisLayerNameKey, false);
 			StructureModelBuilder builder = AnalysisModel;
 			if (builder != null)
 			{
 				AnalysisModel.ResetAll(isSet);
 			}
-			StructureModel.Exporter.cnv = false;
+			StructureModel.Exporter.LayersInitialised = false;
 			return 0;
 		}
 
@@ -711,7 +844,7 @@ namespace ZenviNia.Structure
 				flag = true;
 				BranoRia.Instance.eventWatcher.StopWatching();
 			}
-			StructureModel.Exporter.cnx(this, true, false);
+			StructureModel.Exporter.BuildLayers(this, true, false);
 			// Nodes are drawn only when the option is on and there is at least one primary or
 			// secondary node.
 			if (StructureModel.DocOptions.afy && AnalysisModel.Nodes.Last + AnalysisModel.SecondaryNodes.Last > 0)
@@ -908,9 +1041,9 @@ namespace ZenviNia.Structure
 				}
 				else
 				{
-					layerIndex = StructureModel.Exporter.cnp.LayerIndex;
+					layerIndex = StructureModel.Exporter.ElementLayer.LayerIndex;
 				}
-				structElem.__n7097acaff887f30a1ada2cdc(layerIndex);
+				structElem.AddToDocument(layerIndex);
 				if (!licensed)
 				{
 					count++;
@@ -943,7 +1076,7 @@ namespace ZenviNia.Structure
 			int last = AnalysisModel.PolyLines.Last;
 			for (int i = 1; i <= last; i++)
 			{
-				AnalysisModel.PolyLines[i]?.AddToDocument(StructureModel.Exporter.cnr.LayerIndex);
+				AnalysisModel.PolyLines[i]?.AddToDocument(StructureModel.Exporter.ReleaseLayer.LayerIndex);
 			}
 			doc.Views.Redraw();
 			return true;
@@ -1014,23 +1147,23 @@ namespace ZenviNia.Structure
 					{
 						// Elements reporting dhz are drawn only when the agc option is set. Others
 						// are always drawn, and their return value becomes the loop index.
-						if (structElem.dhz())
+						if (structElem.IsArea())
 						{
 							if (StructureModel.DocOptions.agc)
 							{
-								structElem.__n63af4b98098c7671d356ce63(doc);
+								structElem.Add3DRepresentation(doc);
 							}
 						}
 						else
 						{
-							i = structElem.__n63af4b98098c7671d356ce63(doc);
+							i = structElem.Add3DRepresentation(doc);
 						}
 					}
 				}
 			}
 			if (StructureModel.DocOptions.ahq)
 			{
-				ZenviNia.SolviFen.SolviFen.contourSubLayers(StructureModel.Exporter.cno, true, 0.0, 1.0);
+				ZenviNia.SolviFen.SolviFen.contourSubLayers(StructureModel.Exporter.MemberLayer, true, 0.0, 1.0);
 			}
 			doc.Views.Redraw();
 			return true;
@@ -1072,7 +1205,7 @@ namespace ZenviNia.Structure
 			for (int i = 1; i <= last; i++)
 			{
 				ZenviNia.Structure.Elements.StructElem structElem2 = AnalysisModel.Elements[i];
-				if (structElem2 == null || !structElem2.dhy() || structElem2.Index == nodeIndex)
+				if (structElem2 == null || !structElem2.IsCurve() || structElem2.Index == nodeIndex)
 				{
 					continue;
 				}
@@ -1343,9 +1476,9 @@ namespace ZenviNia.Structure
 			if (StructureModel.DocOptions.ahj)
 			{
 				SetAnalysisLayerVisibility(isSet: false);
-				if (StructureModel.DocOptions.ahi && StructureModel.Exporter.cnn != null)
+				if (StructureModel.DocOptions.ahi && StructureModel.Exporter.RootLayer != null)
 				{
-					StructModelTools.DeleteLayerObjects(this, StructureModel.Exporter.cnn);
+					StructModelTools.DeleteLayerObjects(this, StructureModel.Exporter.RootLayer);
 				}
 				return true;
 			}
@@ -1427,7 +1560,7 @@ namespace ZenviNia.Structure
 				// not added again.
 				if (!skipConnected || structNode.FindAttachedElement(structNode2.Index) == null)
 				{
-					ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.did(stIndex++);
+					ZenviNia.Structure.Elements.StructElem structElem = ZenviNia.Structure.Elements.StructElem.CreatePlaceholder(stIndex++);
 					structElem.nodeIds = new int[2] { structNode.Index, structNode2.Index };
 					structElem.mAxisCurve = curve;
 					AnalysisModel.AddElement(structElem);
