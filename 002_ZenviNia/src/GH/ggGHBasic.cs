@@ -54,6 +54,22 @@ namespace ZenviNia.GH
                 param.AddNamedValue(units[i], (i));
         }
 
+        internal static void addNamedValues(Param_Integer param, string[] names) { AddNamedValues(param, names); }
+        internal static void enumerate(Param_Integer param, string[] names) { AddNamedValues(param, names); }
+        internal static void Dropdown(Param_Integer param, string[] names) { AddNamedValues(param, names); }
+        /// <summary>
+        /// The values an integer input takes, one line each: "\n0 = Linear\n1 = Quadratic".
+        /// </summary>
+        internal static string enumDescription(string[] names)
+        {
+            string ret = "";
+            for (int i = 0; i < names.Length; i++)
+                ret += "\n" + i.ToString() + " = " + names[i];
+            return ret;
+        }
+        internal static string Convert(string[] names) { return enumDescription(names); }
+        internal static string apb() { return ggResources.ProductName; }
+
         internal static string WrapValue(string lorvilorVar)
         {
             return "/undo on{VARIABLE ADD \"" + lorvilorVar + "\" NONUNIFORM UNITLIST ID}";

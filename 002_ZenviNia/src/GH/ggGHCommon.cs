@@ -38,7 +38,7 @@ namespace ZenviNia.GH
         public GH_AreaUnit(Units.Area archType) : base(archType) { }
     }
 
-    public class ParameterInsertPoint : ggEnumParam<Structure.Props.InsertPoint>
+    public class ParameterInsertPoint : ggEnumParam<ZenviNia.Structure.Props.InsertPoint>
     {
         public ParameterInsertPoint() : base() { }
 
@@ -398,6 +398,7 @@ namespace ZenviNia.GH
         /// Set to the most recently deserialised instance.
         /// </summary>
         internal static ggBakeModel Current = null;
+        internal bool mForceBake = false;
 
         internal bool mGetInfo_;
         public ggBakeModel() : base(ggResources.ProductName + " Bake", "Bake!", ggBakeModel.mDescription_, ggResources.Category, ggResources.SubCategory)

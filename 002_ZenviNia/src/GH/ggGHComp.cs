@@ -23,6 +23,10 @@ namespace ZenviNia.GH
         /// </summary>
         internal static GH_GGBakeStructure inst = null;
         internal string state = "";
+        /// <summary>
+        /// Files copied beside the model on the next bake; a newly observed document starts with none.
+        /// </summary>
+        internal static System.Collections.Generic.List<string> sm_copyFiles = null;
         public GH_GGBakeStructure() : base(new GH_InstanceDescription(Triggers.resourceGuid(), Triggers.resourceGuid(), "Bake model to active Rhino model.", ggGHInit.tabName, ggGHInit.subCategoryProject)) { }
         public override GH_Exposure Exposure
         {
@@ -286,6 +290,8 @@ namespace ZenviNia.GH
         private static bool complained = false;
         protected List<int> mExistData = new List<int>();
         internal List<Guid> localGuids = new List<Guid>();
+        internal static string OSnl = Environment.NewLine;
+        protected string m_strName = "Name", GravityString = "Load", LocalString = "Local", SelfName = "Load";
         public override GH_Exposure Exposure {  get { return GH_Exposure.hidden; } }
         /// <summary>
         /// The parameterless constructor fills all five descriptive fields from the same template
@@ -448,6 +454,11 @@ namespace ZenviNia.GH
         /// </summary>
         internal virtual bool completeStartup() { if (startupComplete) return mLastSolveSuccessful; startupComplete = true; return true; }
         internal bool startupComplete = false, mLastSolveSuccessful = true;
+        /// <summary>
+        /// A solve component with wired inputs waits in a staged solution until the components
+        /// feeding it have run.
+        /// </summary>
+        internal bool IsStaged() { return Params.Input.Exists(p => p.Sources.Count > 0); }
 
         public ggGHSolveBase(string sName, string sAbbreviation, string sDescription, string sCategory, string sSubCategory) : base(sName, sAbbreviation, sDescription, sCategory, sSubCategory) { }
         public override void ClearData()

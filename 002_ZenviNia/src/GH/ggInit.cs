@@ -29,12 +29,18 @@ namespace ZenviNia.GH
         internal SolutionWatcher SolutionHandler = new SolutionWatcher();
         internal bool IsInitialized = false, PriorityLoaded = false;
         /// <summary>
+        /// The tab of the components and its panels.
+        /// </summary>
+        internal static string tabName = CategoryNames.sm_gh;
+        internal static string subCategoryProject = "Project", subCategoryElement = "Element", subCategoryDesign = "Design", subCategoryUtil = "Util", subCategoryMaterial = "Material", subCategoryPoint = "Point";
+        internal ggGHSettings settings = new ggGHSettings();
+        /// <summary>
         /// Instance is set here so other code can reach the loader and its SolutionHandler.
         /// </summary>
         public ggGHInit()
         {
             Instance = this;
-            new BranoRia().init();
+            new BranoRia(null).init();
         }
         public override GH_LoadingInstruction PriorityLoad()
         {
@@ -90,6 +96,14 @@ namespace ZenviNia.GH
             }
             return GH_LoadingInstruction.Abort;
         }
+    }
+    /// <summary>
+    /// Session settings of the components: ggLocked is what the last enable or disable of the
+    /// ggSSI components set.
+    /// </summary>
+    internal class ggGHSettings
+    {
+        internal bool ggLocked;
     }
 }
 

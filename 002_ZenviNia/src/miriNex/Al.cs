@@ -10,6 +10,13 @@ using System.Drawing.Drawing2D;
 namespace miriNex
 {
     /// <summary>
+    /// Vectors defining a line load, placed on the plane dyn.
+    /// </summary>
+    internal class hk
+    {
+        internal Rhino.Geometry.Plane dyn = Rhino.Geometry.Plane.Unset;
+    }
+    /// <summary>
     /// Wraps a line-load value so Grasshopper can preview it as a plane and cast it to one. The
     /// plane is copied from the value once, at construction, so later changes to the value's plane
     /// are not seen by this wrapper.
@@ -61,7 +68,7 @@ namespace miriNex
         }
         public override IGH_GeometricGoo Transform(Rhino.Geometry.Transform a) => null;
         public override IGH_GeometricGoo DuplicateGeometry() => new LineLoadVectorsGoo(Value);
-        public override bool CastTo<Q>(out Q a)
+        public override bool CastTo<Q>(ref Q a)
         {
             if (mPlane.IsValid)
             {
@@ -156,7 +163,7 @@ namespace miriNex
         /// The plane is handed out whether or not the storey is present, so after ClearCaches the
         /// cached plane is still returned.
         /// </summary>
-        public override bool CastTo<T>(out T a)
+        public override bool CastTo<T>(ref T a)
         {
             if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_gh_plane))
             {

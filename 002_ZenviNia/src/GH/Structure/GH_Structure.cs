@@ -7,6 +7,7 @@ using Grasshopper.Kernel.Types;
 using ZenviNia.Ifc;
 using ZenviNia.Structure;
 using Structure = ZenviNia.Structure;
+using StructLoads = ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia.GH.Structure
 {
@@ -25,26 +26,26 @@ namespace ZenviNia.GH.Structure
 			// null Value, but this code does not check for it.
 			if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_gh_int))
 			{
-				object obj = new GH_Integer(Value.ID);
+				object obj = new GH_Integer(Value.Index);
 				T res = (T)obj;
 				target = res;
 				return true;
 			}
 			else if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_int16))
 			{
-				object obj = Value.ID;
+				object obj = Value.Index;
 				target = (T)obj;
 				return true;
 			}
 			else if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_int32))
 			{
-				object obj = Value.ID;
+				object obj = Value.Index;
 				target = (T)obj;
 				return true;
 			}
 			else if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_int64))
 			{
-				object obj = Value.ID;
+				object obj = Value.Index;
 				target = (T)obj;
 				return true;
 			}

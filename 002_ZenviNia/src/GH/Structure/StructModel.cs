@@ -11,7 +11,7 @@ namespace ZenviNia.GH.Structure
 		/// Null until a constructor supplies bake options.
 		/// </summary>
 		public StructureAnalysisModel.BakeOptions mBakeOptions = null;
-		public StructureAnalysisModel.SolveOptions mSolveOptions = null;
+		public SolveOptions mSolveOptions = null;
 		public bool mBaked = false;
 		public bool mAnalysed = false;
 		public StructModelContainer()

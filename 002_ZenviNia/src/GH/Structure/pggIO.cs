@@ -311,8 +311,8 @@ namespace ZenviNia.GH.Structure
         public GH_NodeSpringSupport(StructPropSpring sprt) : base(sprt) { }
         public GH_NodeSpringSupport(GH_NodeSpringSupport sprt) : base(sprt) { }
         public override string ToString()
-        { return "StiffX=" + Value.mStiffX.ToString() + "," + Value.mStiffY.ToString() + "," + Value.mStiffZ.ToString()
-                + "," + Value.mStiffXX.ToString() + "," + Value.mStiffYY.ToString() + "," + Value.mStiffZZ.ToString(); }
+        { return "StiffX=" + Value.mStiffness[0].ToString() + "," + Value.mStiffness[1].ToString() + "," + Value.mStiffness[2].ToString()
+                + "," + Value.mStiffness[3].ToString() + "," + Value.mStiffness[4].ToString() + "," + Value.mStiffness[5].ToString(); }
         public GH_NodeSpringSupport DuplicateNodeSupport() { return new GH_NodeSpringSupport(this); }
         public override bool IsValid
         {
