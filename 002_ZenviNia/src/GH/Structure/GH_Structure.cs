@@ -94,6 +94,12 @@ namespace ZenviNia.GH.Structure
 		public GH_StructureAnalysisModel(GH_StructureAnalysisModel a) : base(a.Value) { }
 		public override bool CastTo<T>(ref T target)
 		{
+			// Components read the model itself from this goo (DA.GetData(0, ref mModel)).
+			if (Value is T model)
+			{
+				target = model;
+				return true;
+			}
 			target = default(T);
 			return false;
 		}

@@ -116,7 +116,7 @@ namespace ZenviNia.GH.Structure
 			return false;
 		}
 		public override bool IsValid { get { return Value != null; } }
-		public bool Write(GH_IWriter writer)
+		public override bool Write(GH_IWriter writer)
 		{
 			return true;
 		}
@@ -290,11 +290,11 @@ namespace ZenviNia.GH.Structure
 		public override bool IsValid { get { return Value != null; } }
 		public override string TypeDescription { get { return "Load Intensity representation as a GH_Structural Mesh"; } }
 		public override string TypeName { get { return "Load Intensity"; } }
-		public bool Read(GH_IReader reader)
+		public override bool Read(GH_IReader reader)
 		{
 			return true;
 		}
-		public bool Write(GH_IWriter writer)
+		public override bool Write(GH_IWriter writer)
 		{
 			// The chunk is written only for a valid goo and stores the mesh's ToString text, not
 			// the mesh data.

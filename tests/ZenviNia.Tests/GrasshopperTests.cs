@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using GH_IO.Serialization;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino.PlugIns;
+using Xunit;
+using ZenviNia.GH;
+using ZenviNia.GH.Structure;
+using ZenviNia.Structure;
+
+namespace ZenviNia.Tests
+{
+    // The Rhino plug-in the Grasshopper loader asks for (PluginIds.ID), registered and then loaded the way the host does.
+    [Guid("0A49C87E-A441-48E0-A51D-14BB635DAD93")]
+    public class RhinoPlugInHost : PlugIn
+    {
+        internal static readonly GH_LoadingInstruction BeforeLoad, AfterLoad;
+        static RhinoPlugInHost()
+        {
+            RhinoPlugInHost plugin = new RhinoPlugInHost();
+            BeforeLoad = new ggGHInit().PriorityLoad();
+            typeof(PlugIn).GetMethod("OnLoad", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(plugin, new object[] { "" });
+            AfterLoad = new ggGHInit().PriorityLoad();
+        }
+    }
+
+    public class GrasshopperTests
+    {
+        [Fact]
+        public void LoaderAbortsUntilTheRhinoPlugInIsLoaded()
+        {
+            Assert.Equal(GH_LoadingInstruction.Abort, RhinoPlugInHost.BeforeLoad);
+            Assert.Equal(GH_LoadingInstruction.Proceed, RhinoPlugInHost.AfterLoad);
+        }
+
+        // README example: Grasshopper loads the assembly, a document holds one component with its input set, and the solution
+        // gives its output.
+        [Fact]
+        public void ComponentSolvesInADocument()
+        {
+            Assert.Equal(GH_LoadingInstruction.Proceed, RhinoPlugInHost.AfterLoad);
+            Assert.True(Grasshopper.Instances.ComponentServer.LoadAssembly(typeof(ggGHInit).Assembly));
+            GH_Component link = (GH_Component)Grasshopper.Instances.ComponentServer.EmitObject(new Guid("53fe5db2-5289-4318-b0e1-95fc33c363cc"));
+            GH_Document doc = new GH_Document();
+            doc.AddObject(link, false, 0);
+            ((GH_PersistentParam<IGH_Goo>)link.Params.Input[0]).SetPersistentData("Link A");
+            doc.NewSolution(true);
+            IGH_Goo output = link.Params.Output[0].VolatileData.AllData(true).Single();
+            Console.WriteLine(link.Name + ": " + output);
+            Assert.Equal("Link A", ((GH_RigidLink)output).Value.Name);
+        }
+
+        [Fact]
+        public void GooCastsToAndFromTheObjectItCarries()
+        {
+            StructConstraint link = new StructConstraint() { Index = 7 };
+            GH_RigidLink goo = new GH_RigidLink();
+            Assert.True(goo.CastFrom(link));
+            StructConstraint back = null;
+            Assert.True(goo.CastTo(ref back));
+            Assert.Same(link, back);
+            GH_Integer id = null;
+            Assert.True(goo.CastTo(ref id));
+            Assert.Equal(7, id.Value);
+            Assert.False(goo.CastFrom(new StructNodeRestraint()));
+        }
+
+        [Fact]
+        public void SettingsBakeOptionsSurviveWriteAndRead()
+        {
+            ggGHSettingsDocObject settings = new ggGHSettingsDocObject();
+            settings.BakeOptions.PlaceInClipboard = !settings.BakeOptions.PlaceInClipboard;
+            settings.BakeOptions.NewFile = !settings.BakeOptions.NewFile;
+            GH_Archive archive = new GH_Archive();
+            Assert.True(settings.Write(archive.GetRootNode));
+            string path = Path.GetTempFileName();
+            archive.WriteToFile(path, true, false);
+            GH_Archive read = new GH_Archive();
+            Assert.True(read.ReadFromFile(path));
+            File.Delete(path);
+            ggGHSettingsDocObject loaded = new ggGHSettingsDocObject();
+            Assert.True(loaded.Read(read.GetRootNode));
+            Assert.Equal(settings.BakeOptions.PlaceInClipboard, loaded.BakeOptions.PlaceInClipboard);
+            Assert.Equal(settings.BakeOptions.NewFile, loaded.BakeOptions.NewFile);
+        }
+    }
+}
