@@ -7,6 +7,9 @@ using System.Reflection;
 using System.Security.Policy;
 using Rhino.DocObjects;
 
+// The host reads the plug-in id from the assembly's Guid.
+[assembly: Guid("0A49C87E-A441-48E0-A51D-14BB635DAD93")]
+
 namespace ZenviNia
 {
   public class ggPluginAssembly : FileImportPlugIn

@@ -130,6 +130,14 @@ namespace Rhino.Input.Custom
     public GetResult Get() => Ask(_ => null, false);
   }
 
+  public class GetString : GetBaseClass
+  {
+    string text = "";
+    public GetString() { }
+    public GetResult Get() => Ask(s => { text = s; return GetResult.String; }, false);
+    public string StringResult() => text;
+  }
+
   public class GetInteger : GetBaseClass
   {
     int number;

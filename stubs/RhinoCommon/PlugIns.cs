@@ -8,6 +8,9 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using Rhino.FileIO;
 
+// The stand-in host program (stubs/Rhino) reads the registered import types.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Rhino")]
+
 namespace Rhino.PlugIns
 {
   public enum LoadReturnCode { Success = 1, ErrorShowDialog = 0, ErrorNoDialog = -1 }
@@ -73,5 +76,6 @@ namespace Rhino.PlugIns
       types.Add(new KeyValuePair<string, string>(description, extension));
       return types.Count - 1;
     }
+    internal IEnumerable<KeyValuePair<string, string>> Types => types;
   }
 }

@@ -34,7 +34,7 @@ namespace ZenviNia.GH
         public ggGHInit()
         {
             Instance = this;
-            new BranoRia().init();
+            new BranoRia(null).init();
         }
         public override GH_LoadingInstruction PriorityLoad()
         {

@@ -202,6 +202,7 @@ namespace ZenviNia
     {
       if(!Instance.eventWatcher.IsWatching())
         return 3;
+      Instance.eventWatcher.StopWatching();
       return 0;
     }
 
@@ -239,6 +240,125 @@ namespace ZenviNia
         settings.SetBool(key, defaultValue);
       }      
       return defaultValue;
+    }
+
+    /// <summary>
+    /// Prints the counts of the model read from the selected objects: nodes, elements, the
+    /// sections those elements use and the loads on them. Returns a Result code.
+    /// </summary>
+    public int getSummary()
+    {
+      Structure.StructureAnalysisModel model = StructModelTools.ReadModelFromScene(analysisModel, "Select structural elements for summary", true);
+      if (model == null)
+        return (int)Rhino.Commands.Result.Cancel;
+      System.Collections.Generic.HashSet<int> nodes = new System.Collections.Generic.HashSet<int>();
+      System.Collections.Generic.HashSet<int> elements = new System.Collections.Generic.HashSet<int>();
+      System.Collections.Generic.HashSet<int> sections = new System.Collections.Generic.HashSet<int>();
+      for (int i = 0; i <= model.AnalysisModel.Nodes.Last; i++)
+        if (model.AnalysisModel.Nodes[i] != null)
+          nodes.Add(i);
+      for (int i = 0; i <= model.AnalysisModel.Elements.Last; i++)
+      {
+        Structure.Elements.StructElem elem = model.AnalysisModel.Elements[i];
+        if (elem == null)
+          continue;
+        elements.Add(elem.Index);
+        if (analysisModel.AnalysisModel.PropSections[elem.propId] != null)
+          sections.Add(elem.propId);
+      }
+      int loads = 0;
+      // Node loads list node ids, the other loads element ids.
+      foreach (Structure.StructLoads.StructLoad load in analysisModel.AnalysisModel.Loads)
+        if (load != null && load.ListIds().Exists(id => load is Structure.StructLoads.StructLoadNode ? nodes.Contains(id) : elements.Contains(id)))
+          loads++;
+      ggBasic.printMessage("Nodes: " + nodes.Count + ", Elements: " + elements.Count + ", Sections: " + sections.Count + ", Loads: " + loads);
+      return 0;
+    }
+
+    // Asks on the command line for a file path; null when nothing usable is given.
+    static String GetPath(String prompt)
+    {
+      Rhino.Input.Custom.GetString gs = new Rhino.Input.Custom.GetString();
+      gs.SetCommandPrompt(prompt);
+      if (gs.Get() != Rhino.Input.GetResult.String || String.IsNullOrEmpty(gs.StringResult()))
+        return null;
+      return gs.StringResult().Trim().Trim('"');
+    }
+
+    /// <summary>
+    /// Writes the analysis model (nodes as point connections, then elements as members) to an
+    /// IFC file whose path the user gives. True when the file was written.
+    /// </summary>
+    public bool ConvertToIFC()
+    {
+      String path = GetPath("IFC file to write");
+      if (path == null)
+        return false;
+      try
+      {
+        Ifc.DatabaseIfc db = new Ifc.DatabaseIfc(false, Ifc.ModelView.Ifc4NotAssigned);
+        Ifc.IfcProject project = new Ifc.IfcProject(db, System.IO.Path.GetFileNameWithoutExtension(path), Ifc.IfcUnitAssignment.Length.Metre);
+        Ifc.IfcStructuralAnalysisModel sam = new Ifc.IfcStructuralAnalysisModel(project, "Analysis", Ifc.IfcAnalysisModelTypeEnum.LOADING_3D);
+        Structure.StructureAnalysisModel.ConvertToIfcOptions options = new Structure.StructureAnalysisModel.ConvertToIfcOptions();
+        Structure.StructureModel.TypeCache cache = new Structure.StructureModel.TypeCache();
+        int nodes = 0, members = 0;
+        for (int i = 0; i <= analysisModel.AnalysisModel.Nodes.Last; i++)
+          if (analysisModel.AnalysisModel.Nodes[i] != null && analysisModel.AnalysisModel.Nodes[i].ToIfc(sam, options, new System.Collections.Generic.List<int>()) != null)
+            nodes++;
+        for (int i = 0; i <= analysisModel.AnalysisModel.Elements.Last; i++)
+          if (analysisModel.AnalysisModel.Elements[i] != null && analysisModel.AnalysisModel.Elements[i].ToIfcStructuralMember(sam, options, cache) != null)
+            members++;
+        if (!db.WriteFile(path))
+          return false;
+        ggBasic.printMessage("IFC written: " + path + " (" + nodes + " nodes, " + members + " members)");
+        return true;
+      }
+      catch (Exception e)
+      {
+        ggBasic.printMessage("Failed to write IFC: " + e.Message);
+      }
+      return false;
+    }
+
+    /// <summary>
+    /// Reads the structural analysis model of an IFC file whose path the user gives into a new
+    /// analysis model, which becomes the plug-in's model, and draws it into the active document.
+    /// </summary>
+    public bool convertFromIFC()
+    {
+      String path = GetPath("IFC file to read");
+      if (path == null)
+        return false;
+      try
+      {
+        Ifc.DatabaseIfc db = new Ifc.DatabaseIfc(path);
+        Ifc.IfcProject project = db.Context as Ifc.IfcProject;
+        if (project == null)
+        {
+          ggBasic.printMessage("Ifc Model not found");
+          return false;
+        }
+        Structure.StructureAnalysisModel model = new Structure.StructureAnalysisModel();
+        project.extractStructureAnalysis(model, new Ifc.IfcStructuralAnalysisModel.ConvertFromIfcOptions(1));
+        analysisModel = model;
+        ggBasic.printMessage("IFC read: " + path);
+        return model.UpdateAnalysisGeometry(Rhino.RhinoDoc.ActiveDoc) == Rhino.Commands.Result.Success;
+      }
+      catch (Exception e)
+      {
+        ggBasic.printMessage("Failed to read IFC: " + e.Message);
+      }
+      return false;
+    }
+
+    /// <summary>
+    /// The object scripts reach through the host (GetPlugInObject): an SSIScript; klsID is set to
+    /// its class id.
+    /// </summary>
+    public static object GetPlugInObjectInterface(ref Guid klsID)
+    {
+      klsID = typeof(SSIScript).GUID;
+      return new SSIScript();
     }
   }
 
