@@ -105,6 +105,8 @@ namespace RhinoStandIn
         }
         Console.WriteLine(plugin.Name + " plug-in loaded.");
       }
+      if (!types.Any(t => typeof(PlugIn).IsAssignableFrom(t)))
+        Console.WriteLine("No plug-in in " + assembly.GetName().Name + ".");
       return PlugIns.Count > 0;
     }
 

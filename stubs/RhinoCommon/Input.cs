@@ -1,7 +1,7 @@
 // Plain stand-in for the RhinoCommon host (the CAD program is not rebuilt): command-line input. Each prompt is printed and
 // its answer is one line: the next word left in a running script, else a line read from stdin. An option is answered by its
 // name ("Name" flips a toggle or asks for the value, "Name=value" sets it), objects by their ids (or "SelAll"), an empty line
-// takes the default or accepts nothing, and end of input or "Cancel" cancels.
+// takes the default or accepts nothing (else it cancels, as Enter does in Rhino), and end of input or "Cancel" cancels.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -90,7 +90,7 @@ namespace Rhino.Input.Custom
         {
           if (defaultAnswer != null) line = defaultAnswer;
           else if (allowNothing || acceptNothing) return result = GetResult.Nothing;
-          else continue;
+          else return result = GetResult.Cancel;
         }
         string name = line.Split('=')[0].Trim();
         var opt = options.FirstOrDefault(o => string.Equals(o.Option.EnglishName, name, StringComparison.OrdinalIgnoreCase));
