@@ -12,18 +12,31 @@ using ZenviNia.GH;
 using ZenviNia.GH.Structure;
 using ZenviNia.Structure;
 
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class ModuleInitializerAttribute : Attribute { }
+}
+
 namespace ZenviNia.Tests
 {
-    // The Rhino plug-in the Grasshopper loader asks for (PluginIds.ID), registered and then loaded the way the host does.
+    // The Rhino plug-in the Grasshopper loader asks for (PluginIds.ID). It is registered as the test assembly loads, before the
+    // plug-in objects other tests make with that id, and loaded the way the host does when GrasshopperLoad first runs.
     [Guid("0A49C87E-A441-48E0-A51D-14BB635DAD93")]
     public class RhinoPlugInHost : PlugIn
     {
+        internal static RhinoPlugInHost Instance;
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Register() { Instance = new RhinoPlugInHost(); }
+    }
+
+    static class GrasshopperLoad
+    {
         internal static readonly GH_LoadingInstruction BeforeLoad, AfterLoad;
-        static RhinoPlugInHost()
+        static GrasshopperLoad()
         {
-            RhinoPlugInHost plugin = new RhinoPlugInHost();
             BeforeLoad = new ggGHInit().PriorityLoad();
-            typeof(PlugIn).GetMethod("OnLoad", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(plugin, new object[] { "" });
+            typeof(PlugIn).GetMethod("OnLoad", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(RhinoPlugInHost.Instance, new object[] { "" });
             AfterLoad = new ggGHInit().PriorityLoad();
         }
     }
@@ -33,8 +46,8 @@ namespace ZenviNia.Tests
         [Fact]
         public void LoaderAbortsUntilTheRhinoPlugInIsLoaded()
         {
-            Assert.Equal(GH_LoadingInstruction.Abort, RhinoPlugInHost.BeforeLoad);
-            Assert.Equal(GH_LoadingInstruction.Proceed, RhinoPlugInHost.AfterLoad);
+            Assert.Equal(GH_LoadingInstruction.Abort, GrasshopperLoad.BeforeLoad);
+            Assert.Equal(GH_LoadingInstruction.Proceed, GrasshopperLoad.AfterLoad);
         }
 
         // README example: Grasshopper loads the assembly, a document holds one component with its input set, and the solution
@@ -42,7 +55,7 @@ namespace ZenviNia.Tests
         [Fact]
         public void ComponentSolvesInADocument()
         {
-            Assert.Equal(GH_LoadingInstruction.Proceed, RhinoPlugInHost.AfterLoad);
+            Assert.Equal(GH_LoadingInstruction.Proceed, GrasshopperLoad.AfterLoad);
             Assert.True(Grasshopper.Instances.ComponentServer.LoadAssembly(typeof(ggGHInit).Assembly));
             GH_Component link = (GH_Component)Grasshopper.Instances.ComponentServer.EmitObject(new Guid("53fe5db2-5289-4318-b0e1-95fc33c363cc"));
             GH_Document doc = new GH_Document();
