@@ -57,9 +57,7 @@ namespace ZenviNia.GH
         internal static void addNamedValues(Param_Integer param, string[] names) { AddNamedValues(param, names); }
         internal static void enumerate(Param_Integer param, string[] names) { AddNamedValues(param, names); }
         internal static void Dropdown(Param_Integer param, string[] names) { AddNamedValues(param, names); }
-        /// <summary>
-        /// The values an integer input takes, one line each: "\n0 = Linear\n1 = Quadratic".
-        /// </summary>
+        // The values an integer input takes, one line each: "\n0 = Linear\n1 = Quadratic".
         internal static string enumDescription(string[] names)
         {
             string ret = "";

@@ -23,9 +23,7 @@ namespace ZenviNia.GH
         /// </summary>
         internal static GH_GGBakeStructure inst = null;
         internal string state = "";
-        /// <summary>
-        /// Files copied beside the model on the next bake; a newly observed document starts with none.
-        /// </summary>
+        // Files copied beside the model on the next bake; a newly observed document starts with none.
         internal static System.Collections.Generic.List<string> sm_copyFiles = null;
         public GH_GGBakeStructure() : base(new GH_InstanceDescription(Triggers.resourceGuid(), Triggers.resourceGuid(), "Bake model to active Rhino model.", ggGHInit.tabName, ggGHInit.subCategoryProject)) { }
         public override GH_Exposure Exposure
@@ -454,10 +452,8 @@ namespace ZenviNia.GH
         /// </summary>
         internal virtual bool completeStartup() { if (startupComplete) return mLastSolveSuccessful; startupComplete = true; return true; }
         internal bool startupComplete = false, mLastSolveSuccessful = true;
-        /// <summary>
-        /// A solve component with wired inputs waits in a staged solution until the components
-        /// feeding it have run.
-        /// </summary>
+        // A solve component with wired inputs waits in a staged solution until the components
+        // feeding it have run.
         internal bool IsStaged() { return Params.Input.Exists(p => p.Sources.Count > 0); }
 
         public ggGHSolveBase(string sName, string sAbbreviation, string sDescription, string sCategory, string sSubCategory) : base(sName, sAbbreviation, sDescription, sCategory, sSubCategory) { }

@@ -1,8 +1,6 @@
 namespace ZenviNia
 {
-    /// <summary>
-    /// The use case the ggSSI components work in; components solve only while one is active.
-    /// </summary>
+    // The use case the ggSSI components work in; components solve only while one is active.
     internal static class ggSpatialControl
     {
         internal static string ActiveUseCase = "Structural Analysis";
@@ -10,9 +8,7 @@ namespace ZenviNia
     internal static class ggUseCaseManager
     {
         internal enum UseCaseState { Valid, Undefined, Error }
-        /// <summary>
-        /// Valid while a use case is active; Undefined, with a message, when none is.
-        /// </summary>
+        // Valid while a use case is active; Undefined, with a message, when none is.
         internal static UseCaseState checkUseCase(ref string message)
         {
             if (!string.IsNullOrWhiteSpace(ggSpatialControl.ActiveUseCase))

@@ -28,9 +28,7 @@ namespace ZenviNia.GH
         public static ggGHInit Instance { get => mInstance; private set => mInstance = value; }
         internal SolutionWatcher SolutionHandler = new SolutionWatcher();
         internal bool IsInitialized = false, PriorityLoaded = false;
-        /// <summary>
-        /// The tab of the components and its panels.
-        /// </summary>
+        // The tab of the components and its panels.
         internal static string tabName = CategoryNames.sm_gh;
         internal static string subCategoryProject = "Project", subCategoryElement = "Element", subCategoryDesign = "Design", subCategoryUtil = "Util", subCategoryMaterial = "Material", subCategoryPoint = "Point";
         internal ggGHSettings settings = new ggGHSettings();
@@ -97,10 +95,8 @@ namespace ZenviNia.GH
             return GH_LoadingInstruction.Abort;
         }
     }
-    /// <summary>
-    /// Session settings of the components: ggLocked is what the last enable or disable of the
-    /// ggSSI components set.
-    /// </summary>
+    // Session settings of the components: ggLocked is what the last enable or disable of the
+    // ggSSI components set.
     internal class ggGHSettings
     {
         internal bool ggLocked;

@@ -9,9 +9,7 @@ using System.Drawing.Drawing2D;
 
 namespace miriNex
 {
-    /// <summary>
-    /// Vectors defining a line load, placed on the plane dyn.
-    /// </summary>
+    // Vectors defining a line load, placed on the plane dyn.
     internal class hk
     {
         internal Rhino.Geometry.Plane dyn = Rhino.Geometry.Plane.Unset;

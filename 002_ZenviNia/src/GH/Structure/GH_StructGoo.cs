@@ -11,10 +11,8 @@ using ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia.GH.Structure
 {
-	/// <summary>
-	/// Carries one object of the analysis model between components. Copies share the object, and
-	/// an object with a number casts to an integer through it, as GH_StructObj does.
-	/// </summary>
+	// Carries one object of the analysis model between components. Copies share the object, and
+	// an object with a number casts to an integer through it, as GH_StructObj does.
 	public abstract class GH_StructGoo<T> : GH_Goo<T> where T : class
 	{
 		protected GH_StructGoo() { }
@@ -58,9 +56,7 @@ namespace ZenviNia.GH.Structure
 		public GH_LorvilorNode() { }
 		public GH_LorvilorNode(StructNode node) : base(node) { }
 	}
-	/// <summary>
-	/// The node a load is assigned to (seldaFenAssignPointLoad's "Structure" input).
-	/// </summary>
+	// The node a load is assigned to (seldaFenAssignPointLoad's "Structure" input).
 	public class GH_Structure : ggNode
 	{
 		public GH_Structure() { }
@@ -116,11 +112,9 @@ namespace ZenviNia.GH.Structure
 		public GH_Struct2dProp() { }
 		public GH_Struct2dProp(Struct2DProp prop) : base(prop) { }
 	}
-	/// <summary>
-	/// A section shape. convert takes it from this goo, from a profile curve (a user-drawn
-	/// section) or from its text (a catalogue name or dimensions, as StructBaseProperties.Parse
-	/// reads them); null when none fits.
-	/// </summary>
+	// A section shape. convert takes it from this goo, from a profile curve (a user-drawn
+	// section) or from its text (a catalogue name or dimensions, as StructBaseProperties.Parse
+	// reads them); null when none fits.
 	public class GH_StructProfileShape : GH_StructGoo<StructBaseProperties>
 	{
 		public GH_StructProfileShape() { }
@@ -153,9 +147,7 @@ namespace ZenviNia.GH.Structure
 		public GH_VolumeMesh() { }
 		public GH_VolumeMesh(LorvilorMeshVolume mesh) : base(mesh) { }
 	}
-	/// <summary>
-	/// A load case, or the analysis case the loads are exported with.
-	/// </summary>
+	// A load case, or the analysis case the loads are exported with.
 	public class GH_LoadCase : GH_StructGoo<StructLoadAggregate>
 	{
 		public GH_LoadCase() { }
@@ -181,9 +173,7 @@ namespace ZenviNia.GH.Structure
 		public GH_LORVILORLocalCoordSys() { }
 		public GH_LORVILORLocalCoordSys(StructObj coords) : base(coords) { }
 	}
-	/// <summary>
-	/// End releases of an element; a new one releases nothing, and a copy has its own releases.
-	/// </summary>
+	// End releases of an element; a new one releases nothing, and a copy has its own releases.
 	public class GH_ElemRelease : GH_StructGoo<StructElementRelease>
 	{
 		public GH_ElemRelease() : base(new StructElementRelease()) { }
