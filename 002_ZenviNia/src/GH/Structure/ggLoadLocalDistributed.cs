@@ -10,6 +10,7 @@ using Rhino.Geometry;
 
 using ZenviNia.Structure;
 using ZenviNia.Structure.StructLoads;
+using ZenviNia.Structure.Lorvilor;
 
 namespace ZenviNia.GH.Structure
 {
@@ -71,7 +72,7 @@ namespace ZenviNia.GH.Structure
         /// One entry is added for each successful solve, and entries are never removed from this
         /// list, so it grows across recomputes.
         /// </summary>
-        private List<LoadReferenceLneLocal> m_lRefs = new List<LoadReferenceLneLocal>();
+        private List<BeamUdlRelation> m_lRefs = new List<BeamUdlRelation>();
         public seldaFenAssignDistributedLoadLine()
           : base(ggGH._ggAreaCategory_ + "Create", "AssignDistLoadLine", "Assigns a StructuralLoad to either a StructuralLine or a StructuralLine Group", ggGH._ggSubCategoryStructurePreprocess_, ggGH._ggSubCategoryLoads_)
         { }
@@ -105,8 +106,8 @@ namespace ZenviNia.GH.Structure
                             // Each of these casts gives null on a type mismatch instead of
                             // throwing; the null checks below turn that into a specific error
                             // message.
-                            ModelStructureLorvilor modelA = loadcase.Value as ModelStructureLorvilor;
-                            GH_StructLB ghStructL = ghStructLA.Value as GH_StructLB;
+                            LoadCaseExport modelA = loadcase.Value as LoadCaseExport;
+                            EdgeLine ghStructL = ghStructLA.Value as EdgeLine;
                             StructLoadBeamUDL dist = ghStructDistLoad.Value as StructLoadBeamUDL;
                             if (modelA == null)
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input parameter LoadCase failed to collect data");
@@ -119,7 +120,7 @@ namespace ZenviNia.GH.Structure
                                 // Creating the reference registers the line with the model, and
                                 // ClearData later looks it up in m_dicGrpLinePointLoad by
                                 // Identifier.
-                                LoadReferenceLneLocal reference = new LoadReferenceLneLocal(modelA, dist, ghStructL);
+                                BeamUdlRelation reference = new BeamUdlRelation(modelA, dist, ghStructL);
                                 // The reference is kept here so that the registration can be
                                 // undone when the component's data is cleared.
                                 m_lRefs.Add(reference);
@@ -143,13 +144,13 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
             base.ClearData();
-            foreach (LoadReferenceLneLocal d in m_lRefs)
+            foreach (BeamUdlRelation d in m_lRefs)
             {
-                HashSet<GH_StructLB> hs = null;
+                HashSet<EdgeLine> hs = null;
                 // The group may already be gone from the model; in that case TryGetValue fails and
                 // the entry is skipped.
-                if (d.Model.m_dicGrpLinePointLoad.TryGetValue(d.Identifier, out hs))
-                    hs.Remove(d.Element);
+                if (d.Aggregate.BeamLoads.TryGetValue(d.Target, out hs))
+                    hs.Remove(d.Member);
             }
         }
         public override Guid ComponentGuid { get { return new Guid("e38214cf-6663-454f-8d22-9e4fee965621"); } }
@@ -339,7 +340,7 @@ namespace ZenviNia.GH.Structure
                                     // The arguments are passed as points, then coefficients, then
                                     // faces, in that order, which differs from the order of the
                                     // inputs.
-                                    StructLoadPatchPointSNA newLoad = new StructLoadPatchPointSNA(strName, x1, x2, x3, x4, c1, c2, c3, c4, s1, s2);
+                                    LorvilorLoadPatch newLoad = new LorvilorLoadPatch(strName, x1, x2, x3, x4, c1, c2, c3, c4, s1, s2);
                                     DA.SetData(0, new GH_LoadPoint(newLoad));
                                 }
                             }
@@ -357,7 +358,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class seldaFenAssignLoadSurface : ggGHComp
     {
-        private List<LoadReferenceFceLocal> m_lRefs = new List<LoadReferenceFceLocal>();
+        private List<FaceLoadRelation> m_lRefs = new List<FaceLoadRelation>();
         public seldaFenAssignLoadSurface()
           : base(ggGH._ggAreaCategory_ + "Create", "AssignLoadFace", "Assigns a StructuralLoad to either a StructuralArea or a StructuralArea Group", ggGH._ggSubCategoryStructurePreprocess_, ggGH._ggSubCategoryLoads_)
         { }
@@ -388,8 +389,8 @@ namespace ZenviNia.GH.Structure
                         Grasshopper.Kernel.Types.GH_Goo<StructArea> ghStructA = null;
                         if (DA.GetData(2, ref ghStructA))
                         {
-                            ModelStructureLorvilor modelA = loadcase.Value as ModelStructureLorvilor;
-                            GH_StructAC ghStructC = ghStructA.Value as GH_StructAC;
+                            LoadCaseExport modelA = loadcase.Value as LoadCaseExport;
+                            AnalysisFace ghStructC = ghStructA.Value as AnalysisFace;
 
                             // This value is taken without a cast, so only a null load is rejected
                             // by the checks below.
@@ -402,7 +403,7 @@ namespace ZenviNia.GH.Structure
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input parameter LoadFace failed to collect data");
                             else
                             {
-                                LoadReferenceFceLocal reference = new LoadReferenceFceLocal(modelA, l2dFace, ghStructC);
+                                FaceLoadRelation reference = new FaceLoadRelation(modelA, l2dFace, ghStructC);
                                 m_lRefs.Add(reference);
                                 DA.SetData(0, reference);
                             }
@@ -422,11 +423,11 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
             base.ClearData();
-            foreach (LoadReferenceFceLocal d in m_lRefs)
+            foreach (FaceLoadRelation d in m_lRefs)
             {
-                HashSet<GH_StructAC> hs = null;
-                if (d.Model.m_dicGrpFacePointLoad.TryGetValue(d.Identifier, out hs))
-                    hs.Remove(d.Element);
+                HashSet<AnalysisFace> hs = null;
+                if (d.Aggregate.FaceLoads.TryGetValue(d.Target, out hs))
+                    hs.Remove(d.Member);
             }
         }
         public override Guid ComponentGuid { get { return new Guid("0ecdc033-94b5-41fc-935f-10d660fa82bb"); } }

@@ -439,7 +439,7 @@ namespace ZenviNia.GH.Structure
 	}
 	public class seldaFenAssignPointLoad : ggGHComp
 	{
-		private List<ZenviNia.Structure.StructLoads.NodeLoadAssignment> mLoads = new List<ZenviNia.Structure.StructLoads.NodeLoadAssignment>();
+		private List<LoadNodeRelation> mLoads = new List<LoadNodeRelation>();
 		public seldaFenAssignPointLoad() : base(ZenviNia.seldaFenInfo.seldaFenACC + "Assign Load", "Assign Load to Node", "Assign Load to a Node", ZenviNia.seldaFenInfo.seldaFenSubCategoryLoad, ZenviNia.seldaFenInfo.seldaFenSubCategoryPrefix + "StructuralCC") { }
 		public override GH_Exposure Exposure
 		{
@@ -467,12 +467,12 @@ namespace ZenviNia.GH.Structure
 				if (!DA.GetData(1, ref gh_loadPt))
 					return;
 
-				GH_Structure gh_struc = null;
+				GH_StructNode gh_struc = null;
 				if (!DA.GetData(2, ref gh_struc))
 					return;
 				// Input 0 is read as a load case. If its value is not a StructLoadCase, the
 				// component reports an error and gives no output.
-				ZenviNia.Structure.StructLoadCase lcase = gh_loadcase.Value as ZenviNia.Structure.StructLoadCase;
+				LoadCaseExport lcase = gh_loadcase.Value as LoadCaseExport;
 				if (lcase == null)
 				{
 					AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Load Case is not defined");
@@ -496,7 +496,7 @@ namespace ZenviNia.GH.Structure
 					AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Load Point is not defined");
 					return;
 				}
-				ZenviNia.Structure.StructLoads.NodeLoadAssignment X = new ZenviNia.Structure.StructLoads.NodeLoadAssignment(lcase, loadpt, str);
+				LoadNodeRelation X = new LoadNodeRelation(lcase, loadpt, str);
 				mLoads.Add(X);
 				DA.SetData(0, X);
 			}
@@ -519,8 +519,8 @@ namespace ZenviNia.GH.Structure
 				HashSet<ZenviNia.Structure.StructNode> hs;
 				// A load dimension with no set yet is skipped. Removing a node that is not in the
 				// set does nothing.
-				if (v.mLoadCase.mLoads.TryGetValue(v.mLoadDim, out hs))
-					hs.Remove(v.mNode);
+				if (v.Aggregate.NodeLoads.TryGetValue(v.Target, out hs))
+					hs.Remove(v.Member);
 			}
 		}
 		public override Guid ComponentGuid

@@ -26,7 +26,7 @@ namespace ZenviNia.GH.Structure
             // Stored as CreatePDA on the load case. By default the load case is not analysed.
             pManager.AddBooleanParameter("Analysis", "Analysis", "Should the load case be analysed",Grasshopper.Kernel.GH_ParamAccess.item,false);
         }
-        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase>> tuples = new List<Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase>>();
+        System.Collections.Generic.List<Tuple<ExportableAnalysisCase, LoadCaseExport>> tuples = new List<Tuple<ExportableAnalysisCase, LoadCaseExport>>();
         protected override void SolveInstance(Grasshopper.Kernel.IGH_DataAccess DA)
         {
             GH_StructureAnalysisCase x = null;
@@ -34,7 +34,7 @@ namespace ZenviNia.GH.Structure
             {
                 // The cast with "as" gives null if the wrapped value is not a LorvilorAnalysisCase,
                 // and the Add below would then throw.
-                ZenviNia.Structure.StructLoads.LorvilorAnalysisCase sam = x.Value as ZenviNia.Structure.StructLoads.LorvilorAnalysisCase;
+                ExportableAnalysisCase sam = x.Value as ExportableAnalysisCase;
                 string name = "";
                 if (DA.GetData(1, ref name))
                 {
@@ -44,11 +44,11 @@ namespace ZenviNia.GH.Structure
                     // defaults.
                     DA.GetData(2, ref num);
                     DA.GetData(3, ref a);
-                    ZenviNia.Structure.StructLoads.LorvilorLoadCase lLC = new ZenviNia.Structure.StructLoads.LorvilorLoadCase(num, name) { CreatePDA = a };
-                    sam.AnalysisLoadCases.Add(lLC);
+                    LoadCaseExport lLC = new LoadCaseExport(num, name) { isFlagged = a };
+                    sam.Loads.Add(lLC);
                     // The pairing of analysis case and load case is kept so that exactly this load
                     // case is removed on clear, even though the analysis case may be shared.
-                    tuples.Add(new Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase>(sam, lLC));
+                    tuples.Add(new Tuple<ExportableAnalysisCase, LoadCaseExport>(sam, lLC));
                     DA.SetData(0, new GH_LoadCase(lLC));
                 }
             }
@@ -59,8 +59,8 @@ namespace ZenviNia.GH.Structure
         /// </summary>
         public override void ClearData()
         {
-            foreach (Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase> t in tuples)
-                t.Item1.AnalysisLoadCases.Remove(t.Item2);
+            foreach (Tuple<ExportableAnalysisCase, LoadCaseExport> t in tuples)
+                t.Item1.Loads.Remove(t.Item2);
             tuples.Clear();
             base.ClearData();
         }
@@ -84,21 +84,21 @@ namespace ZenviNia.GH.Structure
             pManager.AddGenericParameter("Analysis Case", "aCase", "Structural analysis case", Grasshopper.Kernel.GH_ParamAccess.item);
             pManager.AddTextParameter("Name", "Name", "Name of the load case", Grasshopper.Kernel.GH_ParamAccess.item);
         }
-        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase>> tuples = new List<Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase>>();
+        System.Collections.Generic.List<Tuple<ExportableAnalysisCase, LoadCaseExport>> tuples = new List<Tuple<ExportableAnalysisCase, LoadCaseExport>>();
         protected override void SolveInstance(Grasshopper.Kernel.IGH_DataAccess DA)
         {
             GH_StructureAnalysisCase x = null;
             if (DA.GetData(0, ref x))
             {
-                ZenviNia.Structure.StructLoads.LorvilorAnalysisCase sam = x.Value as ZenviNia.Structure.StructLoads.LorvilorAnalysisCase;
+                ExportableAnalysisCase sam = x.Value as ExportableAnalysisCase;
                 string name = "";
                 if (DA.GetData(1, ref name))
                 {
                     // Uses the name-only constructor, unlike the create component, which also
                     // passes a number.
-                    ZenviNia.Structure.StructLoads.LorvilorLoadCase lLC = new ZenviNia.Structure.StructLoads.LorvilorLoadCase(name);
-                    sam.AnalysisLoadCases.Add(lLC);
-                    tuples.Add(new Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase>(sam, lLC));
+                    LoadCaseExport lLC = new LoadCaseExport(name);
+                    sam.Loads.Add(lLC);
+                    tuples.Add(new Tuple<ExportableAnalysisCase, LoadCaseExport>(sam, lLC));
                     DA.SetData(0, new GH_LoadCase(lLC));
                 }
             }
@@ -108,8 +108,8 @@ namespace ZenviNia.GH.Structure
         /// </summary>
         public override void ClearData()
         {
-            foreach (Tuple<ZenviNia.Structure.StructLoads.LorvilorAnalysisCase, ZenviNia.Structure.StructLoads.LorvilorLoadCase> t in tuples)
-                t.Item1.AnalysisLoadCases.Remove(t.Item2);
+            foreach (Tuple<ExportableAnalysisCase, LoadCaseExport> t in tuples)
+                t.Item1.Loads.Remove(t.Item2);
             tuples.Clear();
             base.ClearData();
         }

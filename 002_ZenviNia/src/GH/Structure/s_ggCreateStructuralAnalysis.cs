@@ -18,7 +18,7 @@ namespace ZenviNia.GH.Structure
         /// ClearData can undo them before the next solve. Without that, repeated solves would keep
         /// piling up cases on the same model.
         /// </summary>
-        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>> tuples = new List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>>();
+        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>> tuples = new List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>>();
         List<ZenviNia.Structure.StructureAnalysisModel> mAnalysisCaseReferences = new List<ZenviNia.Structure.StructureAnalysisModel>();
         public ggCreateStructuralAnalysis() : base(ComponentInfo.NamePrefix + "Create Structural Analysis", "StructAnalysis", "Instance of Structural Analysis in Analysis Model", ComponentInfo.Category, ComponentInfo.SubCategory) { }
         protected override void RegisterOutputParams(Grasshopper.Kernel.GH_Component.GH_OutputParamManager pManager)
@@ -43,7 +43,7 @@ namespace ZenviNia.GH.Structure
                 DA.GetData(2, ref b);
                 // A model can be linked only once. A second link request stops the solve with no
                 // output, while unlinked cases can still be added.
-                if (b && sam.mLORVILORModel != null)
+                if (b && sam.ModelNotesProxy != null)
                 {
                     AddRuntimeMessage(Grasshopper.Kernel.GH_RuntimeMessageLevel.Error, "Warning: A new structural analysis case cannot be created after the structural analysis model is linked – this setting is ignored.");
                     return;
@@ -52,10 +52,10 @@ namespace ZenviNia.GH.Structure
                 string name = "";
                 if (DA.GetData(1, ref name))
                 {
-                    ZenviNia.Structure.StructLoads.LorvilorAnalysisCase aCase = null;
+                    ExportableAnalysisCase aCase = null;
                     if (b)
                     {
-                        aCase = new ZenviNia.Structure.StructLoads.LorvilorLinkedAnalysisCase(sam, name);
+                        aCase = new ModelAnalysisCase(sam, name);
                         // The linked case constructor is given the model, and only the model is
                         // recorded here. On clear, its mLORVILORModel is reset to null to release the
                         // link.
@@ -63,9 +63,9 @@ namespace ZenviNia.GH.Structure
                     }
                     else
                     {
-                        aCase = new ZenviNia.Structure.StructLoads.LorvilorAnalysisCase(name);
-                        sam.StructAnalysisCases.Add(aCase);
-                        tuples.Add(new Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>(sam, aCase));
+                        aCase = new ExportableAnalysisCase(name);
+                        sam.exportables.Add(aCase);
+                        tuples.Add(new Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>(sam, aCase));
                     }
                     DA.SetData(0, new GH_StructureAnalysisCase(aCase));
                 }
@@ -81,15 +81,15 @@ namespace ZenviNia.GH.Structure
         {
             base.ClearData();
             foreach (ZenviNia.Structure.StructureAnalysisModel sam in mAnalysisCaseReferences)
-                sam.mLORVILORModel = null;
+                sam.ModelNotesProxy = null;
             mAnalysisCaseReferences.Clear();
-            foreach (Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase> t in tuples)
+            foreach (Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase> t in tuples)
             {
                 // This branch only matters if a linked case ever gets into the tuple list. In this
                 // class, linked cases are tracked in mAnalysisCaseReferences instead.
-                if (t.Item2 is ZenviNia.Structure.StructLoads.LorvilorLinkedAnalysisCase)
-                    t.Item1.mLORVILORModel = null;
-                else t.Item1.StructAnalysisCases.Remove(t.Item2);
+                if (t.Item2 is ModelAnalysisCase)
+                    t.Item1.ModelNotesProxy = null;
+                else t.Item1.exportables.Remove(t.Item2);
             }
             tuples.Clear();
         }
@@ -122,7 +122,7 @@ namespace ZenviNia.GH.Structure
                 ZenviNia.Structure.StructureAnalysisModel sam = x.Value;
                 // Every case from this variant links the model, so any model that is already
                 // linked is refused.
-                if (sam.mLORVILORModel != null)
+                if (sam.ModelNotesProxy != null)
                 {
                     AddRuntimeMessage(Grasshopper.Kernel.GH_RuntimeMessageLevel.Error, "Warning: A new structural analysis case cannot be created after the structural analysis model is linked – this setting is ignored.");
                     return;
@@ -131,7 +131,7 @@ namespace ZenviNia.GH.Structure
                 string name = "";
                 if (DA.GetData(1, ref name))
                 {
-                    ZenviNia.Structure.StructLoads.LorvilorLinkedAnalysisCase aCase = new ZenviNia.Structure.StructLoads.LorvilorLinkedAnalysisCase(sam, name);
+                    ModelAnalysisCase aCase = new ModelAnalysisCase(sam, name);
                     DA.SetData(0, new GH_StructureAnalysisCase(aCase));
                     mAnalysisModelReferences.Add(sam);
                 }
@@ -148,7 +148,7 @@ namespace ZenviNia.GH.Structure
 
             base.ClearData();
             foreach (ZenviNia.Structure.StructureAnalysisModel sam in mAnalysisModelReferences)
-                sam.mLORVILORModel = null;
+                sam.ModelNotesProxy = null;
             mAnalysisModelReferences.Clear();
         }
     }

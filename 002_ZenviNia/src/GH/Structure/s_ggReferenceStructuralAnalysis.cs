@@ -22,7 +22,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddTextParameter("Name", "Name", "Name of the Structural Analysis Case", Grasshopper.Kernel.GH_ParamAccess.item);
             pManager.AddBooleanParameter("Link To LORVILOR Model", "Link to Model", "Should this be linked to the load case in the analysis software (LORVILOR)", Grasshopper.Kernel.GH_ParamAccess.item, false);
         }
-        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>> tuples = new List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>>();
+        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>> tuples = new List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>>();
         protected override void SolveInstance(Grasshopper.Kernel.IGH_DataAccess DA)
         {
             GH_StructureAnalysisModel x = null;
@@ -36,22 +36,22 @@ namespace ZenviNia.GH.Structure
                     DA.GetData(2, ref b);
                     // This unlinked reference is built first. If linking is requested, it is
                     // replaced by a linked case and never added to the model.
-                    ZenviNia.Structure.StructLoads.LorvilorAnalysisCase aCase = new ZenviNia.Structure.StructLoads.LorvilorAnalysisCase(name) { IsReferenceOnly = true };
+                    ExportableAnalysisCase aCase = new ExportableAnalysisCase(name) { IsAllCase = true };
                     if (b)
                     {
                         // Linking twice is refused. The solve returns before anything is recorded,
                         // so ClearData has nothing to undo for this input.
-                        if (sam.mLORVILORModel != null)
+                        if (sam.ModelNotesProxy != null)
                         {
                             AddRuntimeMessage(Grasshopper.Kernel.GH_RuntimeMessageLevel.Error, "Warning: Cannot link model to LORVILOR Model as it is already linked to a model in LORVILOR – this setting is ignored");
                             return;
                         }
-                        aCase = new ZenviNia.Structure.StructLoads.LorvilorLinkedAnalysisCase(sam, name) { IsReferenceOnly = true };
+                        aCase = new ModelAnalysisCase(sam, name) { IsAllCase = true };
                     }
-                    else sam.StructAnalysisCases.Add(aCase);
+                    else sam.exportables.Add(aCase);
                     // Both kinds of case are recorded so that ClearData can choose the matching
                     // undo based on the case type.
-                    tuples.Add(new Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>(sam, aCase));
+                    tuples.Add(new Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>(sam, aCase));
                     DA.SetData(0, new GH_StructureAnalysisCase(aCase));
                 }
             }
@@ -62,11 +62,11 @@ namespace ZenviNia.GH.Structure
         /// </summary>
         public override void ClearData()
         {
-            foreach (Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase> t in tuples)
+            foreach (Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase> t in tuples)
             {
-                if (t.Item2 is ZenviNia.Structure.StructLoads.LorvilorLinkedAnalysisCase)
-                    t.Item1.mLORVILORModel = null;
-                else t.Item1.StructAnalysisCases.Remove(t.Item2);
+                if (t.Item2 is ModelAnalysisCase)
+                    t.Item1.ModelNotesProxy = null;
+                else t.Item1.exportables.Remove(t.Item2);
             }
             tuples.Clear();
             base.ClearData();
@@ -100,20 +100,20 @@ namespace ZenviNia.GH.Structure
                 string name = "";
                 if (DA.GetData(1, ref name))
                 {
-                    ZenviNia.Structure.StructLoads.LorvilorAnalysisCase aCase = new ZenviNia.Structure.StructLoads.LorvilorAnalysisCase(name) { IsReferenceOnly = true };
-                    sam.StructAnalysisCases.Add(aCase);
-                    tuples.Add(new Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>(sam, aCase));
+                    ExportableAnalysisCase aCase = new ExportableAnalysisCase(name) { IsAllCase = true };
+                    sam.exportables.Add(aCase);
+                    tuples.Add(new Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>(sam, aCase));
                     DA.SetData(0, new GH_StructureAnalysisCase(aCase));
                 }
             }
         }
-        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>> tuples = new List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase>>();
+        System.Collections.Generic.List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>> tuples = new List<Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase>>();
         public override void ClearData()
         {
             // Removes only the cases this instance added, leaving other entries in the shared list
             // untouched.
-            foreach (Tuple<ZenviNia.Structure.StructureAnalysisModel, ZenviNia.Structure.StructLoads.LorvilorAnalysisCase> t in tuples)
-                t.Item1.StructAnalysisCases.Remove(t.Item2);
+            foreach (Tuple<ZenviNia.Structure.StructureAnalysisModel, ExportableAnalysisCase> t in tuples)
+                t.Item1.exportables.Remove(t.Item2);
             tuples.Clear();
             base.ClearData();
         }

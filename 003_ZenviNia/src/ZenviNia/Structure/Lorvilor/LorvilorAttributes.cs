@@ -118,5 +118,22 @@ namespace ZenviNia.Structure.Lorvilor
     public class LorvilorLoadPatch : StructLoadNode
     {
         internal LorvilorLoadPatch(string list, int caseID) : base(list, caseID) { }
+        // Four-point patch: corner points with their load coefficients, and the faces for the positive and negative normal.
+        internal Rhino.Geometry.Point3d[] Points;
+        internal double[] Coefficients;
+        internal int[] Faces;
+        internal LorvilorLoadPatch(string name, Rhino.Geometry.Point3d p1, Rhino.Geometry.Point3d p2, Rhino.Geometry.Point3d p3, Rhino.Geometry.Point3d p4, double c1, double c2, double c3, double c4, int face1, int face2) : base("", 0)
+        { Name = name; Points = new[] { p1, p2, p3, p4 }; Coefficients = new[] { c1, c2, c3, c4 }; Faces = new[] { face1, face2 }; }
+        // Writes the patch corners in the export length unit, each with its coefficient, and returns its label.
+        internal override string WriteToFile(TextWriter tw, ModelWriter writer)
+        {
+            if (Points == null)
+                return base.WriteToFile(tw, writer);
+            FileLabel = "Patch" + Name.Replace(";", "");
+            tw.WriteLine($"ggSet Type = NewLoadPatch Name = {FileLabel} Faces = {Faces[0]} {Faces[1]};");
+            for (int i = 0; i < 4; i++)
+                tw.WriteLine($"ggSet Type = {FileLabel} Point = {Points[i].X * writer.UnitScale} {Points[i].Y * writer.UnitScale} {Points[i].Z * writer.UnitScale} Coefficient = {Coefficients[i]};");
+            return FileLabel;
+        }
     }
 }
