@@ -467,7 +467,7 @@ namespace ZenviNia.GH.Structure
 				if (!DA.GetData(1, ref gh_loadPt))
 					return;
 
-				GH_StructNode gh_struc = null;
+				GH_Structure gh_struc = null;
 				if (!DA.GetData(2, ref gh_struc))
 					return;
 				// Input 0 is read as a load case. If its value is not a StructLoadCase, the
