@@ -28,7 +28,7 @@ namespace ZenviNia.GH.Structure
         {
             foreach (int key in mExistData)
             {
-                mModel.mLines.Remove(key);
+                mModel.AnalysisModel.RemoveLine(key);
             }
             mExistData.Clear();
             base.ClearData();
@@ -64,7 +64,7 @@ namespace ZenviNia.GH.Structure
                 Curve curve = null;
                 // The same model threshold is used both to merge the end nodes and to decide
                 // linearity below.
-                double dThreshold = mModel.mThreshold;
+                double dThreshold = mModel.AnalysisModel.ModelTolerance;
                 if (DA.GetData(4, ref merge))
                 {
                     if (DA.GetData(5, ref p0))
@@ -79,26 +79,26 @@ namespace ZenviNia.GH.Structure
                                 GG.StructNode n1 = ggGHUtil.allocateNode(curve.PointAtEnd, null, 1, (p1 ? dThreshold : -1), true, mModel);
                                 // The ID is taken before the line is added, so nothing else may
                                 // add a line between this call and the Add call below.
-                                int id = mModel.mLines.mLineList.NextID(1);
+                                int id = mModel.AnalysisModel.Lines.NextFreeId(1);
                                 // The curve is duplicated so that scaling does not change the
                                 // input geometry owned by Grasshopper.
                                 Curve c = curve.DuplicateCurve();
                                 c.Scale(SolviFen.SolviFen.mScaleFromCAD);
                                 // A curve that is straight within the threshold is replaced by a
                                 // two-point line, which keeps only its end points.
-                                if (ggCurveUtil.IsLinear(c, mModel.mThreshold))
+                                if (ZenviNia.Geometry.CurveUtilities.IsLinear(c, mModel.AnalysisModel.ModelTolerance))
                                     c = new LineCurve(c.PointAtStart, c.PointAtEnd);
-                                StructLine line = new StructLine(id, c, n0, n1);
+                                EdgeLine line = new EdgeLine(id, c, n0, n1);
                                 GH_LineMesh gh2 = null;
                                 if (DA.GetData(2, ref gh2))
-                                    line.mMesh = gh2.Value as GG.Lorvilor.LorvilorMeshLine;
+                                    line.LorvilorLine = gh2.Value as GG.Lorvilor.LorvilorMeshLine;
                                 Vector3d orient = Vector3d.ZAxis;
                                 // The Z axis is only a placeholder; alignment happens only when an
                                 // orientation is actually supplied.
                                 if (DA.GetData(3, ref orient))
-                                    line.AlignXAxisWith(orient);
-                                mModel.mLines.mLineList.Add(line);
-                                mExistData.Add(line.ID);
+                                    line.ComputeAngleTo(orient);
+                                mModel.AnalysisModel.Lines.Add(line);
+                                mExistData.Add(line.Index);
                                 DA.SetData(0, new GH_StructLine(line));
                             }
                         }

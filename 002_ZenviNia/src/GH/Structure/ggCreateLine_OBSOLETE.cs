@@ -6,7 +6,6 @@ using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Parameters;
 
 using ZenviNia.Structure;
-using ZenviNia.Utilities;
 using ZenviNia.Structure.Lorvilor;
 
 namespace ZenviNia.GH.Structure
@@ -24,7 +23,7 @@ namespace ZenviNia.GH.Structure
             // Lines added by earlier solves are removed first, so a re-solve does not leave
             // duplicates in the model; mModel must still hold the model they were added to.
             foreach (int id in mExistData)
-                mModel.mAnalysisModel.removeLine(id);
+                mModel.AnalysisModel.RemoveLine(id);
             mExistData.Clear();
             base.ClearData();
         }
@@ -50,7 +49,7 @@ namespace ZenviNia.GH.Structure
             mModel = model.Value;
             bool eT = true, eU = true, eV = true;
             Curve c = null;
-            double tolerance = mModel.mTolerance;
+            double tolerance = mModel.AnalysisModel.ModelTolerance;
             // All three flags and the curve must be read; if any GetData fails nothing is created,
             // even though the flags have defaults.
             if (DA.GetData(3, ref eV) && DA.GetData(4, ref eT) && DA.GetData(5, ref eU) && DA.GetData(1, ref c))
@@ -61,23 +60,23 @@ namespace ZenviNia.GH.Structure
                 StructNode endNode = ggGHUtil.allocateNode(c.PointAtEnd, null, 1, (eU ? tolerance : -1), true, mModel);
                 // The ID is taken before Add, so it must be the next free one in mStructLines at
                 // this moment.
-                int n = mModel.mAnalysisModel.mStructLines.getNextID(1);
+                int n = mModel.AnalysisModel.Lines.NextFreeId(1);
                 // The input curve is duplicated so scaling into analysis units does not alter the
                 // caller's geometry.
                 Curve myC = c.DuplicateCurve();
                 myC.Scale(SolviFen.SolviFen.mScaleFromCAD);
                 // Short edges are checked after scaling, against the model tolerance, and replaced
                 // by a straight line between the same end points.
-                if (RhinoUtil.isShortEdge(myC, mModel.mTolerance))
+                if (ZenviNia.Geometry.CurveUtilities.IsLinear(myC, mModel.AnalysisModel.ModelTolerance))
                     myC = new LineCurve(myC.PointAtStart, myC.PointAtEnd);
-                StructLine l = new StructLine(n, myC, startNode, endNode);
+                EdgeLine l = new EdgeLine(n, myC, startNode, endNode);
                 GH_LineMesh mesh = null;
                 // The mesh is optional; a value that is not a LorvilorMeshLine leaves mMesh null
                 // through the as cast.
                 if (DA.GetData(2, ref mesh))
-                    l.mMesh = mesh.Value as LorvilorMeshLine;
-                mModel.mAnalysisModel.mStructLines.Add(l);
-                mExistData.Add(l.ID);
+                    l.LorvilorLine = mesh.Value as LorvilorMeshLine;
+                mModel.AnalysisModel.Lines.Add(l);
+                mExistData.Add(l.Index);
                 DA.SetData(0, new GH_StructLine(l));
             }
         }

@@ -45,8 +45,8 @@ namespace ZenviNia.GH.Structure
                 else if (r.ModelUnitSystem == Rhino.UnitSystem.Inches)
                     units = ZenviNia.Structure.StructureAnalysisModel.ModelUnits.kip_in_kslinch_s_F;
             }
-            int k = pManager.AddIntegerParameter("Model Units", "Units", "Strong name of Model Units\n" + ggGHBasic.Convert(names), Grasshopper.Kernel.GH_ParamAccess.item, (int)units);
-            ggGHBasic.Dropdown(pManager.Param(k) as Grasshopper.Kernel.Parameters.Param_Integer, names);
+            int k = pManager.AddIntegerParameter("Model Units", "Units", "Strong name of Model Units\n" + ggGHBasic.enumDescription(names), Grasshopper.Kernel.GH_ParamAccess.item, (int)units);
+            ggGHBasic.AddNamedValues(pManager.Param(k) as Grasshopper.Kernel.Parameters.Param_Integer, names);
 
             // The default minimum node distance is 0.0001 model units scaled into drawing units.
             // For example, if mScaleToCAD is 1000, the default shown is 0.1.
@@ -64,10 +64,10 @@ namespace ZenviNia.GH.Structure
             if (DA.GetData(0, ref name))
             {
                 ZenviNia.Structure.StructureAnalysisModel sam = new ZenviNia.Structure.StructureAnalysisModel();
-                sam.mName = name;
+                sam.AnalysisModel.Label = name;
                 string title = "";
                 if (DA.GetData(1, ref title))
-                    sam.mTitle = title;
+                    sam.Information.Title = title;
                 double m = 0;
                 int u = 0;
                 if (DA.GetData(2, ref u))
@@ -77,14 +77,14 @@ namespace ZenviNia.GH.Structure
                     // integer is wired in directly rather than picked from the dropdown. In that
                     // case the component returns without output rather than emitting a model with
                     // default units.
-                    if (!sam.SetUnits(units))
+                    if (!sam.ApplyModelUnits(units))
                     {
                         AddRuntimeMessage(Grasshopper.Kernel.GH_RuntimeMessageLevel.Error, "Warning: supplied value for 'Model Units' is invalid and will be ignored");
                         return;
                     }
                 }
                 if (DA.GetData(3, ref m))
-                    sam.mMinimumNodeDistance = m * ZenviNia.SolviFen.SolviFen.mScaleFromCAD;
+                    sam.AnalysisModel.ModelTolerance = m * ZenviNia.SolviFen.SolviFen.mScaleFromCAD;
                 DA.SetData(0, new GH_StructureAnalysisModel(sam));
             }
         }

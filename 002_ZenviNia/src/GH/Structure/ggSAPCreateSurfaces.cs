@@ -49,23 +49,23 @@ namespace ZenviNia.GH.Structure
                 // brep.
                 Brep  myB = b.DuplicateBrep();
                 myB.Transform(SolviFen.SolviFen.mXformFromCAD);
-                System.Collections.Generic.List<StructSurface> surfaces = StructSurface.createSurfaces(myB, mModel);
+                System.Collections.Generic.List<AnalysisFace> surfaces = AnalysisFace.CreateFaces(myB, mModel);
                 GH_SurfaceMesh gm = null;
                 // One optional mesh is shared by every surface made from this brep; a non-matching
                 // type sets each mesh to null.
                 if (DA.GetData(2, ref gm))
-                    surfaces.ForEach(x => x.mMesh = gm.Value as LorvilorMeshSurface);
+                    surfaces.ForEach(x => x.mesh = gm.Value as LorvilorMeshSurface);
 
                 DA.SetDataList(0, from x in surfaces select (new GH_StructSurface(x)));
                 // IDs are kept across solves until ClearData, which sets those slots to null
                 // instead of removing them.
-                mExistData.AddRange(from x in surfaces select x.ID);
+                mExistData.AddRange(from x in surfaces select x.Index);
             }
         }
         public override void ClearData()
         {
             foreach (int id in mExistData)
-                mModel.mAnalysisModel.mStructSurfaces[id] = null;
+                mModel.AnalysisModel.Areas[id] = null;
             mExistData.Clear();
             base.ClearData();
         }

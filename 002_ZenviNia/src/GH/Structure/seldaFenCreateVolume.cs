@@ -20,7 +20,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class seldaFenCreateVolume : ggGHComponentLorvilorElement
     {
-        private List<StructSurface> mExistAreas = new List<StructSurface>(); 
+        private List<AnalysisFace> mExistAreas = new List<AnalysisFace>(); 
         private List<StructVolume> mExistVolumes = new List<StructVolume>();
         public seldaFenCreateVolume() : base($"{GHResources.Prefix}{StringsGM.gxR}{StringsGM.gxS}", StringsGM.gxS, "Define a 3D mass/soil volume given its boundary surfaces"){ }
         public override GH_Exposure Exposure => GH_Exposure.quinary;
@@ -54,16 +54,16 @@ namespace ZenviNia.GH.Structure
                 // A duplicate is transformed so the input brep keeps its own coordinates.
                 Brep myB = b.DuplicateBrep();
                 myB.Transform(SolviFen.SolviFen.mXformFromCAD);
-                System.Collections.Generic.List<StructSurface> areas = StructSurface.createSurfaces(myB, mModel);
+                System.Collections.Generic.List<AnalysisFace> areas = AnalysisFace.CreateFaces(myB, mModel);
                 // The ID is taken just before Add, so it is the next free one in mStructVolumes.
-                StructVolume sv = new StructVolume(mModel.mAnalysisModel.mStructVolumes.getNextID(1), areas);
-                mModel.mAnalysisModel.mStructVolumes.Add(sv);
+                StructVolume sv = new StructVolume(mModel.AnalysisModel.Misc.NextFreeId(1), areas);
+                mModel.AnalysisModel.Misc.Add(sv);
                 DA.SetData(0, new GH_StructObj(sv));
                 GH_VolumeMesh gm = null;
                 // The mesh is assigned after the volume is already output; the output holds the
                 // same sv object, so it still sees the mesh.
                 if (DA.GetData(2, ref gm))
-                    sv.mMesh = gm.Value as LorvilorMeshVolume;
+                    sv.MeshVolume = gm.Value as LorvilorMeshVolume;
 
                 mExistAreas.AddRange(areas);
                 mExistVolumes.Add(sv);
@@ -72,10 +72,12 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
             // Surfaces and volumes are cleared by their mIndex, leaving null slots.
-            foreach (StructSurface sa in mExistAreas)
-                mModel.mAnalysisModel.mStructSurfaces[sa.mIndex] = null;
+            foreach (AnalysisFace sa in mExistAreas)
+                mModel.AnalysisModel.Areas[sa.Index] = null;
             foreach (StructVolume sv in mExistVolumes)
-                mModel.mAnalysisModel.mStructVolumes[sv.mIndex] = null;
+                mModel.AnalysisModel.Misc[sv.Index] = null;
+            mExistAreas.Clear();
+            mExistVolumes.Clear();
             base.ClearData();
         }
         public override bool Write(GH_IO.Serialization.GH_IWriter writer) => base.Write(writer);

@@ -23,6 +23,7 @@ namespace ZenviNia.Structure
         internal int springProp;
         internal int constraintAxis = 0;
         internal int constraintGroup;
+        internal bool mMerge;
         internal bool isInDocument = false;
         protected Point3d mPt;
         internal List<int> elementIndices = new List<int>();
