@@ -4,7 +4,6 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 
 using ZenviNia.Structure;
-using ZenviNia.Utilities;
 
 using System.IO;
 using System.Windows.Forms;
@@ -72,7 +71,7 @@ namespace ZenviNia.GH.Structure
                     List<string> afterFunctions = new List<string>();
                     DA.GetDataList(3, beforeFunctions);
                     DA.GetDataList(4, afterFunctions);
-                    string path = myM.toLorvilor(bakeOption, beforeFunctions, afterFunctions);
+                    string path = myM.BakeToFile(bakeOption, beforeFunctions, afterFunctions);
                     // An empty or null path means the export failed; only the flag output is set
                     // then.
                     if (string.IsNullOrEmpty(path))

@@ -67,7 +67,7 @@ namespace ZenviNia.GH.Structure
                     List<string> beforeFunctions = new List<string>();
                     List<string> afterFunctions = new List<string>();
                     DA.GetDataList(3, afterFunctions);
-                    string path = myM.toLorvilor(bakeOption, beforeFunctions, afterFunctions);
+                    string path = myM.BakeToFile(bakeOption, beforeFunctions, afterFunctions);
                     // An empty path sets only the false flag and leaves the path output unset.
                     if (string.IsNullOrEmpty(path))
                         DA.SetData(1, false);

@@ -45,7 +45,7 @@ namespace ZenviNia.GH.Structure
                 if (ButtonActivate() || MenuActivate())
                 {
                     // Empty script lists mean no scripts run before or after the export.
-                    string path = myM.toLorvilor(bakeOption, new List<string>(), new List<string>());
+                    string path = myM.BakeToFile(bakeOption, new List<string>(), new List<string>());
                     // An empty path means the export failed; only the false flag is output.
                     if (string.IsNullOrEmpty(path))
                         DA.SetData(1, false);

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.GH.Structure;
+using ZenviNia.Structure;
+using ZenviNia.Structure.StructLists;
+
+namespace ZenviNia.Tests
+{
+    // The model, point, line, group, surface, volume, rigid-link and bake components solved in a Grasshopper document.
+    public class GhModelComponentTests
+    {
+        readonly GH_Document doc = new GH_Document();
+
+        public GhModelComponentTests() { RhinoDoc.ActiveDoc = new RhinoDoc(); }
+
+        T Add<T>(T component, params object[] inputs) where T : GH_Component
+        {
+            doc.AddObject(component, false, doc.Objects.Count);
+            for (int i = 0; i < inputs.Length; i++)
+                if (inputs[i] is GH_Component source)
+                    component.Params.Input[i].AddSource(source.Params.Output[0]);
+                else if (inputs[i] != null)
+                    ((GH_PersistentParam<IGH_Goo>)component.Params.Input[i]).SetPersistentData(inputs[i] as object[] ?? new[] { inputs[i] });
+            return component;
+        }
+
+        static List<IGH_Goo> Out(GH_Component component, int index = 0) => component.Params.Output[index].VolatileData.AllData(true).ToList();
+
+        ggCreateLorvilorModel Model(double minimumDistance) => Add(new ggCreateLorvilorModel(), "Frame", "Portal frame", (int)StructureAnalysisModel.ModelUnits.kN_m_t_s_C, minimumDistance);
+
+        static StructureAnalysisModel ModelOf(GH_Component component) => ((GH_StructureAnalysisModel)Out(component).Single()).Value;
+
+        static Brep Square(double z) => Brep.CreateFromCornerPoints(new Point3d(0, 0, z), new Point3d(1, 0, z), new Point3d(1, 1, z), new Point3d(0, 1, z), 1e-6);
+
+        static Brep Box()
+        {
+            Point3d[] p = { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 0), new Point3d(0, 1, 0), new Point3d(0, 0, 1), new Point3d(1, 0, 1), new Point3d(1, 1, 1), new Point3d(0, 1, 1) };
+            int[][] faces = { new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }, new[] { 0, 1, 5, 4 }, new[] { 1, 2, 6, 5 }, new[] { 2, 3, 7, 6 }, new[] { 3, 0, 4, 7 } };
+            return Brep.JoinBreps(faces.Select(f => Brep.CreateFromCornerPoints(p[f[0]], p[f[1]], p[f[2]], p[f[3]], 1e-6)), 1e-6).Single();
+        }
+
+        [Fact]
+        public void ModelComponentSetsNameTitleUnitsAndMinimumDistance()
+        {
+            ggCreateLorvilorModel component = Model(0.25);
+            ggCreateLorvilorModel wrongUnits = Add(new ggCreateLorvilorModel(), "Other", null, (int)StructureAnalysisModel.ModelUnits.kN_mm_kt_s_C, 0.25);
+            doc.NewSolution(false);
+            StructureAnalysisModel model = ModelOf(component);
+            Assert.Equal("Frame", model.AnalysisModel.Label);
+            Assert.Equal("Portal frame", model.Information.Title);
+            Assert.Equal(StructureAnalysisModel.ModelUnits.kN_m_t_s_C, model.Units);
+            Assert.Equal(0.25, model.AnalysisModel.ModelTolerance);
+            // Millimetre units do not fit the document in metres: no model, an error instead.
+            Assert.Empty(Out(wrongUnits));
+            Assert.Single(wrongUnits.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void PointWithinMinimumDistanceFindsTheNode()
+        {
+            foreach (GH_Component point in new GH_Component[] { new seldaFenCreateOrFindPoint(), new seldaFenCreateOrFindPoint_OBSOLETE() })
+            {
+                ggCreateLorvilorModel model = Model(0.25);
+                Add(point, model, new object[] { new Point3d(0, 0, 0), new Point3d(0.2, 0, 0), new Point3d(1, 0, 0) });
+                GH_Component unmerged = Add(new seldaFenCreateOrFindPoint(), model, new Point3d(0, 0, 0), false);
+                doc.NewSolution(false);
+                int[] found = Out(point).Select(g => ((GH_LorvilorNode)g).Value.Index).ToArray();
+                Assert.Equal(new[] { 1, 1, 2 }, found);
+                Assert.Equal(3, ((GH_LorvilorNode)Out(unmerged).Single()).Value.Index);
+                Assert.Equal(3, ModelOf(model).AnalysisModel.Nodes.Count());
+            }
+        }
+
+        [Fact]
+        public void TwoLinesSharingAnEndGiveThreeNodes()
+        {
+            foreach (GH_Component line in new GH_Component[] { new ggCreateLine(), new ggCreateLine_OBSOLETE() })
+            {
+                ggCreateLorvilorModel model = Model(0.01);
+                Add(line, model, new object[] { new LineCurve(new Point3d(0, 0, 0), new Point3d(4, 0, 0)), new LineCurve(new Point3d(4, 0, 0), new Point3d(4, 0, 3)) });
+                doc.NewSolution(false);
+                EdgeLine[] lines = Out(line).Select(g => (EdgeLine)((GH_StructLine)g).Value).ToArray();
+                StructureModelBuilder built = ModelOf(model).AnalysisModel;
+                Assert.Equal(3, built.Nodes.Count());
+                Assert.Equal(lines, built.Lines.ToArray());
+                Assert.Equal(lines[0].NodeIds[1], lines[1].NodeIds[0]);
+                Assert.Equal(new Point3d(4, 0, 3), built.Nodes[lines[1].NodeIds[1]].RawPoint);
+            }
+        }
+
+        [Fact]
+        public void RigidLinkCarriesItsName()
+        {
+            seldaFenCreateRigidLink link = Add(new seldaFenCreateRigidLink(), "Core");
+            doc.NewSolution(false);
+            Assert.Equal("Core", ((GH_RigidLink)Out(link).Single()).Value.Name);
+        }
+
+        [Fact]
+        public void SurfacesFromABrepShareEdgesAndNodes()
+        {
+            ggCreateLorvilorModel model = Model(0.01);
+            ggSAPCreateSurfaces surfaces = Add(new ggSAPCreateSurfaces(), model, new object[] { Box() });
+            doc.NewSolution(false);
+            StructureModelBuilder built = ModelOf(model).AnalysisModel;
+            Assert.Equal(6, Out(surfaces).Count);
+            Assert.Equal(6, built.Areas.Count());
+            Assert.Equal(8, built.Nodes.Count());
+            Assert.Equal(12, built.Lines.Count());
+        }
+
+        [Fact]
+        public void VolumeIsBuiltOnTheFacesOfASolidOnly()
+        {
+            ggCreateLorvilorModel model = Model(0.01);
+            seldaFenCreateVolume volume = Add(new seldaFenCreateVolume(), model, Box());
+            seldaFenCreateVolume open = Add(new seldaFenCreateVolume(), Model(0.01), Square(0));
+            doc.NewSolution(false);
+            StructVolume solid = (StructVolume)((GH_StructObj)Out(volume).Single()).Value;
+            Assert.Equal(ModelOf(model).AnalysisModel.Areas.ToArray(), solid.Faces.ToArray());
+            Assert.Same(solid, ModelOf(model).AnalysisModel.Misc.Single());
+            Assert.Empty(Out(open));
+            Assert.Single(open.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void BakeIsRefusedWithoutLicenceAndTheModelIsWrittenBehindIt()
+        {
+            ggCreateLorvilorModel model = Model(0.01);
+            Add(new ggCreateLine(), model, new object[] { new LineCurve(new Point3d(0, 0, 0), new Point3d(4, 0, 0)), new LineCurve(new Point3d(4, 0, 0), new Point3d(4, 0, 3)) });
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lsa");
+            GH_Component[] bakes = { Add(new ggBakeModelLORVILOR(), model, path, true), Add(new ggBakeModelLORVILOR2_OBSOLETE(), model, path, true), Add(new ggBakeModelLORVILOR_OBSOLETE(), model, path) };
+            doc.NewSolution(false);
+            foreach (GH_Component bake in bakes.Take(2))
+            {
+                Assert.Empty(Out(bake, 0).Concat(Out(bake, 1)));
+                Assert.Contains("[19583]", bake.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+            }
+            // Without the force input only the button or the menu bakes.
+            Assert.Empty(bakes[2].RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            Assert.False(File.Exists(path));
+            ModelOf(model).WriteReportFile(path, null, null);
+            string text = File.ReadAllText(path);
+            File.Delete(path);
+            Assert.Contains("NCLD GEOMETRIC Node_3,XYZ(1,2)=3#", text);
+            Assert.Contains("#$COORDINATES X=\"4\" Y=\"0\" Z=\"3\"", text);
+        }
+    }
+}
