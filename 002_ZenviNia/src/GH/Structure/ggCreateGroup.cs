@@ -51,19 +51,19 @@ namespace ZenviNia.GH.Structure
                 if (goo is ggNode)
                 {
                     sl.Nodes.Add((goo as ggNode).Value);
-                    m1 = (goo as ggNode).Value.Model;
+                    m1 = (goo as ggNode).Value.Host;
                 }
                 else if (goo is ggStructLine)
                 {
-                    StructLineElement ggfe = (goo as ggStructLine).Value as StructLineElement;
-                    sl.Elements.Add(ggfe);
-                    m1 = ggfe.Model;
+                    EdgeLine ggfe = (goo as ggStructLine).Value as EdgeLine;
+                    sl.Members.Add(ggfe);
+                    m1 = ggfe.Host;
                 }
                 else if (goo is ggStructArea)
                 {
-                    StructAreaElement ggsa = (goo as ggStructArea).Value as StructAreaElement;
-                    sl.Areas.Add(ggsa);
-                    m1 = ggsa.Model;
+                    AnalysisFace ggsa = (goo as ggStructArea).Value as AnalysisFace;
+                    sl.Loads.Add(ggsa);
+                    m1 = ggsa.Host;
                 }
                 else
                 {
@@ -74,7 +74,7 @@ namespace ZenviNia.GH.Structure
                 // a mismatch stops the solve before anything is registered.
                 if (m == null)
                     m = m1;
-                else if (m.ID != m1.ID)
+                else if (m.InstanceId != m1.InstanceId)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Different IStructureAnalysisModels");
                     return;
@@ -89,10 +89,10 @@ namespace ZenviNia.GH.Structure
             }
             // The group number is taken from the model's own list registry just before it is
             // added, so it depends on which groups the model already holds.
-            sl.List = m.Data.StructuralLists.NextNumber(1);
-            sl.StructModel = m;
+            sl.Index = m.AnalysisModel.Lists.NextFreeId(1);
+            sl.Host = m;
 
-            m.Data.StructuralLists.Add(sl);
+            m.AnalysisModel.Lists.Add(sl);
             // Kept so that ClearData can remove this group from the model again.
             avl.Add(sl);
 
@@ -103,7 +103,7 @@ namespace ZenviNia.GH.Structure
             // Every group created since the last clear is removed from its model before the list
             // is emptied, so recomputing does not leave stale groups behind.
             foreach (StructList sl in avl)
-                sl.StructModel.Data.StructuralLists.Remove(sl.List, true);
+                sl.Host.AnalysisModel.Lists.removeNullIndex(sl.Index, true);
             avl.Clear();
             base.ClearData();
         }
