@@ -27,10 +27,10 @@ namespace ZenviNia.Tests
             for (int i = 0; i < inputs.Length; i++)
                 if (inputs[i] is GH_Component source)
                     component.Params.Input[i].AddSource(source.Params.Output[0]);
-                else if (component.Params.Input[i] is Grasshopper.Kernel.Parameters.Param_Integer integer)
+                else if (inputs[i] != null && component.Params.Input[i] is Grasshopper.Kernel.Parameters.Param_Integer integer)
                     integer.SetPersistentData(inputs[i]);
                 else if (inputs[i] != null)
-                    ((GH_PersistentParam<IGH_Goo>)component.Params.Input[i]).SetPersistentData(inputs[i] as object[] ?? new[] { inputs[i] });
+                    ((GH_PersistentParam<IGH_Goo>)component.Params.Input[i]).SetPersistentData(inputs[i]);
             return component;
         }
 
@@ -40,7 +40,7 @@ namespace ZenviNia.Tests
 
         static string K(int key) => StringTable.Get(key);
 
-        ggCreateLorvilorModel Model() => Add(new ggCreateLorvilorModel(), "Frame", null, (int)StructureAnalysisModel.ModelUnits.kN_m_t_s_C, 0.01);
+        ggCreateLorvilorModel Model() => Add(new ggCreateLorvilorModel(), "Frame");
 
         static StructureAnalysisModel ModelOf(GH_Component model) => Value<StructureAnalysisModel>(model);
 
