@@ -11,14 +11,19 @@ using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
 using ZenviNia.Structure.Props;
 
+// The host's document and the model's shared options are static, so tests that draw into the
+// document must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZenviNia.Tests
 {
     public class ToolsTests
     {
-        // Three nodes and two beams drawn into a fresh document.
+        // Three nodes and two beams drawn into the emptied document.
         static StructureAnalysisModel DrawnFrame()
         {
-            RhinoDoc.ActiveDoc = new RhinoDoc();
+            foreach (Rhino.DocObjects.RhinoObject ro in RhinoDoc.ActiveDoc.Objects.GetObjectList(new Rhino.DocObjects.ObjectEnumeratorSettings()))
+                RhinoDoc.ActiveDoc.Objects.Delete(ro.Id, true);
             StructureAnalysisModel model = new StructureAnalysisModel();
             StructureModel.Exporter.BuildLayers(model, true, false);
             Point3d[] points = { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 0, 3.5) };
