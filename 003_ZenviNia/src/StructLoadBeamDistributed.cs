@@ -95,7 +95,7 @@ internal class StructLoadBeamDistributed : StructLoadDist
             // 3.0; both ends are scaled when either is negative.
             if (StartFactor < 0 || EndFactor < 0)
             {
-                Line ln = element.GetLocalAxis();
+                Line ln = element.GetAnalysisLine();
                 double length = ln.Length;
                 loadConfiguration2 = new IfcStructuralLoadConfiguration(linearForce1, (-StartFactor * length), linearForce2, (-EndFactor * length));
             }

@@ -45,5 +45,6 @@ namespace Rhino.Geometry
     public Polyline() { }
     public Polyline(int initialCapacity) : base(initialCapacity) { }
     public Polyline(IEnumerable<Point3d> collection) : base(collection) { }
+    public bool IsClosed => Count > 2 && this[0].DistanceTo(this[Count - 1]) <= RhinoMath.ZeroTolerance;
   }
 }

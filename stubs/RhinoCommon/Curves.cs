@@ -148,6 +148,16 @@ namespace Rhino.Geometry
       circle = new Circle(arc.Plane, arc.Radius);
       return true;
     }
+    public bool TryGetArc(out Arc arc, double tolerance)
+    {
+      // A curve whose points all lie at one distance from the centre of the arc through its start, middle and end.
+      Interval d = Domain;
+      arc = this is ArcCurve ac ? ac.Arc : new Arc(PointAtStart, PointAt(d.Mid), PointAtEnd);
+      if (!arc.IsValid) return false;
+      foreach (var p in SamplePoints())
+        if (Math.Abs(p.DistanceTo(arc.Plane.Origin) - arc.Radius) > Math.Max(tolerance, 1e-9) || Math.Abs(arc.Plane.DistanceTo(p)) > Math.Max(tolerance, 1e-9)) return false;
+      return true;
+    }
     public virtual bool TryGetPolyline(out Polyline polyline) { polyline = null; return false; }
     public virtual NurbsCurve ToNurbsCurve() => null;
     public virtual Curve Trim(double t0, double t1) => null;
@@ -312,6 +322,7 @@ namespace Rhino.Geometry
     Arc arc;
     NurbsCurve deformed;
     public ArcCurve(Arc arc) { this.arc = arc; }
+    public ArcCurve(Circle circle) : this(new Arc(circle, 2 * Math.PI)) { }
     public Arc Arc => arc;
     public override Interval Domain => deformed?.Domain ?? arc.AngleDomain;
     public override Point3d PointAt(double t) => deformed != null ? deformed.PointAt(t) : arc.PointAt(t);

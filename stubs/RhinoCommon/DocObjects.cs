@@ -176,6 +176,7 @@ namespace Rhino.DocObjects.Tables
       foreach (var o in objects) o.IsSelected = false;
       return n;
     }
+    public bool Show(Guid objectId, bool ignoreLayerMode) => Show(Find(objectId), ignoreLayerMode);
     public bool Show(RhinoObject obj, bool ignoreLayerMode)
     {
       if (obj == null || !objects.Contains(obj)) return false;

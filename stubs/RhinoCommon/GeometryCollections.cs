@@ -7,11 +7,14 @@ using System.Linq;
 
 namespace Rhino.Geometry.Collections
 {
-  public class BrepEdgeList
+  public class BrepEdgeList : IEnumerable<BrepEdge>
   {
     List<BrepEdge> items;
     internal BrepEdgeList(List<BrepEdge> items) { this.items = items; }
+    public int Count => items.Count;
     public BrepEdge this[int index] => items[index];
+    public IEnumerator<BrepEdge> GetEnumerator() => items.GetEnumerator();
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
   }
 
   public class BrepFaceList : IEnumerable<BrepFace>

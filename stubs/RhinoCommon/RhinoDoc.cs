@@ -110,7 +110,7 @@ namespace Rhino
   public static class RhinoApp
   {
     public static Version Version => new Version(8, 0);
-    public static Version ExeVersion => Version;
+    public static int ExeVersion => Version.Major;
     public static int ExeServiceRelease => 0;
     public static DateTime BuildDate => File.GetLastWriteTime(typeof(RhinoApp).Assembly.Location);
     // No viewports or main window: the stand-in host is a console program.

@@ -303,6 +303,8 @@ namespace ZenviNia.Ifc
 		protected override void Attributes(AttributeVisitor f) { base.Attributes(f); f.F("SemiAxis1", ref mSemiAxis1); f.F("SemiAxis2", ref mSemiAxis2); }
 		internal override Point3d PointAtParameter(double t) { Plane p = Plane(); return p.Origin + mSemiAxis1 * Math.Cos(t) * p.XAxis + mSemiAxis2 * Math.Sin(t) * p.YAxis; }
 		internal override Curve ToCurve(double tol) { return new PolylineCurve(Enumerable.Range(0, 65).Select(i => PointAtParameter(i * Math.PI / 32))); }
+		// The ellipse as a curve (the polyline of ToCurve).
+		internal Curve Ellipse(bool accurate) { return ToCurve(0); }
 	}
 	[Serializable]
 	public class IfcPolynomialCurve : IfcCurve

@@ -251,12 +251,12 @@ namespace ZenviNia.Ifc
                     // Props2D is scanned from 1 to Last, and empty slots are skipped. A match
                     // needs the same name ignoring case, the same material index, and a thickness
                     // within tol.
-                    int count = model.cjm.Props2D.Last;
+                    int count = model.AnalysisModel.Props2D.Last;
                     if (string.IsNullOrEmpty(surfName))
                         surfName = (ifcLayerSet != null ? ifcLayerSet.Name : (ifcMaterial != null ? ifcMaterial.Name + "-" + thickness.ToString() : "SURF"));
                     for (int i = 1; i <= count; i++)
                     {
-                        Struct2DProp p = model.cjm.Props2D[i];
+                        Struct2DProp p = model.AnalysisModel.Props2D[i];
                         if (p != null)
                         {
                             if (string.Compare(surfName, p.Name, true) == 0 && p.mMatIndex == iMaterial && Math.Abs(p.mThickness - thickness) < tol)
@@ -268,16 +268,16 @@ namespace ZenviNia.Ifc
                     }
                     if (iProp == 0)
                     {
-                        iProp = model.cjm.Props2D.caw(1);
+                        iProp = model.AnalysisModel.Props2D.NextFreeId(1);
                         // Example: property index 7 with no name gives "Thk-7".
                         if (string.IsNullOrEmpty(surfName))
                             surfName = "Thk-" + iProp.ToString();
                         Struct2DProp prop = new Struct2DProp(iProp, surfName, thickness, ifcMaterial.mStructMaterial, new Struct2DProp.Parameters());
-                        model.cjm.Props2D.Add(prop);
+                        model.AnalysisModel.Props2D.Add(prop);
                     }
                 }
             }
-            StructureModelBuilder spacer = model.cjm;
+            StructureModelBuilder spacer = model.AnalysisModel;
             foreach (IfcRepresentationItem rep in Representation.Representations.SelectMany(x => x.Items).ToList())
             {
                 IfcFace face = rep as IfcFace;
@@ -329,7 +329,7 @@ namespace ZenviNia.Ifc
                         poly.Transform(Transform.Scale(Point3d.Origin, dtm.ScaleSI));
                         foreach (Point3d pPrev in poly.Take(poly.Count - 1))
                         {
-                            int iNode = spacer.FindOrAddNode(pPrev).ID;
+                            int iNode = spacer.FindOrAddNode(pPrev).Index;
                             nodes.Add(iNode);
                         }
                     }
@@ -348,19 +348,19 @@ namespace ZenviNia.Ifc
                         List<int> nodes = new List<int>(m.Vertices.Count);
                         double dScale = dtm.ScaleSI;
                         int iCount = 1;
-                        int iStart = model.cjm.Elements.caw(1);
+                        int iStart = model.AnalysisModel.Elements.NextFreeId(1);
                         bool dummy;
                         for (int i = 0; i < m.Vertices.Count; i++)
                         {
                             Point3f p = m.Vertices[i];
                             nodes.Add(spacer.FindOrCreateNode(dScale * new Point3d(p.X, p.Y, p.Z), ref iCount, out dummy).Index);
                         }
-                        // Each mesh face records the current iStart and then advances it with caw.
+                        // Each mesh face records the current iStart and then advances it with NextFreeId.
                         // 4 faces record 4 indices.
                         foreach (MeshFace f in m.Faces)
                         {
                             FaceIndices.Add(iStart);
-                            iStart = model.cjm.Elements.caw(iStart);
+                            iStart = model.AnalysisModel.Elements.NextFreeId(iStart);
                         }
                         return true;
                     }
@@ -369,7 +369,7 @@ namespace ZenviNia.Ifc
                         IfcConnectedFaceSet cfs = rep as IfcConnectedFaceSet;
                         if (cfs != null)
                         {
-                            int iStart = model.cjm.Elements.caw(1);
+                            int iStart = model.AnalysisModel.Elements.NextFreeId(1);
                             foreach (IfcFace f in cfs.CfsFaces)
                             {
                                 Polyline poly = f.fll()[0].Bound.Polyline(tol);
@@ -383,7 +383,7 @@ namespace ZenviNia.Ifc
                                         nodes.Add(spacer.FindOrAddNode(poly[i]).Index);
                                     }
                                     FaceIndices.Add(iStart);
-                                    iStart = model.cjm.Elements.caw(iStart);
+                                    iStart = model.AnalysisModel.Elements.NextFreeId(iStart);
                                 }
                             }
                             return true;

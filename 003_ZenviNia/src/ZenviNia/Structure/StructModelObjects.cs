@@ -5,6 +5,7 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using ZenviNia.Geometry;
+using ZenviNia.Structure.Props;
 
 namespace ZenviNia.DSTV
 {

@@ -217,13 +217,13 @@ namespace ZenviNia.Structure
         public override bool deleteObj(bool removeHigher)
         {
             if (Host != null)
-                Host.AnalysisModel.deleteNode(Index, false);
+                Host.AnalysisModel.SetNodeFlagById(Index, false);
             return base.deleteObj(removeHigher);
         }
         public override bool deleteObj()
         {
             if (Host != null)
-                Host.AnalysisModel.deleteNode(Index, false);
+                Host.AnalysisModel.SetNodeFlagById(Index, false);
             return base.deleteObj();
         }
 

@@ -51,6 +51,8 @@ namespace ZenviNia.Structure.Elements
         /// as vertical.
         /// </summary>
         private static double verticalTolerance = Math.Cos(Math.PI / 180);
+        // Option key of the IFC GUID kept in the element's description (ToIfcBuiltElement).
+        private static readonly string attributeName = "GUID";
 
         public override string ToString()
         {
@@ -862,6 +864,14 @@ namespace ZenviNia.Structure.Elements
             }
         }
 
+        // True when the element has been drawn: its analysis object is in the document.
+        internal bool hasAnalysisResults() { return Guid != Guid.Empty && RhinoDoc.ActiveDoc?.Objects.Find(Guid) != null; }
+        // True when the element's drawn object lies on the layer with this index.
+        internal bool Layer_Name(int layerIndex)
+        {
+            RhinoObject ro = RhinoDoc.ActiveDoc?.Objects.Find(Guid);
+            return ro != null && ro.Attributes.LayerIndex == layerIndex;
+        }
         internal Line GetAnalysisLine()
         {
             if(mAxisCurve != null)
@@ -1396,7 +1406,7 @@ namespace ZenviNia.Structure.Elements
             }
             else
             {
-                Struct2DProp prp = Host.AnalysisModel.Props2D.getByID(propId);
+                Struct2DProp prp = Host.AnalysisModel.Props2D[propId];
                 if (prp != null)
                 {
                     attr.LayerIndex = prp.get3DLayer();
@@ -1467,10 +1477,10 @@ namespace ZenviNia.Structure.Elements
             {
                 double thk = thickness;
                 ObjectAttributes attr = CreateAttributes(Index);
-                attr.LayerIndex = StructureModel.Exporter.cno.LayerIndex;
+                attr.LayerIndex = StructureModel.Exporter.MemberLayer.LayerIndex;
                 if (thk <= 0)
                 {
-                    Struct2DProp stProp = Host.AnalysisModel.Props2D.getByID(propId);
+                    Struct2DProp stProp = Host.AnalysisModel.Props2D[propId];
                     if (stProp == null)
                         return Index;
                     thk = stProp.mThickness;
@@ -2803,9 +2813,12 @@ namespace ZenviNia.Structure.Elements
             internal Vector3d offsetB = Vector3d.Zero;
             private bool globalOffset = true;
             public int mLowNodeID = 1;
+            // Id of the element's drawn object, given to the new element.
+            public Guid mGlobalID = Guid.Empty;
 
             public StructCurveElemAtts(StructCurveElemAtts atts) : base(atts)
             {
+                mGlobalID = atts.mGlobalID;
                 releaseA = atts.releaseA;
                 releaseB = atts.releaseB;
                 offsetA = atts.offsetA;

@@ -144,10 +144,10 @@ namespace ZenviNia.Structure.Elements
             // The 2d type enum is mapped into the base member's own type through
             // StructMember.convert.
             this.memberType2 = StructMember.convert(atts.mType);
-            meshTargetSize = atts.mMeshParams.mTargetSize;
-            isMeshIntersector = atts.mMeshParams.mIsIntersector;
-			fireResistance = atts.mFireParams.mFireResistance;
-            limitingTemperature = atts.mFireParams.mLimitingTemperature;
+            meshTargetSize = atts.mMeshParams.targetMeshSize;
+            isMeshIntersector = atts.mMeshParams.isIntersector;
+			fireResistance = atts.mFireParams.fireResistance;
+            limitingTemperature = atts.mFireParams.limitingTemperature;
             // Both the whole time/exposure object and its exposure value are stored; the object is
             // shared with the attributes.
             timeExposure = atts.mTimeExposureParams;

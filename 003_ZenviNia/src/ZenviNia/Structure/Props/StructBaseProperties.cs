@@ -5,6 +5,7 @@ using Rhino.Geometry;
 using Rhino.DocObjects;
 using ZenviNia.SolviFen;
 using ZenviNia.SectionCatalogue;
+using ZenviNia.Geometry;
 using ZenviNia.Ifc;
 using Newtonsoft.Json.Linq;
 using System.Linq;

@@ -1,3 +1,4 @@
+using ZenviNia.Geometry;
 using ZenviNia.Ifc;
 using ZenviNia.Structure.Elements;
 using Rhino;

@@ -73,7 +73,7 @@ namespace ZenviNia.Structure.StructLoads
                     // long axis places the load at 1.0.
                     if (Position < 0.0)
                     {
-                        Line ln = bmElem.GetLocalAxis();
+                        Line ln = bmElem.GetAnalysisLine();
                         position = ln.Length * -Position;
                         loadConfiguration = new IfcStructuralLoadConfiguration(singleForce, position);
                     }
