@@ -94,6 +94,8 @@ namespace Rhino
       NamedConstructionPlanes = new NamedConstructionPlaneTable();
       InstanceDefinitions = new InstanceDefinitionTable();
     }
+    // A new empty document (the template is not read: the stand-in has none).
+    public static RhinoDoc Create(string modelTemplateFileName) => new RhinoDoc();
     // The one document of the stand-in host; a host program may put another in its place.
     public static RhinoDoc ActiveDoc { get; set; } = new RhinoDoc();
     public ObjectTable Objects { get; }

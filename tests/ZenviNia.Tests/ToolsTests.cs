@@ -18,7 +18,7 @@ namespace ZenviNia.Tests
         // Three nodes and two beams drawn into a fresh document.
         static StructureAnalysisModel DrawnFrame()
         {
-            RhinoDoc.ActiveDoc = new RhinoDoc();
+            RhinoDoc.ActiveDoc = RhinoDoc.Create(null);
             StructureAnalysisModel model = new StructureAnalysisModel();
             StructureModel.Exporter.BuildLayers(model, true, false);
             Point3d[] points = { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 0, 3.5) };
