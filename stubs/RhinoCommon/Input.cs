@@ -67,8 +67,9 @@ namespace Rhino.Input.Custom
     public int AddOptionDouble(string englishName, ref OptionDouble numberValue, string prompt) => AddOption(englishName, numberValue, prompt);
     public int AddOptionInteger(string englishName, ref OptionInteger intValue, string prompt) => AddOption(englishName, intValue, prompt);
     public CommandLineOption Option() => picked;
+    // Nothing (Enter where AcceptNothing allows it) finishes the prompt successfully, as the callers expect.
     public Result CommandResult()
-      => result == GetResult.Cancel ? Result.Cancel : result == GetResult.Nothing ? Result.Nothing : result == GetResult.NoResult ? Result.Failure : Result.Success;
+      => result == GetResult.Cancel ? Result.Cancel : result == GetResult.NoResult ? Result.Failure : Result.Success;
 
     static string Show(object v)
       => v is OptionToggle t ? (t.CurrentValue ? t.OnValue : t.OffValue) : v is OptionDouble d ? d.CurrentValue.ToString(CultureInfo.InvariantCulture)
