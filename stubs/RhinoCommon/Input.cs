@@ -1,7 +1,7 @@
 // Plain stand-in for the RhinoCommon host (the CAD program is not rebuilt): command-line input. Each prompt is printed and
 // its answer is one line: the next word left in a running script, else a line read from stdin. An option is answered by its
 // name ("Name" flips a toggle or asks for the value, "Name=value" sets it), objects by their ids (or "SelAll"), an empty line
-// takes the default or accepts nothing, and end of input or "Cancel" cancels.
+// takes the default or accepts nothing (else it cancels, as Enter does in Rhino), and end of input or "Cancel" cancels.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -67,8 +67,9 @@ namespace Rhino.Input.Custom
     public int AddOptionDouble(string englishName, ref OptionDouble numberValue, string prompt) => AddOption(englishName, numberValue, prompt);
     public int AddOptionInteger(string englishName, ref OptionInteger intValue, string prompt) => AddOption(englishName, intValue, prompt);
     public CommandLineOption Option() => picked;
+    // Nothing (Enter where AcceptNothing allows it) finishes the prompt successfully, as the callers expect.
     public Result CommandResult()
-      => result == GetResult.Cancel ? Result.Cancel : result == GetResult.Nothing ? Result.Nothing : result == GetResult.NoResult ? Result.Failure : Result.Success;
+      => result == GetResult.Cancel ? Result.Cancel : result == GetResult.NoResult ? Result.Failure : Result.Success;
 
     static string Show(object v)
       => v is OptionToggle t ? (t.CurrentValue ? t.OnValue : t.OffValue) : v is OptionDouble d ? d.CurrentValue.ToString(CultureInfo.InvariantCulture)
@@ -90,7 +91,7 @@ namespace Rhino.Input.Custom
         {
           if (defaultAnswer != null) line = defaultAnswer;
           else if (allowNothing || acceptNothing) return result = GetResult.Nothing;
-          else continue;
+          else return result = GetResult.Cancel;
         }
         string name = line.Split('=')[0].Trim();
         var opt = options.FirstOrDefault(o => string.Equals(o.Option.EnglishName, name, StringComparison.OrdinalIgnoreCase));
@@ -128,6 +129,14 @@ namespace Rhino.Input.Custom
   {
     public GetOption() { }
     public GetResult Get() => Ask(_ => null, false);
+  }
+
+  public class GetString : GetBaseClass
+  {
+    string text = "";
+    public GetString() { }
+    public GetResult Get() => Ask(s => { text = s; return GetResult.String; }, false);
+    public string StringResult() => text;
   }
 
   public class GetInteger : GetBaseClass

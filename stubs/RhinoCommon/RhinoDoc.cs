@@ -94,6 +94,8 @@ namespace Rhino
       NamedConstructionPlanes = new NamedConstructionPlaneTable();
       InstanceDefinitions = new InstanceDefinitionTable();
     }
+    // A new empty document (the template is not read: the stand-in has none).
+    public static RhinoDoc Create(string modelTemplateFileName) => new RhinoDoc();
     // The one document of the stand-in host; a host program may put another in its place.
     public static RhinoDoc ActiveDoc { get; set; } = new RhinoDoc();
     public ObjectTable Objects { get; }
@@ -110,7 +112,7 @@ namespace Rhino
   public static class RhinoApp
   {
     public static Version Version => new Version(8, 0);
-    public static Version ExeVersion => Version;
+    public static int ExeVersion => Version.Major;
     public static int ExeServiceRelease => 0;
     public static DateTime BuildDate => File.GetLastWriteTime(typeof(RhinoApp).Assembly.Location);
     // No viewports or main window: the stand-in host is a console program.
