@@ -12,7 +12,12 @@ namespace ZenviNia.Tests
 {
   // The screens are driven through their own controls (run under xvfb-run). The restraint and release
   // editors have no buttons: a host that drops one without reading it back gets nothing, so their
-  // "cancel" is the caller's value left as it was.
+  // "cancel" is the caller's value left as it was. The import options live in a shared static, so these
+  // tests run alone.
+  [CollectionDefinition("screens", DisableParallelization = true)]
+  public class ScreensCollection { }
+
+  [Collection("screens")]
   public class FormTests
   {
     static T Control<T>(object screen, string field) =>
@@ -111,9 +116,12 @@ namespace ZenviNia.Tests
       Assert.Equal("Braces", dlg.nomList);
     }
 
-    // Opens the import options the way an interactive import does and drives the screen once it shows.
+    // Opens the import options the way an interactive import does, on a new model whose options are then
+    // set (a new model starts from default options), and drives the screen once it shows.
     static bool Import(Action<InterpretOptions> drive)
     {
+      var model = new StructureAnalysisModel();
+      StructureModel.DocOptions = Options();
       var timer = new Timer { Interval = 20 };
       timer.Tick += (s, e) =>
       {
@@ -124,7 +132,7 @@ namespace ZenviNia.Tests
       };
       timer.Start();
       bool ok;
-      try { ok = new StructureAnalysisModel().ShowBakeOptionsDialog(true, true); }
+      try { ok = model.ShowBakeOptionsDialog(true, true); }
       finally { timer.Dispose(); }
       Rethrow();
       return ok;
@@ -141,7 +149,6 @@ namespace ZenviNia.Tests
     [Fact]
     public void ImportOptionsShowTheModelsOptionsAndOkGivesBackTheChangedOne()
     {
-      StructureModel.DocOptions = Options();
       Assert.True(Import(s =>
       {
         Assert.False(Control<CheckBox>(s, "cbMaterials").Checked);
@@ -159,7 +166,6 @@ namespace ZenviNia.Tests
     [Fact]
     public void ImportOptionsCancelGivesBackNothing()
     {
-      StructureModel.DocOptions = Options();
       Assert.False(Import(s =>
       {
         Control<CheckBox>(s, "cbMaterials").Checked = true;
