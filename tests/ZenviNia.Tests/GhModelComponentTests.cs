@@ -26,6 +26,8 @@ namespace ZenviNia.Tests
             for (int i = 0; i < inputs.Length; i++)
                 if (inputs[i] is GH_Component source)
                     component.Params.Input[i].AddSource(source.Params.Output[0]);
+                else if (inputs[i] != null && component.Params.Input[i] is Grasshopper.Kernel.Parameters.Param_Integer integer)
+                    integer.SetPersistentData(inputs[i]);
                 else if (inputs[i] != null)
                     ((GH_PersistentParam<IGH_Goo>)component.Params.Input[i]).SetPersistentData(inputs[i] as object[] ?? new[] { inputs[i] });
             return component;

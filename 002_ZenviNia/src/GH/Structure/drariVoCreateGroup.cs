@@ -54,10 +54,10 @@ namespace ZenviNia.GH.Structure
                     GH_StructNode node = goo as GH_StructNode;
                     if (node != null)
                     {
-                        nodeIds.Add(node.Value.ID);
+                        nodeIds.Add(node.Value.Index);
                         // Only node IDs are logged, so the error message shows the nodes read
                         // before a failure.
-                        sInput += node.Value.ID.ToString() + " ";
+                        sInput += node.Value.Index.ToString() + " ";
                     }
                     else
                     {
@@ -67,13 +67,13 @@ namespace ZenviNia.GH.Structure
                             // Invalid beams are dropped; finite elements are added without a
                             // validity check.
                             if (cb.IsValid)
-                                beamIds.Add(cb.Value.ID);
+                                beamIds.Add(cb.Value.Index);
                         }
                         else
                         {
                             GH_StructFiniteElement npm = goo as GH_StructFiniteElement;
                             if (npm != null)
-                                areaIds.Add(npm.Value.ID);
+                                areaIds.Add(npm.Value.Index);
                         }
                     }
                 }
@@ -88,7 +88,7 @@ namespace ZenviNia.GH.Structure
                     beamIds.Sort();
                     list.setList(sName, iV, beamIds, Color.Empty);
                     // Recording the ID here is what lets ClearData release this list later.
-                    mExistData.Add(list.Value.ID);
+                    mExistData.Add(list.Value.Index);
                     lists.Add(list);
                 }
                 if (areaIds.Count > 0)
@@ -96,7 +96,7 @@ namespace ZenviNia.GH.Structure
                     GH_List list = new GH_List(StructListType.AREA);
                     areaIds.Sort();
                     list.setList(sName, iV, areaIds, Color.Empty);
-                    mExistData.Add(list.Value.ID);
+                    mExistData.Add(list.Value.Index);
                     lists.Add(list);
                 }
                 // With no beams or finite elements the output is left empty rather than set to an

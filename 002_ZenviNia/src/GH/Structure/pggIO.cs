@@ -156,6 +156,32 @@ namespace ZenviNia.GH.Structure
     {
         public GH_List() : base() { }
         internal GH_List(ZenviNia.Structure.StructLists.StructList a) : base(a) { }
+        private ZenviNia.Structure.StructLists.StructListType mType;
+        internal GH_List(ZenviNia.Structure.StructLists.StructListType type) : base(new ZenviNia.Structure.StructLists.StructList()) { mType = type; }
+        /// <summary>
+        /// Names the list and fills it from the active model with the objects of the given numbers:
+        /// faces for an AREA list, lines otherwise. The list then joins the model's lists.
+        /// </summary>
+        internal void setList(string name, int group, System.Collections.Generic.List<int> ids, Color colour)
+        {
+            ZenviNia.Structure.StructLists.StructList list = (ZenviNia.Structure.StructLists.StructList)Value;
+            StructureModelBuilder model = ggGHUtil.ActiveModel.AnalysisModel;
+            list.Name = name;
+            list.mGroup = group;
+            list.mColour = colour;
+            foreach (int id in ids)
+            {
+                if (mType == ZenviNia.Structure.StructLists.StructListType.AREA)
+                {
+                    if (model.Areas[id] is AnalysisFace face)
+                        list.Loads.Add(face);
+                }
+                else if (model.Lines[id] != null)
+                    list.Members.Add(model.Lines[id]);
+            }
+            list.Index = model.Lists.NextFreeId(1);
+            model.AddList(list);
+        }
         public override string ToString()
         {
             return Value==null? "" : Value.ToString();
