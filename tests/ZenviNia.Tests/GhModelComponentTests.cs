@@ -98,6 +98,47 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void GroupHoldsTheNodesLinesAndFacesGivenFromOneModel()
+        {
+            ggCreateLorvilorModel model = Model(0.01);
+            GH_Component point = Add(new seldaFenCreateOrFindPoint(), model, new Point3d(9, 9, 9));
+            GH_Component line = Add(new ggCreateLine(), model, new LineCurve(new Point3d(0, 0, 0), new Point3d(4, 0, 0)));
+            GH_Component surface = Add(new ggSAPCreateSurfaces(), model, Square(3));
+            ggCreateGroup group = Add(new ggCreateGroup(), "Slab", point);
+            group.Params.Input[1].AddSource(line.Params.Output[0]);
+            group.Params.Input[1].AddSource(surface.Params.Output[0]);
+            ggCreateGroup mixed = Add(new ggCreateGroup(), "Mixed", point);
+            mixed.Params.Input[1].AddSource(Add(new seldaFenCreateOrFindPoint(), Model(0.01), Point3d.Origin).Params.Output[0]);
+            doc.NewSolution(false);
+            StructList list = (StructList)((GH_List)Out(group).Single()).Value;
+            StructureModelBuilder built = ModelOf(model).AnalysisModel;
+            Assert.Equal("Slab", list.Name);
+            Assert.Same(list, built.Lists.Single());
+            Assert.Same(((GH_LorvilorNode)Out(point).Single()).Value, list.Nodes.Single());
+            Assert.Same(((GH_StructLine)Out(line).Single()).Value, list.Members.Single());
+            Assert.Same(built.Areas.Single(), list.Loads.Single());
+            Assert.Empty(Out(mixed));
+            Assert.Single(mixed.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void GroupOfBeamsAndElementsListsTheirLinesAndFacesInTheActiveModel()
+        {
+            StructureAnalysisModel active = ggGHUtil.ActiveModel;
+            StructNode a = active.AnalysisModel.FindOrAddNode(new Point3d(20, 0, 0)), b = active.AnalysisModel.FindOrAddNode(new Point3d(24, 0, 0)), c = active.AnalysisModel.FindOrAddNode(new Point3d(24, 0, 3));
+            EdgeLine first = new EdgeLine(1, new LineCurve(a.RawPoint, b.RawPoint), a, b), second = new EdgeLine(1, new LineCurve(b.RawPoint, c.RawPoint), b, c);
+            AnalysisFace face = AnalysisFace.CreateFaces(Square(20), active).Single();
+            IGH_Goo[] members = { new GH_StructBeam(new StructElem(second.Index)), new GH_StructNode(a), new GH_StructBeam(new StructElem(first.Index)), new GH_StructFiniteElement(new StructElem(face.Index)) };
+            drariVoCreateGroup group = Add(new drariVoCreateGroup(), "Frame", members);
+            doc.NewSolution(false);
+            StructList[] lists = Out(group).Select(g => (StructList)((GH_List)g).Value).ToArray();
+            Assert.Equal(new[] { "Frame", "Frame" }, lists.Select(l => l.Name));
+            Assert.Equal(new[] { first, second }, lists[0].Members);
+            Assert.Same(face, lists[1].Loads.Single());
+            Assert.All(lists, l => Assert.Same(l, active.AnalysisModel.Lists[l.Index]));
+        }
+
+        [Fact]
         public void RigidLinkCarriesItsName()
         {
             seldaFenCreateRigidLink link = Add(new seldaFenCreateRigidLink(), "Core");
