@@ -7,6 +7,7 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Geometry;
 using Xunit;
+using ZenviNia.GH;
 using ZenviNia.GH.Structure;
 using ZenviNia.Structure;
 using ZenviNia.Structure.StructLists;
@@ -194,6 +195,21 @@ namespace ZenviNia.Tests
             File.Delete(path);
             Assert.Contains("NCLD GEOMETRIC Node_3,XYZ(1,2)=3#", text);
             Assert.Contains("#$COORDINATES X=\"4\" Y=\"0\" Z=\"3\"", text);
+        }
+
+        [Fact]
+        public void BakeParameterReportsTheRefusal()
+        {
+            GH_GGBakeStructure bake = new GH_GGBakeStructure();
+            doc.AddObject(bake, false, 0);
+            doc.NewSolution(false);
+            Assert.Equal("", ((GH_String)bake.VolatileData.AllData(true).Single()).Value);
+            TextWriter console = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(log);
+            try { bake.performBake(); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("[19583]", log.ToString());
         }
     }
 }
