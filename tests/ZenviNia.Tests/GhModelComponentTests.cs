@@ -10,6 +10,7 @@ using Xunit;
 using ZenviNia.GH;
 using ZenviNia.GH.Structure;
 using ZenviNia.Structure;
+using ZenviNia.Structure.Elements;
 using ZenviNia.Structure.StructLists;
 
 namespace ZenviNia.Tests
@@ -19,7 +20,7 @@ namespace ZenviNia.Tests
     {
         readonly GH_Document doc = new GH_Document();
 
-        public GhModelComponentTests() { RhinoDoc.ActiveDoc = new RhinoDoc(); }
+        public GhModelComponentTests() { RhinoDoc.ActiveDoc = RhinoDoc.Create(null); }
 
         T Add<T>(T component, params object[] inputs) where T : GH_Component
         {
