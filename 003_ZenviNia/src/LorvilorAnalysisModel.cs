@@ -19,6 +19,7 @@ class ExportableAnalysisCase : StructAnalysisCase
     internal Dictionary<LorvilorNodeSupport, HashSet<StructNode>> NodesByLoadGroup = new Dictionary<LorvilorNodeSupport, HashSet<StructNode>>();
     internal Dictionary<StructConstraint, HashSet<StructNode>> NodesByConstraint = new Dictionary<StructConstraint, HashSet<StructNode>>();
     internal Dictionary<MemberItem, HashSet<StructNode>> NodesByNodeSet = new Dictionary<MemberItem, HashSet<StructNode>>();
+    internal Dictionary<LorvilorLocalCoordinateSystem, HashSet<StructNode>> NodesByLocalCoords = new Dictionary<LorvilorLocalCoordinateSystem, HashSet<StructNode>>();
     internal List<LoadCaseExport> Loads = new List<LoadCaseExport>();
     internal bool IsAllCase;
 
@@ -120,6 +121,14 @@ class ExportableAnalysisCase : StructAnalysisCase
             string setName = cat.WriteMemberItem(writer, kvp.Key);
             foreach (StructNode node in kvp.Value)
                 writer.WriteLine($"ggSet Type = {setName}, {node.mLabel};");
+        }
+        foreach (KeyValuePair<LorvilorLocalCoordinateSystem, HashSet<StructNode>> kvp in NodesByLocalCoords)
+        {
+            if (kvp.Value.Count == 0)
+                continue;
+            string coordsName = cat.WriteLocalCoords(writer, kvp.Key);
+            foreach (StructNode node in kvp.Value)
+                writer.WriteLine($"ggSet Type = {coordsName}, {node.mLabel};");
         }
     }
 }

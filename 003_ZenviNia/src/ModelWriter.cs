@@ -135,6 +135,16 @@ class ModelWriter
     return nom;
     }
   Dictionary<Guid, string> memberLabels = new Dictionary<Guid, string>();
+  internal string WriteLocalCoords(TextWriter textWriter, LorvilorLocalCoordinateSystem coords)
+    {
+    string nom;
+    if (localCoordsLabels.TryGetValue(coords.Guid, out nom))
+      return nom;
+    nom = coords.WriteLocalCoords(textWriter, UnitScale, localCoordsLabels.Count + 1);
+    localCoordsLabels[coords.Guid] = nom;
+    return nom;
+    }
+  Dictionary<Guid, string> localCoordsLabels = new Dictionary<Guid, string>();
   internal string WriteLoadNode(TextWriter textWriter, StructLoads.StructLoadNode nodeLoad)
     {
     string nom;

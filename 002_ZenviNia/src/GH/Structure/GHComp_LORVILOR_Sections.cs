@@ -8,6 +8,7 @@ using Grasshopper.Kernel.Types;
 
 using ZenviNia.Structure;
 using ZenviNia.Structure.Lorvilor;
+using ZenviNia.Structure.Props;
 
 namespace ZenviNia.GH.Structure
 {
@@ -63,7 +64,7 @@ namespace ZenviNia.GH.Structure
                     GH_StructPropSec oGPS = new GH_StructPropSec(oLGL);
                     // The section ID is recorded in mExistData for this component after a
                     // successful build.
-                    mExistData.Add(oLGL.ID);
+                    mExistData.Add(oLGL.Index);
                     DA.SetData(0, oGPS);
                 }
             }
@@ -157,13 +158,13 @@ namespace ZenviNia.GH.Structure
                 StructBaseProperties oProf = null;
                 if (bVal)
                     oProf = GH_StructProfileShape.convert(value);
-                LorvilorGeometryLineCatalog oLGL = new LorvilorGeometryLineCatalog(sName, sCat,sSection,oProf);
+                LorvilorGeometryCatalogLine oLGL = new LorvilorGeometryCatalogLine(sName, sCat,sSection,oProf);
                 if (oLGL != null)
                 {
                     GH_StructPropSec oGPS = new GH_StructPropSec(oLGL);
                     // As with the referenced profile, the new section ID is recorded in
                     // mExistData.
-                    mExistData.Add(oLGL.ID);
+                    mExistData.Add(oLGL.Index);
                     DA.SetData(0, oGPS);
                 }
             }

@@ -103,32 +103,32 @@ namespace ZenviNia.GH.Structure
             string sRef = "";
             if (DA.GetData(0, ref sRef))
             {
-                LorvilorSupport oSup = new LorvilorSupport();
+                LorvilorNodeSupport oSup = new LorvilorNodeSupport(sRef, null, null);
                 oSup.Name = sRef;
                 // One scratch variable is reused for all toggles; each assignment is guarded by
                 // GetData, so a failed read leaves the support's own value untouched instead of
                 // copying the previous toggle.
                 bool bTemp = false;
                 if(DA.GetData(1, ref bTemp))
-                    oSup.dxy.X = bTemp;
+                    oSup.Restraint.X = bTemp;
                 if (DA.GetData(2, ref bTemp))
-                    oSup.dxy.Y = bTemp;
+                    oSup.Restraint.Y = bTemp;
                 if (DA.GetData(3, ref bTemp))
-                    oSup.dxy.Z = bTemp;
+                    oSup.Restraint.Z = bTemp;
                 if (DA.GetData(4, ref bTemp))
-                    oSup.dxy.XX = bTemp;
+                    oSup.Restraint.XX = bTemp;
                 if (DA.GetData(5, ref bTemp))
-                    oSup.dxy.YY = bTemp;
+                    oSup.Restraint.YY = bTemp;
                 if (DA.GetData(6, ref bTemp))
-                    oSup.dxy.ZZ = bTemp;
-                // Inputs 7 to 9 (Warping, Local, Partial) map to dxz, dya and dyb in that order;
+                    oSup.Restraint.ZZ = bTemp;
+                // Inputs 7 to 9 (Warping, Local, Partial) map to Warping, LocalAxes and Partial in that order;
                 // keep this mapping aligned with the registration above.
                 if (DA.GetData(7, ref bTemp))
-                    oSup.dxz = bTemp;
+                    oSup.Warping = bTemp;
                 if (DA.GetData(8, ref bTemp))
-                    oSup.dya = bTemp;
+                    oSup.LocalAxes = bTemp;
                 if (DA.GetData(9, ref bTemp))
-                    oSup.dyb = bTemp;
+                    oSup.Partial = bTemp;
                 DA.SetData(0, new GH_Support(oSup));
             }
         }
@@ -201,48 +201,48 @@ namespace ZenviNia.GH.Structure
             string sRef = "";
             if (DA.GetData(0, ref sRef))
             {
-                LorvilorSupport oSup = new LorvilorSupport();
+                LorvilorNodeSupport oSup = new LorvilorNodeSupport(sRef, null, new StructNodeSupport());
                 oSup.Name = sRef;
                 bool bTemp = false;
                 if (DA.GetData(1, ref bTemp))
-                    oSup.dxy.X = bTemp;
+                    oSup.Restraint.X = bTemp;
                 if (DA.GetData(2, ref bTemp))
-                    oSup.dxy.Y = bTemp;
+                    oSup.Restraint.Y = bTemp;
                 if (DA.GetData(3, ref bTemp))
-                    oSup.dxy.Z = bTemp;
+                    oSup.Restraint.Z = bTemp;
                 if (DA.GetData(4, ref bTemp))
-                    oSup.dxy.XX = bTemp;
+                    oSup.Restraint.XX = bTemp;
                 if (DA.GetData(5, ref bTemp))
-                    oSup.dxy.YY = bTemp;
+                    oSup.Restraint.YY = bTemp;
                 if (DA.GetData(6, ref bTemp))
-                    oSup.dxy.ZZ = bTemp;
+                    oSup.Restraint.ZZ = bTemp;
                 if (DA.GetData(7, ref bTemp))
-                    oSup.dxz = bTemp;
+                    oSup.Warping = bTemp;
                 if (DA.GetData(8, ref bTemp))
-                    oSup.dya = bTemp;
+                    oSup.LocalAxes = bTemp;
                 if (DA.GetData(9, ref bTemp))
-                    oSup.dyb = bTemp;
+                    oSup.Partial = bTemp;
                 // As with the toggles, the shared scratch double is only written to the support
                 // when GetData succeeds, so an unconnected stiffness keeps the support's own value
                 // rather than the last one read.
                 double d = 0;
                 if (DA.GetData(10, ref d))
-                    oSup.dyc = d;
+                    oSup.Springs.X = d;
                 if (DA.GetData(11, ref d))
-                    oSup.dyd = d;
+                    oSup.Springs.Y = d;
                 if (DA.GetData(12, ref d))
-                    oSup.dye = d;
+                    oSup.Springs.Z = d;
                 if (DA.GetData(13, ref d))
-                    oSup.dyf = d;
+                    oSup.Springs.XX = d;
                 if (DA.GetData(14, ref d))
-                    oSup.dyg = d;
+                    oSup.Springs.YY = d;
                 if (DA.GetData(15, ref d))
-                    oSup.dyh = d;
-                // Inputs 16 and 17 (Kw and the numeric Local) map to dyi and dyj.
+                    oSup.Springs.ZZ = d;
+                // Inputs 16 and 17 (Kw and the numeric Local) map to WarpingStiffness and LocalStiffness.
                 if (DA.GetData(16, ref d))
-                    oSup.dyi = d;
+                    oSup.WarpingStiffness = d;
                 if (DA.GetData(17, ref d))
-                    oSup.dyj = d;
+                    oSup.LocalStiffness = d;
                 DA.SetData(0, new GH_Support(oSup));
             }
         }

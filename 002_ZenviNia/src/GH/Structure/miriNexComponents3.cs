@@ -18,7 +18,7 @@ namespace ZenviNia.GH.Structure
         /// Holds every assignment made by this instance so that ClearData can detach its node from
         /// the model.
         /// </summary>
-        private List<NodeRigidLinkAssignment> maGGsToClear = new List<NodeRigidLinkAssignment>();
+        private List<ConstraintNodeRelation> maGGsToClear = new List<ConstraintNodeRelation>();
         public seldaFenAssignRigidLink()
             : base(Properties.Resources.sPrefixLorvilor + "Assign Rigid Link", "Assign Rigid Link", "Create/Find StructureGroup")
         {
@@ -41,7 +41,7 @@ namespace ZenviNia.GH.Structure
                 GH_StructureAnalysisCase im = null;
                 if (DA.GetData(0, ref im))
                 {
-                    LorvilorAnalysisModel model = im.Value as LorvilorAnalysisModel;
+                    ExportableAnalysisCase model = im.Value as ExportableAnalysisCase;
                     GH_RigidLink gh0 = null;
                     if (DA.GetData(1, ref gh0))
                     {
@@ -71,7 +71,7 @@ namespace ZenviNia.GH.Structure
                             }
                             else
                             {
-                                NodeRigidLinkAssignment gg = new(model, rigidlink, node);
+                                ConstraintNodeRelation gg = new(model, rigidlink, node);
                                 maGGsToClear.Add(gg);
                                 DA.SetData(0, gg);
                             }
@@ -92,10 +92,10 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
             base.ClearData();
-            foreach (NodeRigidLinkAssignment gg in maGGsToClear)
+            foreach (ConstraintNodeRelation gg in maGGsToClear)
             {
-                if (gg.mModel.mConstraintToNodes.TryGetValue(gg.mAttribute, out HashSet<StructNode> nodes))
-                    nodes.Remove(gg.mTarget);
+                if (gg.Aggregate.NodesByConstraint.TryGetValue(gg.Target, out HashSet<StructNode> nodes))
+                    nodes.Remove(gg.Member);
             }
         }
         public override Guid ComponentGuid => new Guid("{88bec202-2c5f-437f-9b3a-7680228c5ad9}");
@@ -108,7 +108,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class seldaFenAssignSurfaceMaterial : ggGHCompStructureAttributes
     {
-        private List<SurfaceMaterialAssignment> maGGsToClear = new List<SurfaceMaterialAssignment>();
+        private List<MaterialSurfaceRelation> maGGsToClear = new List<MaterialSurfaceRelation>();
 
         public seldaFenAssignSurfaceMaterial()
             : base(Properties.Resources.sPrefixLorvilor +"Assign Surface Material", "Assign Surface Material", "Assign Surface Material")
@@ -143,7 +143,7 @@ namespace ZenviNia.GH.Structure
                 GH_StructureAnalysisCase im = null;
                 if (DA.GetData(0, ref im))
                 {
-                    LorvilorAnalysisModel model = im.Value as LorvilorAnalysisModel;
+                    ExportableAnalysisCase model = im.Value as ExportableAnalysisCase;
                     GH_StructMaterial gh0 = null;
                     if (DA.GetData(1, ref gh0))
                     {
@@ -157,7 +157,7 @@ namespace ZenviNia.GH.Structure
                             }
                             // Only LorvilorSurface2d areas are accepted, even though the input
                             // description also lists StructureElement3D.
-                            LorvilorSurface2d area = gh1.Value as LorvilorSurface2d;
+                            AnalysisFace area = gh1.Value as AnalysisFace;
                             if (area == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Could not interpret Area input");
@@ -173,7 +173,7 @@ namespace ZenviNia.GH.Structure
                             }
                             else
                             {
-                                SurfaceMaterialAssignment gg = new(model, mat, area);
+                                MaterialSurfaceRelation gg = new(model, mat, area);
                                 maGGsToClear.Add(gg);
                                 DA.SetData(0, gg);
                             }
@@ -192,10 +192,10 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
            base.ClearData();
-            foreach (SurfaceMaterialAssignment gg in maGGsToClear)
+            foreach (MaterialSurfaceRelation gg in maGGsToClear)
             {
-                if (gg.mModel.mSurfaceToMaterial.TryGetValue(gg.mAttribute, out HashSet<LorvilorSurface2d> areas))
-                    areas.Remove(gg.mTarget);
+                if (gg.Aggregate.SurfacesByMaterial.TryGetValue(gg.Target, out HashSet<AnalysisFace> areas))
+                    areas.Remove(gg.Member);
             }
         }
         public override Guid ComponentGuid => new Guid("{6191617b-b14b-4428-a5e0-7b5f9332cdbd}");
@@ -208,7 +208,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class seldaFenAssignSurfaceGeometry : ggGHCompStructureAttributes
     {
-        private List<SurfaceGeometryAssignment> maGGsToClear = new List<SurfaceGeometryAssignment>();
+        private List<SurfaceMemberRelation> maGGsToClear = new List<SurfaceMemberRelation>();
         public seldaFenAssignSurfaceGeometry()
             : base(Properties.Resources.sPrefixLorvilor +"Assign Surface Geometry", "Assign Surface Geometry", "Assign Surface Geometry")
         {
@@ -243,7 +243,7 @@ namespace ZenviNia.GH.Structure
                 GH_StructureAnalysisCase im = null;
                 if (DA.GetData(0, ref im))
                 {
-                    LorvilorAnalysisModel model = im.Value as LorvilorAnalysisModel;
+                    ExportableAnalysisCase model = im.Value as ExportableAnalysisCase;
                     GH_Struct2dProp gh0 = null;
                     if (DA.GetData(1, ref gh0))
                     {
@@ -255,7 +255,7 @@ namespace ZenviNia.GH.Structure
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Model input currently not of type LorvilorAnalysisModel");
                                 return;
                             }
-                            LorvilorSurface2d area = gh1.Value as LorvilorSurface2d;
+                            AnalysisFace area = gh1.Value as AnalysisFace;
                             if (area == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Could not interpret Area input");
@@ -272,7 +272,7 @@ namespace ZenviNia.GH.Structure
                             else
                             {
 
-                                SurfaceGeometryAssignment gg = new(model,geometry, area);
+                                SurfaceMemberRelation gg = new(model,geometry, area);
                                 maGGsToClear.Add(gg);
                                 DA.SetData(0, gg);
                             }
@@ -291,10 +291,10 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
             base.ClearData();
-            foreach (SurfaceGeometryAssignment gg in maGGsToClear)
+            foreach (SurfaceMemberRelation gg in maGGsToClear)
             {
-                if (gg.mModel.mSurfaceToGeometry.TryGetValue(gg.mAttribute, out HashSet<LorvilorSurface2d> areas))
-                    areas.Remove(gg.mTarget);
+                if (gg.Aggregate.SurfaceMembersByGeometry.TryGetValue(gg.Target, out HashSet<AnalysisFace> areas))
+                    areas.Remove(gg.Member);
             }
         }
         public override Guid ComponentGuid => new Guid("{3b7c6e54-fca2-4df4-978b-2decf1585ffd}");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using ZenviNia.Structure;
+using ZenviNia.Structure.Lorvilor;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 
@@ -17,7 +18,7 @@ namespace ZenviNia.GH.Structure
         /// Every assignment made by this instance is kept here so that ClearData can take its node
         /// back out of the model before the next solve.
         /// </summary>
-        private List<NodeSupportAssignment> maGGsToClear = new List<NodeSupportAssignment>();
+        private List<NodeGroupRelation> maGGsToClear = new List<NodeGroupRelation>();
         public seldaFenAssignPointSupport()
             : base(Properties.Resources.sPrefixLorvilor + "Assign Point Support", "Assign Point Support", "Create/Find StructureGroup")
         {
@@ -51,7 +52,7 @@ namespace ZenviNia.GH.Structure
                 // the output empty without any message.
                 if (DA.GetData(0, ref im))
                 {
-                    LorvilorAnalysisModel model = im.Value as LorvilorAnalysisModel;
+                    ExportableAnalysisCase model = im.Value as ExportableAnalysisCase;
                     GH_Support gh0 = null;
                     if (DA.GetData(1, ref gh0))
                     {
@@ -72,7 +73,7 @@ namespace ZenviNia.GH.Structure
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Could not interpret Node input");
                                 return;
                             }
-                            StructSupport support = gh0.Value as StructSupport;
+                            LorvilorNodeSupport support = gh0.Value as LorvilorNodeSupport;
                             if (support == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "unable to interpret input Support");
@@ -82,7 +83,7 @@ namespace ZenviNia.GH.Structure
                             {
                                 // The output is the assignment object rather than the model, so
                                 // downstream components receive the model through it.
-                                NodeSupportAssignment gg = new(model, support, node);
+                                NodeGroupRelation gg = new(model, support, node);
                                 maGGsToClear.Add(gg);
                                 DA.SetData(0, gg);
                             }
@@ -106,10 +107,10 @@ namespace ZenviNia.GH.Structure
            base.ClearData();
             // The list is never emptied, so entries from earlier solves are visited again on every
             // clear; removing from a HashSet is harmless when the node is already gone.
-            foreach (NodeSupportAssignment gg in maGGsToClear)
+            foreach (NodeGroupRelation gg in maGGsToClear)
             {
-                if (gg.mModel.mNodeToSupport.TryGetValue(gg.mAttribute, out HashSet<StructNode> nodes))
-                    nodes.Remove(gg.mTarget);
+                if (gg.Aggregate.NodesByLoadGroup.TryGetValue(gg.Target, out HashSet<StructNode> nodes))
+                    nodes.Remove(gg.Member);
             }
         }
         public override Guid ComponentGuid => new Guid("{985a0fc3-aa68-4e97-bb92-79848e1924c6}");

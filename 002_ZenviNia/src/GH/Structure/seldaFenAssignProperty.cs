@@ -20,7 +20,7 @@ namespace ZenviNia.GH.Structure
         /// This list holds every assignment made by this component and is never emptied here.
         /// ClearData walks all of it.
         /// </summary>
-        private List<AssignMat> lstAssignMat= new List<AssignMat>();
+        private List<MaterialLineRelation> lstAssignMat= new List<MaterialLineRelation>();
         public seldaFenAssignLineMaterial() : base("seldaFenAssignLineMaterial", "Assign Line Material", "Set material for Lorvilor beam, beam group ar slab group.") { }
         public override GH_Exposure Exposure
         {
@@ -53,13 +53,13 @@ namespace ZenviNia.GH.Structure
                         {
                             // The case, line and material are each checked after the cast. Any
                             // mismatch stops the solve with an error and adds no assignment.
-                            LorvilorAnalysisCase ac = tc.Value as LorvilorAnalysisCase;
+                            ExportableAnalysisCase ac = tc.Value as ExportableAnalysisCase;
                             if (ac == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid Analysis Case");
                                 return;
                             }
-                            LorvilorLine line = sl.Value as LorvilorLine;
+                            EdgeLine line = sl.Value as EdgeLine;
                             if (line == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid Line");
@@ -73,7 +73,7 @@ namespace ZenviNia.GH.Structure
                             }
                             // AssignMat records the case as parent, so ClearData can later remove
                             // the line from that case's material-to-lines map.
-                            AssignMat mat = new AssignMat(ac, baseMat, line);
+                            MaterialLineRelation mat = new MaterialLineRelation(ac, baseMat, line);
                             // The assignment is recorded before it is output, so ClearData can
                             // reverse it even if a later step fails.
                             lstAssignMat.Add(mat);
@@ -96,9 +96,9 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
             base.ClearData();
-            foreach (AssignMat ag in lstAssignMat)
-                if (ag.parent.dictLinesMaterial.TryGetValue(ag.baseMat, out HashSet<LorvilorLine> han))
-                    han.Remove(ag.line);
+            foreach (MaterialLineRelation ag in lstAssignMat)
+                if (ag.Aggregate.MemberLinesByMaterial.TryGetValue(ag.Target, out HashSet<EdgeLine> han))
+                    han.Remove(ag.Member);
         }
         public override Guid ComponentGuid
         {
@@ -116,7 +116,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class seldaFenAssignLineGeometry : ggGHCompStructureAttributes
     {
-        private List<AssignGeom> lstAssignGeom= new List<AssignGeom>();
+        private List<LineMemberRelation> lstAssignGeom= new List<LineMemberRelation>();
         public seldaFenAssignLineGeometry() : base("seldaFenAssignLineGeometry", "Assign Line Geometry", "Set a line geometry definition for Lorvilor line, line group or line mesh") { }
         public override GH_Exposure Exposure
         {
@@ -149,13 +149,13 @@ namespace ZenviNia.GH.Structure
                         GH_StructLine sl = null;
                         if (DA.GetData<GH_StructLine>(2, ref sl))
                         {
-                            LorvilorAnalysisCase ac = tc.Value as LorvilorAnalysisCase;
+                            ExportableAnalysisCase ac = tc.Value as ExportableAnalysisCase;
                             if (ac == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid Analysis Case");
                                 return;
                             }
-                            LorvilorLine line = sl.Value as LorvilorLine;
+                            EdgeLine line = sl.Value as EdgeLine;
                             if (line == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid Line");
@@ -171,7 +171,7 @@ namespace ZenviNia.GH.Structure
                             }
                             // The assignment is recorded so that ClearData can remove the line
                             // from the case's property-to-lines map.
-                            AssignGeom ag = new AssignGeom(ac, prop, line);
+                            LineMemberRelation ag = new LineMemberRelation(ac, prop, line);
                             lstAssignGeom.Add(ag);
                             DA.SetData(0, ag);
                         }
@@ -191,9 +191,9 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
             base.ClearData();
-            foreach (AssignGeom ag in lstAssignGeom)
-                if (ag.parent.dictLinesProperties.TryGetValue(ag.prop, out HashSet<LorvilorLine> han))
-                    han.Remove(ag.line);
+            foreach (LineMemberRelation ag in lstAssignGeom)
+                if (ag.Aggregate.LineMembersByGeometry.TryGetValue(ag.Target, out HashSet<EdgeLine> han))
+                    han.Remove(ag.Member);
         }
         public override Guid ComponentGuid
         {
@@ -240,7 +240,7 @@ namespace ZenviNia.GH.Structure
                         GH_StructNode sn = null;
                         if (DA.GetData<GH_StructNode>(2, ref sn))
                         {
-                            LorvilorAnalysisCase ac = tc.Value as LorvilorAnalysisCase;
+                            ExportableAnalysisCase ac = tc.Value as ExportableAnalysisCase;
                             if (ac == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid Analysis Case");
@@ -254,7 +254,7 @@ namespace ZenviNia.GH.Structure
                             }
                             // Only a LocalCoords value is accepted. Anything else stops the solve
                             // with an error.
-                            LocalCoords prop = ss.Value as LocalCoords;
+                            LorvilorLocalCoordinateSystem prop = ss.Value as LorvilorLocalCoordinateSystem;
                             if (prop == null)
                             {
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid Local Coords");
@@ -283,8 +283,8 @@ namespace ZenviNia.GH.Structure
         {
             base.ClearData();
             foreach (AssignLocalCoords ag in lstAssignLocalCoords)
-                if (ag.parent.dictNodeCoordinates.TryGetValue(ag.prop, out HashSet<StructNode> h))
-                    h.Remove(ag.node);
+                if (ag.Aggregate.NodesByLocalCoords.TryGetValue(ag.Target, out HashSet<StructNode> h))
+                    h.Remove(ag.Member);
         }
         public override Guid ComponentGuid
         {

@@ -3,7 +3,7 @@ using Grasshopper.Kernel;
 
 namespace ZenviNia.GH.Structure
 {
-	public class seldaFenCreateLineProperty : ggGHCompStructureAttribute
+	public class seldaFenCreateLineProperty : ggGHCompStructureAttributes
 	{
 	    public seldaFenCreateLineProperty () : base("Lorvilor Line Pr", "LusLineProp", "Create a Structure 1D LorvilorLineProperty") { }
 		public seldaFenCreateLineProperty(string sName, string sAbbreviation, string sDescription) : base(sName, sAbbreviation, sDescription) { }
@@ -40,7 +40,7 @@ namespace ZenviNia.GH.Structure
 		{
 			string sMATX = "", sName = "", sDescr = "", sSVAL = "";
 			// Nothing is output unless the first three inputs all supply data.
-			if (DA.GetData(0, ref sMATX) && DA.GetData(1, ref sName) && DA.GetData(2, ref sDescr))
+			if (DA.GetData(0, ref sName) && DA.GetData(1, ref sDescr) && DA.GetData(2, ref sMATX))
 			{
 				if(!DA.GetData(3, ref sSVAL))
 					sSVAL = sDescr;

@@ -102,14 +102,17 @@ namespace ZenviNia.Structure.Lorvilor
     {
         internal StructNodeRestraint Restraint = new StructNodeRestraint();
         internal StructNodeSupport Springs;
+        internal bool Warping, LocalAxes, Partial;
+        internal double WarpingStiffness, LocalStiffness;
         internal LorvilorNodeSupport(string name, StructNodeRestraint restraint, StructNodeSupport springs)
         { Name = name; if (restraint != null) Restraint = restraint.Duplicate(); if (springs != null) Springs = springs.Duplicate(); Guid = Guid.NewGuid(); }
         // Translational stiffness is force per length and rotational stiffness force times length, so they take 1/scale and scale.
         internal string WriteLorvilorNode(TextWriter tw, double scale, int id)
         {
             string label = "Support" + id.ToString();
-            string springs = Springs == null ? "" : $" Springs = {Springs.X / scale} {Springs.Y / scale} {Springs.Z / scale} {Springs.XX * scale} {Springs.YY * scale} {Springs.ZZ * scale}";
-            tw.WriteLine($"ggSet Type = NewSupport Name = {label} Title = \"{Name}\" Fixity = {Restraint}{springs};");
+            string springs = Springs == null ? "" : $" Springs = {Springs.X / scale} {Springs.Y / scale} {Springs.Z / scale} {Springs.XX * scale} {Springs.YY * scale} {Springs.ZZ * scale} {WarpingStiffness} {LocalStiffness}";
+            string options = (Warping ? " Warping" : "") + (LocalAxes ? " Axes = Local" : "") + (Partial ? " Partial" : "");
+            tw.WriteLine($"ggSet Type = NewSupport Name = {label} Title = \"{Name}\" Fixity = {Restraint}{options}{springs};");
             return label;
         }
     }
