@@ -58,7 +58,7 @@ class ExportableAnalysisCase : StructAnalysisCase
             string geomName = cat.WriteGeometryLine(writer, kvp.Key);
 
             foreach (EdgeLine fe in kvp.Value)
-                writer.WriteLine($"ggSet Type = {geomName}, {fe.mLabel};");
+                writer.WriteLine($"ggSet Type = {geomName}, {fe.Reference};");
         }
         foreach (KeyValuePair<LorvilorGeometrySurface, HashSet<AnalysisFace>> kvp in SurfaceMembersByGeometry)
         {
@@ -67,7 +67,7 @@ class ExportableAnalysisCase : StructAnalysisCase
             string geomName = cat.WriteGeometrySurface(writer, kvp.Key);
 
 			foreach (AnalysisFace fe in kvp.Value)
-				writer.WriteLine($"ggSet Type = {geomName}, {fe.mLabel};");
+				writer.WriteLine($"ggSet Type = {geomName}, {fe.Reference};");
 		}
         foreach (KeyValuePair<StructMaterial, HashSet<EdgeLine>> kvp in MemberLinesByMaterial)
         {
@@ -77,7 +77,7 @@ class ExportableAnalysisCase : StructAnalysisCase
             // surfaces and volumes is passed to WriteMaterial once for each of them.
             string matName = cat.WriteMaterial(writer, kvp.Key);
             foreach (EdgeLine fe in kvp.Value)
-                writer.WriteLine($"ggSet Type = {matName}, {fe.mLabel};");
+                writer.WriteLine($"ggSet Type = {matName}, {fe.Reference};");
         }
         foreach (KeyValuePair<StructMaterial, HashSet<AnalysisFace>> kvp in SurfacesByMaterial)
         {
@@ -85,7 +85,7 @@ class ExportableAnalysisCase : StructAnalysisCase
                 continue;
             string matName = cat.WriteMaterial(writer, kvp.Key);
             foreach (AnalysisFace fe in kvp.Value)
-                writer.WriteLine($"ggSet Type = {matName}, {fe.mLabel};");
+                writer.WriteLine($"ggSet Type = {matName}, {fe.Reference};");
         }
         foreach (KeyValuePair<StructMaterial, HashSet<StructVolume>> kvp in VolumesByMaterial)
         {

@@ -8,14 +8,14 @@ using ZenviNia.Structure.Props;
 
 namespace ZenviNia.Structure.Lorvilor
 {
-    // Line geometry attribute given by the dimensions of its profile shape, which the analysis program parametrises.
+    // Line geometry attribute given by its profile's name, from which the analysis program builds the section parametrically.
     public class LorvilorGeometryLineParametric : LorvilorGeometryLine
     {
         internal LorvilorGeometryLineParametric(string name, StructBaseProperties props) : base(name, props) { }
         internal override string write(TextWriter tw, double scale, int groupID)
         {
             string label = "GeometryLine" + groupID.ToString();
-            tw.WriteLine($"ggSet Type = NewGeometryLine Name = {label} Title = \"{cqk}\" Shape = \"{_props}\" Depth = {_props.getDepth() * scale} Width = {_props.getWidth() * scale};");
+            tw.WriteLine($"ggSet Type = NewGeometryLine Name = {label} Title = \"{cqk}\" Profile = \"{_props}\";");
             return label;
         }
     }
