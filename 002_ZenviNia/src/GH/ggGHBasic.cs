@@ -40,6 +40,14 @@ namespace ZenviNia.GH
                 ret += date + i.ToString() + " Revision:" + vers[i];
             return ret + "Trial version\\";
         }
+        // Lists the values an integer input takes, one "index = name" per line, for its description.
+        internal static string enumDescription(string[] names)
+        {
+            string ret = "";
+            for (int i = 0; i < names.Length; i++)
+                ret += "\n" + i.ToString() + " = " + names[i];
+            return ret;
+        }
         internal static void AddNamedValuesChecked(Param_Integer param, string[] units, bool insert)
         {
             AddNamedValues(param, units);

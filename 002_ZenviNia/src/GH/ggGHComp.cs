@@ -285,6 +285,8 @@ namespace ZenviNia.GH
     {
         private static bool complained = false;
         protected List<int> mExistData = new List<int>();
+        // Line break between an error message and its stack trace in runtime messages.
+        protected static readonly string OSnl = Environment.NewLine;
         internal List<Guid> localGuids = new List<Guid>();
         public override GH_Exposure Exposure {  get { return GH_Exposure.hidden; } }
         /// <summary>
