@@ -40,14 +40,6 @@ namespace ZenviNia.GH
                 ret += date + i.ToString() + " Revision:" + vers[i];
             return ret + "Trial version\\";
         }
-        // Lists the values an integer input takes, one "index = name" per line, for its description.
-        internal static string enumDescription(string[] names)
-        {
-            string ret = "";
-            for (int i = 0; i < names.Length; i++)
-                ret += "\n" + i.ToString() + " = " + names[i];
-            return ret;
-        }
         internal static void AddNamedValuesChecked(Param_Integer param, string[] units, bool insert)
         {
             AddNamedValues(param, units);
@@ -61,6 +53,22 @@ namespace ZenviNia.GH
             for (int i = 0; i < units.Length; i++)
                 param.AddNamedValue(units[i], (i));
         }
+
+        internal static void addNamedValues(Param_Integer param, string[] names) { AddNamedValues(param, names); }
+        internal static void enumerate(Param_Integer param, string[] names) { AddNamedValues(param, names); }
+        internal static void Dropdown(Param_Integer param, string[] names) { AddNamedValues(param, names); }
+        /// <summary>
+        /// The values an integer input takes, one line each: "\n0 = Linear\n1 = Quadratic".
+        /// </summary>
+        internal static string enumDescription(string[] names)
+        {
+            string ret = "";
+            for (int i = 0; i < names.Length; i++)
+                ret += "\n" + i.ToString() + " = " + names[i];
+            return ret;
+        }
+        internal static string Convert(string[] names) { return enumDescription(names); }
+        internal static string apb() { return ggResources.ProductName; }
 
         internal static string WrapValue(string lorvilorVar)
         {
