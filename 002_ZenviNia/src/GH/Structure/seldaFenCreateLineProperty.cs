@@ -56,7 +56,7 @@ namespace ZenviNia.GH.Structure
 					return;
 				GH_StructSectionProperty res = new GH_StructSectionProperty(section);
 				// Recorded so ClearData can release this section later.
-				mExistData.Add(section.ID);
+				mExistData.Add(section.Index);
 				DA.SetData(0, res);
 			}
 		}
