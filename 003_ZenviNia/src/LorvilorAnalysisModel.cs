@@ -19,6 +19,7 @@ class ExportableAnalysisCase : StructAnalysisCase
     internal Dictionary<LorvilorNodeSupport, HashSet<StructNode>> NodesByLoadGroup = new Dictionary<LorvilorNodeSupport, HashSet<StructNode>>();
     internal Dictionary<StructConstraint, HashSet<StructNode>> NodesByConstraint = new Dictionary<StructConstraint, HashSet<StructNode>>();
     internal Dictionary<MemberItem, HashSet<StructNode>> NodesByNodeSet = new Dictionary<MemberItem, HashSet<StructNode>>();
+    internal Dictionary<LorvilorLocalCoordinateSystem, HashSet<StructNode>> NodesByLocalCoords = new Dictionary<LorvilorLocalCoordinateSystem, HashSet<StructNode>>();
     internal List<LoadCaseExport> Loads = new List<LoadCaseExport>();
     internal bool IsAllCase;
 
@@ -57,7 +58,7 @@ class ExportableAnalysisCase : StructAnalysisCase
             string geomName = cat.WriteGeometryLine(writer, kvp.Key);
 
             foreach (EdgeLine fe in kvp.Value)
-                writer.WriteLine($"ggSet Type = {geomName}, {fe.mLabel};");
+                writer.WriteLine($"ggSet Type = {geomName}, {fe.Reference};");
         }
         foreach (KeyValuePair<LorvilorGeometrySurface, HashSet<AnalysisFace>> kvp in SurfaceMembersByGeometry)
         {
@@ -66,7 +67,7 @@ class ExportableAnalysisCase : StructAnalysisCase
             string geomName = cat.WriteGeometrySurface(writer, kvp.Key);
 
 			foreach (AnalysisFace fe in kvp.Value)
-				writer.WriteLine($"ggSet Type = {geomName}, {fe.mLabel};");
+				writer.WriteLine($"ggSet Type = {geomName}, {fe.Reference};");
 		}
         foreach (KeyValuePair<StructMaterial, HashSet<EdgeLine>> kvp in MemberLinesByMaterial)
         {
@@ -76,7 +77,7 @@ class ExportableAnalysisCase : StructAnalysisCase
             // surfaces and volumes is passed to WriteMaterial once for each of them.
             string matName = cat.WriteMaterial(writer, kvp.Key);
             foreach (EdgeLine fe in kvp.Value)
-                writer.WriteLine($"ggSet Type = {matName}, {fe.mLabel};");
+                writer.WriteLine($"ggSet Type = {matName}, {fe.Reference};");
         }
         foreach (KeyValuePair<StructMaterial, HashSet<AnalysisFace>> kvp in SurfacesByMaterial)
         {
@@ -84,7 +85,7 @@ class ExportableAnalysisCase : StructAnalysisCase
                 continue;
             string matName = cat.WriteMaterial(writer, kvp.Key);
             foreach (AnalysisFace fe in kvp.Value)
-                writer.WriteLine($"ggSet Type = {matName}, {fe.mLabel};");
+                writer.WriteLine($"ggSet Type = {matName}, {fe.Reference};");
         }
         foreach (KeyValuePair<StructMaterial, HashSet<StructVolume>> kvp in VolumesByMaterial)
         {
@@ -120,6 +121,14 @@ class ExportableAnalysisCase : StructAnalysisCase
             string setName = cat.WriteMemberItem(writer, kvp.Key);
             foreach (StructNode node in kvp.Value)
                 writer.WriteLine($"ggSet Type = {setName}, {node.mLabel};");
+        }
+        foreach (KeyValuePair<LorvilorLocalCoordinateSystem, HashSet<StructNode>> kvp in NodesByLocalCoords)
+        {
+            if (kvp.Value.Count == 0)
+                continue;
+            string coordsName = cat.WriteLocalCoords(writer, kvp.Key);
+            foreach (StructNode node in kvp.Value)
+                writer.WriteLine($"ggSet Type = {coordsName}, {node.mLabel};");
         }
     }
 }
