@@ -19,7 +19,7 @@ namespace ZenviNia.Tests
     {
         readonly GH_Document doc = new GH_Document();
 
-        public GhLoadComponentTests() { RhinoDoc.ActiveDoc = new RhinoDoc(); }
+        public GhLoadComponentTests() { RhinoDoc.ActiveDoc = RhinoDoc.Create(null); }
 
         T Add<T>(T component, params object[] inputs) where T : GH_Component
         {
