@@ -64,7 +64,7 @@ namespace ZenviNia.Tests
             ggLoadGlobalDistributed total = Add(new ggLoadGlobalDistributed(), "Plant", new Vector3d(0, 0, -5), new Vector3d(0, 1, 0));
             doc.NewSolution(false);
             StructLoadBeamUDL[] loads = { Value<StructLoadBeamUDL>(local), Value<StructLoadBeamUDL>(perLength), Value<StructLoadBeamUDL>(total) };
-            Assert.Equal(new[] { AxisReference.LOCAL, AxisReference.GLOBAL, AxisReference.GLOBAL }, loads.Select(l => l.mAxisRef));
+            Assert.Equal(new[] { AxisReference.LOCAL, AxisReference.GLOBAL, AxisReference.GLOBAL }, loads.Select(l => l.mAxisRef).ToArray());
             Assert.Equal(new[] { "Wind", "Snow", "Plant" }, loads.Select(l => l.Name));
             Assert.Equal(new Vector3d(0, 1.5, 0), loads[0].LoadVector);
             // The per-length and the total beam load differ only in the flag the file carries.
@@ -88,7 +88,7 @@ namespace ZenviNia.Tests
                 Add(component, "Roof", 0.0, null, -1.5);
             doc.NewSolution(false);
             StructLoad2DFace[] loads = components.Select(Value<StructLoad2DFace>).ToArray();
-            Assert.Equal(new[] { AxisReference.GLOBAL, AxisReference.LOCAL, AxisReference.ELEMENT }, loads.Select(l => l.mAxisRef));
+            Assert.Equal(new[] { AxisReference.GLOBAL, AxisReference.LOCAL, AxisReference.ELEMENT }, loads.Select(l => l.mAxisRef).ToArray());
             Assert.All(loads, l => Assert.Equal(("Roof", new Vector3d(0, 0, -1.5)), (l.Name, l.LoadVector)));
         }
 

@@ -227,7 +227,8 @@ namespace ZenviNia.Tests
         {
             Setup s = new Setup();
             Solve(new seldaFenAssignSurfaceGeometry(), s.Case, new LorvilorGeometrySurface("Slab 250", 0.25), s.Face);
-            Assert.Contains("ggSet Type = GeometrySurface1, " + s.Face.Reference + ";", Report(s.Model));
+            string text = Report(s.Model);
+            Assert.Contains("ggSet Type = GeometrySurface1, " + s.Face.Reference + ";", text);
         }
 
         [Fact]
