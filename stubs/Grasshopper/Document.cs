@@ -161,13 +161,16 @@ namespace Grasshopper.Kernel
         public void AddCategoryShortName(string name, string shortName) => m_shortNames[name] = shortName;
         public void AddCategorySymbolName(string name, char symbol) => m_symbols[name] = symbol;
 
-        // Runs the assembly's priority loaders; unless one aborts, registers each public document object it can create by its ComponentGuid.
+        // Runs the assembly's priority loaders; unless one aborts, prints its library banner (GH_AssemblyInfo) and registers each
+        // public document object it can create by its ComponentGuid.
         public bool LoadAssembly(Assembly assembly)
         {
             Type[] types = assembly.GetExportedTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToArray();
             foreach (Type type in types.Where(t => typeof(GH_AssemblyPriority).IsAssignableFrom(t)))
                 if (((GH_AssemblyPriority)Activator.CreateInstance(type)).PriorityLoad() == GH_LoadingInstruction.Abort)
                     return false;
+            foreach (GH_AssemblyInfo info in types.Where(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t)).Select(t => (GH_AssemblyInfo)Activator.CreateInstance(t)))
+                Console.WriteLine("Grasshopper: " + info.Name + " " + info.Version + ", " + info.Description + " (" + info.AuthorName + ", " + info.AuthorContact + ")");
             foreach (Type type in types.Where(t => typeof(GH_DocumentObject).IsAssignableFrom(t)))
             {
                 try

@@ -15,34 +15,13 @@ using ZenviNia.Structure.StructLoads;
 namespace ZenviNia.Tests
 {
     // The load, load case, analysis case and load assignment components solved in a Grasshopper document.
-    public class GhLoadComponentTests
+    public class GhLoadComponentTests : GhDocumentTest
     {
-        readonly GH_Document doc = new GH_Document();
-
-        public GhLoadComponentTests() { RhinoDoc.ActiveDoc = RhinoDoc.Create(null); }
-
-        T Add<T>(T component, params object[] inputs) where T : GH_Component
-        {
-            doc.AddObject(component, false, doc.Objects.Count);
-            for (int i = 0; i < inputs.Length; i++)
-                if (inputs[i] is GH_Component source)
-                    component.Params.Input[i].AddSource(source.Params.Output[0]);
-                else if (inputs[i] != null && component.Params.Input[i] is Grasshopper.Kernel.Parameters.Param_Integer integer)
-                    integer.SetPersistentData(inputs[i]);
-                else if (inputs[i] != null)
-                    ((GH_PersistentParam<IGH_Goo>)component.Params.Input[i]).SetPersistentData(inputs[i]);
-            return component;
-        }
-
-        static List<IGH_Goo> Out(GH_Component component) => component.Params.Output[0].VolatileData.AllData(true).ToList();
-
         static T Value<T>(GH_Component component) => (T)Out(component).Single().ScriptVariable();
 
         static string K(int key) => StringTable.Get(key);
 
         ggCreateLorvilorModel Model() => Add(new ggCreateLorvilorModel(), "Frame");
-
-        static StructureAnalysisModel ModelOf(GH_Component model) => Value<StructureAnalysisModel>(model);
 
         [Fact]
         public void NodeLoadCarriesItsForceAndMomentVectors()

@@ -16,30 +16,9 @@ using ZenviNia.Structure.StructLists;
 namespace ZenviNia.Tests
 {
     // The model, point, line, group, surface, volume, rigid-link and bake components solved in a Grasshopper document.
-    public class GhModelComponentTests
+    public class GhModelComponentTests : GhDocumentTest
     {
-        readonly GH_Document doc = new GH_Document();
-
-        public GhModelComponentTests() { RhinoDoc.ActiveDoc = RhinoDoc.Create(null); }
-
-        T Add<T>(T component, params object[] inputs) where T : GH_Component
-        {
-            doc.AddObject(component, false, doc.Objects.Count);
-            for (int i = 0; i < inputs.Length; i++)
-                if (inputs[i] is GH_Component source)
-                    component.Params.Input[i].AddSource(source.Params.Output[0]);
-                else if (inputs[i] != null && component.Params.Input[i] is Grasshopper.Kernel.Parameters.Param_Integer integer)
-                    integer.SetPersistentData(inputs[i]);
-                else if (inputs[i] != null)
-                    ((GH_PersistentParam<IGH_Goo>)component.Params.Input[i]).SetPersistentData(inputs[i] as object[] ?? new[] { inputs[i] });
-            return component;
-        }
-
-        static List<IGH_Goo> Out(GH_Component component, int index = 0) => component.Params.Output[index].VolatileData.AllData(true).ToList();
-
         ggCreateLorvilorModel Model(double minimumDistance) => Add(new ggCreateLorvilorModel(), "Frame", "Portal frame", (int)StructureAnalysisModel.ModelUnits.kN_m_t_s_C, minimumDistance);
-
-        static StructureAnalysisModel ModelOf(GH_Component component) => ((GH_StructureAnalysisModel)Out(component).Single()).Value;
 
         static Brep Square(double z) => Brep.CreateFromCornerPoints(new Point3d(0, 0, z), new Point3d(1, 0, z), new Point3d(1, 1, z), new Point3d(0, 1, z), 1e-6);
 

@@ -59,6 +59,7 @@ namespace ZenviNia.Tests
             Assert.True(Grasshopper.Instances.ComponentServer.LoadAssembly(typeof(ggGHInit).Assembly));
             GH_Component link = (GH_Component)Grasshopper.Instances.ComponentServer.EmitObject(new Guid("53fe5db2-5289-4318-b0e1-95fc33c363cc"));
             GH_Document doc = new GH_Document();
+            Grasshopper.Instances.DocumentServer.AddDocument(doc);
             doc.AddObject(link, false, 0);
             ((GH_PersistentParam<IGH_Goo>)link.Params.Input[0]).SetPersistentData("Link A");
             doc.NewSolution(true);

@@ -56,7 +56,6 @@ namespace ZenviNia.GH
 
         internal static void addNamedValues(Param_Integer param, string[] names) { AddNamedValues(param, names); }
         internal static void enumerate(Param_Integer param, string[] names) { AddNamedValues(param, names); }
-        internal static void Dropdown(Param_Integer param, string[] names) { AddNamedValues(param, names); }
         // The values an integer input takes, one line each: "\n0 = Linear\n1 = Quadratic".
         internal static string enumDescription(string[] names)
         {
@@ -65,7 +64,6 @@ namespace ZenviNia.GH
                 ret += "\n" + i.ToString() + " = " + names[i];
             return ret;
         }
-        internal static string Convert(string[] names) { return enumDescription(names); }
         internal static string apb() { return ggResources.ProductName; }
 
         internal static string WrapValue(string lorvilorVar)

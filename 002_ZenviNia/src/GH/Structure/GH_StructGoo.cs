@@ -60,7 +60,6 @@ namespace ZenviNia.GH.Structure
 	public class GH_Structure : ggNode
 	{
 		public GH_Structure() { }
-		public GH_Structure(StructNode node) : base(node) { }
 	}
 	public class ggStructLine : GH_StructGoo<IStructLine>
 	{
