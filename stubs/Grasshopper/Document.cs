@@ -145,11 +145,6 @@ namespace Grasshopper.Kernel
             m_documents.Add(doc);
             DocumentAdded?.Invoke(this, doc);
         }
-        public void RemoveDocument(GH_Document doc)
-        {
-            if (m_documents.Remove(doc))
-                DocumentRemoved?.Invoke(this, doc);
-        }
     }
 
     public class GH_ComponentServer

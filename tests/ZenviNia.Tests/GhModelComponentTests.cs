@@ -15,7 +15,8 @@ using ZenviNia.Structure.StructLists;
 
 namespace ZenviNia.Tests
 {
-    // The model, point, line, group, surface, volume, rigid-link and bake components solved in a Grasshopper document.
+    // The model, point, line, group, surface, volume and bake components solved in a Grasshopper document (the rigid link is
+    // the README example in GrasshopperTests).
     public class GhModelComponentTests : GhDocumentTest
     {
         ggCreateLorvilorModel Model(double minimumDistance) => Add(new ggCreateLorvilorModel(), "Frame", "Portal frame", (int)StructureAnalysisModel.ModelUnits.kN_m_t_s_C, minimumDistance);
@@ -117,14 +118,6 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { first, second }, lists[0].Members);
             Assert.Same(face, lists[1].Loads.Single());
             Assert.All(lists, l => Assert.Same(l, active.AnalysisModel.Lists[l.Index]));
-        }
-
-        [Fact]
-        public void RigidLinkCarriesItsName()
-        {
-            seldaFenCreateRigidLink link = Add(new seldaFenCreateRigidLink(), "Core");
-            doc.NewSolution(false);
-            Assert.Equal("Core", ((GH_RigidLink)Out(link).Single()).Value.Name);
         }
 
         [Fact]

@@ -50,8 +50,8 @@ namespace ZenviNia.Tests
             Assert.Equal(GH_LoadingInstruction.Proceed, GrasshopperLoad.AfterLoad);
         }
 
-        // README example: Grasshopper loads the assembly, a document holds one component with its input set, and the solution
-        // gives its output.
+        // README example: Grasshopper loads the assembly, a document holds one component (seldaFenCreateRigidLink) with its input
+        // set, and the solution gives its output.
         [Fact]
         public void ComponentSolvesInADocument()
         {
