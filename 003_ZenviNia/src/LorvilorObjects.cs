@@ -607,7 +607,7 @@ internal class LoadCaseExport : StructLoadCase
           writer.WriteLine("	POINT LINEAR");
           writer.WriteLine("		CCN 1 NDX");
         }
-        writer.WriteLine("		NODE " + name + " NDX " + node.Reference + "");
+        writer.WriteLine("		NODE " + name + " NDX " + node.mLabel + "");
       }
     }
     foreach (KeyValuePair<StructLoadBeamUDL, HashSet<EdgeLine>> kvp in BeamLoads)

@@ -168,6 +168,11 @@ namespace ZenviNia.Tests
             StructNode node = Value<StructNode>(point);
             Assert.Equal(new[] { node }, Value<LoadCaseExport>(loadCase).NodeLoads[Value<StructLoadNode>(force)]);
             Assert.Same(node, Value<LoadNodeRelation>(assign).Member);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lsa");
+            ModelOf(model).WriteReportFile(path, null, null);
+            string text = File.ReadAllText(path);
+            File.Delete(path);
+            Assert.Contains(" NDX Node_" + node.Index, text);
         }
 
         [Fact]
