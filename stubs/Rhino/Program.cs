@@ -6,7 +6,8 @@
 // input or Exit; both run each plug-in's OnShutdown. Prompts of commands read their answers from the same input.
 // Host commands: Import <file> (the import plug-in whose type has the file's extension, else the first registered type, as when
 // the type is picked in an import dialog, reads it), SaveAs <file> and Open <file> (the document archive holds the plug-ins'
-// chunks only: the stand-in keeps no .3dm geometry), Exit.
+// chunks only: the stand-in keeps no .3dm geometry), PlugInObject <plug-in name or id> <method> <arguments> (a script's call of a
+// method of the object a plug-in gives through GetPlugInObject, as RhinoScript makes it), Exit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +40,7 @@ namespace RhinoStandIn
     static int Main(string[] args)
     {
       string path = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZenviNia.dll");
-      new ImportCommand(); new SaveAsCommand(); new OpenCommand();
+      new ImportCommand(); new SaveAsCommand(); new OpenCommand(); new PlugInObjectCommand();
       Assembly assembly;
       try { assembly = Assembly.LoadFrom(path); }
       catch (Exception e) { Console.WriteLine("Unable to load plug-in " + path + ": " + e.Message); return 1; }
@@ -54,6 +55,7 @@ namespace RhinoStandIn
       }
       while (true)
       {
+        RhinoApp.EndLine();
         Console.Write("Command: ");
         string line = Console.In.ReadLine();
         if (line == null) { Console.WriteLine(); break; }
@@ -136,9 +138,10 @@ namespace RhinoStandIn
     }
   }
 
-  // The archive: for each plug-in that writes, its id, then the length and bytes of its chunk.
+  // The archive: a mark, then for each plug-in that writes, its id, then the length and bytes of its chunk.
   class SaveAsCommand : Command
   {
+    internal const string Mark = "Rhino stand-in archive 1";
     public override string EnglishName => "SaveAs";
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
@@ -146,6 +149,8 @@ namespace RhinoStandIn
       if (file == null) return Result.Cancel;
       var options = new FileWriteOptions();
       using (var writer = new BinaryWriter(File.Create(file)))
+      {
+        writer.Write(Mark);
         foreach (PlugIn plugin in Host.PlugIns)
         {
           if (!(bool)Host.Call(plugin, typeof(PlugIn), "ShouldCallWriteDocument", new object[] { options })) continue;
@@ -155,6 +160,7 @@ namespace RhinoStandIn
           writer.Write((int)chunk.Length);
           writer.Write(chunk.ToArray());
         }
+      }
       RhinoApp.WriteLine("Saved " + file);
       return Result.Success;
     }
@@ -169,6 +175,10 @@ namespace RhinoStandIn
       if (file == null) return Result.Cancel;
       if (!File.Exists(file)) { RhinoApp.WriteLine("File not found: " + file); return Result.Failure; }
       using (var reader = new BinaryReader(File.OpenRead(file)))
+      {
+        bool archive;
+        try { archive = reader.ReadString() == SaveAsCommand.Mark; } catch (IOException) { archive = false; }
+        if (!archive) { RhinoApp.WriteLine("Not a document archive: " + file); return Result.Failure; }
         while (reader.BaseStream.Position < reader.BaseStream.Length)
         {
           string name = reader.ReadString();
@@ -177,7 +187,37 @@ namespace RhinoStandIn
           if (plugin != null)
             Host.Call(plugin, typeof(PlugIn), "ReadDocument", new object[] { doc, new BinaryArchiveReader(new MemoryStream(chunk)), new FileReadOptions() });
         }
+      }
       RhinoApp.WriteLine("Opened " + file);
+      return Result.Success;
+    }
+  }
+
+  // Stands in for a script (RhinoScript, Python) that calls a method of a plug-in's object: the arguments are asked one by one
+  // (strings, numbers and true/false as typed) and the method's answer is printed.
+  class PlugInObjectCommand : Command
+  {
+    public override string EnglishName => "PlugInObject";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      string name = Host.AskPath("Plug-in name or id");
+      PlugIn plugin = name == null ? null : Host.PlugIns.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase) || Guid.TryParse(name, out Guid id) && p.Id == id);
+      object target = plugin == null ? null : RhinoApp.GetPlugInObject(plugin.Id);
+      if (target == null) { RhinoApp.WriteLine("No script object from plug-in " + name); return Result.Failure; }
+      string methodName = Host.AskPath("Method of " + target.GetType().Name);
+      MethodInfo method = methodName == null ? null : target.GetType().GetMethods().FirstOrDefault(m => string.Equals(m.Name, methodName, StringComparison.OrdinalIgnoreCase));
+      if (method == null) { RhinoApp.WriteLine("No method " + methodName + " in " + target.GetType().Name); return Result.Failure; }
+      var args = new List<object>();
+      foreach (ParameterInfo parameter in method.GetParameters())
+      {
+        string value = Host.AskPath(parameter.Name);
+        if (value == null) return Result.Cancel;
+        args.Add(Convert.ChangeType(value, parameter.ParameterType, System.Globalization.CultureInfo.InvariantCulture));
+      }
+      object answer;
+      try { answer = method.Invoke(target, args.ToArray()); }
+      catch (TargetInvocationException e) { RhinoApp.WriteLine(method.Name + " failed: " + e.InnerException.Message); return Result.Failure; }
+      RhinoApp.WriteLine(method.Name + " returned " + (answer ?? "nothing"));
       return Result.Success;
     }
   }

@@ -1,7 +1,8 @@
 // Plain stand-in for the RhinoCommon host (the CAD program is not rebuilt): command-line input. Each prompt is printed and
 // its answer is one line: the next word left in a running script, else a line read from stdin. An option is answered by its
-// name ("Name" flips a toggle or asks for the value, "Name=value" sets it), objects by their ids (or "SelAll"), an empty line
-// takes the default or accepts nothing (else it cancels, as Enter does in Rhino), and end of input or "Cancel" cancels.
+// name ("Name" flips a toggle or asks for the value, "Name=value" sets it), objects by their ids (or "SelAll"/"All"), an empty line
+// takes the default or accepts nothing (else it cancels, as Enter does in Rhino), and end of input or "Cancel" cancels. An answer
+// that can't be used is reported and asked again; the third such answer cancels (a script can't press Esc).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,6 +53,7 @@ namespace Rhino.Input.Custom
     bool acceptNothing;
     CommandLineOption picked;
     internal GetResult result = GetResult.NoResult;
+    internal string why; // set by a parse that finds an answer unusable: the reason shown
 
     public void SetCommandPrompt(string prompt) { this.prompt = prompt ?? ""; }
     public void AcceptNothing(bool enable) { acceptNothing = enable; }
@@ -79,7 +81,7 @@ namespace Rhino.Input.Custom
     internal GetResult Ask(Func<string, GetResult?> parse, bool allowNothing)
     {
       picked = null;
-      while (true)
+      for (int unusable = 0; unusable < 3; unusable++)
       {
         string text = prompt;
         if (options.Count > 0) text += " ( " + string.Join(" ", options.Select(o => o.Option.EnglishName + "=" + Show(o.Value))) + " )";
@@ -104,8 +106,11 @@ namespace Rhino.Input.Custom
         }
         var r = parse(line);
         if (r.HasValue) return result = r.Value;
-        Console.WriteLine("Unknown answer: " + line);
+        Console.WriteLine(why ?? "Unknown answer: " + line);
+        why = null;
       }
+      Console.WriteLine("Cancelled.");
+      return result = GetResult.Cancel;
     }
     bool SetOption(Opt opt, string value)
     {
@@ -178,7 +183,13 @@ namespace Rhino.Input.Custom
       return Ask(line =>
       {
         var found = new List<RhinoObject>();
-        if (line.Equals("SelAll", StringComparison.OrdinalIgnoreCase)) found = doc.Objects.All.Where(o => !o.IsHidden && Accepts(o)).ToList();
+        if (line.Equals("SelAll", StringComparison.OrdinalIgnoreCase) || line.Equals("All", StringComparison.OrdinalIgnoreCase))
+        {
+          found = doc.Objects.All.Where(o => !o.IsHidden && Accepts(o)).ToList();
+          // More than may be picked: the ids are listed (the viewport a user would pick in) so that one can be typed.
+          if (maximumNumber > 0 && found.Count > maximumNumber)
+            why = found.Count + " objects match, at most " + maximumNumber + " may be picked; type the id of one: " + string.Join(" ", found.Select(o => o.Id));
+        }
         else
           foreach (var word in line.Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
           {

@@ -117,8 +117,11 @@ namespace Rhino
     public static DateTime BuildDate => File.GetLastWriteTime(typeof(RhinoApp).Assembly.Location);
     // No viewports or main window: the stand-in host is a console program.
     public static bool IsRunningHeadless => true;
-    public static void Write(string message) => Console.Write(message);
-    public static void WriteLine(string message) => Console.WriteLine(message);
+    // A prompt starts on a line of its own, as on the host's command line, even after a Write that ended mid-line.
+    static bool midLine;
+    public static void Write(string message) { Console.Write(message); if (!string.IsNullOrEmpty(message)) midLine = !message.EndsWith("\n"); }
+    public static void WriteLine(string message) { Console.WriteLine(message); midLine = false; }
+    internal static void EndLine() { if (midLine) WriteLine(""); }
 
     public static object GetPlugInObject(Guid pluginId) => PlugIn.Loaded(pluginId)?.GetPlugInObject();
 
@@ -126,6 +129,7 @@ namespace Rhino
     static readonly Queue<string> pending = new Queue<string>();
     internal static string ReadAnswer(string prompt)
     {
+      EndLine();
       Console.Write(prompt + ": ");
       if (pending.Count > 0) { string s = pending.Dequeue(); Console.WriteLine(s); return s; }
       return Console.In.ReadLine();

@@ -168,6 +168,14 @@ namespace ZenviNia.Tests
     }
 
     [Fact]
+    public void ScriptedImportFromAFileAsksItsPathOnTheCommandLine()
+    {
+      // Enter keeps File; the path is answered at the next prompt.
+      Assert.Equal(Result.Success, Run(new GGInterpret(), out string printed, "", ModelFile()));
+      Assert.Equal(2, branoRia.analysisModel.AnalysisModel.Elements.Count(e => e != null));
+    }
+
+    [Fact]
     public void ExportOfNodesPutsTheRecordsOfTheImportedModelOnTheClipboard()
     {
       Import();

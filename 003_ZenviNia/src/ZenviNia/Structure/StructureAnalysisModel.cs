@@ -639,8 +639,9 @@ namespace ZenviNia.Structure
 		}
 
 		// Reads a model file (or, without fromFile, the clipboard text) into this model and draws it
-		// into doc. Interactive runs show the import options first and may pick the file; a run
-		// that is not interactive needs the path. True when at least one record was read.
+		// into doc. Interactive runs show the import options first and pick the file in a dialog; a
+		// run that is not interactive asks the path on the command line. True when at least one
+		// record was read.
 		internal bool bwl(RhinoDoc doc, bool fromFile, bool interactive, string path)
 		{
 			if (interactive && !ShowBakeOptionsDialog(true, fromFile))
@@ -654,15 +655,24 @@ namespace ZenviNia.Structure
 				{
 					if (!interactive)
 					{
-						return false;
+						GetString getPath = new GetString();
+						getPath.SetCommandPrompt("File to read");
+						if (getPath.Get() != GetResult.String)
+						{
+							return false;
+						}
+						path = getPath.StringResult().Trim().Trim('"');
 					}
-					OpenFileDialog openFileDialog = new OpenFileDialog();
-					openFileDialog.Filter = ApplicationTitleKey + " (*." + ProjectNumberKey + ")|*." + ProjectNumberKey + "|All files (*.*)|*.*";
-					if (openFileDialog.ShowDialog() != DialogResult.OK)
+					else
 					{
-						return false;
+						OpenFileDialog openFileDialog = new OpenFileDialog();
+						openFileDialog.Filter = ApplicationTitleKey + " (*." + ProjectNumberKey + ")|*." + ProjectNumberKey + "|All files (*.*)|*.*";
+						if (openFileDialog.ShowDialog() != DialogResult.OK)
+						{
+							return false;
+						}
+						path = openFileDialog.FileName;
 					}
-					path = openFileDialog.FileName;
 				}
 				text = File.ReadAllText(path);
 			}
