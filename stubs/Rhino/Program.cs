@@ -57,7 +57,7 @@ namespace RhinoStandIn
       {
         RhinoApp.EndLine();
         Console.Write("Command: ");
-        string line = Console.In.ReadLine();
+        string line = RhinoApp.ReadLine();
         if (line == null) { Console.WriteLine(); break; }
         line = line.Trim();
         if (line.Length == 0) continue;

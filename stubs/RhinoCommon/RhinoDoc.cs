@@ -132,7 +132,14 @@ namespace Rhino
       EndLine();
       Console.Write(prompt + ": ");
       if (pending.Count > 0) { string s = pending.Dequeue(); Console.WriteLine(s); return s; }
-      return Console.In.ReadLine();
+      return ReadLine();
+    }
+    // A line of input; read from a pipe or file, it is shown as a terminal would show it typed.
+    internal static string ReadLine()
+    {
+      string line = Console.In.ReadLine();
+      if (line != null && Console.IsInputRedirected) Console.WriteLine(line);
+      return line;
     }
 
     public static bool RunScript(string script, bool echo)
