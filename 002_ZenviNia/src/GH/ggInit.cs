@@ -38,7 +38,7 @@ namespace ZenviNia.GH
         public ggGHInit()
         {
             Instance = this;
-            new BranoRia(null).init();
+            (BranoRia.Instance ?? new BranoRia(null)).init();
         }
         public override GH_LoadingInstruction PriorityLoad()
         {
