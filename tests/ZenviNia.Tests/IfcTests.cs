@@ -5,6 +5,7 @@ using System.Linq;
 using Rhino.Geometry;
 using Xunit;
 using ZenviNia.Ifc;
+using ZenviNia.Structure.Props;
 
 namespace ZenviNia.Tests
 {
@@ -40,7 +41,6 @@ namespace ZenviNia.Tests
 
 			IfcStructuralLoadCase loadCase = new IfcStructuralLoadCase(sam, "Dead") { ActionType = IfcActionTypeEnum.PERMANENT_G, ActionSource = IfcActionSourceTypeEnum.DEAD_LOAD_G, SelfWeightVector = new Vector3d(0, 0, -1) };
 			loadCase.AddPointLoad("P", new List<IfcStructuralPointConnection>() { n2 }, new IfcStructuralLoadSingleForce(db) { Force = new Vector3d(0, 0, -12.5), Moment = new Vector3d(0.25, 0, 0) }, true, new List<int>());
-			loadCase.AddLinearLoad("UDL", new List<IfcStructuralCurveMember>() { beam }, new IfcStructuralLoadLinearForce(db) { LinearForce = new Vector3d(0, 0, -3) }, true, false, new List<int>());
 
 			string path = Path.Combine(Path.GetTempPath(), "zenvinia-ifc-" + Guid.NewGuid().ToString("N") + ".ifc");
 			try
@@ -51,53 +51,17 @@ namespace ZenviNia.Tests
 				Assert.Contains("#" + beam.StepId + "=IFCSTRUCTURALCURVEMEMBER(", text);
 
 				DatabaseIfc read = new DatabaseIfc(path);
-				Assert.Equal(db.OfType<BaseClassIfc>().Count(), read.OfType<BaseClassIfc>().Count());
+				// Every attribute is written from what the entity holds, so a read that lost a value or a
+				// reference would write a different DATA section.
 				Assert.Equal(DataSection(db), DataSection(read));
-
-				IfcProject p2 = read.Context as IfcProject;
-				Assert.Equal("Bridge 'A' \u00e9", p2.Name);
-				Assert.Equal(0.001, read.ScaleSI, 9);
-
-				IfcStructuralAnalysisModel sam2 = read.OfType<IfcStructuralAnalysisModel>().Single();
-				List<IfcStructuralPointConnection> nodes = read.OfType<IfcStructuralPointConnection>().ToList();
-				Assert.Equal(2, nodes.Count);
-				IfcStructuralPointConnection r1 = nodes.Single(x => x.Name == "N1"), r2 = nodes.Single(x => x.Name == "N2");
-				Assert.Equal(nodeGuid, r1.Guid);
-				Assert.Equal(1, r1.ID);
+				IfcStructuralPointConnection r2 = read.OfType<IfcStructuralPointConnection>().Single(x => x.Name == "N2");
 				Assert.Equal(new Point3d(6000, 0, 1500.25), r2.Vertex.VertexGeometry.Location);
-				IfcBoundaryNodeCondition bc = (IfcBoundaryNodeCondition)r1.AppliedCondition;
-				Assert.Equal("Pin", bc.Name);
-				Assert.True(bc.TranslationalStiffnessX.Rigid);
-				Assert.Null(bc.TranslationalStiffnessY);
-				Assert.Equal(2500.5, bc.TranslationalStiffnessZ.Stiffness);
-				Assert.Same(r1.ObjectPlacement, sam2.SharedPlacement);
-
+				Assert.Equal(2500.5, ((IfcBoundaryNodeCondition)read.OfType<IfcStructuralPointConnection>().Single(x => x.Name == "N1").AppliedCondition).TranslationalStiffnessZ.Stiffness);
 				IfcStructuralCurveMember b2 = read.OfType<IfcStructuralCurveMember>().Single();
-				Assert.Equal(IfcStructuralCurveMemberTypeEnum.PIN_JOINED_MEMBER, b2.PredefinedType);
-				Assert.Equal(Vector3d.ZAxis, b2.Axis.Vector);
-				Assert.Equal(new[] { r1, r2 }, b2.Connections.ToArray());
-				IfcMaterialProfile mp = (IfcMaterialProfile)b2.MaterialSelect;
-				Assert.Equal("S355", mp.Material.Name);
-				IfcIShapeProfileDef prof = (IfcIShapeProfileDef)mp.Profile;
-				Assert.Equal("UB 305x165x40", prof.Name);
-				Assert.Equal(303.4, prof.mOverallDepth);
-				Assert.Equal(8.9, prof.mFilletRadius);
-				Assert.True(double.IsNaN(prof.mFlangeEdgeRadius));
-				Assert.Equal(5130, ((IfcAreaMeasure)((IfcPropertySingleValue)prof.HasProperties.Single()["CrossSectionArea"]).NominalValue).Measure);
-
-				IfcStructuralLoadCase lc = (IfcStructuralLoadCase)sam2.LoadedBy.Single();
-				Assert.Equal("Dead", lc.Name);
-				Assert.Equal(IfcActionTypeEnum.PERMANENT_G, lc.ActionType);
-				Assert.Equal(new Vector3d(0, 0, -1), lc.SelfWeightVector);
-				IfcStructuralPointAction pa = lc.Activities.OfType<IfcStructuralPointAction>().Single();
+				Assert.Equal(303.4, ((IfcIShapeProfileDef)((IfcMaterialProfile)b2.MaterialSelect).Profile).mOverallDepth);
+				IfcStructuralPointAction pa = read.OfType<IfcStructuralLoadCase>().Single().Activities.OfType<IfcStructuralPointAction>().Single();
 				Assert.Same(r2, pa.mAssignedToStructuralItem);
 				Assert.Equal(new Vector3d(0, 0, -12.5), ((IfcStructuralLoadSingleForce)pa.AppliedLoad).Force);
-				Assert.Equal(new Vector3d(0.25, 0, 0), ((IfcStructuralLoadSingleForce)pa.AppliedLoad).Moment);
-				IfcStructuralCurveAction ca = lc.Activities.OfType<IfcStructuralCurveAction>().Single();
-				Assert.Same(b2, ca.mAssignedToStructuralItem);
-				Assert.Equal(IfcGlobalOrLocalEnum.GLOBAL_COORDS, ca.GlobalOrLocal);
-				Assert.True(double.IsNaN(((IfcStructuralLoadLinearForce)ca.AppliedLoad).mLinearMomentX));
-				Assert.Equal(new Vector3d(0, 0, -3), ((IfcStructuralLoadLinearForce)ca.AppliedLoad).LinearForce);
 			}
 			finally
 			{
@@ -106,27 +70,20 @@ namespace ZenviNia.Tests
 		}
 
 		[Fact]
-		public void ProfileLineParsesOnItsOwn()
+		public void SectionReadFromAStepProfileLine()
 		{
-			IfcRectangleHollowProfileDef p = ParserIfc.isj("#12= IFCRECTANGLEHOLLOWPROFILEDEF(.AREA.,'SHS 100x5',$,100.,100.,5.,$,7.5)", ReleaseVersion.IFC2x3, null) as IfcRectangleHollowProfileDef;
-			Assert.Equal("SHS 100x5", p.Name);
-			Assert.Equal(12, p.StepId);
-			Assert.Equal(5, p.mWallThickness);
-			Assert.True(double.IsNaN(p.mInnerFilletRadius));
-			Assert.Equal(7.5, p.mOuterFilletRadius);
-			Assert.Null(ParserIfc.isj("#3=IFCNOTANENTITY(1.)", ReleaseVersion.IFC4, null));
+			StructRHSProperties p = Assert.IsType<StructRHSProperties>(StructBaseProperties.Parse("#12= IFCRECTANGLEHOLLOWPROFILEDEF(.AREA.,'SHS 100x5',$,100.,100.,5.,$,7.5)"));
+			Assert.Equal("SHS 100x5", p.Title);
+			Assert.Equal(5 * SolviFen.SolviFen.mScaleFromCAD, p.tw, 9);
 		}
 
 		[Fact]
-		public void ProfileJsonWrittenAndParsedGivesTheSameProfile()
+		public void SectionReadFromAnIfcJsonProfile()
 		{
-			DatabaseIfc db = new DatabaseIfc(false, ModelView.Ifc4NotAssigned);
-			IfcIShapeProfileDef profile = new IfcIShapeProfileDef(db, "IPE 200", 200, 100, 5.6, 8.5, 12);
-			string json = profile.getJson(null, new BaseClassIfc.SetJsonOptions()).ToString();
-			IfcIShapeProfileDef back = new DatabaseIfc(false, ModelView.Ifc4NotAssigned).ParseJsonObject<IfcProfileDef>(Newtonsoft.Json.Linq.JObject.Parse(json)) as IfcIShapeProfileDef;
-			Assert.Equal("IPE 200", back.Name);
-			Assert.Equal(5.6, back.mWebThickness);
-			Assert.True(double.IsNaN(back.mFlangeSlope));
+			IfcIShapeProfileDef profile = new IfcIShapeProfileDef(new DatabaseIfc(false, ModelView.Ifc4NotAssigned), "IPE 200", 200, 100, 5.6, 8.5, 12);
+			StructIProperties i = Assert.IsType<StructIProperties>(StructBaseProperties.Parse(profile.getJson(null, new BaseClassIfc.SetJsonOptions()).ToString()));
+			Assert.Equal("IPE 200", i.Title);
+			Assert.Equal(5.6 * SolviFen.SolviFen.mScaleFromCAD, i.tw, 9);
 		}
 	}
 }

@@ -145,12 +145,6 @@ namespace ZenviNia.Ifc
 			}
 			return null;
 		}
-		internal IEnumerable<BaseClassIfc> References()
-		{
-			Collector c = new Collector();
-			Attributes(c);
-			return c.Items;
-		}
 		public override string ToString() { return mDatabase == null ? StepClassName + "(" + BuildStringSTEP(ReleaseVersion.IFC4) + ")" : StringSTEP(mDatabase.Release); }
 
 		#region visitors
@@ -255,7 +249,6 @@ namespace ZenviNia.Ifc
 		class Collector : AttributeVisitor
 		{
 			internal List<object> Values = new List<object>();
-			internal IEnumerable<BaseClassIfc> Items { get { return Values.SelectMany(BaseClassIfc.Items).OfType<BaseClassIfc>(); } }
 			public override void F<T>(string name, ref T value) { Values.Add(value); }
 		}
 		class Finder : AttributeVisitor

@@ -137,7 +137,6 @@ namespace ZenviNia.Ifc
 		internal List<IfcProfileProperties> mHasProperties = new List<IfcProfileProperties>();
 		internal List<IfcExternalReferenceRelationship> mHasExternalReference = new List<IfcExternalReferenceRelationship>();
 		public string Name { get { return mProfileName; } set { mProfileName = value; } }
-		public IfcProfileTypeEnum ProfileType { get { return mProfileType; } set { mProfileType = value; } }
 		public List<IfcProfileProperties> HasProperties { get { return mHasProperties; } }
 		public List<IfcExternalReferenceRelationship> HasExternalReference { get { return mHasExternalReference; } }
 		internal IfcProfileDef() { }

@@ -19,7 +19,6 @@ namespace ZenviNia.Ifc
 		internal IfcObjectPlacement mSharedPlacement;
 		internal List<IfcStructuralSurfaceMember> mSurfaceMembers = new List<IfcStructuralSurfaceMember>();
 		public IfcObjectPlacement SharedPlacement { get { return mSharedPlacement; } set { mSharedPlacement = value; } }
-		public SET<IfcStructuralLoadGroup> LoadedBy { get { return mLoadedBy; } }
 		internal DatabaseIfc mIFCProject { get { return mDatabase; } }
 		internal IfcStructuralAnalysisModel() { }
 		public IfcStructuralAnalysisModel(IfcContext context, string name, IfcAnalysisModelTypeEnum type) : base(context.Database)
@@ -225,7 +224,6 @@ namespace ZenviNia.Ifc
 	{
 		internal bool mRigid;
 		internal IfcMeasureValue mStiffness;
-		public bool Rigid { get { return mRigid; } }
 		public double Stiffness { get { return mStiffness == null ? double.NaN : mStiffness.Measure; } }
 		public string ToSTEP() { return mStiffness == null ? "IFCBOOLEAN(" + ParserSTEP.BoolToString(mRigid) + ")" : mStiffness.ToSTEP(); }
 		public void ParseSTEP(string field, IDictionary<int, BaseClassIfc> entities)
@@ -423,7 +421,6 @@ namespace ZenviNia.Ifc
 		internal IfcGlobalOrLocalEnum mGlobalOrLocal;
 		internal IfcStructuralItem mAssignedToStructuralItem;
 		public IfcStructuralLoad AppliedLoad { get { return mAppliedLoad; } }
-		public IfcGlobalOrLocalEnum GlobalOrLocal { get { return mGlobalOrLocal; } }
 		protected IfcStructuralActivity() { }
 		protected IfcStructuralActivity(IfcStructuralLoad load, IfcGlobalOrLocalEnum globalOrLocal) : base(load.Database) { mAppliedLoad = load; mGlobalOrLocal = globalOrLocal; }
 		protected IfcStructuralActivity(IfcStructuralLoadGroup group, IfcStructuralItem item, IfcStructuralLoad load, bool global) : this(load, global ? IfcGlobalOrLocalEnum.GLOBAL_COORDS : IfcGlobalOrLocalEnum.LOCAL_COORDS)
