@@ -901,7 +901,7 @@ namespace ZenviNia
                 // The process-id set is taken before this COM activation and compared after it, so
                 // that the one "LorvilorCivilWinApp" process whose id was not present before is
                 // remembered in mProcessLorvilor as the process this call started.
-                mILorvilor = (LorvilorM21_0.LorvilorWinApp)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("3B822520-29D7-11B2-B405-0030CEE9D771")));
+                mILorvilor = new LorvilorM21_0.LorvilorWinApp();
                 foreach (var myProcess in Process.GetProcessesByName("LorvilorCivilWinApp"))
                 {
                     try
