@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Rhino.Geometry;
 using Xunit;
+using ZenviNia.Ifc;
 using ZenviNia.Structure;
 using ZenviNia.Structure.StructLoads;
 
@@ -30,6 +33,24 @@ namespace ZenviNia.Tests
       string text = Lines(tw => load.WriteToFile(tw, null), out string label);
       Assert.Equal(K(28382) + "3 4", label);
       Assert.Equal(K(28608) + label + K(26661) + "3 4" + K(26725) + "1" + K(26703) + "2" + K(26704) + "-10.5" + K(26703) + "0" + K(26703) + "0" + K(26703) + "4" + K(26712) + "\n", text);
+    }
+
+    [Fact]
+    public void NodeLoadAddsAPointActionAtEachListedNodeToTheIfcLoadCase()
+    {
+      var model = new StructureAnalysisModel(0.001);
+      var db = new DatabaseIfc(false, ModelView.Ifc4NotAssigned);
+      var sam = new IfcStructuralAnalysisModel(new IfcProject(db, "P", IfcUnitAssignment.Length.Metre), "A", IfcAnalysisModelTypeEnum.LOADING_3D);
+      foreach (int i in new[] { 3, 4, 5 })
+      {
+        model.AnalysisModel.Nodes[i] = new StructNode(i, new Point3d(i, 0, 0));
+        model.AnalysisModel.Nodes[i].ToIfc(sam, new StructureAnalysisModel.ConvertToIfcOptions(), new List<int>());
+      }
+      var loadCase = new IfcStructuralLoadCase(sam, "Dead");
+      new StructLoadNode("3 5", 1, 0, new Vector3d(0, 0, -7), Vector3d.Zero) { Host = model }.AddToIfcLoadCase(sam, loadCase);
+      List<IfcStructuralPointAction> actions = loadCase.Activities.OfType<IfcStructuralPointAction>().ToList();
+      Assert.Equal(new[] { model.AnalysisModel.Nodes[3].ifcConnection, model.AnalysisModel.Nodes[5].ifcConnection }, actions.ConvertAll(a => a.mAssignedToStructuralItem));
+      Assert.Equal(new Vector3d(0, 0, -7), ((IfcStructuralLoadSingleForce)actions[0].AppliedLoad).Force);
     }
 
     [Fact]
