@@ -321,28 +321,23 @@ namespace ZenviNia
     }
 
     /// <summary>
-    /// Reads the structural analysis model of an IFC file whose path the user gives into a new
-    /// analysis model, which becomes the plug-in's model, and draws it into the active document.
+    /// Converts the structural analysis model of an IFC file whose path the user gives through
+    /// ggGHUtil.BakeFromIFC. True when the conversion was done.
     /// </summary>
     public bool convertFromIFC()
     {
       String path = GetPath("IFC file to read");
       if (path == null)
         return false;
+      String log = "";
       try
       {
-        Ifc.DatabaseIfc db = new Ifc.DatabaseIfc(path);
-        Ifc.IfcProject project = db.Context as Ifc.IfcProject;
-        if (project == null)
-        {
-          ggBasic.printMessage("Ifc Model not found");
-          return false;
-        }
-        Structure.StructureAnalysisModel model = new Structure.StructureAnalysisModel();
-        project.extractStructureAnalysis(model, new Ifc.IfcStructuralAnalysisModel.ConvertFromIfcOptions(1));
-        analysisModel = model;
-        ggBasic.printMessage("IFC read: " + path);
-        return model.UpdateAnalysisGeometry(Rhino.RhinoDoc.ActiveDoc) == Rhino.Commands.Result.Success;
+        // The IFC model goes through the Grasshopper import's own path, licence check first, to the
+        // analysis program's file beside the IFC file.
+        bool done = ggGHUtil.BakeFromIFC(new Ifc.DatabaseIfc(path), true, System.IO.Path.ChangeExtension(path, ".lsa"), new Ifc.IfcStructuralAnalysisModel.ConvertFromIfcOptions(1), ref log);
+        if (!String.IsNullOrEmpty(log))
+          ggBasic.printMessage(log);
+        return done;
       }
       catch (Exception e)
       {
