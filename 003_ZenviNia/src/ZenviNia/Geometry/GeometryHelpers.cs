@@ -127,19 +127,7 @@ namespace ZenviNia.Geometry
         // True when the curve lies within tol of the chord between its ends.
         internal static bool IsLinear(Curve c, double tol)
         {
-            if (c == null)
-                return false;
-            Line l = new Line(c.PointAtStart, c.PointAtEnd);
-            if (l.Length <= tol)
-                return false;
-            Interval dom = c.Domain;
-            for (int i = 1; i < 16; i++)
-            {
-                Point3d p = c.PointAt(dom.Min + (dom.Max - dom.Min) * i / 16);
-                if (l.ClosestPoint(p, true).DistanceTo(p) > tol)
-                    return false;
-            }
-            return true;
+            return c != null && c.IsLinear(tol);
         }
     }
 
