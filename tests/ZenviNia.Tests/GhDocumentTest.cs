@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
@@ -32,5 +33,15 @@ namespace ZenviNia.Tests
         protected static List<IGH_Goo> Out(GH_Component component, int index = 0) => component.Params.Output[index].VolatileData.AllData(true).ToList();
 
         protected static StructureAnalysisModel ModelOf(GH_Component model) => ((GH_StructureAnalysisModel)Out(model).Single()).Value;
+
+        // The analysis-program file that the bake writes behind its licence check, as text.
+        internal static string Report(StructureAnalysisModel model)
+        {
+            string path = Path.GetTempFileName();
+            model.WriteReportFile(path, null, null);
+            string text = File.ReadAllText(path);
+            File.Delete(path);
+            return text;
+        }
     }
 }

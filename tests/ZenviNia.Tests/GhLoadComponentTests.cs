@@ -145,10 +145,7 @@ namespace ZenviNia.Tests
             assign.ClearData();
             Assert.Empty(relation.Aggregate.BeamLoads[relation.Target]);
             assign.ExpireSolution(true);
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lsa");
-            ModelOf(model).WriteReportFile(path, null, null);
-            string text = File.ReadAllText(path).Replace("\r", "");
-            File.Delete(path);
+            string text = Report(ModelOf(model)).Replace("\r", "");
             string label = K(25822);
             Assert.Contains("FILE CONTENTS LOADID 'Dead' CASE 'Static'", text);
             Assert.Contains(K(28288) + label + K(25910), text);
@@ -168,10 +165,7 @@ namespace ZenviNia.Tests
             StructNode node = Value<StructNode>(point);
             Assert.Equal(new[] { node }, Value<LoadCaseExport>(loadCase).NodeLoads[Value<StructLoadNode>(force)]);
             Assert.Same(node, Value<LoadNodeRelation>(assign).Member);
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lsa");
-            ModelOf(model).WriteReportFile(path, null, null);
-            string text = File.ReadAllText(path);
-            File.Delete(path);
+            string text = Report(ModelOf(model));
             Assert.Contains(" NDX Node_" + node.Index, text);
         }
 

@@ -163,9 +163,7 @@ namespace ZenviNia.Tests
             // Without the force input only the button or the menu bakes.
             Assert.Empty(bakes[2].RuntimeMessages(GH_RuntimeMessageLevel.Error));
             Assert.False(File.Exists(path));
-            ModelOf(model).WriteReportFile(path, null, null);
-            string text = File.ReadAllText(path);
-            File.Delete(path);
+            string text = Report(ModelOf(model));
             Assert.Contains("NCLD GEOMETRIC Node_3,XYZ(1,2)=3#", text);
             Assert.Contains("#$COORDINATES X=\"4\" Y=\"0\" Z=\"3\"", text);
         }

@@ -29,14 +29,7 @@ namespace ZenviNia.Tests
 
         static T Single<T>(GH_Component component, params object[] inputs) => Assert.IsAssignableFrom<T>(Assert.Single(Solve(component, inputs)));
 
-        static string Report(StructureAnalysisModel model)
-        {
-            string path = Path.GetTempFileName();
-            model.WriteReportFile(path, null, null);
-            string text = File.ReadAllText(path);
-            File.Delete(path);
-            return text;
-        }
+        static string Report(StructureAnalysisModel model) => GhDocumentTest.Report(model);
 
         // A model with one analysis case, a rectangular face and the line along its first edge.
         class Setup
