@@ -56,7 +56,7 @@ internal class SpatialIndex
 	{
 		// Tolerance is shared state read by the cells, so the override below must be undone on
 		// every return path.
-		Tolerance = Source.AnalysisModel.ModelTolerance;
+		Tolerance = Source.ModelTolerance;
 		double orig = Tolerance;
 		if (tol > 0)
 			Tolerance = tol;
@@ -87,7 +87,7 @@ internal class SpatialIndex
 	/// </summary>
 	internal int FindNodeAt(Point3d p)
 	{
-		Tolerance = Source.AnalysisModel.ModelTolerance;
+		Tolerance = Source.ModelTolerance;
 		double x = p.X, y = p.Y, z = p.Z;
 		if (RootCell == null)
 			return 0;

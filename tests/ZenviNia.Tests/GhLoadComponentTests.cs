@@ -86,6 +86,13 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { 1.0, 0.5, 0.5, 0.0 }, load.Coefficients);
             Assert.Equal(new[] { 2, 3 }, load.Faces);
             Assert.Empty(Out(incomplete));
+            // Written with a dot under a German locale, as the rest of the file.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            StringWriter writer = new StringWriter();
+            try { load.WriteToFile(writer, new ModelWriter(StructureAnalysisModel.ModelUnits.kN_mm_kt_s_C)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Contains("Point = 1000 0 0 Coefficient = 0.5;", writer.ToString());
         }
 
         [Fact]

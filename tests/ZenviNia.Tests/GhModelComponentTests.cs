@@ -63,6 +63,23 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void MinimumDistanceInAMillimetreDocumentMergesPointsAndLineEnds()
+        {
+            RhinoDoc.ActiveDoc.ModelUnitSystem = UnitSystem.Millimeters;
+            try
+            {
+                ggCreateLorvilorModel model = Add(new ggCreateLorvilorModel(), "Frame", null, (int)StructureAnalysisModel.ModelUnits.kN_mm_kt_s_C, 10.0);
+                GH_Component point = Add(new seldaFenCreateOrFindPoint(), model, new object[] { new Point3d(0, 0, 0), new Point3d(5, 0, 0) });
+                GH_Component line = Add(new ggCreateLine(), model, new LineCurve(new Point3d(0, 0, 5), new Point3d(4000, 0, 0)));
+                doc.NewSolution(false);
+                Assert.Equal(new[] { 1, 1 }, Out(point).Select(g => ((GH_LorvilorNode)g).Value.Index));
+                Assert.Equal(1, ((EdgeLine)((GH_StructLine)Out(line).Single()).Value).NodeIds[0]);
+                Assert.Equal(2, ModelOf(model).AnalysisModel.Nodes.Count());
+            }
+            finally { SolviFen.SolviFen.setScales(UnitSystem.Meters); }
+        }
+
+        [Fact]
         public void TwoLinesSharingAnEndGiveThreeNodes()
         {
             foreach (GH_Component line in new GH_Component[] { new ggCreateLine(), new ggCreateLine_OBSOLETE() })

@@ -58,10 +58,28 @@ namespace ZenviNia.Tests
         [Fact]
         public void ParametricLinePropertyWritesItsProfile()
         {
-            LorvilorGeometryLineParametric section = Single<LorvilorGeometryLineParametric>(new seldaFenParametricLineProperty(), "Beam", new StructRectProperties("RHS 300x200", 0.3, 0.2));
             StringWriter writer = new StringWriter();
-            section.WriteLorvilorLine(writer, 1, 1);
-            Assert.Contains("Title = \"Beam\" Profile = \"RHS 300x200\"", writer.ToString());
+            Single<LorvilorGeometryLineParametric>(new seldaFenParametricLineProperty(), "Beam", "400x250").WriteLorvilorLine(writer, 1, 1);
+            Single<LorvilorGeometryLineParametric>(new seldaFenParametricLineProperty(), "Tie", Rectangle(0.001)).WriteLorvilorLine(writer, 1, 2);
+            Assert.Contains("Title = \"Beam\" Profile = \"400x250\"", writer.ToString());
+            Assert.Contains("Title = \"Tie\" Profile = \"SETDIM mm -150 -100 150 -100 150 100 -150 100", writer.ToString());
+        }
+
+        // 300 wide along X, 200 deep along Y in millimetres (drawn in units of the size given), in world XY.
+        static Curve Rectangle(double mm) => new PolylineCurve(new[] { new Point3d(-150 * mm, -100 * mm, 0), new Point3d(150 * mm, -100 * mm, 0), new Point3d(150 * mm, 100 * mm, 0), new Point3d(-150 * mm, 100 * mm, 0), new Point3d(-150 * mm, -100 * mm, 0) });
+
+        [Fact]
+        public void ProfileCurveDrawnInXYInAMillimetreDocumentIsASectionInMetres()
+        {
+            Rhino.RhinoDoc.ActiveDoc = Rhino.RhinoDoc.Create(null);
+            Rhino.RhinoDoc.ActiveDoc.ModelUnitSystem = Rhino.UnitSystem.Millimeters;
+            StringWriter writer = new StringWriter();
+            try { Single<LorvilorGeometryLine>(new seldaFenReferLineProperty(), "Beam", Rectangle(1)).WriteLorvilorLine(writer, 1, 1); }
+            finally { Rhino.RhinoDoc.ActiveDoc.ModelUnitSystem = Rhino.UnitSystem.Meters; }
+            double Value(string name) => double.Parse(System.Text.RegularExpressions.Regex.Match(writer.ToString(), " " + name + " = (\\S+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal(0.06, Value("A"), 9);
+            Assert.Equal(0.3 * 0.2 * 0.2 * 0.2 / 12, Value("Iyy"), 12);
+            Assert.Equal(0.2 * 0.3 * 0.3 * 0.3 / 12, Value("Izz"), 12);
         }
 
         [Fact]
@@ -91,6 +109,16 @@ namespace ZenviNia.Tests
             Assert.Equal("Wall axes", coords.Name);
             Assert.Equal(plane.Origin, coords.Plane.Origin);
             Assert.Equal(Vector3d.YAxis, coords.Plane.XAxis);
+        }
+
+        [Fact]
+        public void LocalCoordsOriginIsWrittenFromDocumentUnits()
+        {
+            SolviFen.SolviFen.setScales(Rhino.UnitSystem.Millimeters);
+            StringWriter writer = new StringWriter();
+            try { Single<LorvilorLocalCoordinateSystem>(new seldaFenCreateLocalCoords(), "Wall axes", new Plane(new Point3d(6000, 0, 4000), Vector3d.XAxis, Vector3d.ZAxis)).WriteLocalCoords(writer, 1, 1); }
+            finally { SolviFen.SolviFen.setScales(Rhino.UnitSystem.Meters); }
+            Assert.Contains("Origin = 6 0 4 ", writer.ToString());
         }
 
         [Fact]

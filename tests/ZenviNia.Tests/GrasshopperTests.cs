@@ -84,6 +84,19 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void SettingsReadWhileADefinitionOpensReachTheDocument()
+        {
+            Assert.Equal(GH_LoadingInstruction.Proceed, GrasshopperLoad.AfterLoad);
+            GH_Archive saved = new GH_Archive();
+            saved.GetRootNode.SetBoolean("BakeToClipboard", true);
+            // The bake component is read before its document exists, then the document is added.
+            Assert.True(new GH_GGBakeStructure().Read(saved.GetRootNode));
+            GH_Document doc = new GH_Document();
+            Grasshopper.Instances.DocumentServer.AddDocument(doc);
+            Assert.True(doc.Objects.OfType<ggGHSettingsDocObject>().Single().BakeOptions.PlaceInClipboard);
+        }
+
+        [Fact]
         public void SettingsBakeOptionsSurviveWriteAndRead()
         {
             ggGHSettingsDocObject settings = new ggGHSettingsDocObject();

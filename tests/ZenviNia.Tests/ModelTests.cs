@@ -14,10 +14,11 @@ namespace ZenviNia.Tests
         [Fact]
         public void PointsWithinToleranceShareOneNode()
         {
+            // A 1 mm tolerance: points 0.4 mm apart share a node, 2 mm apart do not.
             StructureAnalysisModel model = new StructureAnalysisModel(0.001);
             StructNode a = model.AnalysisModel.FindOrAddNode(new Point3d(1, 2, 3));
-            Assert.Same(a, model.AnalysisModel.FindOrAddNode(new Point3d(1 + model.ModelTolerance / 2, 2, 3)));
-            StructNode b = model.AnalysisModel.FindOrAddNode(new Point3d(1 + model.ModelTolerance * 2, 2, 3));
+            Assert.Same(a, model.AnalysisModel.FindOrAddNode(new Point3d(1.0004, 2, 3)));
+            StructNode b = model.AnalysisModel.FindOrAddNode(new Point3d(1.002, 2, 3));
             Assert.NotSame(a, b);
             Assert.Equal(2, model.AnalysisModel.Nodes.Count(n => n != null));
         }
@@ -49,6 +50,17 @@ namespace ZenviNia.Tests
             Assert.Contains("Title = \"IPE 300\"", text);
             Assert.Contains("S355", text);
             Assert.Contains("FILE CONTENTS LOADID 'Dead' CASE 'Design'", text);
+        }
+
+        [Fact]
+        public void ReportFileWritesLengthsInTheModelUnits()
+        {
+            StructureAnalysisModel model = new StructureAnalysisModel(0.001);
+            model.AnalysisModel.FindOrAddNode(new Point3d(6, 0, 3.5));
+            model.Units = StructureAnalysisModel.ModelUnits.N_mm_t_s_C;
+            Assert.Contains("#$COORDINATES X=\"6000\" Y=\"0\" Z=\"3500\"", GhDocumentTest.Report(model));
+            model.Units = StructureAnalysisModel.ModelUnits.kip_ft_kslug_s_C;
+            Assert.Contains("#$COORDINATES X=\"19.685039", GhDocumentTest.Report(model));
         }
 
         [Fact]

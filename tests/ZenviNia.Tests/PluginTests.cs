@@ -176,6 +176,15 @@ namespace ZenviNia.Tests
     }
 
     [Fact]
+    public void ImportOfAMissingFileKeepsTheModelRead()
+    {
+      Import();
+      StructureAnalysisModel read = branoRia.analysisModel;
+      Assert.NotEqual(Result.Success, Run(new GGInterpret(), out string printed, "", Path.Combine(folder, "missing.mdl")));
+      Assert.Same(read, branoRia.analysisModel);
+    }
+
+    [Fact]
     public void ExportOfNodesPutsTheRecordsOfTheImportedModelOnTheClipboard()
     {
       Import();

@@ -127,9 +127,9 @@ namespace ZenviNia.GH
             ggGHSettingsDocObject obj = pendingSettings;
             if (obj == null)
                 return;
-            if (FindSettings(doc) == null)
-                doc.AddObject(ggGHSettingsDocObject.pendingSettings, false, int.MaxValue);
             pendingSettings = null;
+            if (FindSettings(doc) == null)
+                doc.AddObject(obj, false, int.MaxValue);
         }
         public override bool Write(GH_IWriter writer)
         {

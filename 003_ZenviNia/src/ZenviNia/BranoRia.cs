@@ -137,13 +137,16 @@ namespace ZenviNia
     }
 
     // Reads a model file (or the clipboard) into a new analysis model, which becomes the plug-in's
-    // model, and draws it into doc.
+    // model once it is read, and draws it into doc.
     public bool openModel(Rhino.RhinoDoc doc, String file, bool fromFile, bool interactive)
     {
       try
       {
-        analysisModel = new Structure.StructureAnalysisModel();
-        return analysisModel.bwl(doc, fromFile, interactive, file);
+        Structure.StructureAnalysisModel model = new Structure.StructureAnalysisModel();
+        if (!model.bwl(doc, fromFile, interactive, file))
+          return false;
+        analysisModel = model;
+        return true;
       }
       catch (Exception e)
       {

@@ -1,7 +1,7 @@
 namespace ZenviNia
 {
     /// <summary>
-    /// Units of a model; length factors are metres per unit.
+    /// Units of a model; length factors are units per metre.
     /// </summary>
     public class Units
     {
@@ -12,10 +12,10 @@ namespace ZenviNia
         {
             switch (unit)
             {
-                case Length.mm: return 0.001;
-                case Length.cm: return 0.01;
-                case Length.ft: return 0.3048;
-                default: return 0.0254;
+                case Length.mm: return 1000;
+                case Length.cm: return 100;
+                case Length.ft: return 1 / 0.3048;
+                default: return 1 / 0.0254;
             }
         }
     }

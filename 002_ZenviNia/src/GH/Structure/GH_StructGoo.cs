@@ -124,10 +124,24 @@ namespace ZenviNia.GH.Structure
 			if (value is StructBaseProperties shape)
 				return shape;
 			if (value is Curve curve)
-				return new StructUserCurveProperties("", new List<Curve>() { curve.DuplicateCurve() });
+			{
+				// A profile drawn in world XY is turned into the section's YZ plane and scaled from
+				// document units to metres, as the catalogue reader does.
+				Curve profile = curve.DuplicateCurve();
+				if (profile.TryGetPlane(out Plane plane) && plane.ZAxis.IsParallelTo(Vector3d.ZAxis) != 0)
+					profile.Transform(Transform.ChangeBasis(Plane.WorldYZ, Plane.WorldXY));
+				profile.Transform(Transform.Scale(Point3d.Origin, SolviFen.SolviFen.GetUnitScale()));
+				return new StructUserCurveProperties("", new List<Curve>() { profile });
+			}
 			string text = null;
 			if (goo != null && goo.CastTo(ref text) && !string.IsNullOrWhiteSpace(text))
-				return StructBaseProperties.Parse(text);
+			{
+				// A shape read from its text keeps that text as its title, so it is written as given.
+				StructBaseProperties parsed = StructBaseProperties.Parse(text);
+				if (parsed != null && parsed.Title == "")
+					parsed.Title = text;
+				return parsed;
+			}
 			return null;
 		}
 	}

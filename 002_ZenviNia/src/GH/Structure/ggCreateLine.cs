@@ -64,7 +64,7 @@ namespace ZenviNia.GH.Structure
                 Curve curve = null;
                 // The same model threshold is used both to merge the end nodes and to decide
                 // linearity below.
-                double dThreshold = mModel.AnalysisModel.ModelTolerance;
+                double dThreshold = mModel.AnalysisModel.ModelTolerance * SolviFen.SolviFen.mScaleToCAD;
                 if (DA.GetData(4, ref merge))
                 {
                     if (DA.GetData(5, ref p0))

@@ -49,7 +49,7 @@ namespace ZenviNia.GH.Structure
             mModel = model.Value;
             bool eT = true, eU = true, eV = true;
             Curve c = null;
-            double tolerance = mModel.AnalysisModel.ModelTolerance;
+            double tolerance = mModel.AnalysisModel.ModelTolerance * SolviFen.SolviFen.mScaleToCAD;
             // All three flags and the curve must be read; if any GetData fails nothing is created,
             // even though the flags have defaults.
             if (DA.GetData(3, ref eV) && DA.GetData(4, ref eT) && DA.GetData(5, ref eU) && DA.GetData(1, ref c))

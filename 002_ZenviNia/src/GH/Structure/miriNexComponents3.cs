@@ -364,7 +364,7 @@ namespace ZenviNia.GH.Structure
                             // When merge is true, the model threshold is passed as the search
                             // tolerance; -1 is passed when merge is false, and in that case a new
                             // node is created rather than a nearby one being reused.
-                            StructNode node = ggGHUtil.allocateNode(pt, null, 1, merge ? mModel.AnalysisModel.ModelTolerance : -1, true, mModel);
+                            StructNode node = ggGHUtil.allocateNode(pt, null, 1, merge ? mModel.AnalysisModel.ModelTolerance * ZenviNia.SolviFen.SolviFen.mScaleToCAD : -1, true, mModel);
                             node.mMerge = merge;
                             GH_LorvilorNode ggl = new GH_LorvilorNode(node);
                             // A found node is recorded too, so ClearData releases it as well; how
@@ -444,7 +444,7 @@ namespace ZenviNia.GH.Structure
                         bool merge = true;
                         if (DA.GetData(2, ref merge))
                         {
-                            StructNode node = ggGHUtil.allocateNode(pt, null, 1, merge ? mModel.AnalysisModel.ModelTolerance : -1, true, mModel);
+                            StructNode node = ggGHUtil.allocateNode(pt, null, 1, merge ? mModel.AnalysisModel.ModelTolerance * ZenviNia.SolviFen.SolviFen.mScaleToCAD : -1, true, mModel);
                             node.mMerge = merge;
                             GH_LorvilorNode ggl = new GH_LorvilorNode(node);
                             mExistData.Add(node.Index);

@@ -285,10 +285,6 @@ namespace ZenviNia.Structure
 		internal static double GetLengthScaleFactor(ModelUnits modelUnits)
 		{
 			string text = modelUnits.ToString();
-			if (Regex.IsMatch(text, "m_"))
-			{
-				return 1.0;
-			}
 			if (Regex.IsMatch(text, "mm_"))
 			{
 				return ZenviNia.Units.getLengthUnitFactor(ZenviNia.Units.Length.mm);
@@ -296,6 +292,10 @@ namespace ZenviNia.Structure
 			if (Regex.IsMatch(text, "cm_"))
 			{
 				return ZenviNia.Units.getLengthUnitFactor(ZenviNia.Units.Length.cm);
+			}
+			if (Regex.IsMatch(text, "m_"))
+			{
+				return 1.0;
 			}
 			if (Regex.IsMatch(text, "ft_"))
 			{

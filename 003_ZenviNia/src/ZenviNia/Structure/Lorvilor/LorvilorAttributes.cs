@@ -135,7 +135,7 @@ namespace ZenviNia.Structure.Lorvilor
             FileLabel = "Patch" + Name.Replace(";", "");
             tw.WriteLine($"ggSet Type = NewLoadPatch Name = {FileLabel} Faces = {Faces[0]} {Faces[1]};");
             for (int i = 0; i < 4; i++)
-                tw.WriteLine($"ggSet Type = {FileLabel} Point = {Points[i].X * writer.UnitScale} {Points[i].Y * writer.UnitScale} {Points[i].Z * writer.UnitScale} Coefficient = {Coefficients[i]};");
+                tw.WriteLine($"ggSet Type = {FileLabel} Point = {(Points[i].X * writer.UnitScale).ToString(ggBasic.niDOT)} {(Points[i].Y * writer.UnitScale).ToString(ggBasic.niDOT)} {(Points[i].Z * writer.UnitScale).ToString(ggBasic.niDOT)} Coefficient = {Coefficients[i].ToString(ggBasic.niDOT)};");
             return FileLabel;
         }
     }

@@ -20,7 +20,7 @@ namespace ZenviNia.Structure.Lorvilor
         }
     }
 
-    // Local coordinate system of the analysis program: a named plane whose origin is in model units.
+    // Local coordinate system of the analysis program: a named plane whose origin is in document units.
     public class LorvilorLocalCoordinateSystem : StructObj
     {
         internal Plane Plane;
@@ -28,7 +28,7 @@ namespace ZenviNia.Structure.Lorvilor
         internal string WriteLocalCoords(TextWriter tw, double scale, int id)
         {
             string label = "LocalCoords" + id.ToString();
-            Point3d o = Plane.Origin * scale;
+            Point3d o = Plane.Origin * ZenviNia.SolviFen.SolviFen.mScaleFromCAD * scale;
             tw.WriteLine($"ggSet Type = NewLocalCoordinates Name = {label} Title = \"{Name}\" Origin = {o.X} {o.Y} {o.Z} XAxis = {Plane.XAxis.X} {Plane.XAxis.Y} {Plane.XAxis.Z} YAxis = {Plane.YAxis.X} {Plane.YAxis.Y} {Plane.YAxis.Z};");
             return label;
         }

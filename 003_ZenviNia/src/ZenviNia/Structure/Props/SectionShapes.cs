@@ -391,6 +391,9 @@ namespace ZenviNia.Structure.Props
             GeomXsect g = new GeomXsect(mName, null, null, null, null);
             g.csw(mCurves, null, false, 1e-6);
             GeomXsect.SetProperties(this, g.mLoops);
+            // An unnamed profile is titled by its perimeter, as StructGeoPerim is.
+            if (mName == "")
+                Title = StructGeomProperties.Definition(g.mLoops);
         }
         public override StructBaseProperties scale(double scale)
         {
