@@ -211,6 +211,13 @@ namespace ZenviNia.Tests
       Assert.Equal(new[] { new Rhino.Geometry.Point3d(0, 0, 0), new Rhino.Geometry.Point3d(0, 0, 3), new Rhino.Geometry.Point3d(4, 0, 3) },
         model.Nodes.Where(n => n != null).Select(n => n.RawPoint).OrderBy(p => p.X).ThenBy(p => p.Z));
       Assert.Equal(2, model.Elements.Count(e => e != null));
+      // The analysis-program file gets the two members as lines, each carrying the section.
+      string text = GhDocumentTest.Report(read);
+      Assert.Contains("SURFACE LINE1 ATTACH NAME NODE 1 NODE 2", text);
+      Assert.Contains("SURFACE LINE2 ATTACH NAME NODE 2 NODE 3", text);
+      Assert.Contains("Name = GeometryLine1 Title = \"IPE 300\" A = ", text);
+      Assert.Contains("ggSet Type = GeometryLine1, LINE1;", text);
+      Assert.Contains("ggSet Type = GeometryLine1, LINE2;", text);
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using Rhino.Geometry;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Lorvilor;
 using ZenviNia.Structure.Props;
 
 namespace ZenviNia.Ifc
@@ -28,6 +29,10 @@ namespace ZenviNia.Ifc
 					if (v?.VertexGeometry != null)
 						nodes[c] = builder.FindOrAddNode(scale * v.VertexGeometry.Location);
 				}
+			// The curve members also go to the analysis-program file as lines, each section's line
+			// geometry assigned to its lines in one analysis case named after the IFC model.
+			ExportableAnalysisCase analysisCase = new ExportableAnalysisCase(sam.Name ?? "Analysis");
+			Dictionary<StructPropSec, LorvilorGeometryLine> geometries = new Dictionary<StructPropSec, LorvilorGeometryLine>();
 			if (options.Filter.CurveMembers)
 				foreach (IfcStructuralCurveMember m in sam.Items<IfcStructuralCurveMember>())
 				{
@@ -40,7 +45,13 @@ namespace ZenviNia.Ifc
 					StructPropSec section = builder.GetOrAddSection(mp?.Name, mp?.Profile, material?.mStructMaterial == null ? null : material, Guid.Empty);
 					StructElem element = new StructElem(builder.Elements.NextFreeId(1), section.Index, new int[] { ends[0].Index, ends[1].Index }) { Guid = m.Guid };
 					builder.AddElement(element);
+					if (!geometries.ContainsKey(section))
+						geometries[section] = new LorvilorGeometryLine(section.Name, section.BaseProperties);
+					EdgeLine line = new EdgeLine(element.Index, new LineCurve(ends[0].RawPoint, ends[1].RawPoint), ends[0], ends[1]);
+					new LineMemberRelation(analysisCase, geometries[section], line);
 				}
+			if (geometries.Count > 0)
+				model.exportables.Add(analysisCase);
 			if (options.Filter.SurfaceMembers)
 			{
 				int iCase = 1;
