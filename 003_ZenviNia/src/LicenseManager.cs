@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.ServiceModel;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using ZenviNia;
@@ -36,7 +37,19 @@ internal static class LicenseManager
         try
         {
             client = new ServiceGGServerClient(new BasicHttpBinding(), new EndpointAddress(AppConfig.mSettings.LicenseServerAddress));
-            string answer = client.LicenseRequest(Client, xml, AppInfo.PlugInName, Environment.UserName);
+            // A WinForms synchronization context left by a dialog on this thread is not pumped while
+            // the call blocks; without one, the reply does not wait for it.
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            string answer;
+            try
+            {
+                answer = client.LicenseRequest(Client, xml, AppInfo.PlugInName, Environment.UserName);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
             client.Close();
             LicenseStatus status;
             XElement reply = XElement.Parse(answer);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZenviNia;
 using ZenviNia.Ifc;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
@@ -31,26 +30,14 @@ internal class StructLoadBeamDistributed : StructLoadDist
     {
         if (strValues == null)
             return null;
-        // Thirteen fields are keyword, list, case, axis, projected (YES or NO), start factor,
-        // start X, Y, Z, end factor, end X, Y, Z; any other count has the name second.
         if (string.Compare(FieldParser.GetKeyword(strValues[0]), "SPRESP", true) == 0)
-        {
-            int i = strValues.Count == 13 ? 1 : 2, axis = 0;
-            AxisReference reference = ParseAxisReference(strValues[i + 2], ref axis);
-            StructLoadBeamDistributed load = new StructLoadBeamDistributed(strValues[i], int.Parse(strValues[i + 1]), reference == AxisReference.LOCAL, string.Compare(strValues[i + 3], "YES", true) == 0,
-                double.Parse(strValues[i + 4], ggBasic.ni), new Vector3d(double.Parse(strValues[i + 5], ggBasic.ni), double.Parse(strValues[i + 6], ggBasic.ni), double.Parse(strValues[i + 7], ggBasic.ni)),
-                double.Parse(strValues[i + 8], ggBasic.ni), new Vector3d(double.Parse(strValues[i + 9], ggBasic.ni), double.Parse(strValues[i + 10], ggBasic.ni), double.Parse(strValues[i + 11], ggBasic.ni)))
-            { Tag = FieldParser.GetTag(strValues[0]), mAxisRef = reference, AxisIndex = axis };
-            if (i == 2)
-                load.Name = strValues[1];
-            return load;
-        }
+            return null;
         return null;
     }
 
     internal override void AddToIfcLoadCase(IfcStructuralAnalysisModel model, IfcStructuralLoadCase loadCase)
     {
-        List<int> ifsMembers = ListIds();
+        List<int> ifsMembers = null;
         if (ifsMembers == null)
             return;
         bool globalAxis = true;

@@ -153,7 +153,7 @@ internal static class StructModelTools
         for (int i = 0; i < items + 1; i++)
         {
             StructNode n2 = an.AnalysisModel.Nodes[i];
-            if (n2 == null)
+            if (n2 == null || n2.IsExcluded)
                 continue;
             copy.AnalysisModel.AddNode(n2);
         }

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 using ZenviNia;
 using ZenviNia.Structure;
@@ -80,11 +81,29 @@ namespace ZenviNia.Tests
                 server.Start();
                 AppConfig.mSettings.LicenseServerAddress = address;
                 string message = "";
-                Assert.Equal(LicenseManager.LicenseStatus.Invalid, LicenseManager.ValidateLicenseWithRetry(ref message));
+                // A dialog leaves a context that nothing pumps on the thread. The HTTP client copies the thread's
+                // context for its continuations, and a reply posted to this one would wait until the timeout, so the
+                // request must be made without it; it is there again after.
+                UnpumpedContext unpumped = new UnpumpedContext();
+                SynchronizationContext.SetSynchronizationContext(unpumped);
+                try
+                {
+                    Assert.Equal(LicenseManager.LicenseStatus.Invalid, LicenseManager.ValidateLicenseWithRetry(ref message));
+                    Assert.Same(unpumped, SynchronizationContext.Current);
+                }
+                finally { SynchronizationContext.SetSynchronizationContext(null); }
+                Assert.Equal(0, unpumped.Taken);
                 Assert.True(server.RequestCount > 0);
                 Assert.Contains("refused", message);
                 Assert.NotEqual(LicenseManager.LicenseStatus.Valid, LicenseManager.CheckLicense());
             }
+        }
+
+        class UnpumpedContext : SynchronizationContext
+        {
+            internal int Taken;
+            public override SynchronizationContext CreateCopy() { Taken++; return this; }
+            public override void Post(SendOrPostCallback d, object state) { Taken++; }
         }
     }
 }

@@ -95,10 +95,18 @@ namespace ZenviNia.Tests
         [Fact]
         public void CreateLinePropertyIsRefusedWithoutLicence()
         {
+            bool suppression = ggGHUtil.LicenseSuppression;
             ggGHUtil.LicenseSuppression = true;
-            seldaFenCreateLineProperty component = new seldaFenCreateLineProperty();
-            Assert.Empty(Solve(component, "Section", "Steel section", "A", "TOP"));
-            Assert.Contains(component.RuntimeMessages(GH_RuntimeMessageLevel.Error), m => m.Contains("Invalid ZenviNia License"));
+            try
+            {
+                seldaFenCreateLineProperty component = new seldaFenCreateLineProperty();
+                Assert.Empty(Solve(component, "Section", "Steel section", "A", "TOP"));
+                Assert.Contains(component.RuntimeMessages(GH_RuntimeMessageLevel.Error), m => m.Contains("Invalid ZenviNia License"));
+            }
+            finally
+            {
+                ggGHUtil.LicenseSuppression = suppression;
+            }
         }
 
         [Fact]

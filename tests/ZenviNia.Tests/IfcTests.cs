@@ -59,7 +59,7 @@ namespace ZenviNia.Tests
 				Assert.Equal(2500.5, ((IfcBoundaryNodeCondition)read.OfType<IfcStructuralPointConnection>().Single(x => x.Name == "N1").AppliedCondition).TranslationalStiffnessZ.Stiffness);
 				IfcStructuralCurveMember b2 = read.OfType<IfcStructuralCurveMember>().Single();
 				Assert.Equal(303.4, ((IfcIShapeProfileDef)((IfcMaterialProfile)b2.MaterialSelect).Profile).mOverallDepth);
-				IfcStructuralPointAction pa = read.OfType<IfcStructuralLoadCase>().Single().Activities.OfType<IfcStructuralPointAction>().Single();
+				IfcStructuralPointAction pa = read.OfType<IfcStructuralLoadCase>().Single().Members.OfType<IfcStructuralPointAction>().Single();
 				Assert.Same(r2, pa.mAssignedToStructuralItem);
 				Assert.Equal(new Vector3d(0, 0, -12.5), ((IfcStructuralLoadSingleForce)pa.AppliedLoad).Force);
 			}

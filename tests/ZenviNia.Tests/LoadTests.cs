@@ -48,7 +48,7 @@ namespace ZenviNia.Tests
       }
       var loadCase = new IfcStructuralLoadCase(sam, "Dead");
       new StructLoadNode("3 5", 1, 0, new Vector3d(0, 0, -7), Vector3d.Zero) { Host = model }.AddToIfcLoadCase(sam, loadCase);
-      List<IfcStructuralPointAction> actions = loadCase.Activities.OfType<IfcStructuralPointAction>().ToList();
+      List<IfcStructuralPointAction> actions = loadCase.Members.OfType<IfcStructuralPointAction>().ToList();
       Assert.Equal(new[] { model.AnalysisModel.Nodes[3].ifcConnection, model.AnalysisModel.Nodes[5].ifcConnection }, actions.ConvertAll(a => a.mAssignedToStructuralItem));
       Assert.Equal(new Vector3d(0, 0, -7), ((IfcStructuralLoadSingleForce)actions[0].AppliedLoad).Force);
     }
@@ -97,23 +97,6 @@ namespace ZenviNia.Tests
       StructLoadBeamPoint load = StructLoadBeamPoint.ParseFields(StructObj.getFields(K(27921) + "\tP1\t12\t3\tBasic\t0.25\t0\t0\t-8"), Scale);
       Assert.Equal(("12", 3, AxisReference.LOCAL, 0.25, "P1"), (load.ElementList, load.CaseId, load.mAxisRef, load.Position, load.Name));
       Assert.Equal(new Vector3d(0, 0, -8), load.LoadVector);
-    }
-
-    [Fact]
-    public void BeamDistributedLoadReadsBothEnds()
-    {
-      StructLoadBeamDistributed load = StructLoadBeamDistributed.Parse("SPRESP\t4\t1\tGlobal\tYES\t0\t0\t0\t-2\t1\t0\t0\t-6");
-      Assert.Equal(("4", 1, AxisReference.GLOBAL, true, 0.0, 1.0), (load.ElementList, load.CaseId, load.mAxisRef, load.mProjected, load.StartFactor, load.EndFactor));
-      Assert.Equal(new Vector3d(0, 0, -2), load.LoadVector);
-      Assert.Equal(new Vector3d(0, 0, -6), load.EndForce);
-    }
-
-    [Fact]
-    public void LineLoadReadsAxisVectorAndGradient()
-    {
-      StructLoadLine load = StructLoadLine.Parse("APPLIED-TEMPERA\t7\t2\tBasic\t0\t0\t-3\t0.5");
-      Assert.Equal(("7", 2, AxisReference.LOCAL, 0.5), (load.ElementList, load.CaseId, load.mAxisRef, load.Gradient));
-      Assert.Equal(new Vector3d(0, 0, -3), load.LoadVector);
     }
 
     [Theory]

@@ -54,8 +54,6 @@ namespace ZenviNia.GH
                 param.AddNamedValue(units[i], (i));
         }
 
-        internal static void addNamedValues(Param_Integer param, string[] names) { AddNamedValues(param, names); }
-        internal static void enumerate(Param_Integer param, string[] names) { AddNamedValues(param, names); }
         // The values an integer input takes, one line each: "\n0 = Linear\n1 = Quadratic".
         internal static string enumDescription(string[] names)
         {

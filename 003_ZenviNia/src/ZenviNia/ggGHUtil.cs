@@ -898,8 +898,8 @@ namespace ZenviNia
                     try { sComputerProcessIds.Add(myProcess.Id); }
                     catch (Exception) { }
                 }
-                // The process-id set is taken before this COM activation and compared after it, so
-                // that the one "LorvilorCivilWinApp" process whose id was not present before is
+                // The process-id set is taken before the application object is created and compared after
+                // it, so that the one "LorvilorCivilWinApp" process whose id was not present before is
                 // remembered in mProcessLorvilor as the process this call started.
                 mILorvilor = new LorvilorM21_0.LorvilorWinApp();
                 foreach (var myProcess in Process.GetProcessesByName("LorvilorCivilWinApp"))

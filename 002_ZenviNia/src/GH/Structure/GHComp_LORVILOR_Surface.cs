@@ -86,7 +86,7 @@ namespace ZenviNia.GH.Structure
             // The integer input is enumerated with the names of LineElementType, and its default
             // of 0 selects the first enum member.
             pManager.AddIntegerParameter("Element Type", "Element Type", "Element Type" + ggGHBasic.enumDescription(elementTypes), GH_ParamAccess.item,0);
-            ggGHBasic.enumerate((pManager[1] as Param_Integer), elementTypes);
+            ggGHBasic.AddNamedValues((pManager[1] as Param_Integer), elementTypes);
             pManager.AddNumberParameter("Mesh Size", "Mesh Size", "Mesh Size", GH_ParamAccess.item);
             pManager.AddBooleanParameter("Isoparametric Mesh", "Isoparametric Mesh", "Toggle to use an isoparametric mesh within LORVILOR", GH_ParamAccess.item, true);
         }

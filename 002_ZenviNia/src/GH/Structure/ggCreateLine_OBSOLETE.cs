@@ -65,8 +65,8 @@ namespace ZenviNia.GH.Structure
                 // caller's geometry.
                 Curve myC = c.DuplicateCurve();
                 myC.Scale(SolviFen.SolviFen.mScaleFromCAD);
-                // Short edges are checked after scaling, against the model tolerance, and replaced
-                // by a straight line between the same end points.
+                // After scaling, a curve that is straight within the model tolerance is replaced by
+                // a straight line between the same end points.
                 if (ZenviNia.Geometry.CurveUtilities.IsLinear(myC, mModel.AnalysisModel.ModelTolerance))
                     myC = new LineCurve(myC.PointAtStart, myC.PointAtEnd);
                 EdgeLine l = new EdgeLine(n, myC, startNode, endNode);

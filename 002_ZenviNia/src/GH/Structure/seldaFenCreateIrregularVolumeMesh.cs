@@ -25,7 +25,7 @@ namespace ZenviNia.GH.Structure
             // Default 1 selects the second VolumeElementType name. Named values are added to index
             // 1.
             pManager.AddIntegerParameter("Element Type", "ET", "Create mesh for a Slab with given element size" + ggGHBasic.enumDescription(names), GH_ParamAccess.item, 1);
-            ggGHBasic.addNamedValues(pManager[1] as Param_Integer, names);
+            ggGHBasic.AddNamedValues(pManager[1] as Param_Integer, names);
 
             pManager.AddNumberParameter("Element Size", "LT", "Length of mesh dimension", GH_ParamAccess.item);
 
@@ -33,7 +33,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddIntegerParameter("Element Shape", "ES", "Create mesh for a Slab with given element size" + ggGHBasic.enumDescription(names), GH_ParamAccess.item, 2);
             // Named values for the shape list are added to index 3, which must stay this
             // parameter's position.
-            ggGHBasic.addNamedValues(pManager[3] as Param_Integer, names);
+            ggGHBasic.AddNamedValues(pManager[3] as Param_Integer, names);
 
             pManager.AddBooleanParameter("Linear DOF", "LDOF", "Linear displacement DOFs", GH_ParamAccess.item, true);
             pManager.AddBooleanParameter("PS Mesh", "PSM", "Is Parametric surface meshed", GH_ParamAccess.item, false);

@@ -26,7 +26,7 @@ namespace ZenviNia.GH.Structure
             // Default 0 selects the first name in the LineElementType list. The named values are
             // added to pManager[1], so this parameter must stay at index 1.
             pManager.AddIntegerParameter("Element Type", "ET", "Element Type" + ggGHBasic.enumDescription(names), GH_ParamAccess.item, 0);
-            ggGHBasic.addNamedValues(pManager[1] as Param_Integer, names);
+            ggGHBasic.AddNamedValues(pManager[1] as Param_Integer, names);
 
             pManager.AddIntegerParameter("Number Divisions", "D", "number of divisions", GH_ParamAccess.item, 3);
             pManager.AddBooleanParameter("Linear DOF", "LDOF", "Linear displacement DOFs", GH_ParamAccess.item, true);

@@ -26,7 +26,7 @@ namespace ZenviNia.GH.Structure
             // Default 1 selects the second name in the SurfaceElementType list. Named values are
             // added to index 1, which must match this parameter's position.
             pManager.AddIntegerParameter("Element Type", "ET", "Element Type" + ggGHBasic.enumDescription(names), GH_ParamAccess.item, 1);
-            ggGHBasic.addNamedValues(pManager[1] as Param_Integer, names);
+            ggGHBasic.AddNamedValues(pManager[1] as Param_Integer, names);
 
             pManager.AddNumberParameter("Element Size", "LT", "Length of mesh dimension", GH_ParamAccess.item);
             pManager.AddBooleanParameter("Linear DOF", "LDOF", "Linear displacement DOFs", GH_ParamAccess.item, true);
@@ -105,7 +105,7 @@ namespace ZenviNia.GH.Structure
             pManager.AddTextParameter("Name", "Na", "Name", GH_ParamAccess.item);
             string[] names = Enum.GetNames(typeof(SurfaceElementType));
             pManager.AddIntegerParameter("Element Type", "ET", "Element Type" + ggGHBasic.enumDescription(names), GH_ParamAccess.item, 1);
-            ggGHBasic.addNamedValues(pManager[1] as Param_Integer, names);
+            ggGHBasic.AddNamedValues(pManager[1] as Param_Integer, names);
             pManager.AddNumberParameter("Element Size", "LT", "Length of mesh triangle dimension", GH_ParamAccess.item);
             pManager.AddBooleanParameter("Linear DOF", "LDOF", "Linear displacement DOFs", GH_ParamAccess.item, true);
             pManager.AddBooleanParameter("Reduced Integration", "Ri", "Reduced integration", GH_ParamAccess.item, true);

@@ -373,7 +373,6 @@ namespace ZenviNia.Ifc
 			base.Attributes(f);
 			f.F("PredefinedType", ref mPredefinedType); f.F("ActionType", ref mActionType); f.F("ActionSource", ref mActionSource); f.F("Coefficient", ref mCoefficient); f.F("Purpose", ref mPurpose);
 		}
-		internal IEnumerable<IfcStructuralActivity> Activities { get { return Members.OfType<IfcStructuralActivity>(); } }
 	}
 	[Serializable]
 	public class IfcStructuralLoadCase : IfcStructuralLoadGroup

@@ -14,8 +14,6 @@ namespace ZenviNia.DSTV
 
 namespace ZenviNia.Structure
 {
-    public enum ACCEPT { NO, YES }
-
     // Base of the model objects that sit at shared positions (nodes, lines, areas) and may be merged when they coincide.
     [Serializable()]
     public class StructMergeableGeometry : StructObj

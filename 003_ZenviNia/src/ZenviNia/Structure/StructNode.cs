@@ -25,6 +25,7 @@ namespace ZenviNia.Structure
         internal int constraintGroup;
         internal bool mMerge;
         internal bool isInDocument = false;
+        internal virtual bool IsExcluded { get { return false; } }
         protected Point3d mPt;
         internal List<int> elementIndices = new List<int>();
         internal List<int> memberIndices = new List<int>();
