@@ -20,10 +20,13 @@ namespace ZenviNia
       GetOption go = new GetOption();
       OptionToggle source = new OptionToggle(true, "Clipboard", "File");
       int index = go.AddOptionToggle("Input", ref source);
+      go.AcceptNothing(true);
       GetResult result = go.Get();
       // Each option pick returns Option, so keep prompting until the user confirms or cancels.
       while (result == GetResult.Option)
         result = go.Get();
+      if (result == GetResult.Cancel)
+        return Result.Cancel;
       // Only an interactive run passes true as the last argument; an empty filename means the path
       // is not fixed yet.
       return (BranoRia.Instance.openModel(doc, "", source.CurrentValue, mode == RunMode.Interactive) ? Result.Success : Result.Failure);

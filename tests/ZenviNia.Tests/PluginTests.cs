@@ -170,8 +170,10 @@ namespace ZenviNia.Tests
     [Fact]
     public void ScriptedImportFromAFileAsksItsPathOnTheCommandLine()
     {
+      // Cancel at the option prompt ends the command: the path that follows is not read.
+      Assert.Equal(Result.Cancel, Run(new GGInterpret(), out string printed, "Cancel", ModelFile()));
       // Enter keeps File; the path is answered at the next prompt.
-      Assert.Equal(Result.Success, Run(new GGInterpret(), out string printed, "", ModelFile()));
+      Assert.Equal(Result.Success, Run(new GGInterpret(), out printed, "", ModelFile()));
       Assert.Equal(2, branoRia.analysisModel.AnalysisModel.Elements.Count(e => e != null));
     }
 
