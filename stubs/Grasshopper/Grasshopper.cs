@@ -38,7 +38,7 @@ namespace Grasshopper.GUI
 namespace Grasshopper.GUI.Canvas
 {
     public enum GH_CanvasChannel { Objects }
-    public enum GH_ObjectResponse { Ignore, Capture, Handled }
+    public enum GH_ObjectResponse { Ignore, Capture, Release, Handled }
     public enum GH_Palette { Normal, Hidden, Grey, Black }
 
     public sealed class GH_PickBox { }

@@ -76,7 +76,7 @@ namespace ZenviNia.GH
                 // that fails to parse is skipped.
                 for (int i = reader.ChunkCount - 1; i >= 0; i--)
                 {
-                    if (string.Compare(reader.Chunks[i].Name, "VolatileData", true) == 0)
+                    if (string.Compare(reader.Chunks[i].Name, "VolatileData", true) == 0 && (reader.Chunks[i] as GH_IO.Serialization.GH_Chunk).ChunkCount > 0)
                     {
                         GH_IO.Serialization.GH_Chunk ch = (reader.Chunks[i] as GH_IO.Serialization.GH_Chunk).Chunks[0] as GH_IO.Serialization.GH_Chunk;
                         if (ch.ItemCount == 1)
@@ -352,9 +352,15 @@ namespace ZenviNia.GH
                         return GH_ObjectResponse.Handled;
                     }
                 }
+                if (Activate || Activate2)
+                {
+                    Activate = false;
+                    Activate2 = false;
+                    sender.Refresh();
+                    return GH_ObjectResponse.Release;
+                }
             }
-            // Releases outside the buttons, or with other mouse buttons, fall through to the
-            // default handling.
+            // Other releases fall through to the default handling.
             return base.RespondToMouseUp(sender, e);
         }
         public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)
