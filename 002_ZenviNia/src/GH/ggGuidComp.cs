@@ -90,8 +90,11 @@ namespace ZenviNia.GH
 						// them. A copy with a new InstanceGuid starts empty and gets cleared on
 						// its first solve.
 						if (InstanceGuid == m_iid)
+						{
 							for (int i = 1; i < cnt; i++)
 								uniqueIds.Guids.Add(new Guid(strs[i]));
+							uniqueIds.Serialized = string.Join(";", strs, 1, cnt - 1);
+						}
 						uniqueIds.SavedCount = uniqueIds.LastCount = uniqueIds.Guids.Count;
 					}
 				}
