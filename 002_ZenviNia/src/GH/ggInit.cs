@@ -353,6 +353,7 @@ class SolutionWatcher
                 canvas.DocumentChanged += new GH_Canvas.DocumentChangedEventHandler(Canvas_DocChanged);
             mInitialized = false;
         }
+        mRuntimeID = doc.RuntimeID;
         ggGHUtil.changeDatabase(doc.RuntimeID);
         // Every added document gets these hooks, while the watcher's state is shared across all of
         // them.
