@@ -275,7 +275,7 @@ namespace ZenviNia
                 mListDef = list;
                 // Double quotes are removed so the list stays a single quoted token on the command
                 // line.
-                cmd = cmd + "\" " + (list ?? "").Replace("\"", "") + "\"";
+                cmd = cmd + " \"" + (list ?? "").Replace("\"", "") + "\"";
                 RhinoApp.RunScript(cmd, false);
                 mListDef = "";
             }
