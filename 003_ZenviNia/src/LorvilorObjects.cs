@@ -55,7 +55,7 @@ internal class AnalysisFace : StructArea
         // full clamped knot vector that includes the end knots RhinoCommon leaves out. Example:
         // Rhino knots 0,0,1,1 for degree 2 give "0 MULTIPLICITY 3" and "1 MULTIPLICITY 3".
         int multiplicity = mult + (distinctlast ? 1 : 0);
-        writer.WriteLine("		PU " + dKnot.ToString() + " MULTIPLICITY " + multiplicity.ToString());
+        writer.WriteLine("		PU " + dKnot.ToString(ZenviNia.ggBasic.niDOT) + " MULTIPLICITY " + multiplicity.ToString());
         // Together with the loop increment this moves i past every copy of the current knot, so
         // each distinct value is written exactly once.
         i += mult - 1; // skip to last multiple
@@ -68,7 +68,7 @@ internal class AnalysisFace : StructArea
         // Same end-knot rule as the U direction; the knot list variable is reused for V.
         bool distinctlast = i == 0 || i + mult == knotListU.Count;
         int multiplicity = mult + (distinctlast ? 1 : 0);
-        writer.WriteLine("		PV " + dKnot.ToString() + " MULTIPLICITY " + multiplicity.ToString());
+        writer.WriteLine("		PV " + dKnot.ToString(ZenviNia.ggBasic.niDOT) + " MULTIPLICITY " + multiplicity.ToString());
         i += mult - 1; // skip to last multiple
       }
 
@@ -82,7 +82,7 @@ internal class AnalysisFace : StructArea
         {
           ControlPoint point = cv.GetControlPoint(i, j);
           Point3d loc = point.Location * unitScale;
-          writer.WriteLine("			POINT " + i.ToString() + " " + j.ToString() + " " + loc.X.ToString() + " " + loc.Y.ToString() + " " + loc.Z.ToString());
+          writer.WriteLine("			POINT " + i.ToString() + " " + j.ToString() + " " + loc.X.ToString(ZenviNia.ggBasic.niDOT) + " " + loc.Y.ToString(ZenviNia.ggBasic.niDOT) + " " + loc.Z.ToString(ZenviNia.ggBasic.niDOT));
         }
       }
       writer.WriteLine("	END SPLINE SURFACE");
@@ -107,7 +107,7 @@ internal class AnalysisFace : StructArea
               {
                 trimCurve.Reverse();
               }
-              EdgeLine.WriteNurbsCurve(writer, unitScale, trimCurve);
+              EdgeLine.WriteNurbsCurve(writer, 1.0, trimCurve);
               writer.WriteLine("		END CURVE");
               newEdges.Add(new Tuple<int, int>(lusasmeshline.Index, bReversed ? 0 : 1));
             }
@@ -497,19 +497,19 @@ internal class EdgeLine : StructLine
       // Same end-knot rule as the surface writer: the first and last distinct knots get one extra
       // multiplicity. Example: degree 3 knots 0,0,0,1,1,1 give multiplicity 4 at each end.
       int multiplicity = mult + (distinctlast ? 1 : 0);
-      writer.WriteLine("		KNOT " + dKnot.ToString() + " MULTIPLICITY " + multiplicity.ToString());
+      writer.WriteLine("		KNOT " + dKnot.ToString(ZenviNia.ggBasic.niDOT) + " MULTIPLICITY " + multiplicity.ToString());
       i += mult - 1; // skip to last multiple
     }
     foreach (ControlPoint p in crv.Points)
     {
       Point3d ptLoc = p.Location * unitScale;
-      writer.WriteLine("		POINT " + ptLoc.X.ToString() + " " + ptLoc.Y.ToString() + " " + ptLoc.Z.ToString());
+      writer.WriteLine("		POINT " + ptLoc.X.ToString(ZenviNia.ggBasic.niDOT) + " " + ptLoc.Y.ToString(ZenviNia.ggBasic.niDOT) + " " + ptLoc.Z.ToString(ZenviNia.ggBasic.niDOT));
     }
     if (crv.IsRational)
     {
       foreach (Rhino.Geometry.ControlPoint p in crv.Points)
       {
-        writer.WriteLine("		WEIGHT " + p.Weight.ToString());
+        writer.WriteLine("		WEIGHT " + p.Weight.ToString(ZenviNia.ggBasic.niDOT));
       }
     }
   }
