@@ -726,7 +726,7 @@ internal class OctreeCell //AABB tree
 		ChildHighHighHigh = null;
 		ChildLowHighHigh = null;
 
-		if (pts.Count < mMap.MaxNodesPerCell)
+		if (pts.Count < mMap.MaxNodesPerCell || AllWithinTolerance(pts))
 		{
 			for (int i = 0; i < pts.Count; i++)
 				NodeIds.Add(pts[i].Index);
@@ -820,6 +820,19 @@ internal class OctreeCell //AABB tree
 				ChildLowHighHigh.DistributeNodes(pts8);
 			}
 		}
+	}
+	// True when every point lies within Tolerance of the first, so splitting could not separate them.
+	private bool AllWithinTolerance(List<StructNode> pts)
+	{
+		if (pts.Count == 0)
+			return true;
+		Point3d first = pts[0].RawPoint;
+		foreach (StructNode n in pts)
+		{
+			if (n.RawPoint.DistanceTo(first) > mMap.Tolerance)
+				return false;
+		}
+		return true;
 	}
 	public double DistanceToNodeBox(double xpos, double ypos, double zpos)
 	{

@@ -24,6 +24,17 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void ManyNodesAtOnePointAndOneApartAreAllIndexed()
+        {
+            // More coincident nodes than a cell holds, then a distant one: the cell splits once and keeps the stack.
+            StructureAnalysisModel model = new StructureAnalysisModel(0.001);
+            for (int i = 1; i <= 21; i++)
+                model.AnalysisModel.AddNode(new StructNode(i, new Point3d(1, 2, 3)));
+            model.AnalysisModel.AddNode(new StructNode(22, new Point3d(5, 2, 3)));
+            Assert.Equal(22, model.AnalysisModel.FindNode(new Point3d(5, 2, 3)).Index);
+        }
+
+        [Fact]
         public void ReportFileHoldsNodesBeamsSectionMaterialAndLoadCase()
         {
             StructureAnalysisModel model = new StructureAnalysisModel(0.001);
