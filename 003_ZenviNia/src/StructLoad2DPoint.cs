@@ -27,7 +27,7 @@ internal class StructLoad2DPoint : StructLoad
 			{
 				// If field 4 is a direction, the record carries a name at index 1; if not, the
 				// unnamed layout is used.
-				if (Enum.TryParse(fields[4], out DIRECTION2d d))
+				if (Enum.TryParse(fields[4], out DIRECTION2d d) && !long.TryParse(fields[4], out _))
 				{
 					ret = new StructLoad2DPoint(fields[2], int.Parse(fields[3]), d, double.Parse(fields[5], ggBasic.ni)) { mLinkedID = FieldParser.getLinkedID(fields[0]), Name = fields[1] };
 					// An optional trailing field sets the eccentricity; without it, it stays NaN.
