@@ -278,7 +278,7 @@ internal static class StructModelTools
         if (res != Result.Success)
             return (int)res;
 
-        string line = amo.GetDescription();
+        string line = amo.GetDescription() + "\n";
         int next = 1;
         // The swiss German number format is restored into ni after each write. Each ToString call
         // runs under the current culture's format.

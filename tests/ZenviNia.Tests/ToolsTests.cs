@@ -56,7 +56,7 @@ namespace ZenviNia.Tests
             Console.SetIn(new StringReader("\n"));
             try { Assert.Equal(0, StructModelTools.CopyModelToClipboard(model)); }
             finally { Console.SetIn(stdin); }
-            Assert.Equal(model.GetDescription() + "NODE 1 0 0 0\nNODE 2 4 0 0\nNODE 3 4 0 3.5\n" + model.GetDisplayName(), Clipboard.GetText());
+            Assert.Equal(model.GetDescription() + "\nNODE 1 0 0 0\nNODE 2 4 0 0\nNODE 3 4 0 3.5\n" + model.GetDisplayName(), Clipboard.GetText());
         }
 
         [Fact]
