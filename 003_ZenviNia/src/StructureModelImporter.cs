@@ -71,7 +71,7 @@ class StructureModelImporter
         ZenviNia.BranoRia.Instance.eventWatcher.StopWatching();
         // closestTol converts the displayed tolerance back into the units of the transformed
         // geometry.
-        double closestTol = tolerance * scaleFrom, absTol = doc.ModelAbsoluteTolerance;
+        double closestTol = vtol.CurrentValue * scaleFrom, absTol = doc.ModelAbsoluteTolerance;
         string text = Model.GetDescription(); ZenviNia.Structure.StructureModel.Exporter.BuildLayers(Model, true, true);
         int nodeLayer = ZenviNia.Structure.StructureModel.Exporter.NodeLayer.LayerIndex; int elementLayer = ZenviNia.Structure.StructureModel.Exporter.ElementLayer.LayerIndex;
         List<Curve> curves = new List<Curve>(); List<ObjRef> curveRefs = new List<ObjRef>(); List<Point3d> points = new List<Point3d>(); List<ObjRef> pointRefs = new List<ObjRef>();
@@ -478,19 +478,19 @@ class StructureModelImporter
                     // triangles are ABD and BCD; otherwise they are ABC and CDA.
                     if (p2.DistanceTo(p4) < p1.DistanceTo(p3))
                     {
-                        ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[3] });
+                        ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[3] }); element.mGroup = attribute;
                         s += element.ToString() + StringTable.ppk(29175);
                         nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
-                        element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[1], nodes[2], nodes[3] });
+                        element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[1], nodes[2], nodes[3] }); element.mGroup = attribute;
                         s += element.ToString() + StringTable.ppk(29175);
                         nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                     }
                     else
                     {
-                        ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[2] });
+                        ZenviNia.Structure.Elements.StructElem element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[0], nodes[1], nodes[2] }); element.mGroup = attribute;
                         s += element.ToString() + StringTable.ppk(29175);
                         nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
-                        element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[2], nodes[3], nodes[0] });
+                        element = new ZenviNia.Structure.Elements.StructElem(nextId, propertyId, new int[] { nodes[2], nodes[3], nodes[0] }); element.mGroup = attribute;
                         s += element.ToString() + StringTable.ppk(29175);
                         nextId = Model.AnalysisModel.Elements.NextFreeId(nextId + 1);
                     }
