@@ -106,6 +106,8 @@ internal class StructureSurfaceBuilder
             getPoint.SetCommandPrompt(StringTable.Get(29335));
             getPoint.GeometryFilter = ObjectType.Point;
             getPoint.Get();
+            if (getPoint.CommandResult() != Rhino.Commands.Result.Success)
+                return;
             // Each picked point must carry the element user string, since the node is parsed from
             // it; the two node indices are collected but not passed to Build.
             string key = getPoint.Object(0).Object().Attributes.GetUserString(StructureAnalysisModel.ElementUserStringKey);
@@ -114,6 +116,8 @@ internal class StructureSurfaceBuilder
             getPoint.DisablePreSelect();
             getPoint.SetCommandPrompt(StringTable.Get(29425));
             getPoint.Get();
+            if (getPoint.CommandResult() != Rhino.Commands.Result.Success)
+                return;
             key = getPoint.Object(0).Object().Attributes.GetUserString(StructureAnalysisModel.ElementUserStringKey);
             node = StructNode.Parse(Model, key);
             pickedNodes.Add(node.Index);
@@ -277,7 +281,7 @@ internal class StructureSurfaceBuilder
                     LinkDeadEnds(current, node.Index);
             }
             // Links added here use element index 0, which is why element loops start at 1; loop
-            // tracers that read element curves will read element 0 for such links.
+            // tracers draw a straight line for such links.
             node.AddLink(current, 0);
             current.AddLink(node, 0);
         }
@@ -782,14 +786,15 @@ internal class StructureSurfaceBuilder
                 NodeLink link = node.Links[j];
                 SurfaceNode current = link.Node;
                 node.States[j] = VisitState.Visited;
-                Curve curve = Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve;
+                Curve curve = link.ElementIndex > 0 ? Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve : new LineCurve(node.RawPoint, current.RawPoint);
                 int loopSize = 1;
                 loop.Add(curve);
                 while (current.Index != node.Index)
                 {
                     int linkIndex = current.NextLinkIndex(previous.Index);
                     current.States[linkIndex] = VisitState.Visited;
-                    curve = Model.AnalysisModel.Elements[current.Links[linkIndex].ElementIndex].ElementCurve;
+                    NodeLink nextLink = current.Links[linkIndex];
+                    curve = nextLink.ElementIndex > 0 ? Model.AnalysisModel.Elements[nextLink.ElementIndex].ElementCurve : new LineCurve(current.RawPoint, nextLink.Node.RawPoint);
                     loop.Add(curve);
                     previous = current;
                     current = current.Links[linkIndex].Node;
@@ -828,7 +833,7 @@ internal class StructureSurfaceBuilder
                 NodeLink link = node.Links[j];
                 SurfaceNode current = link.Node;
                 node.States[j] = VisitState.Visited;
-                Curve curve = Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve.DuplicateCurve();
+                Curve curve = link.ElementIndex > 0 ? Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve.DuplicateCurve() : new LineCurve(node.RawPoint, current.RawPoint);
                 int loopSize = 1;
                 if (curve.PointAtStart.DistanceTo(node.RawPoint) > curve.PointAtEnd.DistanceTo(node.RawPoint))
                     curve.Reverse();
@@ -837,7 +842,8 @@ internal class StructureSurfaceBuilder
                 {
                     int linkIndex = current.NextLinkIndex(previous.Index);
                     current.States[linkIndex] = VisitState.Visited;
-                    curve = Model.AnalysisModel.Elements[current.Links[linkIndex].ElementIndex].ElementCurve.DuplicateCurve();
+                    NodeLink nextLink = current.Links[linkIndex];
+                    curve = nextLink.ElementIndex > 0 ? Model.AnalysisModel.Elements[nextLink.ElementIndex].ElementCurve.DuplicateCurve() : new LineCurve(current.RawPoint, nextLink.Node.RawPoint);
                     if (curve.PointAtStart.DistanceTo(current.RawPoint) > curve.PointAtEnd.DistanceTo(current.RawPoint))
                         curve.Reverse();
                     polyCurve.Append(curve);
@@ -888,7 +894,7 @@ internal class StructureSurfaceBuilder
         {
             int loopSize = 1;
             List<Curve> curves = new List<Curve>();
-            Curve curve = Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve;
+            Curve curve = link.ElementIndex > 0 ? Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve : new LineCurve(node.RawPoint, current.RawPoint);
             curves.Add(curve);
             while (current.Index != node.Index)
             {
@@ -901,7 +907,8 @@ internal class StructureSurfaceBuilder
                 else
                     nextLinks.Add(next + 1);
                 current.States[next] = VisitState.Visited;
-                curve = Model.AnalysisModel.Elements[current.Links[next].ElementIndex].ElementCurve;
+                NodeLink nextLink = current.Links[next];
+                curve = nextLink.ElementIndex > 0 ? Model.AnalysisModel.Elements[nextLink.ElementIndex].ElementCurve : new LineCurve(current.RawPoint, nextLink.Node.RawPoint);
                 curves.Add(curve);
                 previous = current;
                 current = current.Links[next].Node;
@@ -1110,7 +1117,7 @@ internal class StructureSurfaceBuilder
             else
             {
                 Plane check = new Plane(points[0], points[1], points[points.Count / 2]);
-                if (BasicOpenNurbs.calcAngleBetweenVectors(check.ZAxis, plane.ZAxis) > Math.PI)
+                if (check.ZAxis * plane.ZAxis < 0)
                     plane = new Plane(plane.Origin, plane.XAxis, -plane.YAxis);
             }
             Vector3d normal = plane.ZAxis;
