@@ -359,18 +359,19 @@ namespace ZenviNia.Ifc
                            cSeg.SameSense = true;
                         }
                      }
-                     test = curve.PointAtEnd;
-                     last = cSeg;
                   }
                }
-               if (remove.Count > 0)
-               {
-                  for (int k = remove.Count - 1; k >= 0; k--)
-                     segments.RemoveAt(remove[k]);
-                  cc.Segments.AddRange(segments);
-               }
-               cc.TryRebuildPolyCurve(t, angTol);
+               test = curve.PointAtEnd;
+               last = cSeg;
             }
+            if (remove.Count > 0)
+            {
+               for (int k = remove.Count - 1; k >= 0; k--)
+                  segments.RemoveAt(remove[k]);
+               cc.Segments.Clear();
+               cc.Segments.AddRange(segments);
+            }
+            cc.TryRebuildPolyCurve(t, angTol);
          }
          return changed;
       }
@@ -443,7 +444,7 @@ namespace ZenviNia.Ifc
                if (v2.IsParallelTo(Vector3d.YAxis, ang) != 0)
                {
                   if (v4.IsParallelTo(Vector3d.YAxis, ang) != 0)
-                     return new Rectangle3d(Plane.WorldXY, pLine[0], pLine[3] + (v2 - v4) / 2.0);
+                     return new Rectangle3d(Plane.WorldXY, pLine[0], pLine[1] + (v2 - v4) / 2.0);
                   if (v3.IsParallelTo(Vector3d.XAxis, ang) != 0)
                      return new Rectangle3d(Plane.WorldXY, pLine[1], pLine[2] + (v3 - v1) / 2.0);
                }
