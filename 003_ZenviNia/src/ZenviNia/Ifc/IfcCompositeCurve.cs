@@ -35,7 +35,7 @@ namespace ZenviNia.Ifc
         {
             Segments.AddRange(cc.Segments.Select(x => m.Factory.Duplicate<IfcSegment>(x, options)));
             SelfIntersect = cc.SelfIntersect;
-            IfcLinearElement linear = Parent<IfcLinearElement>(); if (linear != null)
+            IfcLinearElement linear = cc.Parent<IfcLinearElement>(); if (linear != null)
                 m.Factory.Duplicate(linear, new DuplicateOptions(options) { DuplicateHost = true });
             else {
                 IfcPositioningElement position = cc.Parent<IfcPositioningElement>(); if (position != null)
@@ -357,7 +357,9 @@ namespace ZenviNia.Ifc
                 if (fwded != null && fwded.SegmentCount < CountPrimitives())
                 {
                     NodeOctree octree = new NodeOctree(tol);
-                    convert(fwded, new ConvertCurveOptions(tol, tol, splittestangle) { Flagged = IsFirstSegmentFlagged() }, octree, new List<int>());
+                    ConvertCurveOptions convertOptions = new ConvertCurveOptions(tol, tol, splittestangle) { Flagged = IsFirstSegmentFlagged() };
+                    mSegments.Clear();
+                    convert(fwded, convertOptions, octree, new List<int>());
                     return true;
                 }
             }
