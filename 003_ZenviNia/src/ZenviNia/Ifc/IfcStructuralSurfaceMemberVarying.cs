@@ -49,7 +49,9 @@ namespace ZenviNia.Ifc
             if (release < ReleaseVersion.IFC4)
             {
                 VaryingThicknesses = ParserSTEP.StripListDouble(str, ref pos, index);
-                VaryingLocation = dictionary[ParserSTEP.StripLink(str, ref pos, index)] as IfcShapeAspect;
+                BaseClassIfc location = null;
+                dictionary.TryGetValue(ParserSTEP.StripLink(str, ref pos, index), out location);
+                VaryingLocation = location as IfcShapeAspect;
             }
         }
     }
