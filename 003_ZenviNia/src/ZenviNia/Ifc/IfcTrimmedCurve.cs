@@ -93,7 +93,7 @@ namespace ZenviNia.Ifc
 				double m2 = delY2 / delX2;
 				// Equal slopes mean the three points are collinear. The result is then a polyline
 				// trimmed by parameters 0 to 1 instead of a circle.
-				if(Math.Abs(m1 - m2) < tol)
+				if(Math.Abs(m1 - m2) < tol || (double.IsInfinity(m1) && double.IsInfinity(m2)))
 				{
 					BasisCurve = new IfcPolyline(start, end);
 					mTrim1 = new IfcTrimmingSelect(0); mTrim2 = new IfcTrimmingSelect(1);
@@ -102,11 +102,14 @@ namespace ZenviNia.Ifc
 				}
 
 				// The center is where the perpendicular bisectors of the two chords meet, written
-				// in terms of the chord slopes. For start (0,0), mid (1,1) and end (2,0): m1 = 1
-				// and m2 = -1. Then x = (0 - 1 - 3) / -4 = 1 and y = -(1 - 0.5) / 1 + 0.5 = 0,
+				// in terms of the chord components. For start (0,0), mid (1,1) and end (2,0): d = -4,
+				// s1 = 2 and s2 = 2. Then x = (-2 - 2) / -4 = 1 and y = (2 - 2) / -4 = 0,
 				// which gives center (1,0) and radius 1.
-				x = (m1 * m2 * (uv1[1] - uv2[1]) + m2 * (uv1[0] + mid.Item1) - m1 * (mid.Item1 + uv2[0])) / (2 * (m2 - m1));
-				y = -1 * (x - (uv1[0] + mid.Item1) / 2) / m1 + (uv1[1] + mid.Item2) / 2;
+				double d = 2 * (delX1 * delY2 - delY1 * delX2);
+				double s1 = mid.Item1 * mid.Item1 + mid.Item2 * mid.Item2 - uv1[0] * uv1[0] - uv1[1] * uv1[1];
+				double s2 = uv2[0] * uv2[0] + uv2[1] * uv2[1] - mid.Item1 * mid.Item1 - mid.Item2 * mid.Item2;
+				x = (s1 * delY2 - s2 * delY1) / d;
+				y = (delX1 * s2 - delX2 * s1) / d;
 			}
 			double radius = Math.Sqrt(Math.Pow(uv1[0] - x, 2) + Math.Pow(uv1[1] - y, 2));
 			
@@ -120,10 +123,11 @@ namespace ZenviNia.Ifc
 			mSenseAgreement = (mid.Item1 - uv1[0]) * (uv2[1] - mid.Item2) - (mid.Item2 - uv1[1]) * (uv2[0] - mid.Item1) > 0;
 			double a2 = Math.Atan2(uv2[1] - y, uv2[0] - x);
 			double a1 = Math.Atan2(uv1[1] - y, uv1[0] - x);
+			a2 -= a1;
 			if (a2 < 0) a2 += (2 * Math.PI);
 			// The angle in radians is divided by the plane-angle unit scale, so the parameter is
 			// stored in the model's angle unit.
-			mTrim2 = new IfcTrimmingSelect((a2 - a1) / m.Context.UnitsInContext.ScaleSI(IfcUnitEnum.PLANEANGLEUNIT), end);
+			mTrim2 = new IfcTrimmingSelect(a2 / m.Context.UnitsInContext.ScaleSI(IfcUnitEnum.PLANEANGLEUNIT), end);
 			mMasterRepresentation = IfcTrimmingPreference.PARAMETER;
 		}
 
@@ -771,7 +775,7 @@ namespace ZenviNia.Ifc
 		}
 		internal override Interval GetDomain()
 		{
-			if (mMasterRepresentation == IfcTrimmingPreference.PARAMETER || mTrim1.ParameterValue != mTrim2.ParameterValue)
+			if (mMasterRepresentation == IfcTrimmingPreference.PARAMETER || (!double.IsNaN(mTrim1.ParameterValue) && !double.IsNaN(mTrim2.ParameterValue) && mTrim1.ParameterValue != mTrim2.ParameterValue))
 				return new Interval(mTrim1.ParameterValue, mTrim2.ParameterValue);
 			return base.GetDomain();
 		}
@@ -804,6 +808,9 @@ namespace ZenviNia.Ifc
 		}
 		internal override bool IsClosed()
 		{
+			Curve curve = ToCurve(dtm.Tolerance);
+			if (curve != null)
+				return curve.IsClosed;
 			return BasisCurve.IsClosed();
 		}
 	}
