@@ -170,6 +170,8 @@ namespace ZenviNia.SectionCatalogue
                 // three-letter extension with its dot.
                 string strRegion = fileIn.Name.Substring(0, fileIn.Name.Length - 4);
                 File3dm file3dm = File3dm.Read(Path.Combine(dir, fileIn.Name));
+                if (file3dm == null)
+                    continue;
                 // Geometry is scaled to metres. For a model in millimetres the factor is 0.001, so
                 // a 203 mm curve becomes 0.203.
                 double units = RhinoMath.UnitScale(file3dm.Settings.ModelUnitSystem, UnitSystem.Meters);
@@ -182,10 +184,10 @@ namespace ZenviNia.SectionCatalogue
                 foreach( File3dmObject obj in file3dm.Objects)
                 {
                     string strCon = file3dm.Layers[obj.Attributes.LayerIndex].Name;
-                    StructPropCollection catalogueCollection = regionCollection.FindProfile(strCon);
+                    string strTitle = strCon.Replace(StringTable.ppk(179650), StringTable.ppk(179652));
+                    StructPropCollection catalogueCollection = regionCollection.FindProfile(strTitle);
                     if( catalogueCollection == null)
                     {
-                        string strTitle = strCon.Replace(StringTable.ppk(179650), StringTable.ppk(179652));
                         catalogueCollection = new StructPropCollection(strTitle, strTitle);
                         regionCollection.AddProfile(catalogueCollection);
                     }
