@@ -48,11 +48,16 @@ namespace ZenviNia.Structure.Elements
             this.mStepDefinition = atts.mStepDefinition;
             this.mElemLenStart = atts.mElemLenStart;
             this.mElemLenEnd = atts.mElemLenEnd;
-            // Axis, section, node, name, colour, size, ratio and tie-interface choice are not
-            // copied; the copy keeps their defaults.
+            // Axis, section, node, name, colour, size and ratio are copied from the source.
+            this.mAxisID = atts.mAxisID;
+            this.mLoID = atts.mLoID;
+            this.mLoNodeID = atts.mLoNodeID;
+            this.mName = atts.mName;
+            this.mCol = atts.mCol;
+            this.mSize = atts.mSize;
+            this.mRatio = atts.mRatio;
             this.mNumElements = atts.mNumElements;
-            // The tie-interface setting is copied, but mSize and mRatio keep their initial value
-            // of 1.
+            // The tie-interface setting is copied.
             this.mTiedInterface = atts.mTiedInterface;
         }
     }//end class Line atts
