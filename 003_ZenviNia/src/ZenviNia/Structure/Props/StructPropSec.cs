@@ -66,6 +66,7 @@ namespace ZenviNia.Structure.Props
             {
                 mIsExplicit = false;
                 IsInitialised = false;
+                BaseProperties = null;
                 definitionText = value;
             }
         }
@@ -219,7 +220,7 @@ namespace ZenviNia.Structure.Props
             // becomes "I200E" and unit "I".
             if (unit.StartsWith("I", true, CultureInfo.CurrentCulture))
             {
-                rest = "I" + digits + unit.Substring(2);
+                rest = "I" + digits + (unit.Length > 1 ? unit.Substring(2) : "");
                 unit = "I";
             }
             // Setting Definition clears the explicit and initialised flags, so the next use
