@@ -233,6 +233,10 @@ namespace ZenviNia.Structure.GSA {
 			// This assigns the same mesh tools object to both instances, so changing it through
 			// one shows in the other.
 			mMeshTools = atts.mMeshTools;
+			mName = atts.mName;
+			mCol = atts.mCol;
+			mElementSize = atts.mElementSize;
+			mQuadMesh = atts.mQuadMesh;
 			mElem = atts.mElem;
 			mCad = atts.mCad;
 			mBandWidth = atts.mBandWidth;
