@@ -26,7 +26,7 @@ namespace ZenviNia.Structure.StructLoads
             // Any axis reference other than LOCAL is exported as global.
             bool globalAxis = mAxisRef != AxisReference.LOCAL;
             Vector3d mload = LoadVector;
-            Vector3d mMoment = Vector3d.Zero;
+            Vector3d mMoment = _MomentUDL;
             IfcStructuralLoadLinearForce linearForce = new IfcStructuralLoadLinearForce(model.Database)
             {
                 Name = ElementList
@@ -34,8 +34,7 @@ namespace ZenviNia.Structure.StructLoads
             // Zero vectors are left unset so the exported load holds only non-zero components.
             if(!mload.IsZero)
                 linearForce.LinearForce = mload;
-            // The exported moment is always zero here, so the stored UDL moment never reaches the
-            // analysis model.
+            // The exported moment is the stored UDL moment.
             if (!mMoment.IsZero)
                 linearForce.LinearMoment = mMoment;
             loadCase.AddLinearLoad(ElementList, GetCurveMembers(), linearForce, globalAxis, mProjected, new List<int>());
