@@ -455,6 +455,8 @@ namespace ZenviNia.Structure.StructLoads
 		{
 			LoadVector = ld.LoadVector;
 			mProjected = ld.mProjected;
+			mAxisRef = ld.mAxisRef;
+			AxisIndex = ld.AxisIndex;
 		}
 		protected StructLoadDist(string list, int caseID, bool local, bool projected, Vector3d load) : base(list, caseID, 0)
 		{
@@ -464,9 +466,9 @@ namespace ZenviNia.Structure.StructLoads
 		}
 		public StructAxis StructAxis()
 		{
-			// Any reference except LOCAL gets a new world-XY Cartesian axis; only LOCAL reads the
+			// Any reference except AXIS gets a new world-XY Cartesian axis; only AXIS reads the
 			// model's axis dictionary by AxisIndex.
-			if (mAxisRef != AxisReference.LOCAL)
+			if (mAxisRef != AxisReference.AXIS)
 				return new StructAxis(0, "TempFromGlobal", STRUCTAXISTYPE.CART, Plane.WorldXY);
 			return Host.AnalysisModel.Axes[AxisIndex];
 		}
