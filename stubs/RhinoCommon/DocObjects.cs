@@ -233,6 +233,12 @@ namespace Rhino.DocObjects.Tables
       return planes.Count - 1;
     }
     public int Find(string name) => planes.FindIndex(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+    public bool Delete(int index)
+    {
+      if (index < 0 || index >= planes.Count) return false;
+      planes.RemoveAt(index);
+      return true;
+    }
     public ConstructionPlane this[int index] => index >= 0 && index < planes.Count ? planes[index] : null;
   }
 

@@ -1115,7 +1115,8 @@ namespace ZenviNia.Structure
 						}
 						else
 						{
-							doc.NamedConstructionPlanes[0].Plane = plane;
+							doc.NamedConstructionPlanes.Delete(doc.NamedConstructionPlanes.Find(name));
+							doc.NamedConstructionPlanes.Add(name, plane);
 						}
 					}
 				}
