@@ -618,7 +618,8 @@ namespace ZenviNia
             for (int i = 0; i <= e.nodeIds.GetUpperBound(0); i++)
             {
                 StructNode sn1 = ActiveModel.AnalysisModel.Nodes[e.nodeIds[i]];
-                bakeNode(rhinoDoc, sn1);
+                if (sn1 != null)
+                    bakeNode(rhinoDoc, sn1);
             }
             if(StructureModel.DocOptions.mbBakeSectionGeometry)
             {
@@ -923,7 +924,7 @@ namespace ZenviNia
             // that was open before the plugin started is left running.
             if (mProcessLorvilor != null)
             {
-                foreach (var myProcess in Process.GetProcessesByName("LorvilorWinApp"))
+                foreach (var myProcess in Process.GetProcessesByName("LorvilorCivilWinApp"))
                 {
                     if (myProcess.Id == mProcessLorvilor.Id)
                     {
