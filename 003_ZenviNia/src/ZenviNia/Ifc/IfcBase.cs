@@ -453,7 +453,7 @@ namespace ZenviNia.Ifc
 		}
 		// The end condition of a member from its releases: a released direction is free, or a spring
 		// when a stiffness is given; a direction not released is fixed.
-		internal IfcBoundaryNodeCondition dyf(StructElementRelease r, DatabaseIfc db)
+		internal IfcBoundaryNodeCondition BoundaryNodeCondition(StructElementRelease r, DatabaseIfc db)
 		{
 			if (r == null) return null;
 			IfcBoundaryNodeCondition bnc = new IfcBoundaryNodeCondition(db);
@@ -687,7 +687,7 @@ namespace ZenviNia.Ifc
 		}
 		// Reads one "#id=IFCNAME(...)" line on its own; references it holds to other lines stay unset
 		// unless dictionary has them.
-		public static BaseClassIfc isj(string line, ReleaseVersion release, ConcurrentDictionary<int, BaseClassIfc> dictionary)
+		public static BaseClassIfc ParseLine(string line, ReleaseVersion release, ConcurrentDictionary<int, BaseClassIfc> dictionary)
 		{
 			DatabaseIfc db = new DatabaseIfc(false, release == ReleaseVersion.IFC2x3 ? ModelView.Ifc2x3NotAssigned : ModelView.Ifc4NotAssigned);
 			string statement = DatabaseIfc.Statements(line + ";", 0).FirstOrDefault() ?? "";

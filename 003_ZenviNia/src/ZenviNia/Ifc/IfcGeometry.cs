@@ -10,7 +10,7 @@ namespace ZenviNia.Ifc
 	[Serializable]
 	public abstract partial class IfcRepresentationItem : BaseClassIfc
 	{
-		internal List<IfcShapeModel> pxa = new List<IfcShapeModel>();
+		internal List<IfcShapeModel> mRepresents = new List<IfcShapeModel>();
 		protected IfcRepresentationItem() { }
 		protected IfcRepresentationItem(DatabaseIfc db) : base(db) { }
 		protected IfcRepresentationItem(DatabaseIfc db, IfcRepresentationItem e, DuplicateOptions options) : base(db, e, options) { }
@@ -459,14 +459,14 @@ namespace ZenviNia.Ifc
 			}
 			return result;
 		}
-		internal Newtonsoft.Json.Linq.JObject ini(DatabaseIfc db)
+		internal Newtonsoft.Json.Linq.JObject GetJson(DatabaseIfc db)
 		{
 			Newtonsoft.Json.Linq.JObject obj = new Newtonsoft.Json.Linq.JObject();
 			if (!double.IsNaN(mParameterValue)) obj["ParameterValue"] = mParameterValue;
 			if (mCartesianPoint != null) obj["CartesianPoint"] = mCartesianPoint.getJson(null, new BaseClassIfc.SetJsonOptions());
 			return obj;
 		}
-		internal System.Xml.XmlElement inj(System.Xml.XmlDocument doc, string name, Dictionary<string, System.Xml.XmlElement> processed, DatabaseIfc db)
+		internal System.Xml.XmlElement GetXml(System.Xml.XmlDocument doc, string name, Dictionary<string, System.Xml.XmlElement> processed, DatabaseIfc db)
 		{
 			System.Xml.XmlElement element = doc.CreateElement(name, db.mXmlNamespace);
 			if (!double.IsNaN(mParameterValue))
@@ -546,9 +546,9 @@ namespace ZenviNia.Ifc
 		protected IfcLoop() { }
 		protected IfcLoop(DatabaseIfc db) : base(db) { }
 		internal abstract Polyline Polyline(double tol);
-		internal Curve __n5bdd0438a969c7df72f0afe0(double tol) { Polyline p = Polyline(tol); return p == null ? null : new PolylineCurve(p); }
+		internal Curve ToCurve(double tol) { Polyline p = Polyline(tol); return p == null ? null : new PolylineCurve(p); }
 		// Merges the loop's points with the points already in the octree.
-		internal virtual void __n8bb086125749b84f96ba5c06(ZenviNia.Geometry.NodeOctree ns) { }
+		internal virtual void MergePoints(ZenviNia.Geometry.NodeOctree ns) { }
 	}
 	[Serializable]
 	public class IfcPolyLoop : IfcLoop
@@ -598,8 +598,8 @@ namespace ZenviNia.Ifc
 		}
 		protected override void Attributes(AttributeVisitor f) { f.F("Bounds", ref mBounds); }
 		// The outer bound first, then the others.
-		internal List<IfcFaceBound> fll() { return mBounds.OfType<IfcFaceOuterBound>().Concat(mBounds.Where(x => !(x is IfcFaceOuterBound))).ToList(); }
-		internal IfcFaceBound pwd { get { return fll().FirstOrDefault(); } }
+		internal List<IfcFaceBound> BoundsOuterFirst() { return mBounds.OfType<IfcFaceOuterBound>().Concat(mBounds.Where(x => !(x is IfcFaceOuterBound))).ToList(); }
+		internal IfcFaceBound OuterBound { get { return BoundsOuterFirst().FirstOrDefault(); } }
 		public override BoundingBox GetBoundingBox(bool accurate, double tol)
 		{
 			BoundingBox bb = BoundingBox.Empty;
@@ -607,14 +607,14 @@ namespace ZenviNia.Ifc
 			return bb;
 		}
 		// A planar brep from the outer bound with the others as holes.
-		internal Brep __n0f2d42860a1380dd685b84d7(IfcRepresentationItem.GeometryGenerateOptions options)
+		internal Brep ToBrep(IfcRepresentationItem.GeometryGenerateOptions options)
 		{
-			List<Curve> curves = fll().Select(x => x.Bound.__n5bdd0438a969c7df72f0afe0(options.Tolerance)).Where(x => x != null).ToList();
+			List<Curve> curves = BoundsOuterFirst().Select(x => x.Bound.ToCurve(options.Tolerance)).Where(x => x != null).ToList();
 			Brep[] breps = Brep.CreatePlanarBreps(curves, options.Tolerance);
 			return breps == null || breps.Length == 0 ? null : breps[0];
 		}
 		// Replaces the bounds' points by those already in the octree at the same place.
-		internal void flp(ZenviNia.Geometry.NodeOctree ns) { foreach (IfcFaceBound b in mBounds) b.Bound.__n8bb086125749b84f96ba5c06(ns); }
+		internal void MergeBoundPoints(ZenviNia.Geometry.NodeOctree ns) { foreach (IfcFaceBound b in mBounds) b.Bound.MergePoints(ns); }
 	}
 	[Serializable]
 	public class IfcFaceSurface : IfcFace
@@ -634,7 +634,7 @@ namespace ZenviNia.Ifc
 		public IfcConnectedFaceSet(List<IfcFace> faces) : base(faces.First().Database) { mCfsFaces.AddRange(faces); }
 		protected override void Attributes(AttributeVisitor f) { f.F("CfsFaces", ref mCfsFaces); }
 		// One face for each planar face of the brep, bounded by its joined edges.
-		internal static List<IfcFace> exq(DatabaseIfc db, Brep brep, List<int> entities)
+		internal static List<IfcFace> FacesFromBrep(DatabaseIfc db, Brep brep, List<int> entities)
 		{
 			List<IfcFace> faces = new List<IfcFace>();
 			for (int i = 0; i < brep.Faces.Count; i++)
@@ -663,7 +663,7 @@ namespace ZenviNia.Ifc
 		internal IfcTriangulatedFaceSet() { }
 		protected override void Attributes(AttributeVisitor f) { f.F("Coordinates", ref mCoordinates); f.F("Normals", ref mNormals); f.F("Closed", ref mClosed); f.F("CoordIndex", ref mCoordIndex); f.F("PnIndex", ref mPnIndex); }
 		// The mesh of the triangles (indices count from 1).
-		internal Mesh imo()
+		internal Mesh ToMesh()
 		{
 			if (mCoordinates == null) return null;
 			Mesh m = new Mesh();
@@ -768,7 +768,7 @@ namespace ZenviNia.Ifc
 		{
 			f.F("ContextOfItems", ref mContextOfItems); f.F("RepresentationIdentifier", ref mRepresentationIdentifier); f.F("RepresentationType", ref mRepresentationType); f.F("Items", ref mItems);
 		}
-		internal override void Relate() { if (this is IfcShapeModel s) foreach (IfcRepresentationItem i in mItems) if (i != null && !i.pxa.Contains(s)) i.pxa.Add(s); }
+		internal override void Relate() { if (this is IfcShapeModel s) foreach (IfcRepresentationItem i in mItems) if (i != null && !i.mRepresents.Contains(s)) i.mRepresents.Add(s); }
 	}
 	[Serializable]
 	public abstract class IfcShapeModel : IfcRepresentation

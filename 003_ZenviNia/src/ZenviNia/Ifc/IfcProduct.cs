@@ -358,7 +358,7 @@ namespace ZenviNia.Ifc
 		internal IfcElementCompositionEnum mCompositionType = IfcElementCompositionEnum.ELEMENT;
 		internal double mElevation;
 		public double Elevation { get { return mElevation; } set { mElevation = value; } }
-		internal Plane pvh { get { return new Plane(new Point3d(0, 0, mElevation), Vector3d.ZAxis); } }
+		internal Plane ElevationPlane { get { return new Plane(new Point3d(0, 0, mElevation), Vector3d.ZAxis); } }
 		internal IfcBuildingStorey() { }
 		public IfcBuildingStorey(DatabaseIfc db, string name, double elevation) : base(db) { Name = name; mElevation = elevation; ObjectPlacement = new IfcLocalPlacement(db, null, new IfcAxis2Placement3D(db, new Plane(new Point3d(0, 0, elevation), Vector3d.ZAxis))); }
 		protected override void Attributes(AttributeVisitor f) { base.Attributes(f); f.F("LongName", ref mLongName); f.F("CompositionType", ref mCompositionType); f.F("Elevation", ref mElevation); }
@@ -400,7 +400,7 @@ namespace ZenviNia.Ifc
 			IfcShapeRepresentation rep = new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), polyline, "Axis", "Curve3D");
 			List<IfcShapeModel> reps = new List<IfcShapeModel>() { rep };
 			IfcMaterialProfileSet set = type?.MaterialSelect as IfcMaterialProfileSet;
-			IfcProfileDef profile = set?.fzw()?.Profile;
+			IfcProfileDef profile = set?.FirstMaterialProfile()?.Profile;
 			if (profile != null)
 				reps.Add(new IfcShapeRepresentation(db.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Body), new IfcExtrudedAreaSolid(profile, axis.Length), "Body", "SweptSolid"));
 			Representation = new IfcProductDefinitionShape(reps);

@@ -432,7 +432,7 @@ namespace ZenviNia.Ifc
 		public IfcMaterialLayerSet(IfcMaterialLayer layer, string name) : base(layer.Database) { mMaterialLayers.Add(layer); mLayerSetName = name; }
 		protected override void Attributes(AttributeVisitor f) { f.F("MaterialLayers", ref mMaterialLayers); f.F("LayerSetName", ref mLayerSetName); f.F("Description", ref mDescription); }
 		// The total thickness and the material of the first layer that has one.
-		internal void fyu(out double thickness, out IfcMaterial material)
+		internal void GetThicknessAndMaterial(out double thickness, out IfcMaterial material)
 		{
 			thickness = mMaterialLayers.Sum(x => x.LayerThickness);
 			material = mMaterialLayers.Select(x => x.Material).FirstOrDefault(x => x != null);
@@ -456,7 +456,7 @@ namespace ZenviNia.Ifc
 			f.F("OffsetFromReferenceLine", ref mOffsetFromReferenceLine); f.F("ReferenceExtent", ref mReferenceExtent);
 		}
 		// The total thickness of the layers.
-		internal double fze() { return mForLayerSet == null ? double.NaN : mForLayerSet.MaterialLayers.Sum(x => x.LayerThickness); }
+		internal double TotalThickness() { return mForLayerSet == null ? double.NaN : mForLayerSet.MaterialLayers.Sum(x => x.LayerThickness); }
 	}
 	[Serializable]
 	public class IfcMaterialProfile : IfcMaterialDefinition
@@ -488,7 +488,7 @@ namespace ZenviNia.Ifc
 		public IfcMaterialProfileSet(string name, IfcMaterialProfile profile) : base(profile.Database) { mName = name; mMaterialProfiles.Add(profile); }
 		protected override void Attributes(AttributeVisitor f) { f.F("Name", ref mName); f.F("Description", ref mDescription); f.F("MaterialProfiles", ref mMaterialProfiles); f.F("CompositeProfile", ref mCompositeProfile); }
 		// The first material profile.
-		internal IfcMaterialProfile fzw() { return mMaterialProfiles.FirstOrDefault(); }
+		internal IfcMaterialProfile FirstMaterialProfile() { return mMaterialProfiles.FirstOrDefault(); }
 	}
 	[Serializable]
 	public class IfcMaterialProfileSetUsage : IfcMaterialDefinition

@@ -34,7 +34,7 @@ namespace ZenviNia.Ifc
 			f.F("PredefinedType", ref mPredefinedType); f.F("OrientationOf2DPlane", ref mOrientationOf2DPlane); f.F("LoadedBy", ref mLoadedBy);
 			f.F("HasResults", ref mHasResults); f.F("SharedPlacement", ref mSharedPlacement);
 		}
-		internal IfcObjectPlacement hym() { return mSharedPlacement; }
+		internal IfcObjectPlacement GetSharedPlacement() { return mSharedPlacement; }
 		internal IEnumerable<T> Items<T>() { return Members.OfType<T>(); }
 
 		public class ConvertFromIfcOptions
@@ -75,7 +75,7 @@ namespace ZenviNia.Ifc
 		protected IfcStructuralMember() { }
 		protected IfcStructuralMember(IfcStructuralAnalysisModel model, IfcMaterialSelect material, int id) : base(model, id) { SetMaterialSelect(material); }
 		protected IfcStructuralMember(DatabaseIfc db, IfcStructuralMember s, DuplicateOptions options) : base(db, s, options) { }
-		internal IfcElement __nac5c66000f6320356e107519() { return mAssignedTo; }
+		internal IfcElement GetAssignedElement() { return mAssignedTo; }
 	}
 	[Serializable]
 	public class IfcStructuralCurveMember : IfcStructuralMember

@@ -118,7 +118,7 @@ namespace ZenviNia.Ifc
             subs.Add(Representation.StepId);
             finalise(sm, id); ;
             mPredefinedType = type;
-            ThicknessValue = m.fze();
+            ThicknessValue = m.TotalThickness();
         }
         public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcObjectPlacement placement, IfcTriangulatedFaceSet tfs, IfcStructuralSurfaceMemberTypeEnum type, IfcMaterialLayerSetUsage m, int id)
         : this(sm, placement, tfs, type, m, id, new List<int>())
@@ -133,7 +133,7 @@ namespace ZenviNia.Ifc
             subs.Add(Representation.StepId);
             finalise(sm, id); ;
             mPredefinedType = type;
-            ThicknessValue = m.fze();
+            ThicknessValue = m.TotalThickness();
         }
         /// <summary>
         /// ThicknessValue is left as NaN here. TryBuildStructuralFaces then takes the thickness
@@ -149,7 +149,7 @@ namespace ZenviNia.Ifc
         }
 
         /// <summary>
-        /// Placement comes from sm.hym(), not from the caller.
+        /// Placement comes from sm.GetSharedPlacement(), not from the caller.
         /// </summary>
         public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcFace f, IfcStructuralSurfaceMemberTypeEnum type, double thickness, IfcMaterial m, int id)
         : this(sm, f, type, thickness, m, id, new List<int>())
@@ -157,7 +157,7 @@ namespace ZenviNia.Ifc
         internal IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcFace f, IfcStructuralSurfaceMemberTypeEnum type, double thickness, IfcMaterial m, int id, List<int> subs) : base(sm, m, id)
         {
             subs.Add(StepId);
-            ObjectPlacement = sm.hym();
+            ObjectPlacement = sm.GetSharedPlacement();
             IfcTopologyRepresentation axis = new IfcTopologyRepresentation(dtm.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f);
             subs.Add(axis.StepId);
             Representation = new IfcProductDefinitionShape(axis);
@@ -168,7 +168,7 @@ namespace ZenviNia.Ifc
         }
         public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcTriangulatedFaceSet tfs, IfcStructuralSurfaceMemberTypeEnum type, IfcMaterialLayer materialLayer, int id) : base(sm, materialLayer, id)
         {
-            ObjectPlacement = sm.hym();
+            ObjectPlacement = sm.GetSharedPlacement();
             IfcShapeRepresentation body = new IfcShapeRepresentation(tfs);
             Representation = new IfcProductDefinitionShape(body);
             finalise(sm, id);
@@ -181,7 +181,7 @@ namespace ZenviNia.Ifc
         internal IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcTriangulatedFaceSet tfs, IfcStructuralSurfaceMemberTypeEnum type, double thickness, IfcMaterial m, int id, List<int> subs) : base(sm, m, id)
         {
             subs.Add(StepId);
-            ObjectPlacement = sm.hym();
+            ObjectPlacement = sm.GetSharedPlacement();
             IfcShapeRepresentation body = new IfcShapeRepresentation(tfs);
             subs.Add(body.StepId);
             Representation = new IfcProductDefinitionShape(body);
@@ -205,7 +205,7 @@ namespace ZenviNia.Ifc
         /// </summary>
         internal bool TryBuildStructuralFaces(StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options, ref int iCase)
         {
-            IfcElement ifcHost = __nac5c66000f6320356e107519();
+            IfcElement ifcHost = GetAssignedElement();
             int iProp = 0;
             int iMaterial = 0;
             // Material comes from the member itself, falling back to the host element's.
@@ -222,7 +222,7 @@ namespace ZenviNia.Ifc
             {
                 IfcMaterial ifcMaterial = null;
                 // Thickness precedence: layer thickness, then Thickness when below tolerance, then
-                // the layer set via fyu if the material is still unknown. A set ThicknessValue
+                // the layer set via GetThicknessAndMaterial if the material is still unknown. A set ThicknessValue
                 // above tolerance wins last. Example: layer 0.2 and ThicknessValue 0.25 gives
                 // 0.25.
                 double thickness = ThicknessValue;
@@ -240,7 +240,7 @@ namespace ZenviNia.Ifc
                 if (thickness < dtm.Tolerance)
                     thickness = Thickness;
                 if (ifcMaterial == null && ifcLayerSet != null)
-                    ifcLayerSet.fyu(out thickness, out ifcMaterial);
+                    ifcLayerSet.GetThicknessAndMaterial(out thickness, out ifcMaterial);
                 if (!double.IsNaN(ThicknessValue) && ThicknessValue > tol)
                     thickness = ThicknessValue;
                 // Converts to SI before matching or storing. With ScaleSI 0.001, 250 becomes 0.25.
@@ -288,8 +288,8 @@ namespace ZenviNia.Ifc
                     // whole member return false.
                     if (fs != null && !(fs.FaceSurface is IfcPlane))
                         return false;
-                    // Only the first bound from fll is used, so inner bounds get no nodes.
-                    IfcFaceBound outer = face.fll()[0];
+                    // Only the first bound from BoundsOuterFirst is used, so inner bounds get no nodes.
+                    IfcFaceBound outer = face.BoundsOuterFirst()[0];
                     List<int> nodes = new List<int>();
                     // Existing point connection IDs are reused only if every loop vertex leads to
                     // exactly one shape and exactly one IfcStructuralPointConnection. One miss
@@ -298,9 +298,9 @@ namespace ZenviNia.Ifc
                     {
                         foreach (IfcCartesianPoint p in polyLoop.Polygon)
                         {
-                            if (p.mOfVertex != null && p.mOfVertex.pxa.Count == 1)
+                            if (p.mOfVertex != null && p.mOfVertex.mRepresents.Count == 1)
                             {
-                                SET<IfcProductDefinitionShape> setPDS = p.mOfVertex.pxa.FirstOrDefault().mOfProductRepresentation;
+                                SET<IfcProductDefinitionShape> setPDS = p.mOfVertex.mRepresents.FirstOrDefault().mOfProductRepresentation;
                                 if (setPDS.Count == 1)
                                 {
                                     SET<IfcProduct> setProd = setPDS.First().ShapeOfProduct;
@@ -342,7 +342,7 @@ namespace ZenviNia.Ifc
                     IfcTriangulatedFaceSet tfs = rep as IfcTriangulatedFaceSet;
                     if (tfs != null)
                     {
-                        Mesh m = tfs.imo();
+                        Mesh m = tfs.ToMesh();
                         if (m == null)
                             return false;
                         List<int> nodes = new List<int>(m.Vertices.Count);
@@ -372,7 +372,7 @@ namespace ZenviNia.Ifc
                             int iStart = model.AnalysisModel.Elements.NextFreeId(1);
                             foreach (IfcFace f in cfs.CfsFaces)
                             {
-                                Polyline poly = f.fll()[0].Bound.Polyline(tol);
+                                Polyline poly = f.BoundsOuterFirst()[0].Bound.Polyline(tol);
                                 // Fewer than 6 points keeps triangles and quadrilaterals when the
                                 // closing point is repeated. Larger faces get no element index.
                                 if (poly != null && poly.Count < 6)
@@ -428,7 +428,7 @@ namespace ZenviNia.Ifc
                     double tol = dtm == null ? 0.00001 : dtm.Tolerance;
                     if (rep is IfcFace face)
                     {
-                        Brep brep = face.__n0f2d42860a1380dd685b84d7(new ZenviNia.Ifc.IfcRepresentationItem.GeometryGenerateOptions(dtm));
+                        Brep brep = face.ToBrep(new ZenviNia.Ifc.IfcRepresentationItem.GeometryGenerateOptions(dtm));
                         if (brep == null)
                             return;
                         List<Brep> lobelow = new List<Brep>();
@@ -438,7 +438,7 @@ namespace ZenviNia.Ifc
                         {
                             if (breps.Count == 0)
                                 break;
-                            Plane pl = storey.pvh;
+                            Plane pl = storey.ElevationPlane;
                             // Planes within offset of the face's bottom or top are skipped.
                             // Example: a face from z 0 to 3 with offset 0.1 ignores a storey at
                             // 0.05 and splits at 1.5.
@@ -475,16 +475,16 @@ namespace ZenviNia.Ifc
                         breps.InsertRange(0, lobelow);
                         if (breps.Count > 1)
                         {
-                            IfcElement host = __nac5c66000f6320356e107519();
+                            IfcElement host = GetAssignedElement();
                             IfcMaterial mat = Material;
                             IfcShapeModel shapeModel = Representation.Representations[0];
                             shapeModel.Items.Clear();
-                            shapeModel.Items.AddRange(IfcConnectedFaceSet.exq(dtm, breps[0], new List<int>()));
+                            shapeModel.Items.AddRange(IfcConnectedFaceSet.FacesFromBrep(dtm, breps[0], new List<int>()));
                             for (int i = 1; i < breps.Count; i++)
                             {
-                                foreach (IfcFace cf in IfcConnectedFaceSet.exq(dtm, breps[i], new List<int>()))
+                                foreach (IfcFace cf in IfcConnectedFaceSet.FacesFromBrep(dtm, breps[i], new List<int>()))
                                 {
-                                    cf.flp(ns);
+                                    cf.MergeBoundPoints(ns);
                                     // New members take id 0 and this member's type, thickness and
                                     // material. They are added to the host only when one exists.
                                     IfcStructuralSurfaceMember sm = new IfcStructuralSurfaceMember(sam, cf, mPredefinedType, ThicknessValue, mat, 0);
@@ -532,7 +532,7 @@ namespace ZenviNia.Ifc
                         face.Bounds.Clear();
                         foreach (IfcFaceBound b in bounds)
                         {
-                            b.Bound.__n8bb086125749b84f96ba5c06(ns);
+                            b.Bound.MergePoints(ns);
                             face.Bounds.Add(b);
                         }
                     }

@@ -139,8 +139,8 @@ namespace ZenviNia.Ifc
 		{
 			base.setJSON(obj, host, options);
 			obj["BasisCurve"] = BasisCurve.getJson(this, options);
-			obj["Trim1"] = Trim1.ini(dtm);
-			obj["Trim2"] = Trim2.ini(dtm);
+			obj["Trim1"] = Trim1.GetJson(dtm);
+			obj["Trim2"] = Trim2.GetJson(dtm);
 			obj["SenseAgreement"] = mSenseAgreement;
 			obj["MasterRepresentation"] = mMasterRepresentation.ToString();
 		}
@@ -182,8 +182,8 @@ namespace ZenviNia.Ifc
 		{
 			base.WriteXml(node, host, dictionary);
 			node.AppendChild(BasisCurve.GetXml(node.OwnerDocument, "BasisCurve", this, dictionary));
-			node.AppendChild(mTrim1.inj(node.OwnerDocument, "Trim1", dictionary, dtm));
-			node.AppendChild(mTrim2.inj(node.OwnerDocument, "Trim2", dictionary, dtm));
+			node.AppendChild(mTrim1.GetXml(node.OwnerDocument, "Trim1", dictionary, dtm));
+			node.AppendChild(mTrim2.GetXml(node.OwnerDocument, "Trim2", dictionary, dtm));
 			// Values are written in lower case; the reader accepts any case for both attributes.
 			node.SetAttribute("senseAgreement", mSenseAgreement.ToString().ToLower());
 			node.SetAttribute("masterRepresentation", mMasterRepresentation.ToString().ToLower());

@@ -2415,7 +2415,7 @@ namespace ZenviNia.Structure.Elements
                         mat = s1.ToIfcMaterial(m, cm);
                 }
                 IfcMaterialProfileSet prof = p.GetMaterialProfileSet(m, Host, mat, cm);
-                if (!prof.fzw().Profile.GetType().IsSubclassOf(typeof(IfcProfileDef)))
+                if (!prof.FirstMaterialProfile().Profile.GetType().IsSubclassOf(typeof(IfcProfileDef)))
                     return null;
                 Vector3d v2 = l.To - l.From;
                 IfcBuiltElement el = null;
@@ -2618,8 +2618,8 @@ namespace ZenviNia.Structure.Elements
                 IfcBoundaryNodeCondition act1 = null, act2 = null;
                 if (releases != null)
                 {
-                    act1 = model.dtm.Factory.dyf(releases[0], model.dtm);
-                    act2 = model.dtm.Factory.dyf(releases[1], model.dtm);
+                    act1 = model.dtm.Factory.BoundaryNodeCondition(releases[0], model.dtm);
+                    act2 = model.dtm.Factory.BoundaryNodeCondition(releases[1], model.dtm);
 
                 }
                 IfcStructuralCurveMember.ExtremityAttributes att1 = new IfcStructuralCurveMember.ExtremityAttributes() { BoundaryCondition = act1 };
@@ -2713,7 +2713,7 @@ namespace ZenviNia.Structure.Elements
             List<IfcFace> fcs = bsm.Representation.Extract<IfcFace>();
             if (fcs.Count == 0)
                 return null;
-            Curve c = fcs[0].pwd.Bound.__n5bdd0438a969c7df72f0afe0(tol);
+            Curve c = fcs[0].OuterBound.Bound.ToCurve(tol);
             Plane pl = Plane.Unset;
             if (!c.TryGetPlane(out pl, 0.001 * host.dtm.ScaleSI))
                 return null;

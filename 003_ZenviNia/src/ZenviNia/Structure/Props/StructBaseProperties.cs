@@ -105,7 +105,7 @@ namespace ZenviNia.Structure.Props
                 return null;
             if (def[0] == '#')
             {
-                IfcProfileDef prof = ParserIfc.isj(def, ReleaseVersion.IFC2x3, null) as IfcProfileDef;
+                IfcProfileDef prof = ParserIfc.ParseLine(def, ReleaseVersion.IFC2x3, null) as IfcProfileDef;
                 if (prof != null)
                 {
                     StructBaseProperties bp = StructureModel.mCatalogue.FindSectionProperties(prof.Name);
