@@ -32,9 +32,9 @@ class ModelWriter
     // Labels are numbered from 1 in order of first write. With two materials already cached, the
     // next label ends in 3.
     re = StringTable.ppk(21452) + (materialLabels.Count + 1).ToString();
-    // When cpu is set, only the name line is written and the elastic and thermal values are left
+    // When mReferByName is set, only the name line is written and the elastic and thermal values are left
     // out.
-    if (m.cpu)
+    if (m.mReferByName)
       {
       textWriter.WriteLine(StringTable.ppk(21470) + re + StringTable.ppk(19493) + m.Name + StringTable.ppk(19476));
       materialLabels[m.Guid] = re;
@@ -130,7 +130,7 @@ class ModelWriter
     string nom;
     if (memberLabels.TryGetValue(member.Guid, out nom))
       return nom;
-    nom = member.drp(textWriter, UnitScale, memberLabels.Count + 1);
+    nom = member.WriteNodeSet(textWriter, UnitScale, memberLabels.Count + 1);
     memberLabels[member.Guid] = nom;
     return nom;
     }

@@ -40,7 +40,7 @@ class PointObjectSet
     }
 
     // The point object nearest to the location, or null when the row is empty.
-    internal RhinoObject bhe(Point3d location)
+    internal RhinoObject NearestObject(Point3d location)
     {
         PointObject nearest = null;
         foreach (PointObject po in Objects)

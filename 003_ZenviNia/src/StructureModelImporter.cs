@@ -377,9 +377,9 @@ class StructureModelImporter
         for (int i = 0; i < l1.Count; i++)
         {
             n1 = null;
-            // bhe maps an ordered location back to its point object so an existing node definition
+            // NearestObject maps an ordered location back to its point object so an existing node definition
             // stored on it can be reused.
-            sgint = ((PointObject)firstRow.bhe(l1[i])).Attributes.GetUserString(key);  
+            sgint = ((PointObject)firstRow.NearestObject(l1[i])).Attributes.GetUserString(key);  
             if (!String.IsNullOrEmpty(sgint)) n1 = ZenviNia.Structure.StructNode.Parse(Model, sgint);
             if (n1 == null)
             {
@@ -392,7 +392,7 @@ class StructureModelImporter
         for (int i = 0; i < l2.Count; i++)
         {
             n1 = null;
-            sgint = ((PointObject)secondRow.bhe(l2[i])).Attributes.GetUserString(key);
+            sgint = ((PointObject)secondRow.NearestObject(l2[i])).Attributes.GetUserString(key);
             if (!String.IsNullOrEmpty(sgint)) n1 = ZenviNia.Structure.StructNode.Parse(Model, sgint);
             if (n1 == null)
             {

@@ -58,11 +58,11 @@ namespace ZenviNia.Tests
             Assert.Equal("12", FieldParser.GetTag(field));
             Assert.Equal(12, FieldParser.getLinkedID(field));
             Assert.Equal(0, FieldParser.getLinkedID("APPLIED-TEMPER"));
-            string options = FieldParser.ceh(field);
-            Assert.Equal("TOP", FieldParser.cei(options, "ip"));
-            Assert.Equal("", FieldParser.cei(options, "NOCAP"));
-            Assert.Null(FieldParser.cei(options, "MESH"));
-            Assert.Equal("NOCAP IP=BOTTOM", FieldParser.cek(options, "IP", "BOTTOM"));
+            string options = FieldParser.GetOptions(field);
+            Assert.Equal("TOP", FieldParser.GetOptionValue(options, "ip"));
+            Assert.Equal("", FieldParser.GetOptionValue(options, "NOCAP"));
+            Assert.Null(FieldParser.GetOptionValue(options, "MESH"));
+            Assert.Equal("NOCAP IP=BOTTOM", FieldParser.SetOptionValue(options, "IP", "BOTTOM"));
             int id = 5;
             Assert.False(FieldParser.parseIntOld("x", ref id));
             Assert.Equal(5, id);

@@ -88,7 +88,7 @@ namespace ZenviNia.Tests
             new BranoRia(null);
             RhinoDoc doc = RhinoDoc.ActiveDoc;
             StructureAnalysisModel model = new StructureAnalysisModel();
-            Assert.True(model.bwl(doc, true, false, path));
+            Assert.True(model.ReadModel(doc, true, false, path));
             File.Delete(path);
             StructureModelBuilder built = model.AnalysisModel;
             Assert.Equal(3, built.Nodes.Count(n => n != null));

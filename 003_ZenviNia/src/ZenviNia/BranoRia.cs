@@ -143,7 +143,7 @@ namespace ZenviNia
       try
       {
         Structure.StructureAnalysisModel model = new Structure.StructureAnalysisModel();
-        if (!model.bwl(doc, fromFile, interactive, file))
+        if (!model.ReadModel(doc, fromFile, interactive, file))
           return false;
         analysisModel = model;
         return true;

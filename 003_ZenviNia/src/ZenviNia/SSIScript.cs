@@ -15,9 +15,9 @@ namespace ZenviNia {
 		public bool openModel(string filepath) {
 			StructureAnalysisModel sam=new StructureAnalysisModel();
 
-			// Returns bwl's result unchanged, loading into whichever document is active at call
+			// Returns ReadModel's result unchanged, loading into whichever document is active at call
 			// time.
-			return sam.bwl(RhinoDoc.ActiveDoc,true,false,filepath);
+			return sam.ReadModel(RhinoDoc.ActiveDoc,true,false,filepath);
 
 		}
 

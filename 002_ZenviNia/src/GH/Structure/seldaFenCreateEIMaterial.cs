@@ -97,9 +97,9 @@ namespace ZenviNia.GH.Structure
             string strName = null; 
             if (DA.GetData(0, ref strName))
             {
-                // cpu tells consumers to look up this material by name instead of using
+                // mReferByName tells consumers to look up this material by name instead of using
                 // its own properties.
-                GH_StructMaterial ghMaterial = new GH_StructMaterial(new StructMaterial(0,strName) { cpu = true}); 
+                GH_StructMaterial ghMaterial = new GH_StructMaterial(new StructMaterial(0,strName) { mReferByName = true}); 
                 DA.SetData(0, ghMaterial);
             }
         }

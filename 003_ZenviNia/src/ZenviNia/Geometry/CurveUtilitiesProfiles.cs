@@ -11,14 +11,14 @@ namespace ZenviNia.Geometry
     {
         // Frame of a section at parameter t of the centre line: x along the tangent, z toward the reference
         // point, then rotated about x by rotation degrees.
-        internal static Plane bbt(double t, Point3d referencePoint, double rotation, Curve centerLine)
+        internal static Plane SectionPlaneAt(double t, Point3d referencePoint, double rotation, Curve centerLine)
         {
             Point3d pt = centerLine.PointAt(t);
-            return bbu(pt, pt + centerLine.TangentAt(t), referencePoint, Vector3d.Unset, rotation, Vector3d.ZAxis, Vector3d.YAxis, AXIS.Z, Vector3d.ZAxis, AXIS.Z, Math.Cos(Math.PI / 180));
+            return ElementLocalPlane(pt, pt + centerLine.TangentAt(t), referencePoint, Vector3d.Unset, rotation, Vector3d.ZAxis, Vector3d.YAxis, AXIS.Z, Vector3d.ZAxis, AXIS.Z, Math.Cos(Math.PI / 180));
         }
         // The curve as a polyline: its own points when it is one, else points along it until each chord lies
         // within tol of the curve; collinear points (within angleTol) are then dropped.
-        internal static Polyline azh(Curve c, double tol, double minLength, double angleTol)
+        internal static Polyline CurveToPolyline(Curve c, double tol, double minLength, double angleTol)
         {
             if (c == null)
                 return null;
@@ -166,7 +166,7 @@ namespace ZenviNia.Geometry
             Polyline pl;
             if (!c.TryGetPolyline(out pl) && c.TryGetArc(out Arc arc, tol))
                 return new ArcCurve(arc);
-            pl = azh(c, tol, minLength, angleTol);
+            pl = CurveToPolyline(c, tol, minLength, angleTol);
             PolyCurve result = new PolyCurve();
             for (int i = 1; i < pl.Count; i++)
                 result.Append(new LineCurve(pl[i - 1], pl[i]));

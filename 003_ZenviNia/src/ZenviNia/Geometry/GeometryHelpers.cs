@@ -73,7 +73,7 @@ namespace ZenviNia.Geometry
         // else the reference point vref when valid, else the default direction for vertical or non-vertical
         // elements (vertical when |cos| of the angle between x and verticalDir exceeds verticalTol). The frame is
         // then rotated about x by rotation degrees, counterclockwise positive.
-        internal static Plane bbu(Point3d pt, Point3d v, Point3d vref, Vector3d pointOffset, double rotation, Vector3d verticalDir, Vector3d defaultVertical, AXIS axisVertical, Vector3d defaultNonVertical, AXIS axisNonVertical, double verticalTol)
+        internal static Plane ElementLocalPlane(Point3d pt, Point3d v, Point3d vref, Vector3d pointOffset, double rotation, Vector3d verticalDir, Vector3d defaultVertical, AXIS axisVertical, Vector3d defaultNonVertical, AXIS axisNonVertical, double verticalTol)
         {
             Vector3d x = v - pt;
             if (!x.Unitize())
@@ -135,7 +135,7 @@ namespace ZenviNia.Geometry
     {
         // Solid of the given thickness from a planar face, half on each side of its plane; straight sides between
         // the ends of each edge. The face is returned unchanged when it is not planar or the pieces do not join.
-        internal static Brep aom(Brep face, double thickness, double tol)
+        internal static Brep Thicken(Brep face, double thickness, double tol)
         {
             if (face == null || face.Faces.Count == 0 || thickness <= 0)
                 return face;
@@ -172,7 +172,7 @@ namespace ZenviNia.Geometry
     internal static partial class SectionFactory
     {
         // Section between a (ratio 0) and b (ratio 1), with its cross-section geometry generated.
-        internal static StructBaseProperties daf(StructBaseProperties a, StructBaseProperties b, double ratio, bool forceSecCentroid, double tol)
+        internal static StructBaseProperties InterpolateSection(StructBaseProperties a, StructBaseProperties b, double ratio, bool forceSecCentroid, double tol)
         {
             StructBaseProperties s = a.extrapSect2d(b, ratio);
             if (s != null)

@@ -14,7 +14,7 @@ namespace ZenviNia.SolviFen
         /// A brep lofted through the section curves in order, capped where planar; null when the
         /// loft fails.
         /// </summary>
-        public static Brep alj(List<Curve> curves, double tolerance)
+        public static Brep CreateLoft(List<Curve> curves, double tolerance)
         {
             Brep[] breps = Brep.CreateFromLoft(curves, Point3d.Unset, Point3d.Unset, LoftType.Normal, false);
             if (breps == null || breps.Length == 0)

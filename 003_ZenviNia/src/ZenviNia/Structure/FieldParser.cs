@@ -71,7 +71,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// The options of the field: everything after its first word.
         /// </summary>
-        internal static string ceh(string field)
+        internal static string GetOptions(string field)
         {
             if (field == null)
                 return "";
@@ -83,7 +83,7 @@ namespace ZenviNia.Structure
         /// The value of option key (case ignored): the text after "=", "" for a flag, null when the
         /// option is absent.
         /// </summary>
-        internal static string cei(string options, string key)
+        internal static string GetOptionValue(string options, string key)
         {
             if (string.IsNullOrEmpty(options))
                 return null;
@@ -100,7 +100,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// The options with option key set to value, replacing an earlier value of key.
         /// </summary>
-        internal static string cek(string options, string key, string value)
+        internal static string SetOptionValue(string options, string key, string value)
         {
             List<string> words = new List<string>();
             if (!string.IsNullOrEmpty(options))

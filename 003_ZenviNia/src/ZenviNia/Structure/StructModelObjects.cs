@@ -175,7 +175,7 @@ namespace ZenviNia.Structure
             Brep b = CreatePlanarBrep(ref c);
             if (b == null)
                 return Guid.Empty;
-            b = BrepThickener.aom(b, prop.mThickness, doc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD);
+            b = BrepThickener.Thicken(b, prop.mThickness, doc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD);
             b.Transform(SolviFen.SolviFen.mXformToCAD);
             ObjectAttributes attr = doc.CreateDefaultAttributes();
             attr.Name = genName();
@@ -198,7 +198,7 @@ namespace ZenviNia.Structure
             isArc = arc; this.x = x; this.y = y; this.length = length; this.theta1 = theta1; this.theta2 = theta2;
         }
         // Builds the curve from the definition.
-        internal void cqn()
+        internal void buildCurve()
         {
             double a1 = theta1 * Math.PI / 180, a2 = theta2 * Math.PI / 180;
             Point3d o = new Point3d(x, y, 0);
@@ -215,7 +215,7 @@ namespace ZenviNia.Structure
         internal Curve getCurve(bool toCAD)
         {
             if (curve == null)
-                cqn();
+                buildCurve();
             if (curve == null)
                 return null;
             Curve c = curve.DuplicateCurve();
@@ -258,7 +258,7 @@ namespace ZenviNia.Structure
         public MemberItem() { }
         internal MemberItem(int id, string name) : base(id, name) { }
         // Writes the set definition under the next free number and returns its label.
-        internal string drp(TextWriter writer, double scale, int number)
+        internal string WriteNodeSet(TextWriter writer, double scale, int number)
         {
             string label = "NodeSet" + number.ToString();
             writer.WriteLine($"ggSet Type = NewNodeSet Name = {label} Title = \"{Name}\";");

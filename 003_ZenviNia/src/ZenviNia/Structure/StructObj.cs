@@ -59,7 +59,7 @@ namespace ZenviNia.Structure
         internal string mDescription = "";
         internal int mGroup;
         internal bool mDummy;
-        internal bool cpu;
+        internal bool mReferByName;
         internal Color mColour = Color.Empty;
         public Guid Guid { get; set; } = Guid.NewGuid();
         internal StructureAnalysisModel Host;
@@ -79,7 +79,7 @@ namespace ZenviNia.Structure
             mDescription = o.mDescription;
             mGroup = o.mGroup;
             mDummy = o.mDummy;
-            cpu = o.cpu;
+            mReferByName = o.mReferByName;
             mColour = o.mColour;
             Guid = o.Guid;
             Host = o.Host;

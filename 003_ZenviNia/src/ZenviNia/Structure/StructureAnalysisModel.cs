@@ -642,7 +642,7 @@ namespace ZenviNia.Structure
 		// into doc. Interactive runs show the import options first and pick the file in a dialog; a
 		// run that is not interactive asks the path on the command line. True when at least one
 		// record was read.
-		internal bool bwl(RhinoDoc doc, bool fromFile, bool interactive, string path)
+		internal bool ReadModel(RhinoDoc doc, bool fromFile, bool interactive, string path)
 		{
 			if (interactive && !ShowBakeOptionsDialog(true, fromFile))
 			{
@@ -1100,7 +1100,7 @@ namespace ZenviNia.Structure
 				StructGridLine structGridLine = AnalysisModel.GridLines[i];
 				if (structGridLine != null)
 				{
-					structGridLine.cqn();
+					structGridLine.buildCurve();
 					Curve curve = structGridLine.getCurve(true);
 					if (curve != null)
 					{

@@ -295,5 +295,5 @@ internal class AttributeKeys
     internal static string TagKey = StringTable.Get(16611);
     internal static string UserStringKey = StringTable.Get(31890);
     // Key of the user string holding the section definition of a drawn element.
-    internal static string ckr = "SectionDefinition";
+    internal static string SectionDefinitionKey = "SectionDefinition";
 }

@@ -613,7 +613,7 @@ namespace ZenviNia.Structure.Elements
                 vz.Unitize();
                 Point3d orig = GetLabelPoint();
 
-                if(prp != null && prp.czi)
+                if(prp != null && prp.mLocalAxesFromGlobal)
                 {
                     if (Math.Abs(Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(vz, Vector3d.XAxis))) > Host.AngleCosineTolerance)
                     {
@@ -731,7 +731,7 @@ namespace ZenviNia.Structure.Elements
 
         internal Plane GetPlane(Point3d pt, Point3d v, Point3d vref)
         {
-            return CurveUtilities.bbu(pt, v, vref, pointOffset, RotationAngleCore, mVerticalDirection, mDefaultDirectionWhenVertical, mOrientionAxisWhenVertical, mDefaultDirectionWhenNonVertical, mOrientationAxisWhenNonVertical, verticalTolerance);
+            return CurveUtilities.ElementLocalPlane(pt, v, vref, pointOffset, RotationAngleCore, mVerticalDirection, mDefaultDirectionWhenVertical, mOrientionAxisWhenVertical, mDefaultDirectionWhenNonVertical, mOrientationAxisWhenNonVertical, verticalTolerance);
         }
 
         public virtual Plane OrientationPlane()
@@ -794,9 +794,9 @@ namespace ZenviNia.Structure.Elements
                 vz.Unitize();
                 Point3d orig = GetLabelPoint();
 
-                // Without the czi flag, local X follows the first edge and is rotated about the
+                // Without the mLocalAxesFromGlobal flag, local X follows the first edge and is rotated about the
                 // normal by RotationAngleCore degrees.
-                if( prp == null || !prp.czi)
+                if( prp == null || !prp.mLocalAxesFromGlobal)
                 {
                     Vector3d v1 = p2 - p1;
                     v1.Unitize();
@@ -810,7 +810,7 @@ namespace ZenviNia.Structure.Elements
                     return new Plane(orig, v1, v2);
                 }
 
-                // With the czi flag, the axes come from global Z, or from global X when the normal
+                // With the mLocalAxesFromGlobal flag, the axes come from global Z, or from global X when the normal
                 // lies close to X.
                 if (Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vz)) > Host.AngleCosineTolerance)
                 {
@@ -1402,7 +1402,7 @@ namespace ZenviNia.Structure.Elements
                     }
                 }
                 if (prp != null)
-                    attr.SetUserString(AttributeKeys.ckr, prp.Definition);
+                    attr.SetUserString(AttributeKeys.SectionDefinitionKey, prp.Definition);
             }
             else
             {
@@ -1506,7 +1506,7 @@ namespace ZenviNia.Structure.Elements
                     // The planar face is thickened into a solid. Its id is then stored on the
                     // element's analysis object under TagKey.
                     if (thk > 0)
-                        br = BrepThickener.aom(br, thk, tol);
+                        br = BrepThickener.Thicken(br, thk, tol);
                     br.Transform(SolviFen.SolviFen.mXformToCAD);
                     Guid = RhinoDoc.ActiveDoc.Objects.AddBrep(br, attr);
                     RhinoObject ro = RhinoDoc.ActiveDoc.Objects.Find(Guid);
@@ -1529,7 +1529,7 @@ namespace ZenviNia.Structure.Elements
             StructPropSec prop = Host.AnalysisModel.PropSections[propId];
             if (prop == null)
                 return Index;
-            if (!prop.AnalysisFlags.dbo)
+            if (!prop.AnalysisFlags.NonLinearGeometry)
                 return Index;
             Curve axis = ElementCurve;
             if (axis == null)
@@ -1545,7 +1545,7 @@ namespace ZenviNia.Structure.Elements
                 // The index of the last element sets a hard limit for the continuation scans
                 // below.
                 int elemSpanLimit = Host.AnalysisModel.Elements.Last;
-                if (!prop.AnalysisFlags.dbn)
+                if (!prop.AnalysisFlags.ShowAxis)
                 {
                     StructElem nextElem;
                     
@@ -1791,7 +1791,7 @@ namespace ZenviNia.Structure.Elements
                 // The start profile is blended between this section and the next element's
                 // section. The ratio is the distance from the extended start to the next element's
                 // midpoint, divided by the distance between the two element midpoints.
-                cStart = SectionFactory.daf(sp, sp2, sub / tot, false, tol).getOuterProfileCurveSI(prop.CardinalPointRef, true);
+                cStart = SectionFactory.InterpolateSection(sp, sp2, sub / tot, false, tol).getOuterProfileCurveSI(prop.CardinalPointRef, true);
             }
             if (e2.mSectTransform.IsValid)
                 cStart.Transform(e2.mSectTransform);
@@ -1864,14 +1864,14 @@ namespace ZenviNia.Structure.Elements
                 StructBaseProperties sp2 = prop1.BaseProperties;
                 // The end profile is blended from the last section toward the previous element's
                 // section. This mirrors the blend used at the start.
-                cEnd = SectionFactory.daf(sp, sp2, sub / tot, false, tol).getOuterProfileCurveSI(prop.CardinalPointRef, true);
+                cEnd = SectionFactory.InterpolateSection(sp, sp2, sub / tot, false, tol).getOuterProfileCurveSI(prop.CardinalPointRef, true);
             }
 
             if (e3.mSectTransform.IsValid)
                 cEnd.Transform(e3.mSectTransform);
             cEnd.Transform(xfEnd);
             crvs.Add(cEnd);
-            Brep brOut = SolviFen.SolviFen.alj(crvs, tol);
+            Brep brOut = SolviFen.SolviFen.CreateLoft(crvs, tol);
             if (brOut != null)
             {
                 if (start_offset != null || end_offset != null)
@@ -1935,15 +1935,15 @@ namespace ZenviNia.Structure.Elements
             if (!xfUcs.IsValid)
                 return null;
             StructPropSec prop = Host.AnalysisModel.PropSections[propId];
-            prop.BaseProperties.extrapSect2d(prop.AnalysisFlags.dbm);
-            // The same scaled section is used at both ends: dbm at the start and its reciprocal at
+            prop.BaseProperties.extrapSect2d(prop.AnalysisFlags.ChordRatio);
+            // The same scaled section is used at both ends: ChordRatio at the start and its reciprocal at
             // the end, with the end placed one element length along local X.
-            crvs.Add(prop.BaseProperties.extrapSect2d(prop.AnalysisFlags.dbm).getOuterProfileCurveSI(prop.CardinalPointRef, true));
-            crvs.Add(prop.BaseProperties.extrapSect2d(1 / prop.AnalysisFlags.dbm).getOuterProfileCurveSI(prop.CardinalPointRef, true));
+            crvs.Add(prop.BaseProperties.extrapSect2d(prop.AnalysisFlags.ChordRatio).getOuterProfileCurveSI(prop.CardinalPointRef, true));
+            crvs.Add(prop.BaseProperties.extrapSect2d(1 / prop.AnalysisFlags.ChordRatio).getOuterProfileCurveSI(prop.CardinalPointRef, true));
             crvs[0].Transform(xfUcs);
             Transform xf = Transform.Translation(new Vector3d (ElementCurve.GetLength(), 0, 0));
             crvs[1].Transform(xfUcs * xf);
-            Brep br = SolviFen.SolviFen.alj(crvs, tol);
+            Brep br = SolviFen.SolviFen.CreateLoft(crvs, tol);
             if(br != null)
                 br.Transform(SolviFen.SolviFen.mXformToCAD);
             return br;
@@ -2093,7 +2093,7 @@ namespace ZenviNia.Structure.Elements
                 return false;
             if (prp2.GetOuterProfileCurve() == null)
                 return false;
-            if (prp2.AnalysisFlags.dbn)
+            if (prp2.AnalysisFlags.ShowAxis)
                 return false;
             if (prp2.AnalysisFlags.dbe)
                 return false;
@@ -2144,7 +2144,7 @@ namespace ZenviNia.Structure.Elements
                     return false;
                 if (prp2.GetOuterProfileCurve() == null)
                     return false;
-                if (prp2.AnalysisFlags.dbn)
+                if (prp2.AnalysisFlags.ShowAxis)
                     return false;
                 if (e1.mSectTransform != e2.mSectTransform)
                     break;
@@ -2469,12 +2469,12 @@ namespace ZenviNia.Structure.Elements
                 // If a GUID is already stored in the element's field text, it is reused. Otherwise
                 // the new element keeps its own GUID. Either way, the GUID in use is written back
                 // into the field text.
-                string guidStr = FieldParser.cei(mDescription, attributeName);
+                string guidStr = FieldParser.GetOptionValue(mDescription, attributeName);
                 Guid gd = Guid.NewGuid();
                 if (!string.IsNullOrEmpty(guidStr) && Guid.TryParse(guidStr, out gd))
                     el.Guid = gd;
 
-                mDescription = FieldParser.cek(mDescription, attributeName, el.Guid.ToString());
+                mDescription = FieldParser.SetOptionValue(mDescription, attributeName, el.Guid.ToString());
                 // Every member of a merged chain points to the same built element, which stops
                 // later chain searches from picking them up again.
                 if(se2.Count > 1)
@@ -2683,10 +2683,10 @@ namespace ZenviNia.Structure.Elements
                     return null;
                 if(mat == null && p.mMatIndex > 0)
                     mat = Host.AnalysisModel.Materials[p.mMatIndex];
-                // Thickness is taken from the element first, then from the property's cze, then
+                // Thickness is taken from the element first, then from the property's mAnalysisThickness, then
                 // from the property's thickness, whichever is first above 1e-6.
                 if (thk < tol)
-                    thk = p.cze;
+                    thk = p.mAnalysisThickness;
                 if (thk < tol)
                     thk = p.mThickness;
             }
@@ -2785,7 +2785,7 @@ namespace ZenviNia.Structure.Elements
                             IfcWallType st = null;
                             if (!cm.WallTypes.TryGetValue(pr.Index, out st))
                             {
-                                IfcMaterialLayer ml = pr.czo(host.Database, cm);
+                                IfcMaterialLayer ml = pr.getMaterialLayer(host.Database, cm);
                                 if (ml == null)
                                     return null;
                                 st = new IfcWallType(pr.Name, new IfcMaterialLayerSet(ml, ""), IfcWallTypeEnum.STANDARD);

@@ -8,16 +8,16 @@ namespace ZenviNia.Structure.Lorvilor
     // Line geometry attribute of the analysis program: a named section with the properties of its shape.
     public class LorvilorGeometryLine : StructPropSec
     {
-        internal string cqk = "";
+        internal string _title = "";
         protected StructBaseProperties _props;
-        internal LorvilorGeometryLine(string name, StructBaseProperties props) { cqk = name; Name = name; _props = props; Guid = Guid.NewGuid(); }
+        internal LorvilorGeometryLine(string name, StructBaseProperties props) { _title = name; Name = name; _props = props; Guid = Guid.NewGuid(); }
         internal string WriteLorvilorLine(TextWriter tw, double scale, int id) { return write(tw, scale, id); }
         // Writes the attribute with the section values in the export length unit (area scale², inertia scale⁴) and returns its label.
         internal override string write(TextWriter tw, double scale, int groupID)
         {
             string label = "GeometryLine" + groupID.ToString();
             string values = _props == null ? "" : $" A = {_props.A * scale * scale} Iyy = {_props.Iyy * Math.Pow(scale, 4)} Izz = {_props.Izz * Math.Pow(scale, 4)} J = {_props.It * Math.Pow(scale, 4)} Asy = {_props.Asy * scale * scale} Asz = {_props.Asz * scale * scale}";
-            tw.WriteLine($"ggSet Type = NewGeometryLine Name = {label} Title = \"{cqk}\"{values};");
+            tw.WriteLine($"ggSet Type = NewGeometryLine Name = {label} Title = \"{_title}\"{values};");
             return label;
         }
     }

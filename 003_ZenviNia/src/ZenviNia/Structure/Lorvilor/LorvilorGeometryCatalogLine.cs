@@ -17,9 +17,9 @@ namespace ZenviNia.Structure.Lorvilor
 			// Every command below reuses this exact string, so all assignments land on the same
 			// line group.
 			string ans = "GROUP \"line_" + groupID.ToString();
-			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 "+ ans + " " + cqk + " /");
+			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 "+ ans + " " + _title + " /");
 			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 " + ans + " ");
-			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 " + ans + " " + _mattype + " " + _catalog + " " + cqk + " ");
+			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 " + ans + " " + _mattype + " " + _catalog + " " + _title + " ");
 			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 " + ans + " 0 ");
 			return ans;
 		}

@@ -15,7 +15,7 @@ namespace ZenviNia.Structure.Lorvilor
         internal override string write(TextWriter tw, double scale, int groupID)
         {
             string label = "GeometryLine" + groupID.ToString();
-            tw.WriteLine($"ggSet Type = NewGeometryLine Name = {label} Title = \"{cqk}\" Profile = \"{_props}\";");
+            tw.WriteLine($"ggSet Type = NewGeometryLine Name = {label} Title = \"{_title}\" Profile = \"{_props}\";");
             return label;
         }
     }

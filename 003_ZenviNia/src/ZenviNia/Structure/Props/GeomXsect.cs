@@ -28,21 +28,21 @@ namespace ZenviNia.Structure.Props
             mName = name; mOuterSectMesh = outerSectMesh; mInnerSectMesh = innerSectMesh; mOuterSideMesh = outerSideMesh; mInnerSideMesh = innerSideMesh;
         }
         // Sets the section from its profile curves; with forceSecCentroid the centroid is moved to the origin.
-        internal void csw(List<Curve> curves, List<Curve> noFillets, bool forceSecCentroid, double tol)
+        internal void SetFromCurves(List<Curve> curves, List<Curve> noFillets, bool forceSecCentroid, double tol)
         {
             mLoops = curves.Where(c => c != null).Select(c => ToPoints(c, tol)).ToList();
             mLoopsNoFillets = (noFillets == null || noFillets.Count == 0 ? curves : noFillets).Where(c => c != null).Select(c => ToPoints(c, tol)).ToList();
             Integrate(mLoops, out double a, out Point3d c0, out double iy, out double iz);
             mCentroid = c0;
             if (forceSecCentroid)
-                cte(Transform.Translation(-c0.X, -c0.Y, -c0.Z));
+                TransformBy(Transform.Translation(-c0.X, -c0.Y, -c0.Z));
         }
         // Rotates the section about the member axis (x) through the origin.
-        internal void csy(double radAng, bool setVectors, bool forceSecCentroid, double tol)
+        internal void Rotate(double radAng, bool setVectors, bool forceSecCentroid, double tol)
         {
-            cte(Transform.Rotation(radAng, Vector3d.XAxis, Point3d.Origin));
+            TransformBy(Transform.Rotation(radAng, Vector3d.XAxis, Point3d.Origin));
         }
-        internal void cte(Transform xform)
+        internal void TransformBy(Transform xform)
         {
             foreach (List<Point3d> loop in mLoops.Concat(mLoopsNoFillets))
                 for (int i = 0; i < loop.Count; i++)
@@ -53,8 +53,8 @@ namespace ZenviNia.Structure.Props
                 }
             mCentroid.Transform(xform);
         }
-        internal double cta() { Bounds(mLoopsNoFillets, out double y0, out double z0, out double y1, out double z1); return y1 - y0; }
-        internal double ctb() { Bounds(mLoopsNoFillets, out double y0, out double z0, out double y1, out double z1); return z1 - z0; }
+        internal double GetWidth() { Bounds(mLoopsNoFillets, out double y0, out double z0, out double y1, out double z1); return y1 - y0; }
+        internal double GetDepth() { Bounds(mLoopsNoFillets, out double y0, out double z0, out double y1, out double z1); return z1 - z0; }
 
         // Offset that puts the insertion point at the origin: LEFT/RIGHT are the least/greatest y,
         // BOT/TOP the least/greatest z, MID the middle of the bounds, CENTROID the centroid and DEFAULT the section as defined.

@@ -389,7 +389,7 @@ namespace ZenviNia.Structure.Props
         public override void computeAttributes()
         {
             GeomXsect g = new GeomXsect(mName, null, null, null, null);
-            g.csw(mCurves, null, false, 1e-6);
+            g.SetFromCurves(mCurves, null, false, 1e-6);
             GeomXsect.SetProperties(this, g.mLoops);
             // An unnamed profile is titled by its perimeter, as StructGeoPerim is.
             if (mName == "")

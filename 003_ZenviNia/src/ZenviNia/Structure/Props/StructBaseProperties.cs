@@ -786,7 +786,7 @@ namespace ZenviNia.Structure.Props
         {
             if (mGeom != null)
             {
-                mGeom.csy(radAng, setVectors, forceSecCentroid, tol);
+                mGeom.Rotate(radAng, setVectors, forceSecCentroid, tol);
                 return true;
             }
             return false;
@@ -796,7 +796,7 @@ namespace ZenviNia.Structure.Props
         {
             if (mGeom != null)
             {
-                mGeom.cte(xform); return true;
+                mGeom.TransformBy(xform); return true;
             }
             return false;
         }
@@ -836,9 +836,9 @@ namespace ZenviNia.Structure.Props
         public virtual void genGeomXSect(bool forceSecCentroid, double tol)
         { }
         public virtual double getWidth()
-        { return mGeom.cta(); }
+        { return mGeom.GetWidth(); }
         public virtual double getDepth()
-        { return mGeom.ctb(); }
+        { return mGeom.GetDepth(); }
         internal virtual bool GenerateMeshes(double Tol, ref Mesh outerSectMesh, ref Mesh innerSectMesh, ref Mesh outerSideMesh, ref Mesh innerSideMesh)
         { return false; }
         /// <summary>
@@ -851,7 +851,7 @@ namespace ZenviNia.Structure.Props
             Mesh outerSideMesh = null; Mesh innerSideMesh = null;
             this.GenerateMeshes(1, ref outerSectMesh, ref innerSectMesh, ref outerSideMesh, ref innerSideMesh);
             GeomXsect gx = new GeomXsect(mName, outerSectMesh, innerSectMesh, outerSideMesh, innerSideMesh);
-            gx.csw(curves, noFillets, forceSecCentroid, tol);
+            gx.SetFromCurves(curves, noFillets, forceSecCentroid, tol);
             return gx;
         }
 

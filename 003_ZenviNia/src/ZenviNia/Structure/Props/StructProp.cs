@@ -44,14 +44,14 @@ namespace ZenviNia.Structure.Props
     [Serializable()]
     public class AnalysisResult
     {
-        internal bool dbd;              // ECCEN: eccentric member
-        internal bool dbi = true;       // eccentricity in local axes ('A' after ECCEN clears it)
+        internal bool Eccentric;              // ECCEN: eccentric member
+        internal bool EccentricityInLocalAxes = true;       // eccentricity in local axes ('A' after ECCEN clears it)
         internal Vector3d dbj = Vector3d.Zero; // eccentricity vector
         internal double dbk, dbl;       // start and end extensions (TAPER, RELATIVE, RELABOVE)
         internal bool dbe, dbf, dbg, dbh; // CONTINUOUS, FIX, INPLANE, REGION
-        internal double dbm = 1;        // CHORDRATIO: end section scale of a tapered member
-        internal bool dbn;              // SHOWAXIS
-        internal bool dbo = true;       // geometric non-linearity (NoNLgeom clears it)
+        internal double ChordRatio = 1;        // CHORDRATIO: end section scale of a tapered member
+        internal bool ShowAxis;              // SHOWAXIS
+        internal bool NonLinearGeometry = true;       // geometric non-linearity (NoNLgeom clears it)
     }
 
     // Property of 2D elements: thickness, material and kind.
@@ -67,9 +67,9 @@ namespace ZenviNia.Structure.Props
         internal double mThickness;
         internal PROP2DTYPE czc = PROP2DTYPE.SHELL;
         // Thickness used in the analysis when it differs from the drawn one (0: the same).
-        internal double cze;
+        internal double mAnalysisThickness;
         // Local x of the elements follows the global x projected on the element rather than its first edge.
-        internal bool czi;
+        internal bool mLocalAxesFromGlobal;
 
         public Struct2DProp() { }
         internal Struct2DProp(int id, string name) : base(id, name) { }
@@ -85,7 +85,7 @@ namespace ZenviNia.Structure.Props
             }
         }
         // IFC material layer of the property's thickness and material.
-        internal IfcMaterialLayer czo(DatabaseIfc db, StructureModel.TypeCache cm)
+        internal IfcMaterialLayer getMaterialLayer(DatabaseIfc db, StructureModel.TypeCache cm)
         {
             StructMaterial mat = Host == null || Host.AnalysisModel == null || mMatIndex <= 0 ? null : Host.AnalysisModel.Materials[mMatIndex];
             IfcMaterial mt = mat == null ? null : mat.ToIfcMaterial(db, cm);

@@ -286,7 +286,7 @@ namespace ZenviNia.Structure.Props
             int i = str.IndexOf("ECCEN", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
-                AnalysisFlags.dbd = true;
+                AnalysisFlags.Eccentric = true;
                 i += 4;
                 int dummy;
                 while (i < str.Length && (string.Compare(str.Substring(i, 1), "A", true) != 0 && !int.TryParse(str.Substring(i, 1), out dummy)))
@@ -295,7 +295,7 @@ namespace ZenviNia.Structure.Props
                 {
                     if (string.Compare(str.Substring(i, 1), "A", true) == 0)
                     {
-                        AnalysisFlags.dbi = false;
+                        AnalysisFlags.EccentricityInLocalAxes = false;
                         i++;
                     }
                     // The rest of the title is split on commas and the first three values become
@@ -351,13 +351,13 @@ namespace ZenviNia.Structure.Props
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbm = ggBasic.extractInitialNumber(str.Substring(i + 4), ref d);
+                AnalysisFlags.ChordRatio = ggBasic.extractInitialNumber(str.Substring(i + 4), ref d);
             }
             if (str.IndexOf("SHOWAXIS", StringComparison.InvariantCultureIgnoreCase) >= 0)
-                AnalysisFlags.dbn = true;
+                AnalysisFlags.ShowAxis = true;
             // Unlike the other flags, this one is cleared rather than set.
             if (str.IndexOf("NoNLgeom", StringComparison.InvariantCultureIgnoreCase) >= 0)
-                AnalysisFlags.dbo = false;
+                AnalysisFlags.NonLinearGeometry = false;
             if (str.IndexOf("EXTERNAL", System.StringComparison.InvariantCultureIgnoreCase) >= 0)
                 capped = false;
             // Geometry build errors are swallowed, and a missing definition is only reported, so
@@ -486,17 +486,17 @@ namespace ZenviNia.Structure.Props
             }
             // The insert point, NOCAP and MESH options are read from the first field whatever the
             // record kind.
-            string str = FieldParser.ceh(arrText[0]);
-            string result = FieldParser.cei(str, "IP");
+            string str = FieldParser.GetOptions(arrText[0]);
+            string result = FieldParser.GetOptionValue(str, "IP");
             try
             {
                 if (!string.IsNullOrEmpty(result))
                     Enum.TryParse(result, out mInsertPoint);
             }
             catch (Exception) { }
-            if (FieldParser.cei(str, "NOCAP") != null)
+            if (FieldParser.GetOptionValue(str, "NOCAP") != null)
                 capped = false;
-            if (FieldParser.cei(str, "MESH") != null)
+            if (FieldParser.GetOptionValue(str, "MESH") != null)
                 Mesh = true;
 
             mstrMemberDef = str;
@@ -673,7 +673,7 @@ namespace ZenviNia.Structure.Props
             }
             int ipList = get3DLayer();
             RhinoObject obj;
-            double extrap = AnalysisFlags.dbm;
+            double extrap = AnalysisFlags.ChordRatio;
             // A chord ratio of exactly 1 gives a straight unit-length solid. Any other value lofts
             // a section scaled by the ratio into one scaled by its inverse over a length of 1; a
             // ratio of 0 gives an infinite inverse scale.
@@ -911,7 +911,7 @@ namespace ZenviNia.Structure.Props
                 }
                 else
                 {
-                    Polyline pline = CurveUtilities.azh(c, tol, tol, angleTol);
+                    Polyline pline = CurveUtilities.CurveToPolyline(c, tol, tol, angleTol);
                     BaseProperties = new StructGeoPerim(pline, 1);
                     definitionText = BaseProperties.Title;
                     return true;
@@ -955,10 +955,10 @@ namespace ZenviNia.Structure.Props
                         // The longest loop goes first because the perimeter takes the first
                         // polyline as the outer boundary.
                         List<Polyline> plines = new List<Polyline>();
-                        plines.Add(CurveUtilities.azh(joined[ind], tol, tol, angleTol));
+                        plines.Add(CurveUtilities.CurveToPolyline(joined[ind], tol, tol, angleTol));
                         for (int i = 0; i < joined.Length; i++)
                             if (i != ind)
-                                plines.Add(CurveUtilities.azh(joined[i], tol, tol, angleTol));
+                                plines.Add(CurveUtilities.CurveToPolyline(joined[i], tol, tol, angleTol));
 
                         BaseProperties = new StructGeoPerim(plines, tol, 1);
                         definitionText = BaseProperties.Title;
@@ -980,7 +980,7 @@ namespace ZenviNia.Structure.Props
                 return Guid.Empty;
             LineCurve path2d = new LineCurve(beamAxis);
             double sfToCAD = SolviFen.SolviFen.mScaleToCAD;
-            Plane dim = CurveUtilities.bbt(path2d.Domain.Min, referencePoint, orientationAngle, path2d);
+            Plane dim = CurveUtilities.SectionPlaneAt(path2d.Domain.Min, referencePoint, orientationAngle, path2d);
             List<Curve> curves = GetProfileCurvesAt(insertPoint);
             if (curves == null)
                 return Guid.Empty;
@@ -1024,7 +1024,7 @@ namespace ZenviNia.Structure.Props
             // The point and tangent are worked out but not used.
             Point3d pointAt = centerLine.PointAt(param);
             Vector3d vector3d = centerLine.TangentAt(param);
-            Plane plane = CurveUtilities.bbt(param, referencePoint, orientationAngle, centerLine);
+            Plane plane = CurveUtilities.SectionPlaneAt(param, referencePoint, orientationAngle, centerLine);
             Point3d Origin = plane.Origin;
             // Only the plane's origin is moved out of CAD units; its axes are kept, and the CAD
             // transform is applied after the change of basis.
@@ -1056,7 +1056,7 @@ namespace ZenviNia.Structure.Props
                 return null;
             curve = curve.DuplicateCurve();
             Interval domain = centerLine.Domain;
-            Transform ChangeBasis = Transform.ChangeBasis(CurveUtilities.bbt(domain.Min, referencePoint, orientationAngle, centerLine), Plane.WorldXY);
+            Transform ChangeBasis = Transform.ChangeBasis(CurveUtilities.SectionPlaneAt(domain.Min, referencePoint, orientationAngle, centerLine), Plane.WorldXY);
             curve.Transform(ChangeBasis);
             return curve;
         }
@@ -1075,7 +1075,7 @@ namespace ZenviNia.Structure.Props
                 {
                     double length = centerLine.GetLength();
                     Transform xform = Transform.Scale(Plane.WorldXY, length, 1, 1);
-                    Transform ChangeBasis = Transform.ChangeBasis(CurveUtilities.bbt(centerLine.Domain.Min, referencePoint, orientationAngle, centerLine), Plane.WorldXY);
+                    Transform ChangeBasis = Transform.ChangeBasis(CurveUtilities.SectionPlaneAt(centerLine.Domain.Min, referencePoint, orientationAngle, centerLine), Plane.WorldXY);
                     m.Transform(ChangeBasis * xform);
                     return m;
                 }
