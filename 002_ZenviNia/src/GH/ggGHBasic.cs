@@ -62,7 +62,7 @@ namespace ZenviNia.GH
                 ret += "\n" + i.ToString() + " = " + names[i];
             return ret;
         }
-        internal static string apb() { return ggResources.ProductName; }
+        internal static string GetProductName() { return ggResources.ProductName; }
 
         internal static string WrapValue(string lorvilorVar)
         {

@@ -418,7 +418,7 @@ namespace ZenviNia.GH
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            pManager.AddTextParameter("Log", "Log", "Log information for " + ggGHBasic.apb(), GH_ParamAccess.item);
+            pManager.AddTextParameter("Log", "Log", "Log information for " + ggGHBasic.GetProductName(), GH_ParamAccess.item);
             // BIMcollab Zone is the name of the public service this output refers to.
             pManager.AddBooleanParameter("BIMcollab Zone", "Zone", "BIMcollab Zone", GH_ParamAccess.item);
         }
@@ -496,14 +496,14 @@ namespace ZenviNia.GH
             return base.Write(writer);
         }
         public override System.Guid ComponentGuid => new System.Guid("7B107409-0067-45C8-BF0E-AFAEDB50E232");
-        protected override System.Drawing.Bitmap Icon => Properties.Resources.qad;
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.BakeModel;
 
     }
     public class sdrGHBanner : Grasshopper.Kernel.GH_AssemblyInfo
     {
         public override System.Drawing.Bitmap Icon
         {
-            get { return Properties.Resources.qaw; }
+            get { return Properties.Resources.GHBanner; }
         }
         public override string Description
         {

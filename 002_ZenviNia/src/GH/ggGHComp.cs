@@ -288,7 +288,7 @@ namespace ZenviNia.GH
         private static bool complained = false;
         protected List<int> mExistData = new List<int>();
         internal List<Guid> localGuids = new List<Guid>();
-        internal static string OSnl = Environment.NewLine;
+        internal static string NewLine = Environment.NewLine;
         protected string m_strName = "Name", GravityString = "Load", LocalString = "Local", SelfName = "Load";
         public override GH_Exposure Exposure {  get { return GH_Exposure.hidden; } }
         /// <summary>

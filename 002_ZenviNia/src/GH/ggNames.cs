@@ -21,7 +21,7 @@ namespace ZenviNia
     internal static class ggGlobalSettings
     {
         /// <summary>Default name of a baked analysis model.</summary>
-        internal static string aab = "Model";
+        internal static string DefaultModelName = "Model";
     }
     internal static class PluginInfo
     {
@@ -91,43 +91,43 @@ namespace ZenviNia.GH
     internal static class StringsGM
     {
         // Bake: model, path, force, scripts before and after.
-        internal const string gxM = "Model", gxN = "M", gxO = "Structural analysis model to write";
-        internal const string gyE = "Path", gyF = "P", gyG = "Folder or file the model is written to";
-        internal const string gyH = "Force", gyI = "F", gyg = "Write the model on every solution when true";
-        internal const string gfn = "Before", gyJ = "B", gyK = "Scripts run before the model is written";
-        internal const string gyL = "After", gyM = "A", gyN = "Scripts run after the model is written";
-        internal const string gya = "Model", bfo = "Path", bfs = "P", bfq = "Folder or file the model is written to";
-        internal const string bfv = "Force", bfr = "F", bfw = "Write the model on every solution when true";
-        internal const string bfx = "Scripts", bfp = "S", boi = "Scripts run after the model is written";
+        internal const string BakeModelName = "Model", BakeModelNick = "M", BakeModelDescription = "Structural analysis model to write";
+        internal const string BakePathName = "Path", BakePathNick = "P", BakePathDescription = "Folder or file the model is written to";
+        internal const string BakeForceName = "Force", BakeForceNick = "F", BakeForceDescription = "Write the model on every solution when true";
+        internal const string BakeBeforeName = "Before", BakeBeforeNick = "B", BakeBeforeDescription = "Scripts run before the model is written";
+        internal const string BakeAfterName = "After", BakeAfterNick = "A", BakeAfterDescription = "Scripts run after the model is written";
+        internal const string Bake2ModelName = "Model", Bake2PathName = "Path", Bake2PathNick = "P", Bake2PathDescription = "Folder or file the model is written to";
+        internal const string Bake2ForceName = "Force", Bake2ForceNick = "F", Bake2ForceDescription = "Write the model on every solution when true";
+        internal const string Bake2ScriptsName = "Scripts", Bake2ScriptsNick = "S", Bake2ScriptsDescription = "Scripts run after the model is written";
         // Line: name, model, curve, mesh, merge and end-node flags, output line.
-        internal const string gxk = "Create ", gxl = "Line", gxm = "Model", gxn = "M";
-        internal const string gxq = "Curve", gxr = "C", gxu = "Mesh", gxo = "Msh", gxv = "Mesh information (i.e. LorvilorMesh)";
-        internal const string gxw = "Merge", gxx = "Merge P0", gxy = "P0", gxz = "Merge the start node with a node found within the model tolerance if true";
-        internal const string gxA = "Merge P1", gxB = "P1", gxC = "Merge the end node with a node found within the model tolerance if true";
-        internal const string gxD = "Line", gxE = "L", gxF = "The structural line created";
+        internal const string LineTitlePrefix = "Create ", LineTitle = "Line", LineModelName = "Model", LineModelNick = "M";
+        internal const string LineCurveName = "Curve", LineCurveNick = "C", LineMeshName = "Mesh", LineMeshNick = "Msh", LineMeshDescription = "Mesh information (i.e. LorvilorMesh)";
+        internal const string LineMergeName = "Merge", LineMergeStartName = "Merge P0", LineMergeStartNick = "P0", LineMergeStartDescription = "Merge the start node with a node found within the model tolerance if true";
+        internal const string LineMergeEndName = "Merge P1", LineMergeEndNick = "P1", LineMergeEndDescription = "Merge the end node with a node found within the model tolerance if true";
+        internal const string LineOutputName = "Line", LineOutputNick = "L", LineOutputDescription = "The structural line created";
         // Surfaces: name, model, brep, mesh, output surfaces.
-        internal const string gyb = "Model ", gyc = "Surfaces", gyd = "Model", gye = "M", gyf = "Structural analysis model the surfaces are added to";
-        internal const string gyk = "Brep", gyl = "B", gym = "M", gyn = "Surface mesh of the surfaces (optional)";
-        internal const string gyo = "Surfaces", gyp = "S";
+        internal const string SurfacesTitlePrefix = "Model ", SurfacesTitle = "Surfaces", SurfacesModelName = "Model", SurfacesModelNick = "M", SurfacesModelDescription = "Structural analysis model the surfaces are added to";
+        internal const string SurfacesBrepName = "Brep", SurfacesBrepNick = "B", SurfacesMeshNick = "M", SurfacesMeshDescription = "Surface mesh of the surfaces (optional)";
+        internal const string SurfacesOutputName = "Surfaces", SurfacesOutputNick = "S";
         // Volume: name, model, solid brep, mesh, output volume, error.
-        internal const string gxR = "Create ", gxS = "Volume", gxb = "Model", gxK = "M", gxp = "Structural analysis model the volume is added to";
-        internal const string gxT = "Brep", gxU = "B", gxV = "M", gxW = "Volume mesh of the volume (optional)";
-        internal const string gxX = "Volume", gxY = "V", gxZ = "The brep is not a closed solid";
+        internal const string VolumeTitlePrefix = "Create ", VolumeTitle = "Volume", VolumeModelName = "Model", VolumeModelNick = "M", VolumeModelDescription = "Structural analysis model the volume is added to";
+        internal const string VolumeBrepName = "Brep", VolumeBrepNick = "B", VolumeMeshNick = "M", VolumeMeshDescription = "Volume mesh of the volume (optional)";
+        internal const string VolumeOutputName = "Volume", VolumeOutputNick = "V", VolumeNotSolidError = "The brep is not a closed solid";
     }
     /// <summary>Labels of the oldest LORVILOR bake component.</summary>
     internal static class StringsGMHS
     {
-        internal const string gcb = "Model", gce = "M", gct = "Structural analysis model to write";
-        internal const string gcw = "Path", gcx = "P", gcy = "Folder or file the model is written to";
-        internal const string gcz = "Path", gcA = "P", gcB = "Success", gcC = "OK";
-        internal const string gcD = "No analysis model given";
+        internal const string ModelName = "Model", ModelNick = "M", ModelDescription = "Structural analysis model to write";
+        internal const string PathName = "Path", PathNick = "P", PathDescription = "Folder or file the model is written to";
+        internal const string PathOutputName = "Path", PathOutputNick = "P", SuccessName = "Success", SuccessNick = "OK";
+        internal const string NoModelError = "No analysis model given";
     }
     /// <summary>Outputs and messages of the LORVILOR bake components.</summary>
     internal static class StringsGyO
     {
-        internal const string gyP = "Path", gyQ = "P", bok = "Path", bol = "P", gyR = "Success", gfc = "OK";
-        internal const string gyS = "No analysis model given", boj = "No analysis model given";
+        internal const string PathName = "Path", PathNick = "P", Bake2PathName = "Path", Bake2PathNick = "P", SuccessName = "Success", SuccessNick = "OK";
+        internal const string NoModelError = "No analysis model given", Bake2NoModelError = "No analysis model given";
         /// <summary>A document path starting with this is taken relative to the folder of the saved canvas.</summary>
-        internal const string gyT = ".", goo = ".";
+        internal const string RelativePathMarker = ".", Bake2RelativePathMarker = ".";
     }
 }

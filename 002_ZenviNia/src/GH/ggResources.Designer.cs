@@ -3,7 +3,7 @@ namespace ZenviNia.GH
     internal class ggResources
     {
         internal static string Category = "BakeModel";
-        internal static string DefaultName = ggGlobalSettings.aab;
+        internal static string DefaultName = ggGlobalSettings.DefaultModelName;
         internal static System.Drawing.Bitmap Icon01 = Properties.Resources.qao;
         internal static System.Drawing.Bitmap Icon02 = Properties.Resources.qaf;
         internal static System.Drawing.Bitmap Icon03 = Properties.Resources.qaj;
@@ -15,7 +15,7 @@ namespace ZenviNia.GH
         internal static System.Drawing.Bitmap Icon09 = Properties.Resources.qae;
         internal static System.Drawing.Bitmap Icon10 = Properties.Resources.qag;
         internal static System.Drawing.Bitmap Icon11 = Properties.Resources.qah;
-        internal static System.Drawing.Bitmap Icon12 = Properties.Resources.qad;
+        internal static System.Drawing.Bitmap Icon12 = Properties.Resources.BakeModel;
         internal static System.Drawing.Bitmap Icon13 = Properties.Resources.qax;
         internal static string SubCategoryName = "Model";
         internal static string ProductName = "Analysis Model";

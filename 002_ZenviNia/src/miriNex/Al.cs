@@ -9,31 +9,31 @@ using System.Drawing.Drawing2D;
 
 namespace miriNex
 {
-    // Vectors defining a line load, placed on the plane dyn.
-    internal class hk
+    // Vectors defining a line load, placed on the plane mPlane.
+    internal class LineLoadVectors
     {
-        internal Rhino.Geometry.Plane dyn = Rhino.Geometry.Plane.Unset;
+        internal Rhino.Geometry.Plane mPlane = Rhino.Geometry.Plane.Unset;
     }
     /// <summary>
     /// Wraps a line-load value so Grasshopper can preview it as a plane and cast it to one. The
     /// plane is copied from the value once, at construction, so later changes to the value's plane
     /// are not seen by this wrapper.
     /// </summary>
-    internal class LineLoadVectorsGoo : GH_GeometricGoo<hk>, IGH_PreviewData
+    internal class LineLoadVectorsGoo : GH_GeometricGoo<LineLoadVectors>, IGH_PreviewData
     {
         private Rhino.Geometry.Plane mPlane = Rhino.Geometry.Plane.Unset;
         /// <summary>
         /// An unset plane is not valid, so until a valid one arrives the box stays empty, casts
         /// fail and nothing is drawn.
         /// </summary>
-        public LineLoadVectorsGoo(hk a) : base(a) => mPlane = a.dyn;
+        public LineLoadVectorsGoo(LineLoadVectors a) : base(a) => mPlane = a.mPlane;
         public override IGH_Goo Duplicate() => new LineLoadVectorsGoo(Value);
         public override bool IsValid => true;
         /// <summary>
         /// Reads the plane from the wrapped value each time rather than from the stored copy, so it
         /// can differ from what is drawn.
         /// </summary>
-        public override string ToString() => "LineX" + Value.dyn.ToString();
+        public override string ToString() => "LineX" + Value.mPlane.ToString();
         public override string TypeDescription => "Vectors defining a Line Load";
         public override string TypeName => "LineX";
         public override Rhino.Geometry.BoundingBox Boundingbox

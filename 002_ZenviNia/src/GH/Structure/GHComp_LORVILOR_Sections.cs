@@ -70,7 +70,7 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("F65E2ADB-E1CB-4d07-8948-263C7A6DE660"); } }
-        protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.qar; } }
+        protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.LineProfile; } }
     }
 
     /// <summary>
@@ -117,7 +117,7 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("2CD98858-AA76-4A53-88BE-F20B9D2F307F"); } }
-        protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.qar; } }
+        protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.LineProfile; } }
     }
 
     /// <summary>
@@ -170,6 +170,6 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("03FFADC0-387C-47FF-A89C-BE9F5378C00A"); } }
-        protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.qar; } }
+        protected override System.Drawing.Bitmap Icon { get { return ZenviNia.Properties.Resources.LineProfile; } }
     }
 }

@@ -54,7 +54,7 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("{4C83081C-F86A-4871-AE36-C3EA1E1809C7}"); } }
-        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.wcs; } }
+        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.LocalCoordSupport; } }
     }
 
     /// <summary>
@@ -133,7 +133,7 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("56FBE054-766C-47c1-80A9-0DA2D7B76A83"); } }
-        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.wcs; } }
+        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.LocalCoordSupport; } }
     }
 
     /// <summary>
@@ -247,6 +247,6 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("2D6921C9-7FCF-46a4-A338-A127B95BC5C9"); } }
-        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.wcs; } }
+        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.LocalCoordSupport; } }
     }
 }

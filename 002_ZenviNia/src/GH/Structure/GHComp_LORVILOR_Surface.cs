@@ -63,7 +63,7 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("28cf1e70-1f9a-466f-b47c-73fe8d3db1dc"); } }
-        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.s3d; } }
+        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.CreateSurfaceGeometry; } }
     }
 
 
@@ -133,6 +133,6 @@ namespace ZenviNia.GH.Structure
             }
         }
         public override Guid ComponentGuid { get { return new Guid("1d4cccc0-6c4c-4862-8da6-2b2ac01a6cd2"); } }
-        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.qpl; } }
+        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.CreateLineMeshSize; } }
     }
 }

@@ -20,17 +20,17 @@ namespace ZenviNia.GH.Structure
         public ggBakeModelLORVILOR() { }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGM.gxM, StringsGM.gxN, StringsGM.gxO, GH_ParamAccess.item);
-            pManager.AddTextParameter(StringsGM.gyE, StringsGM.gyF, StringsGM.gyG, GH_ParamAccess.item, "");
-            pManager.AddBooleanParameter(StringsGM.gyH, StringsGM.gyI, StringsGM.gyg, GH_ParamAccess.item, false);
-            pManager.AddTextParameter(StringsGM.gfn, StringsGM.gyJ, StringsGM.gyK, GH_ParamAccess.list);
-            pManager.AddTextParameter(StringsGM.gyL, StringsGM.gyM, StringsGM.gyN, GH_ParamAccess.list);
+            pManager.AddGenericParameter(StringsGM.BakeModelName, StringsGM.BakeModelNick, StringsGM.BakeModelDescription, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsGM.BakePathName, StringsGM.BakePathNick, StringsGM.BakePathDescription, GH_ParamAccess.item, "");
+            pManager.AddBooleanParameter(StringsGM.BakeForceName, StringsGM.BakeForceNick, StringsGM.BakeForceDescription, GH_ParamAccess.item, false);
+            pManager.AddTextParameter(StringsGM.BakeBeforeName, StringsGM.BakeBeforeNick, StringsGM.BakeBeforeDescription, GH_ParamAccess.list);
+            pManager.AddTextParameter(StringsGM.BakeAfterName, StringsGM.BakeAfterNick, StringsGM.BakeAfterDescription, GH_ParamAccess.list);
             pManager[3].Optional = pManager[4].Optional = true;
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddTextParameter(StringsGyO.gyP, StringsGyO.gyQ, StringsGyO.gyP, GH_ParamAccess.item);
-            pManager.AddBooleanParameter(StringsGyO.gyR, StringsGyO.gfc, StringsGyO.gyR, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsGyO.PathName, StringsGyO.PathNick, StringsGyO.PathName, GH_ParamAccess.item);
+            pManager.AddBooleanParameter(StringsGyO.SuccessName, StringsGyO.SuccessNick, StringsGyO.SuccessName, GH_ParamAccess.item);
         }
 
         public override Guid ComponentGuid => new Guid("4d9619b4-7e2d-46a5-9871-85c4b5bed7b9");
@@ -43,15 +43,15 @@ namespace ZenviNia.GH.Structure
             bakeOption.TemplatePath = filePath;
             GH_StructureAnalysisModel m = null;
             if (!DA.GetData(0, ref m))
-                throw new Exception(StringsGyO.gyS);
+                throw new Exception(StringsGyO.NoModelError);
             StructureAnalysisModel myM = m.Value;
 
             string documentPath = "";
             if (DA.GetData(1, ref documentPath))
             {
-                // Paths starting with the marker in gyT are resolved against the folder of the
+                // Paths starting with the marker in RelativePathMarker are resolved against the folder of the
                 // saved canvas document; an unsaved document has no FilePath to start from.
-                if (documentPath.StartsWith(StringsGyO.gyT))
+                if (documentPath.StartsWith(StringsGyO.RelativePathMarker))
                 {
                     string temp = System.IO.Path.GetDirectoryName(OnPingDocument().FilePath);
                     documentPath = ggBasic.resolveDirectoryPath(documentPath, temp);

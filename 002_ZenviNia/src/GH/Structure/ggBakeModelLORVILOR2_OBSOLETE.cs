@@ -18,16 +18,16 @@ namespace ZenviNia.GH.Structure
         public override GH_Exposure Exposure => GH_Exposure.hidden;
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGM.gya, StringsGM.gyG, StringsGM.gyb, GH_ParamAccess.item);
-            pManager.AddTextParameter(StringsGM.bfo, StringsGM.bfs, StringsGM.bfq, GH_ParamAccess.item, "");
-            pManager.AddBooleanParameter(StringsGM.bfv, StringsGM.bfr, StringsGM.bfw, GH_ParamAccess.item, false);
-            pManager.AddTextParameter(StringsGM.bfx, StringsGM.bfp, StringsGM.boi, GH_ParamAccess.list);
+            pManager.AddGenericParameter(StringsGM.Bake2ModelName, StringsGM.BakePathDescription, StringsGM.SurfacesTitlePrefix, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsGM.Bake2PathName, StringsGM.Bake2PathNick, StringsGM.Bake2PathDescription, GH_ParamAccess.item, "");
+            pManager.AddBooleanParameter(StringsGM.Bake2ForceName, StringsGM.Bake2ForceNick, StringsGM.Bake2ForceDescription, GH_ParamAccess.item, false);
+            pManager.AddTextParameter(StringsGM.Bake2ScriptsName, StringsGM.Bake2ScriptsNick, StringsGM.Bake2ScriptsDescription, GH_ParamAccess.list);
             pManager[3].Optional = true;
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddTextParameter(StringsGyO.bok, StringsGyO.bol, StringsGyO.bok, GH_ParamAccess.item);
-            pManager.AddBooleanParameter(StringsGyO.gyR, StringsGyO.gfc, StringsGyO.gyR, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsGyO.Bake2PathName, StringsGyO.Bake2PathNick, StringsGyO.Bake2PathName, GH_ParamAccess.item);
+            pManager.AddBooleanParameter(StringsGyO.SuccessName, StringsGyO.SuccessNick, StringsGyO.SuccessName, GH_ParamAccess.item);
         }
 
         public override Guid ComponentGuid => new Guid("c516f608-421b-4d09-98d9-d70ebd242cab");
@@ -40,15 +40,15 @@ namespace ZenviNia.GH.Structure
             bakeOption.TemplatePath = filePath;
             GH_StructureAnalysisModel m = null;
             if (!DA.GetData(0, ref m))
-                throw new Exception(StringsGyO.boj);
+                throw new Exception(StringsGyO.Bake2NoModelError);
             ZenviNia.Structure.StructureAnalysisModel myM = m.Value;
 
             string documentPath = "";
             if (DA.GetData(1, ref documentPath))
             {
-                // Paths starting with the marker in goo are resolved against the folder of the
+                // Paths starting with the marker in Bake2RelativePathMarker are resolved against the folder of the
                 // saved document.
-                if (documentPath.StartsWith(StringsGyO.goo))
+                if (documentPath.StartsWith(StringsGyO.Bake2RelativePathMarker))
                 {
                     string temp = System.IO.Path.GetDirectoryName(OnPingDocument().FilePath);
                     documentPath = ggBasic.resolveDirectoryPath(documentPath, temp);

@@ -16,13 +16,13 @@ namespace ZenviNia.GH.Structure
         public override GH_Exposure Exposure => GH_Exposure.hidden;
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGMHS.gcb, StringsGMHS.gce, StringsGMHS.gct, GH_ParamAccess.item);
-            pManager.AddTextParameter(StringsGMHS.gcw, StringsGMHS.gcx, StringsGMHS.gcy, GH_ParamAccess.item, "");
+            pManager.AddGenericParameter(StringsGMHS.ModelName, StringsGMHS.ModelNick, StringsGMHS.ModelDescription, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsGMHS.PathName, StringsGMHS.PathNick, StringsGMHS.PathDescription, GH_ParamAccess.item, "");
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddTextParameter(StringsGMHS.gcz, StringsGMHS.gcA, StringsGMHS.gcz, GH_ParamAccess.item);
-            pManager.AddBooleanParameter(StringsGMHS.gcB, StringsGMHS.gcC, StringsGMHS.gcB, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsGMHS.PathOutputName, StringsGMHS.PathOutputNick, StringsGMHS.PathOutputName, GH_ParamAccess.item);
+            pManager.AddBooleanParameter(StringsGMHS.SuccessName, StringsGMHS.SuccessNick, StringsGMHS.SuccessName, GH_ParamAccess.item);
         }
         public override Guid ComponentGuid => new Guid("7999d11b-0c81-4ccd-a708-8c2d04db7db3");
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -33,7 +33,7 @@ namespace ZenviNia.GH.Structure
             bakeOption.TemplatePath = filePath;
             GH_StructureAnalysisModel m = null;
             if (!DA.GetData(0, ref m))
-                throw new Exception(StringsGMHS.gcD);
+                throw new Exception(StringsGMHS.NoModelError);
             ZenviNia.Structure.StructureAnalysisModel myM = m.Value;
 
             string documentPath = "";

@@ -11,7 +11,7 @@ namespace ZenviNia.GH.Structure
 {
     public class ggCreateGroup : ggGHCompStructureElement
     {
-        List<StructList> avl = new List<StructList>();
+        List<StructList> mExistGroups = new List<StructList>();
         public ggCreateGroup()
             : base(ComponentResources.prefix + "Create Group", "ggClosedPath", "Generate a path as ")
         { }
@@ -94,7 +94,7 @@ namespace ZenviNia.GH.Structure
 
             m.AnalysisModel.Lists.Add(sl);
             // Kept so that ClearData can remove this group from the model again.
-            avl.Add(sl);
+            mExistGroups.Add(sl);
 
             DA.SetData(0, new GH_List(sl));
         }
@@ -102,9 +102,9 @@ namespace ZenviNia.GH.Structure
         {
             // Every group created since the last clear is removed from its model before the list
             // is emptied, so recomputing does not leave stale groups behind.
-            foreach (StructList sl in avl)
+            foreach (StructList sl in mExistGroups)
                 sl.Host.AnalysisModel.Lists.removeNullIndex(sl.Index, true);
-            avl.Clear();
+            mExistGroups.Clear();
             base.ClearData();
         }
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)

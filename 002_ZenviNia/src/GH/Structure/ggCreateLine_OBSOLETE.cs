@@ -16,7 +16,7 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggCreateLine_OBSOLETE : ggGHComponentLorvilorElement
     {
-        public ggCreateLine_OBSOLETE() : base($"{GHResources.Prefix}{StringsGM.gxk}{StringsGM.gxl}", StringsGM.gxl, @"Define a line element given node at start and end") { }
+        public ggCreateLine_OBSOLETE() : base($"{GHResources.Prefix}{StringsGM.LineTitlePrefix}{StringsGM.LineTitle}", StringsGM.LineTitle, @"Define a line element given node at start and end") { }
         public override GH_Exposure Exposure => GH_Exposure.hidden;
         public override void ClearData()
         {
@@ -29,17 +29,17 @@ namespace ZenviNia.GH.Structure
         }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGM.gxm, StringsGM.gxn, StringsGM.gxl, GH_ParamAccess.item);
-            pManager.AddCurveParameter(StringsGM.gxq, StringsGM.gxr, StringsGM.gxq, GH_ParamAccess.item);
-            pManager.AddGenericParameter(StringsGM.gxu, StringsGM.gxo, StringsGM.gxv, GH_ParamAccess.item);
-            pManager.AddBooleanParameter(StringsGM.gxw, StringsGM.gxn, StringsGM.gxw, GH_ParamAccess.item, true);
-            pManager.AddBooleanParameter(StringsGM.gxx, StringsGM.gxy, StringsGM.gxz, GH_ParamAccess.item, true);
-            pManager.AddBooleanParameter(StringsGM.gxA, StringsGM.gxB, StringsGM.gxC, GH_ParamAccess.item, true);
+            pManager.AddGenericParameter(StringsGM.LineModelName, StringsGM.LineModelNick, StringsGM.LineTitle, GH_ParamAccess.item);
+            pManager.AddCurveParameter(StringsGM.LineCurveName, StringsGM.LineCurveNick, StringsGM.LineCurveName, GH_ParamAccess.item);
+            pManager.AddGenericParameter(StringsGM.LineMeshName, StringsGM.LineMeshNick, StringsGM.LineMeshDescription, GH_ParamAccess.item);
+            pManager.AddBooleanParameter(StringsGM.LineMergeName, StringsGM.LineModelNick, StringsGM.LineMergeName, GH_ParamAccess.item, true);
+            pManager.AddBooleanParameter(StringsGM.LineMergeStartName, StringsGM.LineMergeStartNick, StringsGM.LineMergeStartDescription, GH_ParamAccess.item, true);
+            pManager.AddBooleanParameter(StringsGM.LineMergeEndName, StringsGM.LineMergeEndNick, StringsGM.LineMergeEndDescription, GH_ParamAccess.item, true);
             pManager[2].Optional = true;
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddGeometryParameter(StringsGM.gxD, StringsGM.gxE, StringsGM.gxF, GH_ParamAccess.item);
+            pManager.AddGeometryParameter(StringsGM.LineOutputName, StringsGM.LineOutputNick, StringsGM.LineOutputDescription, GH_ParamAccess.item);
         }
         protected override void SolveInstance(IGH_DataAccess DA)
         {

@@ -21,18 +21,18 @@ namespace ZenviNia.GH.Structure
     /// </summary>
     public class ggSAPCreateSurfaces : ggGHComponentLorvilorElement
     {
-        public ggSAPCreateSurfaces() : base($"{GHResources.Prefix}{StringsGM.gyb}{StringsGM.gyc}", StringsGM.gyc, "Define a plane surface given flat surface and surface properties"){ }
+        public ggSAPCreateSurfaces() : base($"{GHResources.Prefix}{StringsGM.SurfacesTitlePrefix}{StringsGM.SurfacesTitle}", StringsGM.SurfacesTitle, "Define a plane surface given flat surface and surface properties"){ }
         public override GH_Exposure Exposure => GH_Exposure.quinary;
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGM.gyd, StringsGM.gye, StringsGM.gyf, GH_ParamAccess.item);
-            pManager.AddBrepParameter(StringsGM.gyk, StringsGM.gyl, StringsGM.gyk, GH_ParamAccess.item);
-            pManager.AddGenericParameter(StringsGM.gyl, StringsGM.gym, StringsGM.gyn, GH_ParamAccess.item);
+            pManager.AddGenericParameter(StringsGM.SurfacesModelName, StringsGM.SurfacesModelNick, StringsGM.SurfacesModelDescription, GH_ParamAccess.item);
+            pManager.AddBrepParameter(StringsGM.SurfacesBrepName, StringsGM.SurfacesBrepNick, StringsGM.SurfacesBrepName, GH_ParamAccess.item);
+            pManager.AddGenericParameter(StringsGM.SurfacesBrepNick, StringsGM.SurfacesMeshNick, StringsGM.SurfacesMeshDescription, GH_ParamAccess.item);
             pManager[2].Optional = true;
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGM.gyo, StringsGM.gyp, StringsGM.gyo, GH_ParamAccess.list);
+            pManager.AddGenericParameter(StringsGM.SurfacesOutputName, StringsGM.SurfacesOutputNick, StringsGM.SurfacesOutputName, GH_ParamAccess.list);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -71,6 +71,6 @@ namespace ZenviNia.GH.Structure
         }
         public override bool Write(GH_IO.Serialization.GH_IWriter writer) => base.Write(writer);
         public override Guid ComponentGuid => new Guid("1cf821e5-ec0d-4b16-8b20-84f4f7f589e4");
-        protected override Bitmap Icon => Properties.Resources.qac;
+        protected override Bitmap Icon => Properties.Resources.CreateSurfaces;
     }
 }

@@ -84,7 +84,7 @@ namespace ZenviNia.GH.Structure
             }
             catch (Exception ex)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message + OSnl + ex.StackTrace);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message + NewLine + ex.StackTrace);
             }
         }
         public override Guid ComponentGuid

@@ -69,7 +69,7 @@ namespace ZenviNia.GH.Structure
 		{
 			get
 			{
-				return ZenviNia.Properties.Resources.plq;
+				return ZenviNia.Properties.Resources.CreateLineProperty;
 			}
 		}
 	}

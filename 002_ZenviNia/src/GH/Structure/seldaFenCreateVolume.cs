@@ -22,18 +22,18 @@ namespace ZenviNia.GH.Structure
     {
         private List<AnalysisFace> mExistAreas = new List<AnalysisFace>(); 
         private List<StructVolume> mExistVolumes = new List<StructVolume>();
-        public seldaFenCreateVolume() : base($"{GHResources.Prefix}{StringsGM.gxR}{StringsGM.gxS}", StringsGM.gxS, "Define a 3D mass/soil volume given its boundary surfaces"){ }
+        public seldaFenCreateVolume() : base($"{GHResources.Prefix}{StringsGM.VolumeTitlePrefix}{StringsGM.VolumeTitle}", StringsGM.VolumeTitle, "Define a 3D mass/soil volume given its boundary surfaces"){ }
         public override GH_Exposure Exposure => GH_Exposure.quinary;
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGM.gxb, StringsGM.gxK, StringsGM.gxp, GH_ParamAccess.item);
-            pManager.AddBrepParameter(StringsGM.gxT, StringsGM.gxU, StringsGM.gxT, GH_ParamAccess.item);
-            pManager.AddGenericParameter(StringsGM.gxU, StringsGM.gxV, StringsGM.gxW, GH_ParamAccess.item);
+            pManager.AddGenericParameter(StringsGM.VolumeModelName, StringsGM.VolumeModelNick, StringsGM.VolumeModelDescription, GH_ParamAccess.item);
+            pManager.AddBrepParameter(StringsGM.VolumeBrepName, StringsGM.VolumeBrepNick, StringsGM.VolumeBrepName, GH_ParamAccess.item);
+            pManager.AddGenericParameter(StringsGM.VolumeBrepNick, StringsGM.VolumeMeshNick, StringsGM.VolumeMeshDescription, GH_ParamAccess.item);
             pManager[2].Optional = true;
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddGenericParameter(StringsGM.gxX, StringsGM.gxY, StringsGM.gxX, GH_ParamAccess.item);
+            pManager.AddGenericParameter(StringsGM.VolumeOutputName, StringsGM.VolumeOutputNick, StringsGM.VolumeOutputName, GH_ParamAccess.item);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -48,7 +48,7 @@ namespace ZenviNia.GH.Structure
                 // anything is added to the model.
                 if (!b.IsSolid)
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, StringsGM.gxZ);
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, StringsGM.VolumeNotSolidError);
                     return;
                 }
                 // A duplicate is transformed so the input brep keeps its own coordinates.
@@ -82,6 +82,6 @@ namespace ZenviNia.GH.Structure
         }
         public override bool Write(GH_IO.Serialization.GH_IWriter writer) => base.Write(writer);
         public override Guid ComponentGuid => new Guid("e347d9b5-d03d-4bb8-9c17-00964af585f6");
-        protected override Bitmap Icon => Properties.Resources.qac;
+        protected override Bitmap Icon => Properties.Resources.CreateSurfaces;
     }
 }

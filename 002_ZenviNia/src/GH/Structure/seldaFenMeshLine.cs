@@ -73,7 +73,7 @@ namespace ZenviNia.GH.Structure
             {
                 // Any exception becomes an error on the component, with its stack trace, instead
                 // of escaping the solve.
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message + OSnl + ex.StackTrace);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message + NewLine + ex.StackTrace);
             }
         }
         public override Guid ComponentGuid
@@ -124,7 +124,7 @@ namespace ZenviNia.GH.Structure
             }
             catch (Exception ex)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message + OSnl + ex.StackTrace);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message + NewLine + ex.StackTrace);
             }
         }
         public override Guid ComponentGuid
