@@ -37,7 +37,6 @@ namespace ZenviNia.Ifc
 	{
 		[NonSerialized] internal DatabaseIfc mDatabase;
 		internal int mStepId;
-		public DatabaseIfc dtm { get { return mDatabase; } }
 		public DatabaseIfc Database { get { return mDatabase; } }
 		public int StepId { get { return mStepId; } }
 		public virtual string StepClassName { get { return GetType().Name.ToUpperInvariant(); } }

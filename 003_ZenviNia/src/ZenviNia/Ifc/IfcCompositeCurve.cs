@@ -46,7 +46,7 @@ namespace ZenviNia.Ifc
         /// The database comes from the first segment, so an empty sequence throws here.
         /// </summary>
         public IfcCompositeCurve(IEnumerable<IfcSegment> segments)
-            : base(segments.First().dtm)
+            : base(segments.First().Database)
         {
             Segments.AddRange(segments);
         }
@@ -54,7 +54,7 @@ namespace ZenviNia.Ifc
         /// An empty array throws on segments[0].
         /// </summary>
         public IfcCompositeCurve(params IfcSegment[] segments)
-            : base(segments[0].dtm)
+            : base(segments[0].Database)
         {
             Segments.AddRange(segments);
         }
@@ -94,7 +94,7 @@ namespace ZenviNia.Ifc
                     continue;
                 foreach (XmlNode member in node.ChildNodes)
                 {
-                    IfcSegment member2 = dtm.ParseXml<IfcSegment>(member as XmlElement);
+                    IfcSegment member2 = Database.ParseXml<IfcSegment>(member as XmlElement);
                     if (member2 == null)
                         continue;
                     Segments.Add(member2);
@@ -106,7 +106,7 @@ namespace ZenviNia.Ifc
         internal override void WriteXml(XmlElement parent, BaseClassIfc host, Dictionary<string, XmlElement> dictionary)
         {
             base.WriteXml(parent, host, dictionary);
-            XmlElement element = parent.OwnerDocument.CreateElement("Segments", dtm.mXmlNamespace);
+            XmlElement element = parent.OwnerDocument.CreateElement("Segments", Database.mXmlNamespace);
             parent.AppendChild(element);
             foreach (IfcSegment member2 in Segments)
                 element.AppendChild(member2.GetXml(parent.OwnerDocument, "", this, dictionary));
@@ -139,14 +139,14 @@ namespace ZenviNia.Ifc
                 Segments.ToList().ForEach(s => s.ApplyConversion(rule));
                 return this;
             }
-            double tol = dtm.Tolerance;
+            double tol = Database.Tolerance;
             Rhino.Geometry.Curve crv = ToCurve(tol); if (crv == null)
                 return this;
             IfcIndexedPolyCurve indexed = null;
             if (crv is Rhino.Geometry.PolyCurve plineFrom2D)
             {
                 // The angle tolerance is one degree in radians, about 0.01745.
-                indexed = IfcIndexedPolyCurve.Convert(dtm, plineFrom2D, new ConvertCurveOptions(tol, tol, 1 * Math.PI / 180) { Flagged = IsFirstSegmentFlagged() }, new List<int>() );
+                indexed = IfcIndexedPolyCurve.Convert(Database, plineFrom2D, new ConvertCurveOptions(tol, tol, 1 * Math.PI / 180) { Flagged = IsFirstSegmentFlagged() }, new List<int>() );
             }
             else if (crv.TryGetPolyline(out Polyline pline))
             {
@@ -159,7 +159,7 @@ namespace ZenviNia.Ifc
                         only2D = false; 
                         break;
                     }
-                IfcCartesianPointList pointlist = only2D ? new IfcCartesianPointList2D(dtm, pline.ConvertAll(x => new Point2d(x.X, x.Y))) as IfcCartesianPointList : new IfcCartesianPointList3D(dtm, pline);
+                IfcCartesianPointList pointlist = only2D ? new IfcCartesianPointList2D(Database, pline.ConvertAll(x => new Point2d(x.X, x.Y))) as IfcCartesianPointList : new IfcCartesianPointList3D(Database, pline);
                 indexed = new IfcIndexedPolyCurve(pointlist);
             }
             if (indexed != null)
@@ -240,7 +240,7 @@ namespace ZenviNia.Ifc
             List<Rhino.Geometry.Curve> curves = Enumerable.Range(0, pc2.SegmentCount).Select(x => pc2.SegmentCurve(x)).ToList();
             for (int c = 0; c < curves.Count; c++)
             {
-                IfcCompositeCurveSegment ccs = new IfcCompositeCurveSegment(dtm, curves[c], true, IfcTransitionCode.CONTINUOUS, options, octree, entitynumbers);
+                IfcCompositeCurveSegment ccs = new IfcCompositeCurveSegment(Database, curves[c], true, IfcTransitionCode.CONTINUOUS, options, octree, entitynumbers);
                 mSegments.Add(ccs);
             }
         }

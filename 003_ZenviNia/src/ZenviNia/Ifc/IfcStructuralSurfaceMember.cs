@@ -22,7 +22,7 @@ namespace ZenviNia.Ifc
         /// The setter checks the type against the database release, or against IFC4X3 when there is
         /// no database. Constructors that assign mPredefinedType directly skip this check.
         /// </summary>
-        public IfcStructuralSurfaceMemberTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = validPredefinedType(value, dtm == null ? ReleaseVersion.IFC4X3 : dtm.Release); } }
+        public IfcStructuralSurfaceMemberTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = validPredefinedType(value, Database == null ? ReleaseVersion.IFC4X3 : Database.Release); } }
         /// <summary>
         /// NaN stays until a value is set. TryBuildStructuralFaces lets this value override other
         /// thickness sources only when it is not NaN and is above tolerance.
@@ -48,13 +48,13 @@ namespace ZenviNia.Ifc
         public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcFaceSurface f, IfcMaterial material, int id, double thickness) : base(sm, material, id)
         {
             ObjectPlacement = sm.SharedPlacement;
-            Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(dtm.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f));
+            Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f));
             ThicknessValue = thickness;
         }
         public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcFaceSurface f, IfcMaterialLayer materialLayer, int id) : base(sm, materialLayer, id)
         {
             ObjectPlacement = sm.SharedPlacement;
-            Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(dtm.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f));
+            Representation = new IfcProductDefinitionShape(new IfcTopologyRepresentation(Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f));
         }
         /// <summary>
         /// Both keys are optional. On a parse failure TryParse still writes its out argument: a bad
@@ -112,7 +112,7 @@ namespace ZenviNia.Ifc
         {
             subs.Add(StepId);
             ObjectPlacement = placement;
-            IfcTopologyRepresentation axis = new IfcTopologyRepresentation(dtm.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f);
+            IfcTopologyRepresentation axis = new IfcTopologyRepresentation(Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f);
             subs.Add(axis.StepId);
             Representation = new IfcProductDefinitionShape(axis);
             subs.Add(Representation.StepId);
@@ -142,7 +142,7 @@ namespace ZenviNia.Ifc
         public IfcStructuralSurfaceMember(IfcStructuralAnalysisModel sm, IfcObjectPlacement placement, IfcFace f, IfcStructuralSurfaceMemberTypeEnum type, IfcMaterialLayer layer, int id) : base(sm, layer, id)
         {
             ObjectPlacement = placement;
-            IfcTopologyRepresentation axis = new IfcTopologyRepresentation(dtm.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f);
+            IfcTopologyRepresentation axis = new IfcTopologyRepresentation(Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f);
             Representation = new IfcProductDefinitionShape(axis);
             finalise(sm, id); ;
             mPredefinedType = type;
@@ -158,7 +158,7 @@ namespace ZenviNia.Ifc
         {
             subs.Add(StepId);
             ObjectPlacement = sm.GetSharedPlacement();
-            IfcTopologyRepresentation axis = new IfcTopologyRepresentation(dtm.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f);
+            IfcTopologyRepresentation axis = new IfcTopologyRepresentation(Database.Factory.SubContext(IfcGeometricRepresentationSubContext.SubContextIdentifier.Axis), f);
             subs.Add(axis.StepId);
             Representation = new IfcProductDefinitionShape(axis);
             subs.Add(Representation.StepId);
@@ -212,7 +212,7 @@ namespace ZenviNia.Ifc
             IfcMaterialSelect ifcAssociatedMaterial = MaterialSelect;
             if (ifcAssociatedMaterial == null && ifcHost != null)
                 ifcAssociatedMaterial = ifcHost.MaterialSelect();
-            double tol = (dtm == null ? 0.00001 : dtm.Tolerance);
+            double tol = (Database == null ? 0.00001 : Database.Tolerance);
             IfcMaterialLayerSet ifcLayerSet = ifcAssociatedMaterial as IfcMaterialLayerSet;
             // A nonzero iProp means a 2D property already exists, so the lookup and creation below
             // are skipped.
@@ -237,14 +237,14 @@ namespace ZenviNia.Ifc
                 if (ifcMaterial == null)
                     ifcMaterial = Material;
                 // A NaN thickness fails this comparison and is kept as is.
-                if (thickness < dtm.Tolerance)
+                if (thickness < Database.Tolerance)
                     thickness = Thickness;
                 if (ifcMaterial == null && ifcLayerSet != null)
                     ifcLayerSet.GetThicknessAndMaterial(out thickness, out ifcMaterial);
                 if (!double.IsNaN(ThicknessValue) && ThicknessValue > tol)
                     thickness = ThicknessValue;
                 // Converts to SI before matching or storing. With ScaleSI 0.001, 250 becomes 0.25.
-                thickness *= dtm.ScaleSI;
+                thickness *= Database.ScaleSI;
                 if (ifcMaterial != null)
                 {
                     iMaterial = ifcMaterial.mStructMaterial.Index;
@@ -326,7 +326,7 @@ namespace ZenviNia.Ifc
                         if (poly == null)
                             continue;
                         nodes = new List<int>();
-                        poly.Transform(Transform.Scale(Point3d.Origin, dtm.ScaleSI));
+                        poly.Transform(Transform.Scale(Point3d.Origin, Database.ScaleSI));
                         foreach (Point3d pPrev in poly.Take(poly.Count - 1))
                         {
                             int iNode = spacer.FindOrAddNode(pPrev).Index;
@@ -346,7 +346,7 @@ namespace ZenviNia.Ifc
                         if (m == null)
                             return false;
                         List<int> nodes = new List<int>(m.Vertices.Count);
-                        double dScale = dtm.ScaleSI;
+                        double dScale = Database.ScaleSI;
                         int iCount = 1;
                         int iStart = model.AnalysisModel.Elements.NextFreeId(1);
                         bool dummy;
@@ -425,10 +425,10 @@ namespace ZenviNia.Ifc
                 {
                     if (reps.Count > 1)
                         break;
-                    double tol = dtm == null ? 0.00001 : dtm.Tolerance;
+                    double tol = Database == null ? 0.00001 : Database.Tolerance;
                     if (rep is IfcFace face)
                     {
-                        Brep brep = face.ToBrep(new ZenviNia.Ifc.IfcRepresentationItem.GeometryGenerateOptions(dtm));
+                        Brep brep = face.ToBrep(new ZenviNia.Ifc.IfcRepresentationItem.GeometryGenerateOptions(Database));
                         if (brep == null)
                             return;
                         List<Brep> lobelow = new List<Brep>();
@@ -449,7 +449,7 @@ namespace ZenviNia.Ifc
                             List<Brep> lonext = new List<Brep>();
                             foreach (Brep b in breps)
                             {
-                                Brep[] splits = b.Split(phbrep, dtm.Tolerance);
+                                Brep[] splits = b.Split(phbrep, Database.Tolerance);
                                 // A split yielding no pieces or one piece keeps the original brep.
                                 if (splits != null && splits.Length > 1)
                                 {
@@ -479,10 +479,10 @@ namespace ZenviNia.Ifc
                             IfcMaterial mat = Material;
                             IfcShapeModel shapeModel = Representation.Representations[0];
                             shapeModel.Items.Clear();
-                            shapeModel.Items.AddRange(IfcConnectedFaceSet.FacesFromBrep(dtm, breps[0], new List<int>()));
+                            shapeModel.Items.AddRange(IfcConnectedFaceSet.FacesFromBrep(Database, breps[0], new List<int>()));
                             for (int i = 1; i < breps.Count; i++)
                             {
-                                foreach (IfcFace cf in IfcConnectedFaceSet.FacesFromBrep(dtm, breps[i], new List<int>()))
+                                foreach (IfcFace cf in IfcConnectedFaceSet.FacesFromBrep(Database, breps[i], new List<int>()))
                                 {
                                     cf.MergeBoundPoints(ns);
                                     // New members take id 0 and this member's type, thickness and
@@ -509,7 +509,7 @@ namespace ZenviNia.Ifc
             var pds = Representation;
             if (pds != null)
             {
-                double tol = dtm == null ? 0.00001 : dtm.Tolerance;
+                double tol = Database == null ? 0.00001 : Database.Tolerance;
                 foreach (IfcRepresentationItem rep in pds.Representations.SelectMany(x => x.Items))
                 {
                     IfcFace face = rep as IfcFace;

@@ -12,7 +12,7 @@ namespace ZenviNia.Ifc
     public class IfcStructuralSurfaceReaction : IfcStructuralReaction
     {
         private IfcStructuralSurfaceActivityTypeEnum mPredefinedType;
-        public IfcStructuralSurfaceActivityTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = validPredefinedType(value, dtm == null ? ReleaseVersion.IFC4X3 : dtm.Release); } }
+        public IfcStructuralSurfaceActivityTypeEnum PredefinedType { get { return mPredefinedType; } set { mPredefinedType = validPredefinedType(value, Database == null ? ReleaseVersion.IFC4X3 : Database.Release); } }
         public IfcStructuralSurfaceReaction() : base() { }
         public IfcStructuralSurfaceReaction(IfcStructuralLoad appliedLoad, IfcGlobalOrLocalEnum globalOrLocal, IfcStructuralSurfaceActivityTypeEnum predefinedType) : base(appliedLoad, globalOrLocal)
         {

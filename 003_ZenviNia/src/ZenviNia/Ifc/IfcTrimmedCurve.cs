@@ -46,11 +46,11 @@ namespace ZenviNia.Ifc
 			mSenseAgreement = p.mSenseAgreement;
 			mMasterRepresentation = p.mMasterRepresentation;
 		}
-		public IfcTrimmedCurve(IfcConic basis, IfcTrimmingSelect start, IfcTrimmingSelect end, bool senseAgreement, IfcTrimmingPreference tp) : this(basis.dtm, start, end, senseAgreement, tp)
+		public IfcTrimmedCurve(IfcConic basis, IfcTrimmingSelect start, IfcTrimmingSelect end, bool senseAgreement, IfcTrimmingPreference tp) : this(basis.Database, start, end, senseAgreement, tp)
 		{
 			BasisCurve = basis;
 		}
-		public IfcTrimmedCurve(IfcLine basis, IfcTrimmingSelect start, IfcTrimmingSelect end, bool senseAgreement, IfcTrimmingPreference tp) : this(basis.dtm, start, end, senseAgreement, tp)
+		public IfcTrimmedCurve(IfcLine basis, IfcTrimmingSelect start, IfcTrimmingSelect end, bool senseAgreement, IfcTrimmingPreference tp) : this(basis.Database, start, end, senseAgreement, tp)
 		{
 			BasisCurve = basis;
 		}
@@ -73,10 +73,10 @@ namespace ZenviNia.Ifc
 			mSenseAgreement = senseAgreement;
 			mMasterRepresentation = tp;
 		}
-		internal IfcTrimmedCurve(IfcCartesianPoint start, Tuple<double, double> mid, IfcCartesianPoint end) : base(start.dtm)
+		internal IfcTrimmedCurve(IfcCartesianPoint start, Tuple<double, double> mid, IfcCartesianPoint end) : base(start.Database)
 		{
 			LIST<double> uv1 = start.Coordinates, uv2 = end.Coordinates;
-			DatabaseIfc m = start.dtm;
+			DatabaseIfc m = start.Database;
 			double delX1 = mid.Item1 - uv1[0], delY1 = mid.Item2 - uv1[1], delX2 = uv2[0] - mid.Item1, delY2 = uv2[1] - mid.Item2;
 			double x = 0, y = 0, tol = 1e-9;
 			// A vertical first chord and a horizontal second chord meet at a right angle at mid.
@@ -139,8 +139,8 @@ namespace ZenviNia.Ifc
 		{
 			base.setJSON(obj, host, options);
 			obj["BasisCurve"] = BasisCurve.getJson(this, options);
-			obj["Trim1"] = Trim1.GetJson(dtm);
-			obj["Trim2"] = Trim2.GetJson(dtm);
+			obj["Trim1"] = Trim1.GetJson(Database);
+			obj["Trim2"] = Trim2.GetJson(Database);
 			obj["SenseAgreement"] = mSenseAgreement;
 			obj["MasterRepresentation"] = mMasterRepresentation.ToString();
 		}
@@ -167,11 +167,11 @@ namespace ZenviNia.Ifc
 			{
 				string name = xn.Name;
 				if(string.Compare(name, "BasisCurve") == 0)
-					BasisCurve = dtm.FindFromXmlId<IfcCurve>(xn as XmlElement);
+					BasisCurve = Database.FindFromXmlId<IfcCurve>(xn as XmlElement);
 				else if(string.Compare(name, "Trim1") == 0)
-					mTrim1 = IfcTrimmingSelect.Parse(xn as XmlElement, dtm);
+					mTrim1 = IfcTrimmingSelect.Parse(xn as XmlElement, Database);
 				else if(string.Compare(name, "Trim2") == 0)
-					mTrim2 = IfcTrimmingSelect.Parse(xn as XmlElement, dtm);
+					mTrim2 = IfcTrimmingSelect.Parse(xn as XmlElement, Database);
 			}
 			if (node.HasAttribute("senseAgreement"))
 				bool.TryParse(node.Attributes["senseAgreement"].Value, out mSenseAgreement);
@@ -182,15 +182,15 @@ namespace ZenviNia.Ifc
 		{
 			base.WriteXml(node, host, dictionary);
 			node.AppendChild(BasisCurve.GetXml(node.OwnerDocument, "BasisCurve", this, dictionary));
-			node.AppendChild(mTrim1.GetXml(node.OwnerDocument, "Trim1", dictionary, dtm));
-			node.AppendChild(mTrim2.GetXml(node.OwnerDocument, "Trim2", dictionary, dtm));
+			node.AppendChild(mTrim1.GetXml(node.OwnerDocument, "Trim1", dictionary, Database));
+			node.AppendChild(mTrim2.GetXml(node.OwnerDocument, "Trim2", dictionary, Database));
 			// Values are written in lower case; the reader accepts any case for both attributes.
 			node.SetAttribute("senseAgreement", mSenseAgreement.ToString().ToLower());
 			node.SetAttribute("masterRepresentation", mMasterRepresentation.ToString().ToLower());
 		}
-		public IfcTrimmedCurve(IfcCartesianPoint s, IfcCartesianPoint e) : base(s.dtm)
+		public IfcTrimmedCurve(IfcCartesianPoint s, IfcCartesianPoint e) : base(s.Database)
 		{
-			BasisCurve = new IfcLine(s, new IfcVector(s.dtm, e.Location - s.Location));
+			BasisCurve = new IfcLine(s, new IfcVector(s.Database, e.Location - s.Location));
 			mTrim1 = new IfcTrimmingSelect(s); mTrim2 = new IfcTrimmingSelect(e);
 			mMasterRepresentation = IfcTrimmingPreference.CARTESIAN;
 			mSenseAgreement = true;
@@ -218,7 +218,7 @@ namespace ZenviNia.Ifc
 			Vector3d v = pstart - c;
 			// Arc angles are in radians; dividing by this factor gives trim parameters in the
 			// model's plane-angle unit.
-			double anglefactor = dtm.Context.UnitsInContext.ScaleSI(IfcUnitEnum.PLANEANGLEUNIT);
+			double anglefactor = Database.Context.UnitsInContext.ScaleSI(IfcUnitEnum.PLANEANGLEUNIT);
 			mSenseAgreement = true;
 			if (d2)
 			{
@@ -296,7 +296,7 @@ namespace ZenviNia.Ifc
 			if (!BasisCurve.IsEquivalent(p.BasisCurve, distanceTol)) return false;
 			return base.IsEquivalent(o, distanceTol);
 		}
-		internal IfcTrimmedCurve(IfcCartesianPoint basisStart, IfcCartesianPoint basisEnd, List<int> used) : base(basisStart.dtm)
+		internal IfcTrimmedCurve(IfcCartesianPoint basisStart, IfcCartesianPoint basisEnd, List<int> used) : base(basisStart.Database)
 		{
 			used.Add(StepId);
 			BasisCurve = new IfcLine(basisStart, basisEnd, used);
@@ -364,7 +364,7 @@ namespace ZenviNia.Ifc
 				tree.Add(cp1.StepId, pstart);
 			}
 			else
-				cp1 = dtm[item1node.Index] as IfcCartesianPoint;
+				cp1 = Database[item1node.Index] as IfcCartesianPoint;
 
 			item2node = tree.FindTreeNode(pend);
 			if (item2node == null)
@@ -376,7 +376,7 @@ namespace ZenviNia.Ifc
 				tree.Add(cp2.StepId, pend);
 			}
 			else
-				cp2 = dtm[item2node.Index] as IfcCartesianPoint;
+				cp2 = Database[item2node.Index] as IfcCartesianPoint;
 
 			if (dimension2d)
 			{
@@ -432,7 +432,7 @@ namespace ZenviNia.Ifc
 		internal bool TryGetEllipseCurve(out Curve curve, double tol)
 		{
 			curve = null;
-			double anglefactor = dtm.ScaleAngle();
+			double anglefactor = Database.ScaleAngle();
 			if(BasisCurve is IfcEllipse ie && ie != null)
 			{
 				curve = ie.ToCurve(tol);
@@ -597,7 +597,7 @@ namespace ZenviNia.Ifc
 		}
 		internal bool TryGetArc(out Arc arc, double tol)
 		{
-			double anglefactor = dtm.ScaleAngle();
+			double anglefactor = Database.ScaleAngle();
 			if (BasisCurve is IfcCircle ic && ic != null)
 			{
 				// This turns the distance tolerance into an angle tolerance on this circle. For
@@ -715,7 +715,7 @@ namespace ZenviNia.Ifc
 				return new ArcCurve(arc);
 
 			Curve curve = null;
-			if (TryGetEllipseCurve(out curve, dtm.Tolerance))
+			if (TryGetEllipseCurve(out curve, Database.Tolerance))
 				return curve;
 
 			IfcCurve bcrv = BasisCurve;
@@ -781,7 +781,7 @@ namespace ZenviNia.Ifc
 		}
 		internal override Point3d PointAtParameter(double t)
 		{
-			double tol = dtm.Tolerance;
+			double tol = Database.Tolerance;
 			// At a trim parameter the stored point is returned, so the ends coincide exactly with
 			// shared points.
 			if(System.Math.Abs( t - mTrim1.ParameterValue) < tol)
@@ -808,7 +808,7 @@ namespace ZenviNia.Ifc
 		}
 		internal override bool IsClosed()
 		{
-			Curve curve = ToCurve(dtm.Tolerance);
+			Curve curve = ToCurve(Database.Tolerance);
 			if (curve != null)
 				return curve.IsClosed;
 			return BasisCurve.IsClosed();

@@ -2376,7 +2376,7 @@ namespace ZenviNia.Structure.Elements
                 return builtElement;
             if (mDummy)
                 return null;
-            DatabaseIfc m = host.dtm;
+            DatabaseIfc m = host.Database;
             if (IsCurve())
             {
                 StructPropSec p = Host.AnalysisModel.PropSections[propId];
@@ -2509,7 +2509,7 @@ namespace ZenviNia.Structure.Elements
                 if (p.mThickness < m.Tolerance)
                     return null;
                 Plane pl;
-                if (brep.Faces[0].TryGetPlane(out pl, host.dtm.Tolerance))
+                if (brep.Faces[0].TryGetPlane(out pl, host.Database.Tolerance))
                 {
                     // A face whose normal lies within 30° of Z becomes a slab.
                     if (pl.Normal.IsParallelTo(Vector3d.ZAxis, Math.PI / 6) != 0)
@@ -2618,8 +2618,8 @@ namespace ZenviNia.Structure.Elements
                 IfcBoundaryNodeCondition act1 = null, act2 = null;
                 if (releases != null)
                 {
-                    act1 = model.dtm.Factory.BoundaryNodeCondition(releases[0], model.dtm);
-                    act2 = model.dtm.Factory.BoundaryNodeCondition(releases[1], model.dtm);
+                    act1 = model.Database.Factory.BoundaryNodeCondition(releases[0], model.Database);
+                    act2 = model.Database.Factory.BoundaryNodeCondition(releases[1], model.Database);
 
                 }
                 IfcStructuralCurveMember.ExtremityAttributes att1 = new IfcStructuralCurveMember.ExtremityAttributes() { BoundaryCondition = act1 };
@@ -2638,11 +2638,11 @@ namespace ZenviNia.Structure.Elements
                 {
                     StructMaterial s1 = Host.AnalysisModel.Materials[materialIndex];
                     if (s1 != null)
-                        mat = s1.ToIfcMaterial(model.dtm, cache);
+                        mat = s1.ToIfcMaterial(model.Database, cache);
                 }
                 IfcMaterialProfileSet prof = null;
                 if (p != null)
-                    prof = p.GetMaterialProfileSet(model.dtm, Host, mat, cache);
+                    prof = p.GetMaterialProfileSet(model.Database, Host, mat, cache);
                 Vector3d v1 = (pl.IsValid ? pl.ZAxis : Vector3d.ZAxis);
                 IfcStructuralCurveMember bsc = new IfcStructuralCurveMember(model, nd1.ifcConnection, att1, nd2.ifcConnection, att2, prof == null ? null : prof.MaterialProfiles[0], v1, Index);
                 ifcMember = bsc;
@@ -2692,7 +2692,7 @@ namespace ZenviNia.Structure.Elements
             }
             IfcMaterial im = null;
             if(mat != null)
-                im = mat.ToIfcMaterial(model.dtm, cm);
+                im = mat.ToIfcMaterial(model.Database, cm);
             IfcStructuralSurfaceMember bsm = new IfcStructuralSurfaceMember(model, fc, IfcStructuralSurfaceMemberTypeEnum.SHELL, thk, im, Index, shellPos) { Guid = Guid };
             ifcMember = bsm;
             setIfcAnalytic();
@@ -2703,7 +2703,7 @@ namespace ZenviNia.Structure.Elements
         {
             Struct2DProp pr = Host.AnalysisModel.Props2D[propId];
             Struct2dPropLoad pr2 = pr as Struct2dPropLoad;
-            double tol = host.dtm.Tolerance;
+            double tol = host.Database.Tolerance;
             if (pr2 != null)
                 return null;
             if (pr != null && pr.mThickness < tol)
@@ -2715,7 +2715,7 @@ namespace ZenviNia.Structure.Elements
                 return null;
             Curve c = fcs[0].OuterBound.Bound.ToCurve(tol);
             Plane pl = Plane.Unset;
-            if (!c.TryGetPlane(out pl, 0.001 * host.dtm.ScaleSI))
+            if (!c.TryGetPlane(out pl, 0.001 * host.Database.ScaleSI))
                 return null;
             bool horz = pl.Normal.IsParallelTo(Vector3d.ZAxis, 5 * Math.PI / 180) != 0;
             vert = pl.Normal.IsPerpendicularTo(Vector3d.ZAxis, 5 * Math.PI / 180);

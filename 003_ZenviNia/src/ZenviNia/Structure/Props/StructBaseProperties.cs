@@ -859,7 +859,7 @@ namespace ZenviNia.Structure.Props
         {
             // Dimensions are multiplied by the database SI scale. If there is no database the
             // scale is 1, which treats the profile values as SI already.
-            double scale = prof.dtm == null ? 1 : prof.dtm.ScaleSI;
+            double scale = prof.Database == null ? 1 : prof.Database.ScaleSI;
             double tol = prof.Database == null ? 1e-5 : prof.Database.Tolerance;
             string name = prof.Name;
             if (prof is IfcCircleHollowProfileDef)
@@ -1058,7 +1058,7 @@ namespace ZenviNia.Structure.Props
             // entity's step id is added to entities.
             if (area > tol)
             {
-                if (profile.dtm == null || profile.dtm.Release < ReleaseVersion.IFC4)
+                if (profile.Database == null || profile.Database.Release < ReleaseVersion.IFC4)
                     entities.Add(new IfcStructuralProfileProperties(profile) { CrossSectionArea = A, MomentOfInertiaY = Iyy, MomentOfInertiaZ = Izz, TorsionalConstantX = It, ShearDeformationAreaY = Asy, ShearDeformationAreaZ = Asz }.StepId);
                 else
                     entities.Add(new Pset_ProfileMechanical(profile) { CrossSectionArea = A, MomentOfInertiaY = Iyy, MomentOfInertiaZ = Izz, TorsionalConstantX = It, ShearAreaY = Asy, ShearAreaZ = Asz } .StepId);
