@@ -56,7 +56,7 @@ public static class AppConfig
     internal static AppSettings mSettings = AppSettings.Load(mAppSetDef);
     /// <summary>Identifies this installation in support requests.</summary>
     internal static Guid mCookie = Guid.NewGuid();
-    /// <summary>Application name and line end of the export header "# IFC4REV2/&lt;afr&gt;.4.0.0&lt;afp&gt;".</summary>
-    internal static string afr = "ZenviNia";
-    internal static string afp = " #";
+    /// <summary>Application name and line end of the export header "# IFC4REV2/&lt;mAppName&gt;.4.0.0&lt;mHeaderLineEnd&gt;".</summary>
+    internal static string mAppName = "ZenviNia";
+    internal static string mHeaderLineEnd = " #";
 }

@@ -15,7 +15,7 @@ class PointObjectSet
 
     // The locations ordered from one end of the row to the other (the two points farthest apart
     // are its ends); a point within tol of one already taken is left out.
-    internal List<Point3d> bhg(double tol)
+    internal List<Point3d> OrderedPoints(double tol)
     {
         List<Point3d> points = new List<Point3d>();
         foreach (PointObject po in Objects)

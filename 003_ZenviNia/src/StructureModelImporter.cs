@@ -359,7 +359,7 @@ class StructureModelImporter
         List<PointObject> setpts2 = new List<PointObject>(pSubRein.ObjectCount);
         for (int i = 0; i < pSubRein.ObjectCount; i++) { PointObject po = pSubRein.Object(i).Object() as PointObject; if (po != null) setpts2.Add(po); }
         PointObjectSet secondRow = new PointObjectSet(setpts2);
-        List<Point3d> l1 = firstRow.bhg(ZenviNia.Structure.StructureModel.DocOptions.agj), l2 = secondRow.bhg(ZenviNia.Structure.StructureModel.DocOptions.agj);
+        List<Point3d> l1 = firstRow.OrderedPoints(ZenviNia.Structure.StructureModel.DocOptions.agj), l2 = secondRow.OrderedPoints(ZenviNia.Structure.StructureModel.DocOptions.agj);
         // Both rows must have the same number of points after ordering, or nothing is generated.
         if (l1.Count != l2.Count) { ZenviNia.ggBasic.printMessage(StringTable.ppk(30003)); return Result.Failure; }
         Point3d ta = l1[0]; double d1 = ta.DistanceTo(l2[0]);

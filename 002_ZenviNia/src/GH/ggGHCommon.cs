@@ -62,7 +62,7 @@ namespace ZenviNia.GH
         {
             string sName = typeof(TEnum).Name;
             GH_IO.Serialization.GH_IReader chunk = null;
-            List<int> lll = new List<int>();
+            List<int> recoveredValues = new List<int>();
             if (reader.ChunkExists("UniqueName"))
             {
                 chunk = reader.FindChunk("UniqueName");
@@ -88,7 +88,7 @@ namespace ZenviNia.GH
                                 if (type != null)
                                 {
                                     if (Enum.TryParse(type, true, out TEnum t))
-                                        lll.Add(Convert.ToInt32(t));
+                                        recoveredValues.Add(Convert.ToInt32(t));
                                 }
 
                             }
@@ -108,11 +108,11 @@ namespace ZenviNia.GH
             // Values recovered from VolatileData are appended to path {0} on top of whatever
             // base.Read loaded. The UniqueName branch is skipped because chunk is always null
             // here.
-            if (lll.Count > 0)
+            if (recoveredValues.Count > 0)
             {
                 List<GH_Integer> gg = PersistentData.EnsurePath(new GH_Path(0));
-                for (int i = 0; i < lll.Count; i++)
-                    gg.Add(new GH_Integer(lll[i]));
+                for (int i = 0; i < recoveredValues.Count; i++)
+                    gg.Add(new GH_Integer(recoveredValues[i]));
                 return true;
             }
             if (chunk != null)

@@ -68,9 +68,9 @@ namespace ZenviNia.GH
                 RHINOEventWatcher wacher = new RHINOEventWatcher();
                 wacher.updateGlobalTransform();
                 wacher.SetWatching(true);
-                Guid yak = PluginIds.ID;
+                Guid pluginId = PluginIds.ID;
                 PlugIn.GetInstalledPlugInFolders();
-                PlugInInfo yetiPlugin = PlugIn.GetPlugInInfo(yak);
+                PlugInInfo yetiPlugin = PlugIn.GetPlugInInfo(pluginId);
                 // Loading continues only when the required bridging plug-in is loaded. Otherwise
                 // Abort is returned, after the event hooks above are already attached.
                 if (yetiPlugin != null && yetiPlugin.IsLoaded)

@@ -123,7 +123,7 @@ namespace ZenviNia.GH
         internal const string NoModelError = "No analysis model given";
     }
     /// <summary>Outputs and messages of the LORVILOR bake components.</summary>
-    internal static class StringsGyO
+    internal static class StringsBakeOutput
     {
         internal const string PathName = "Path", PathNick = "P", Bake2PathName = "Path", Bake2PathNick = "P", SuccessName = "Success", SuccessNick = "OK";
         internal const string NoModelError = "No analysis model given", Bake2NoModelError = "No analysis model given";

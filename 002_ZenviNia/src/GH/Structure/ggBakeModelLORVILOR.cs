@@ -29,8 +29,8 @@ namespace ZenviNia.GH.Structure
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddTextParameter(StringsGyO.PathName, StringsGyO.PathNick, StringsGyO.PathName, GH_ParamAccess.item);
-            pManager.AddBooleanParameter(StringsGyO.SuccessName, StringsGyO.SuccessNick, StringsGyO.SuccessName, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsBakeOutput.PathName, StringsBakeOutput.PathNick, StringsBakeOutput.PathName, GH_ParamAccess.item);
+            pManager.AddBooleanParameter(StringsBakeOutput.SuccessName, StringsBakeOutput.SuccessNick, StringsBakeOutput.SuccessName, GH_ParamAccess.item);
         }
 
         public override Guid ComponentGuid => new Guid("4d9619b4-7e2d-46a5-9871-85c4b5bed7b9");
@@ -43,7 +43,7 @@ namespace ZenviNia.GH.Structure
             bakeOption.TemplatePath = filePath;
             GH_StructureAnalysisModel m = null;
             if (!DA.GetData(0, ref m))
-                throw new Exception(StringsGyO.NoModelError);
+                throw new Exception(StringsBakeOutput.NoModelError);
             StructureAnalysisModel myM = m.Value;
 
             string documentPath = "";
@@ -51,7 +51,7 @@ namespace ZenviNia.GH.Structure
             {
                 // Paths starting with the marker in RelativePathMarker are resolved against the folder of the
                 // saved canvas document; an unsaved document has no FilePath to start from.
-                if (documentPath.StartsWith(StringsGyO.RelativePathMarker))
+                if (documentPath.StartsWith(StringsBakeOutput.RelativePathMarker))
                 {
                     string temp = System.IO.Path.GetDirectoryName(OnPingDocument().FilePath);
                     documentPath = ggBasic.resolveDirectoryPath(documentPath, temp);

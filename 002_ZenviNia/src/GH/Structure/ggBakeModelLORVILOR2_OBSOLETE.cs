@@ -26,8 +26,8 @@ namespace ZenviNia.GH.Structure
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddTextParameter(StringsGyO.Bake2PathName, StringsGyO.Bake2PathNick, StringsGyO.Bake2PathName, GH_ParamAccess.item);
-            pManager.AddBooleanParameter(StringsGyO.SuccessName, StringsGyO.SuccessNick, StringsGyO.SuccessName, GH_ParamAccess.item);
+            pManager.AddTextParameter(StringsBakeOutput.Bake2PathName, StringsBakeOutput.Bake2PathNick, StringsBakeOutput.Bake2PathName, GH_ParamAccess.item);
+            pManager.AddBooleanParameter(StringsBakeOutput.SuccessName, StringsBakeOutput.SuccessNick, StringsBakeOutput.SuccessName, GH_ParamAccess.item);
         }
 
         public override Guid ComponentGuid => new Guid("c516f608-421b-4d09-98d9-d70ebd242cab");
@@ -40,7 +40,7 @@ namespace ZenviNia.GH.Structure
             bakeOption.TemplatePath = filePath;
             GH_StructureAnalysisModel m = null;
             if (!DA.GetData(0, ref m))
-                throw new Exception(StringsGyO.Bake2NoModelError);
+                throw new Exception(StringsBakeOutput.Bake2NoModelError);
             ZenviNia.Structure.StructureAnalysisModel myM = m.Value;
 
             string documentPath = "";
@@ -48,7 +48,7 @@ namespace ZenviNia.GH.Structure
             {
                 // Paths starting with the marker in Bake2RelativePathMarker are resolved against the folder of the
                 // saved document.
-                if (documentPath.StartsWith(StringsGyO.Bake2RelativePathMarker))
+                if (documentPath.StartsWith(StringsBakeOutput.Bake2RelativePathMarker))
                 {
                     string temp = System.IO.Path.GetDirectoryName(OnPingDocument().FilePath);
                     documentPath = ggBasic.resolveDirectoryPath(documentPath, temp);

@@ -46,10 +46,10 @@ namespace ZenviNia.GH.Structure
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
             // Returns false when the "Structural" chunk is missing, so the previous Value is kept.
-            GH_IO.Serialization.GH_IReader fnd = reader.FindChunk("Structural");
-            if (fnd != null)
+            GH_IO.Serialization.GH_IReader chunk = reader.FindChunk("Structural");
+            if (chunk != null)
             {
-                string name = fnd.GetString("Material");
+                string name = chunk.GetString("Material");
                 Value = Parse(name);
                 return true;
             }
@@ -136,10 +136,10 @@ namespace ZenviNia.GH.Structure
         { get { return "GH_AreaPropType"; } }
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            GH_IO.Serialization.GH_IReader fnd = reader.FindChunk("Structural");
-            if (fnd != null)
+            GH_IO.Serialization.GH_IReader chunk = reader.FindChunk("Structural");
+            if (chunk != null)
             {
-                string name = fnd.GetString("Prop");
+                string name = chunk.GetString("Prop");
                 Value = Parse(name);
                 return true;
             }
@@ -287,20 +287,20 @@ namespace ZenviNia.GH.Structure
             // Null text throws here, since Length is read before any check.
             if (str.Length != 6)
                 return new StructNodeRestraint();
-            StructNodeRestraint sprt = new StructNodeRestraint();
+            StructNodeRestraint restraint = new StructNodeRestraint();
             if (str[0] == 'R')
-                sprt.X = true;
+                restraint.X = true;
             if (str[1] == 'R')
-                sprt.Y = true;
+                restraint.Y = true;
             if (str[2] == 'R')
-                sprt.Z = true;
+                restraint.Z = true;
             if (str[3] == 'R')
-                sprt.XX = true;
+                restraint.XX = true;
             if (str[4] == 'R')
-                sprt.YY = true;
+                restraint.YY = true;
             if (str[5] == 'R')
-                sprt.ZZ = true;
-            return sprt;
+                restraint.ZZ = true;
+            return restraint;
         }
         public override string ToString()
         { return Value.ToString(); }
@@ -310,10 +310,10 @@ namespace ZenviNia.GH.Structure
         public override string TypeName { get { return "StructNodeRestraint"; } }
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            GH_IO.Serialization.GH_IReader fnd = reader.FindChunk("StructNodeRestraint");
-            if (fnd != null)
+            GH_IO.Serialization.GH_IReader chunk = reader.FindChunk("StructNodeRestraint");
+            if (chunk != null)
             {
-                string name = fnd.GetString("Type");
+                string name = chunk.GetString("Type");
                 Value = Parse(name);
                 return true;
             }
@@ -334,8 +334,8 @@ namespace ZenviNia.GH.Structure
         {
             this.Value = new StructPropSpring();
         }
-        public GH_NodeSpringSupport(StructPropSpring sprt) : base(sprt) { }
-        public GH_NodeSpringSupport(GH_NodeSpringSupport sprt) : base(sprt) { }
+        public GH_NodeSpringSupport(StructPropSpring spring) : base(spring) { }
+        public GH_NodeSpringSupport(GH_NodeSpringSupport other) : base(other) { }
         public override string ToString()
         { return "StiffX=" + Value.mStiffness[0].ToString() + "," + Value.mStiffness[1].ToString() + "," + Value.mStiffness[2].ToString()
                 + "," + Value.mStiffness[3].ToString() + "," + Value.mStiffness[4].ToString() + "," + Value.mStiffness[5].ToString(); }
@@ -357,8 +357,8 @@ namespace ZenviNia.GH.Structure
         {
             this.Value = new StructNodeSupport();
         }
-        public GH_NodeSupport(StructNodeSupport sprt) : base(sprt) { }
-        public GH_NodeSupport(GH_NodeSupport sprt) : base(sprt) { }
+        public GH_NodeSupport(StructNodeSupport support) : base(support) { }
+        public GH_NodeSupport(GH_NodeSupport other) : base(other) { }
         public override string ToString()
         { return "X=" + Value.X.ToString() + "," + Value.Y.ToString() + "," + Value.Z.ToString() + "," + Value.XX.ToString() + "," + Value.YY.ToString() + "," + Value.ZZ.ToString(); }
         public GH_NodeSupport DuplicateNodeSupport() { return new GH_NodeSupport(this); }

@@ -34,7 +34,7 @@ namespace ZenviNia.GH.Structure
             {
                 // The cast with "as" gives null if the wrapped value is not a LorvilorAnalysisCase,
                 // and the Add below would then throw.
-                ExportableAnalysisCase sam = x.Value as ExportableAnalysisCase;
+                ExportableAnalysisCase analysisCase = x.Value as ExportableAnalysisCase;
                 string name = "";
                 if (DA.GetData(1, ref name))
                 {
@@ -45,10 +45,10 @@ namespace ZenviNia.GH.Structure
                     DA.GetData(2, ref num);
                     DA.GetData(3, ref a);
                     LoadCaseExport lLC = new LoadCaseExport(num, name) { isFlagged = a };
-                    sam.Loads.Add(lLC);
+                    analysisCase.Loads.Add(lLC);
                     // The pairing of analysis case and load case is kept so that exactly this load
                     // case is removed on clear, even though the analysis case may be shared.
-                    tuples.Add(new Tuple<ExportableAnalysisCase, LoadCaseExport>(sam, lLC));
+                    tuples.Add(new Tuple<ExportableAnalysisCase, LoadCaseExport>(analysisCase, lLC));
                     DA.SetData(0, new GH_LoadCase(lLC));
                 }
             }
@@ -90,15 +90,15 @@ namespace ZenviNia.GH.Structure
             GH_StructureAnalysisCase x = null;
             if (DA.GetData(0, ref x))
             {
-                ExportableAnalysisCase sam = x.Value as ExportableAnalysisCase;
+                ExportableAnalysisCase analysisCase = x.Value as ExportableAnalysisCase;
                 string name = "";
                 if (DA.GetData(1, ref name))
                 {
                     // Uses the name-only constructor, unlike the create component, which also
                     // passes a number.
                     LoadCaseExport lLC = new LoadCaseExport(name);
-                    sam.Loads.Add(lLC);
-                    tuples.Add(new Tuple<ExportableAnalysisCase, LoadCaseExport>(sam, lLC));
+                    analysisCase.Loads.Add(lLC);
+                    tuples.Add(new Tuple<ExportableAnalysisCase, LoadCaseExport>(analysisCase, lLC));
                     DA.SetData(0, new GH_LoadCase(lLC));
                 }
             }

@@ -97,8 +97,8 @@ namespace ZenviNia.GH.Structure
         {
             base.ClearData();
             foreach (MaterialLineRelation ag in lstAssignMat)
-                if (ag.Aggregate.MemberLinesByMaterial.TryGetValue(ag.Target, out HashSet<EdgeLine> han))
-                    han.Remove(ag.Member);
+                if (ag.Aggregate.MemberLinesByMaterial.TryGetValue(ag.Target, out HashSet<EdgeLine> lines))
+                    lines.Remove(ag.Member);
         }
         public override Guid ComponentGuid
         {
@@ -192,8 +192,8 @@ namespace ZenviNia.GH.Structure
         {
             base.ClearData();
             foreach (LineMemberRelation ag in lstAssignGeom)
-                if (ag.Aggregate.LineMembersByGeometry.TryGetValue(ag.Target, out HashSet<EdgeLine> han))
-                    han.Remove(ag.Member);
+                if (ag.Aggregate.LineMembersByGeometry.TryGetValue(ag.Target, out HashSet<EdgeLine> lines))
+                    lines.Remove(ag.Member);
         }
         public override Guid ComponentGuid
         {

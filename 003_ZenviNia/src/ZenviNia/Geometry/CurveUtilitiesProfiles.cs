@@ -240,7 +240,7 @@ namespace ZenviNia.Geometry
     {
         // Sizes (width along world Y, depth along world Z) of a curve that is a rectangle with edges along Y and
         // Z, else Unset.
-        internal static Point2d aym(Curve c, double tol)
+        internal static Point2d GetRectangleSizeYZ(Curve c, double tol)
         {
             Polyline pl;
             if (c == null || !c.TryGetPolyline(out pl) || (pl = CurveUtilities.Simplify(pl, tol, Math.PI / 180)) == null)

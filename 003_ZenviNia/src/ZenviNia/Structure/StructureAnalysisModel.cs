@@ -458,7 +458,7 @@ namespace ZenviNia.Structure
 			StreamWriter streamWriter = new StreamWriter(filePath, append: false, Encoding.GetEncoding("Windows-1252"));
 			streamWriter.WriteLine("<TEXT>");
 			streamWriter.WriteLine("MODEL .MYCOMFILE.");
-			streamWriter.WriteLine("# IFC4REV2/" + AppConfig.afr + ".4.0.0" + AppConfig.afp);
+			streamWriter.WriteLine("# IFC4REV2/" + AppConfig.mAppName + ".4.0.0" + AppConfig.mHeaderLineEnd);
 			streamWriter.WriteLine("# Created : " + ZenviNia.Ifc.IfcDateTime.FormatSTEP(DateTime.Now));
 			streamWriter.WriteLine("# Lorvilor COM File");
 			streamWriter.WriteLine("# Created from Grasshopper Componant https://www.food4rhino.com/en/app/zentato");

@@ -1551,7 +1551,7 @@ namespace ZenviNia.Structure.Elements
                     
                     // This is a curved run made of consecutive elements, built as one loft. Every
                     // element after the first has its own representation deleted.
-                    if (prop.AnalysisFlags.dbf && !StructureModel.DocOptions.aho && IsCurvedContinuation(this))
+                    if (prop.AnalysisFlags.Fix && !StructureModel.DocOptions.aho && IsCurvedContinuation(this))
                     {
                         nextElem = Host.AnalysisModel.Elements[++lastElem];
                         while (lastElem < elemSpanLimit && IsCurvedContinuation(nextElem))
@@ -1560,12 +1560,12 @@ namespace ZenviNia.Structure.Elements
                             nextElem = Host.AnalysisModel.Elements[++lastElem];
                         }
                         nextElem.DeleteRepresentation();
-                        if (prop.AnalysisFlags.dbg)
+                        if (prop.AnalysisFlags.InPlane)
                         {
                             StructElem prevElem2 = this;
                             startOffset = prevElem2.GetEndCut(true);
                         }
-                        if (Host.AnalysisModel.PropSections[Host.AnalysisModel.Elements[lastElem].propId].AnalysisFlags.dbh)
+                        if (Host.AnalysisModel.PropSections[Host.AnalysisModel.Elements[lastElem].propId].AnalysisFlags.Region)
                         {
                             StructElem nextElem2 = Host.AnalysisModel.Elements[lastElem];
                             endOffset = nextElem2.GetEndCut(false);
@@ -1597,12 +1597,12 @@ namespace ZenviNia.Structure.Elements
                                 len += axis.GetLength();
                             }
                             nextElem.DeleteRepresentation();
-                            if (prop.AnalysisFlags.dbg)
+                            if (prop.AnalysisFlags.InPlane)
                             {
                                 StructElem prevElem2 = this;
                                 startOffset = prevElem2.GetEndCut(true);
                             }
-                            if (Host.AnalysisModel.PropSections[Host.AnalysisModel.Elements[lastElem].propId].AnalysisFlags.dbh)
+                            if (Host.AnalysisModel.PropSections[Host.AnalysisModel.Elements[lastElem].propId].AnalysisFlags.Region)
                             {
                                 endOffset = GetEndCut(false);
                             }
@@ -1688,7 +1688,7 @@ namespace ZenviNia.Structure.Elements
             }
             GetOrientationTransform(SolviFen.SolviFen.mScaleToCAD);
             length = axis.GetLength();
-            length += scale * (pf.dbk + pf.dbl);
+            length += scale * (pf.StartExtension + pf.EndExtension);
             if (length == 0)
                 return false;
             if (StructureModel.DocOptions.aho)
@@ -1707,12 +1707,12 @@ namespace ZenviNia.Structure.Elements
             }
             EndCut startOffset = null, endOffset = null;
             
-            if (prop.AnalysisFlags.dbg)
+            if (prop.AnalysisFlags.InPlane)
             {
                 startOffset = GetEndCut(true);
             }
 
-            if (prop.AnalysisFlags.dbh)
+            if (prop.AnalysisFlags.Region)
             {
                 endOffset = GetEndCut(false);
             }
@@ -1769,7 +1769,7 @@ namespace ZenviNia.Structure.Elements
             StructPropSec prop1 = null;
             StructPropSec prop = Host.AnalysisModel.PropSections[propId];
             
-            startLen = prop.AnalysisFlags.dbk;
+            startLen = prop.AnalysisFlags.StartExtension;
             if(start_offset != null)
                 startLen += Math.Max(prop.BaseProperties.getWidth(), prop.BaseProperties.getDepth()) / Math.Atan(start_offset.angle);
             Curve c1 = c.DuplicateCurve();
@@ -1834,7 +1834,7 @@ namespace ZenviNia.Structure.Elements
             }
             StructElem e3 = Host.AnalysisModel.Elements[last_elem_ptr];
             prop = Host.AnalysisModel.PropSections[e3.propId];
-            double endLen2 = prop.AnalysisFlags.dbl;
+            double endLen2 = prop.AnalysisFlags.EndExtension;
             if(end_offset != null)
                 endLen2 += prop.BaseProperties.getWidth() / Math.Atan(end_offset.angle);
 
@@ -1953,8 +1953,8 @@ namespace ZenviNia.Structure.Elements
         {
             StructPropSec prop = Host.AnalysisModel.PropSections[this.propId];
 
-            double startOffsetLen = prop.AnalysisFlags.dbk * SolviFen.SolviFen.mScaleToCAD;
-            double endOffsetLen = prop.AnalysisFlags.dbl * SolviFen.SolviFen.mScaleToCAD;
+            double startOffsetLen = prop.AnalysisFlags.StartExtension * SolviFen.SolviFen.mScaleToCAD;
+            double endOffsetLen = prop.AnalysisFlags.EndExtension * SolviFen.SolviFen.mScaleToCAD;
 
             List<Curve> crvs = prop.GetProfileCurvesAt(pos);
             if (crvs == null)
@@ -1999,8 +1999,8 @@ namespace ZenviNia.Structure.Elements
         {
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD;
             StructPropSec prp = Host.AnalysisModel.PropSections[propId];
-            double startOffsetLen = prp.AnalysisFlags.dbk * SolviFen.SolviFen.mScaleToCAD;
-            double endOffsetLen = prp.AnalysisFlags.dbl * SolviFen.SolviFen.mScaleToCAD;
+            double startOffsetLen = prp.AnalysisFlags.StartExtension * SolviFen.SolviFen.mScaleToCAD;
+            double endOffsetLen = prp.AnalysisFlags.EndExtension * SolviFen.SolviFen.mScaleToCAD;
             // Each mitred end is lengthened by width / atan(angle), scaled to the drawing unit, so
             // the cut plane passes fully through the section.
             if (start_offset != null)
@@ -2095,9 +2095,9 @@ namespace ZenviNia.Structure.Elements
                 return false;
             if (prp2.AnalysisFlags.ShowAxis)
                 return false;
-            if (prp2.AnalysisFlags.dbe)
+            if (prp2.AnalysisFlags.Continuous)
                 return false;
-            if (!prp2.AnalysisFlags.dbf)
+            if (!prp2.AnalysisFlags.Fix)
                 return false;
             // It must start at this element's end node, with section ids no further apart than
             // RevisionNumber.
@@ -2679,7 +2679,7 @@ namespace ZenviNia.Structure.Elements
             if (p != null)
             {
                 // Load-type area properties are not exported as structural members.
-                if (p.czc == Struct2DProp.PROP2DTYPE.LOAD)
+                if (p.mType == Struct2DProp.PROP2DTYPE.LOAD)
                     return null;
                 if(mat == null && p.mMatIndex > 0)
                     mat = Host.AnalysisModel.Materials[p.mMatIndex];

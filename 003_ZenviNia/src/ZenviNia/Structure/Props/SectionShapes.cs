@@ -147,7 +147,7 @@ namespace ZenviNia.Structure.Props
     // I section with different flanges: top width bt and thickness tft, bottom width bb and thickness tfb.
     public class StructAsymmetricIProperties : StructBaseProperties
     {
-        internal double h, bt, bb, tw, tft, tfb, cve;
+        internal double h, bt, bb, tw, tft, tfb, erb;
         internal StructAsymmetricIProperties(string name, double h, double bt, double bb, double tw, double tft, double tfb) : base(name)
         { this.h = h; this.bt = bt; this.bb = bb; this.tw = tw; this.tft = tft; this.tfb = tfb; computeAttributes(); }
         List<List<Point3d>> Outline()
@@ -161,7 +161,7 @@ namespace ZenviNia.Structure.Props
             GeomXsect.SetProperties(this, Outline());
             It = (bt * Math.Pow(tft, 3) + bb * Math.Pow(tfb, 3) + (h - tft - tfb) * Math.Pow(tw, 3)) / 3;
         }
-        public override StructBaseProperties scale(double scale) { return new StructAsymmetricIProperties(mName, h * scale, bt * scale, bb * scale, tw * scale, tft * scale, tfb * scale) { cve = cve * scale }; }
+        public override StructBaseProperties scale(double scale) { return new StructAsymmetricIProperties(mName, h * scale, bt * scale, bb * scale, tw * scale, tft * scale, tfb * scale) { erb = erb * scale }; }
     }
     // I section whose web thickness runs from tw1 under the top flange to tw2 over the bottom flange.
     public class StructTapIProperties : StructBaseProperties
@@ -280,19 +280,19 @@ namespace ZenviNia.Structure.Props
     {
         internal StructChannelDoubleProperties(StructChannelDoubleProperties s) : base(s) { }
     }
-    // Lipped channel of uniform thickness tw: web h, flanges b, lips cuh (the girth), inner root radius r.
+    // Lipped channel of uniform thickness tw: web h, flanges b, lips of length lip (the girth), inner root radius r.
     public class StructCProperties : StructBaseProperties
     {
-        internal double h, b, cuh, tw, r;
+        internal double h, b, lip, tw, r;
         internal StructCProperties(string name, double h, double b, double girth, double t, double r) : base(name)
-        { this.h = h; this.b = b; cuh = girth; tw = t; this.r = r; computeAttributes(); }
-        internal StructCProperties(StructCProperties s) : base(s) { h = s.h; b = s.b; cuh = s.cuh; tw = s.tw; r = s.r; }
+        { this.h = h; this.b = b; lip = girth; tw = t; this.r = r; computeAttributes(); }
+        internal StructCProperties(StructCProperties s) : base(s) { h = s.h; b = s.b; lip = s.lip; tw = s.tw; r = s.r; }
         List<List<Point3d>> Outline(bool fillets)
         {
             double t = tw, f = fillets ? r : 0, fo = fillets && r > 0 ? r + t : 0;
-            if (cuh <= t)
+            if (lip <= t)
                 return GeomXsect.Centred(GeomXsect.Loop(new[] { 0, 0, b, 0, b, t, t, t, t, h - t, b, h - t, b, h, 0, h }, new[] { fo, 0, 0, f, f, 0, 0, fo }));
-            return GeomXsect.Centred(GeomXsect.Loop(new[] { 0, 0, b, 0, b, cuh, b - t, cuh, b - t, t, t, t, t, h - t, b - t, h - t, b - t, h - cuh, b, h - cuh, b, h, 0, h },
+            return GeomXsect.Centred(GeomXsect.Loop(new[] { 0, 0, b, 0, b, lip, b - t, lip, b - t, t, t, t, t, h - t, b - t, h - t, b - t, h - lip, b, h - lip, b, h, 0, h },
                 new[] { fo, fo, 0, 0, f, f, f, f, 0, 0, fo, fo }));
         }
         public override void genGeomXSect(bool forceSecCentroid, double tol) { mGeom = calcXSectFromCurve(GeomXsect.ToCurves(Outline(true)), GeomXsect.ToCurves(Outline(false)), forceSecCentroid, tol); }
@@ -300,9 +300,9 @@ namespace ZenviNia.Structure.Props
         {
             GeomXsect.SetProperties(this, Outline(true));
             // Mid-line length of the open thin wall times t^3 / 3.
-            It = ((h - tw) + 2 * (b - tw) + 2 * Math.Max(cuh - tw / 2, 0)) * Math.Pow(tw, 3) / 3;
+            It = ((h - tw) + 2 * (b - tw) + 2 * Math.Max(lip - tw / 2, 0)) * Math.Pow(tw, 3) / 3;
         }
-        public override StructBaseProperties scale(double scale) { return new StructCProperties(mName, h * scale, b * scale, cuh * scale, tw * scale, r * scale); }
+        public override StructBaseProperties scale(double scale) { return new StructCProperties(mName, h * scale, b * scale, lip * scale, tw * scale, r * scale); }
     }
     // Z section of overall width b: the top flange runs to the right of the web and the bottom one to the left.
     public class StructZProperties : StructBaseProperties

@@ -894,7 +894,7 @@ namespace ZenviNia.Structure.Props
                     (double.IsNaN(asi.mTopFlangeThickness) ? asi.mBottomFlangeThickness : asi.mTopFlangeThickness) * scale,
                     asi.mBottomFlangeThickness * scale);
                 if (!double.IsNaN(asi.BottomFlangeEdgeRadius))
-                    aip.cve = asi.BottomFlangeEdgeRadius;
+                    aip.erb = asi.BottomFlangeEdgeRadius;
                 return aip;
             }
             else if (prof is IfcIShapeProfileDef)

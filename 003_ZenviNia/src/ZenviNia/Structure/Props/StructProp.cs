@@ -46,9 +46,9 @@ namespace ZenviNia.Structure.Props
     {
         internal bool Eccentric;              // ECCEN: eccentric member
         internal bool EccentricityInLocalAxes = true;       // eccentricity in local axes ('A' after ECCEN clears it)
-        internal Vector3d dbj = Vector3d.Zero; // eccentricity vector
-        internal double dbk, dbl;       // start and end extensions (TAPER, RELATIVE, RELABOVE)
-        internal bool dbe, dbf, dbg, dbh; // CONTINUOUS, FIX, INPLANE, REGION
+        internal Vector3d EccentricityVector = Vector3d.Zero; // eccentricity vector
+        internal double StartExtension, EndExtension;       // start and end extensions (TAPER, RELATIVE, RELABOVE)
+        internal bool Continuous, Fix, InPlane, Region; // CONTINUOUS, FIX, INPLANE, REGION
         internal double ChordRatio = 1;        // CHORDRATIO: end section scale of a tapered member
         internal bool ShowAxis;              // SHOWAXIS
         internal bool NonLinearGeometry = true;       // geometric non-linearity (NoNLgeom clears it)
@@ -65,7 +65,7 @@ namespace ZenviNia.Structure.Props
             internal Color Color = Color.Empty;
         }
         internal double mThickness;
-        internal PROP2DTYPE czc = PROP2DTYPE.SHELL;
+        internal PROP2DTYPE mType = PROP2DTYPE.SHELL;
         // Thickness used in the analysis when it differs from the drawn one (0: the same).
         internal double mAnalysisThickness;
         // Local x of the elements follows the global x projected on the element rather than its first edge.
@@ -80,7 +80,7 @@ namespace ZenviNia.Structure.Props
                 mMatIndex = material.Index;
             if (prms != null)
             {
-                czc = prms.Type;
+                mType = prms.Type;
                 mColour = prms.Color;
             }
         }

@@ -303,7 +303,7 @@ namespace ZenviNia.Structure.Props
                     // non-number throws out of this method.
                     string[] vals = str.Substring(i).Split(",".ToCharArray());
 
-                    AnalysisFlags.dbj = new Vector3d(double.Parse(vals[0], ggBasic.niDOT), double.Parse(vals[1], ggBasic.niDOT), double.Parse(vals[2], ggBasic.niDOT));
+                    AnalysisFlags.EccentricityVector = new Vector3d(double.Parse(vals[0], ggBasic.niDOT), double.Parse(vals[1], ggBasic.niDOT), double.Parse(vals[2], ggBasic.niDOT));
                     
                 } 
             }
@@ -313,37 +313,37 @@ namespace ZenviNia.Structure.Props
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbk = ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.StartExtension = ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             i = str.IndexOf("TAPER", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbl = ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.EndExtension = ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             if (str.IndexOf("FIX", StringComparison.InvariantCultureIgnoreCase) >= 0)
-                AnalysisFlags.dbf = true;
+                AnalysisFlags.Fix = true;
             if (str.IndexOf("CONTINUOUS", StringComparison.InvariantCultureIgnoreCase) >= 0)
-                AnalysisFlags.dbe = true;
+                AnalysisFlags.Continuous = true;
             i = str.IndexOf("INPLANE", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
-                AnalysisFlags.dbg = true;
+                AnalysisFlags.InPlane = true;
             i = str.IndexOf("REGION", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
-                AnalysisFlags.dbh = true;
+                AnalysisFlags.Region = true;
             // The value is negated here and overwrites the one set above; the number is read from
             // 5 characters past the match.
             i = str.IndexOf("RELATIVE", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbk = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.StartExtension = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             i = str.IndexOf("RELABOVE", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.dbl = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.EndExtension = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
             }
             // This value sets the lofted end scale in the block definition; only 4 characters are
             // skipped past the match.
@@ -803,7 +803,7 @@ namespace ZenviNia.Structure.Props
             if (sbp is StructCProperties)
             {
                 StructCProperties scp = (sbp as StructCProperties);
-                BaseProperties = new StructCProperties(strName, scp.h * unitSF, scp.b * unitSF, scp.cuh * unitSF, scp.tw * unitSF, scp.r * unitSF);
+                BaseProperties = new StructCProperties(strName, scp.h * unitSF, scp.b * unitSF, scp.lip * unitSF, scp.tw * unitSF, scp.r * unitSF);
                 definitionText = BaseProperties.ToString();
                 return true;
             }
@@ -902,7 +902,7 @@ namespace ZenviNia.Structure.Props
                     c.Transform(Transform.ChangeBasis(Plane.WorldYZ, pl));
                 else
                     c.Transform(Transform.ChangeBasis(Plane.WorldYZ, Plane.WorldXY));
-                Point2d s2d = ZenviNia.Geometry.BasicOpenNurbs.aym(c, tol);
+                Point2d s2d = ZenviNia.Geometry.BasicOpenNurbs.GetRectangleSizeYZ(c, tol);
                 if (s2d != Point2d.Unset)
                 {
                     BaseProperties = new StructRectProperties("", s2d.Y, s2d.X);
