@@ -761,6 +761,15 @@ internal class StructureSurfaceBuilder
     }
 
     /// <summary>
+    /// The element curve of a link, or a straight line from the node for a link of element index 0
+    /// (one that LinkDeadEnds added).
+    /// </summary>
+    private Curve LinkCurve(SurfaceNode from, NodeLink link)
+    {
+        return link.ElementIndex > 0 ? Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve : new LineCurve(from.RawPoint, link.Node.RawPoint);
+    }
+
+    /// <summary>
     /// Collects the element curves of each loop, keeping loops of at most MaxLoopSize members.
     /// Curves are the model's own instances in their stored direction.
     /// </summary>
@@ -786,15 +795,14 @@ internal class StructureSurfaceBuilder
                 NodeLink link = node.Links[j];
                 SurfaceNode current = link.Node;
                 node.States[j] = VisitState.Visited;
-                Curve curve = link.ElementIndex > 0 ? Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve : new LineCurve(node.RawPoint, current.RawPoint);
+                Curve curve = LinkCurve(node, link);
                 int loopSize = 1;
                 loop.Add(curve);
                 while (current.Index != node.Index)
                 {
                     int linkIndex = current.NextLinkIndex(previous.Index);
                     current.States[linkIndex] = VisitState.Visited;
-                    NodeLink nextLink = current.Links[linkIndex];
-                    curve = nextLink.ElementIndex > 0 ? Model.AnalysisModel.Elements[nextLink.ElementIndex].ElementCurve : new LineCurve(current.RawPoint, nextLink.Node.RawPoint);
+                    curve = LinkCurve(current, current.Links[linkIndex]);
                     loop.Add(curve);
                     previous = current;
                     current = current.Links[linkIndex].Node;
@@ -833,7 +841,7 @@ internal class StructureSurfaceBuilder
                 NodeLink link = node.Links[j];
                 SurfaceNode current = link.Node;
                 node.States[j] = VisitState.Visited;
-                Curve curve = link.ElementIndex > 0 ? Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve.DuplicateCurve() : new LineCurve(node.RawPoint, current.RawPoint);
+                Curve curve = LinkCurve(node, link).DuplicateCurve();
                 int loopSize = 1;
                 if (curve.PointAtStart.DistanceTo(node.RawPoint) > curve.PointAtEnd.DistanceTo(node.RawPoint))
                     curve.Reverse();
@@ -842,8 +850,7 @@ internal class StructureSurfaceBuilder
                 {
                     int linkIndex = current.NextLinkIndex(previous.Index);
                     current.States[linkIndex] = VisitState.Visited;
-                    NodeLink nextLink = current.Links[linkIndex];
-                    curve = nextLink.ElementIndex > 0 ? Model.AnalysisModel.Elements[nextLink.ElementIndex].ElementCurve.DuplicateCurve() : new LineCurve(current.RawPoint, nextLink.Node.RawPoint);
+                    curve = LinkCurve(current, current.Links[linkIndex]).DuplicateCurve();
                     if (curve.PointAtStart.DistanceTo(current.RawPoint) > curve.PointAtEnd.DistanceTo(current.RawPoint))
                         curve.Reverse();
                     polyCurve.Append(curve);
@@ -894,7 +901,7 @@ internal class StructureSurfaceBuilder
         {
             int loopSize = 1;
             List<Curve> curves = new List<Curve>();
-            Curve curve = link.ElementIndex > 0 ? Model.AnalysisModel.Elements[link.ElementIndex].ElementCurve : new LineCurve(node.RawPoint, current.RawPoint);
+            Curve curve = LinkCurve(node, link);
             curves.Add(curve);
             while (current.Index != node.Index)
             {
@@ -907,8 +914,7 @@ internal class StructureSurfaceBuilder
                 else
                     nextLinks.Add(next + 1);
                 current.States[next] = VisitState.Visited;
-                NodeLink nextLink = current.Links[next];
-                curve = nextLink.ElementIndex > 0 ? Model.AnalysisModel.Elements[nextLink.ElementIndex].ElementCurve : new LineCurve(current.RawPoint, nextLink.Node.RawPoint);
+                curve = LinkCurve(current, current.Links[next]);
                 curves.Add(curve);
                 previous = current;
                 current = current.Links[next].Node;
