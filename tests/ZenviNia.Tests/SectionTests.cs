@@ -29,5 +29,33 @@ namespace ZenviNia.Tests
             Assert.Equal((2 * tf * b * b * b + hw * tw * tw * tw) / 12, i.Izz, 12);
             Assert.Equal((2 * b * tf * tf * tf + hw * tw * tw * tw) / 3, i.It, 12);
         }
+
+        [Fact]
+        public void PrefixedSectionNamesGiveTheirDimensions()
+        {
+            // IPE and NPI: depth x width x flange x web.
+            foreach (string name in new[] { "IPE300x150x11x7", "NPI300x150x11x7" })
+            {
+                StructIProperties i = Assert.IsType<StructIProperties>(StructBaseProperties.Parse(name));
+                Assert.Equal(0.15, i.b, 12);
+                Assert.Equal(0.011, i.tf, 12);
+                Assert.Equal(0.007, i.tw, 12);
+                Assert.Equal(0.005246, i.A, 12);
+                Assert.Equal(8.1471e-5, i.Iyy, 9);
+            }
+            // UC: the depth between the flanges grows by two flanges.
+            StructIProperties uc = Assert.IsType<StructIProperties>(StructBaseProperties.Parse("UC200x150x10x8"));
+            Assert.Equal(0.22, uc.h, 12);
+            Assert.Equal(0.01, uc.tf, 12);
+            Assert.Equal(0.008, uc.tw, 12);
+            Assert.Equal(0.0046, uc.A, 12);
+            // Hollow prefixes give the rectangle of depth x width.
+            StructRectProperties rhs = Assert.IsType<StructRectProperties>(StructBaseProperties.Parse("RHS200x100x6"));
+            Assert.Equal(0.2, rhs.h, 12);
+            Assert.Equal(0.1, rhs.b, 12);
+            StructRectProperties shs = Assert.IsType<StructRectProperties>(StructBaseProperties.Parse("SHS100x100x5"));
+            Assert.Equal(0.1, shs.h, 12);
+            Assert.Equal(0.1, shs.b, 12);
+        }
     }
 }

@@ -243,24 +243,24 @@ namespace ZenviNia.Structure.Props
                     if (input.StartsWith("SHS"))
                     {
                         isRHS = true;
-                        iStart = 5;
+                        iStart = 3;
                     }
                     else if (input.StartsWith("CSH"))
                     {
                         isRHS = true;
-                        iStart = 4;
+                        iStart = 3;
                     }
                     else if (input.StartsWith("RHS") || input.StartsWith("HSS"))
                     {
                         isRHS = true;
-                        iStart = 2;
+                        iStart = 3;
                     }
                     else if (input.StartsWith("BOX"))
                         isRHS = true;
                     else if (input.StartsWith("RCH"))
                     {
                         isRHS = true;
-                        iStart = 6;
+                        iStart = 3;
                     }
                     // The offsets per prefix set where the depth digits are expected to begin. If
                     // that position does not hold a digit, this branch is skipped and the later
@@ -366,7 +366,7 @@ namespace ZenviNia.Structure.Props
                     }
                     if (input.StartsWith("UC"))
                     {
-                        split = input.Substring(3).Replace(".", "x").Replace(StringTable.ppk(22010), "x").Split('x');
+                        split = input.Substring(2).Replace(".", "x").Replace(StringTable.ppk(22010), "x").Split('x');
                         if (split.Length == 4)
                         {
        
@@ -377,7 +377,7 @@ namespace ZenviNia.Structure.Props
                             // The first value is increased by two flange thicknesses to give the
                             // overall depth. With "UC" 200x150x10x8 this gives h = 0.2 + 0.02 =
                             // 0.22 m, with tf = 0.01 and d = 0.008.
-                            return new StructIProperties("", h + 2*tf, bf, tf, d, 0);
+                            return new StructIProperties("", h + 2*tf, bf, d, tf, 0);
                         }
                     }
                     if (input.StartsWith("IPE"))
@@ -389,9 +389,7 @@ namespace ZenviNia.Structure.Props
                             double bf  = double.Parse(split[1], ggBasic.ni) * 1e-3;
                             double d = double.Parse(split[3], ggBasic.ni) * 1e-3;
                             double tf= double.Parse(split[2], ggBasic.ni) * 1e-3;
-                            // The arguments are passed as (h, token 3, token 2, token 1), which is
-                            // a different order from the NPI branch below.
-                            return new StructIProperties("", h, d, tf, bf, 0);
+                            return new StructIProperties("", h, bf, d, tf, 0);
                         }
                     }
                     if (input.StartsWith("NPI"))
@@ -403,7 +401,7 @@ namespace ZenviNia.Structure.Props
                             double bf = double.Parse(split[1], ggBasic.ni) * 1e-3;
                             double tf = double.Parse(split[2], ggBasic.ni) * 1e-3;
                             double tw = double.Parse(split[3], ggBasic.ni) * 1e-3;
-                            return new StructIProperties("", h, bf, tf, tw, 0);
+                            return new StructIProperties("", h, bf, tw, tf, 0);
                         }
                     }
                     if ( char.IsDigit(input[0]))
