@@ -40,10 +40,10 @@ class ModelWriter
       materialLabels[m.Guid] = re;
       return re;
       }
-    textWriter.WriteLine(StringTable.ppk(21470) + re + StringTable.ppk(19481) + m.Name + StringTable.ppk(17656) + m.ElasticModulus.ToString() + StringTable.ppk(16543) + m.ν.ToString() + StringTable.ppk(16543) + m.ρ.ToString() + StringTable.ppk(16609));
+    textWriter.WriteLine(StringTable.ppk(21470) + re + StringTable.ppk(19481) + m.Name + StringTable.ppk(17656) + m.ElasticModulus.ToString(ZenviNia.ggBasic.niDOT) + StringTable.ppk(16543) + m.ν.ToString(ZenviNia.ggBasic.niDOT) + StringTable.ppk(16543) + m.ρ.ToString(ZenviNia.ggBasic.niDOT) + StringTable.ppk(16609));
     // The extra line for α is written only when α is a number; a NaN α writes nothing.
     if (!double.IsNaN(m.α))
-      textWriter.WriteLine(StringTable.ppk(16618) + re + StringTable.ppk(16632) + m.α.ToString() + StringTable.ppk(16835));
+      textWriter.WriteLine(StringTable.ppk(16618) + re + StringTable.ppk(16632) + m.α.ToString(ZenviNia.ggBasic.niDOT) + StringTable.ppk(16835));
     if (!string.IsNullOrEmpty(m.Description))
       textWriter.WriteLine(StringTable.ppk(16618) + re + StringTable.ppk(16838) + m.Description + StringTable.ppk(19476));
     materialLabels[m.Guid] = re;

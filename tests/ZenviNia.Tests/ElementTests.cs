@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using Rhino;
 using Rhino.Geometry;
 using Xunit;
 using ZenviNia.Ifc;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Props;
 
 namespace ZenviNia.Tests
 {
@@ -44,6 +46,10 @@ namespace ZenviNia.Tests
             Assert.True(e.IsReleased);
             Assert.Equal(IfcCardinalPointReference.MID, e.CardinalPoint);
             Assert.Null(StructElem.Parse("NODE\t1\t0\t0\t0", null));
+            Assert.Equal(StructElem.ELEMTYPE.CURVE, e.Type);
+            StructElem area = StructElem.Parse(string.Join("\t", "ELEMENT", "13", "", "Slab", "", "0", "4", "1", "2", "3", "4", "1", "0", "0", "0", "0",
+                "0", "0", "MID", ""), null);
+            Assert.Equal(StructElem.ELEMTYPE.AREA, area.Type);
         }
 
         static StructElem Beam(Point3d a, Point3d b, out StructureAnalysisModel model)
@@ -74,6 +80,65 @@ namespace ZenviNia.Tests
             Plane c = column.OrientationPlane();
             Near(Vector3d.ZAxis, c.XAxis);
             Near(Vector3d.YAxis, c.YAxis);
+            // A wall facing -X with axes from global: x up, y along Y.
+            model.AnalysisModel.Props2D[1] = new Struct2DProp(1, "Wall") { mLocalAxesFromGlobal = true };
+            Point3d[] corners = { new Point3d(0, 0, 0), new Point3d(0, 0, 1), new Point3d(0, 1, 1), new Point3d(0, 1, 0) };
+            for (int i = 0; i < 4; i++)
+                model.AnalysisModel.Nodes[10 + i] = new StructNode(10 + i, corners[i]);
+            Plane w = new StructElem(2, 1, new[] { 10, 11, 12, 13 }) { Host = model }.OrientationPlane();
+            Assert.True(w.IsValid);
+            Near(Vector3d.ZAxis, w.XAxis);
+            Near(Vector3d.YAxis, w.YAxis);
+            Near(-Vector3d.XAxis, w.ZAxis);
+        }
+
+        [Fact]
+        public void MembersAndSlabsAreDrawnAsSolids()
+        {
+            StructDocOptions options = StructureModel.DocOptions;
+            try
+            {
+                // The drawn extent of the first element (two nodes: a 400x250 member whose section has the title; four: a 0.2 slab).
+                BoundingBox Drawn(string title, UnitSystem units, bool meshes, params int[][] elements)
+                {
+                    RhinoDoc.ActiveDoc = RhinoDoc.Create(null);
+                    RhinoDoc.ActiveDoc.ModelUnitSystem = units;
+                    SolviFen.SolviFen.setScales(units);
+                    StructureAnalysisModel model = new StructureAnalysisModel(0.001);
+                    StructureModel.DocOptions.aho = meshes;
+                    StructureModel.Exporter.BuildLayers(model, true, false);
+                    Point3d[] points = { new Point3d(0, 0, 0), new Point3d(0, 0, 3), new Point3d(3, 0, 0), new Point3d(6, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 3, 0), new Point3d(0, 3, 0) };
+                    for (int i = 0; i < points.Length; i++)
+                        model.AnalysisModel.AddNode(new StructNode(i + 1, points[i]));
+                    model.AnalysisModel.Props2D[1] = new Struct2DProp(1, "Slab", 0.2, null, null);
+                    model.AnalysisModel.PropSections.Add(StructPropSec.Parse("CONTINUE,2," + title + ",,,400x250,YES,ROLLED,0"));
+                    for (int i = 0; i < elements.Length; i++)
+                        model.AnalysisModel.AddElement(new StructElem(i + 1, elements[i].Length == 4 ? 1 : 2, elements[i]));
+                    StructElem first = model.AnalysisModel.Elements[1];
+                    first.Add3DRepresentation(RhinoDoc.ActiveDoc);
+                    return RhinoDoc.ActiveDoc.Objects.Find(first.Guid).Geometry.GetBoundingBox(true);
+                }
+                int[] column = { 1, 2 };
+                Assert.Equal(3, Drawn("400x250", UnitSystem.Meters, false, column).Max.Z, 9);
+                BoundingBox tapered = Drawn("400x250 TAPER0.2", UnitSystem.Meters, false, column);
+                Assert.Equal(0, tapered.Min.Z, 9);
+                Assert.Equal(3.2, tapered.Max.Z, 9);
+                tapered = Drawn("400x250 START0.4 TAPER0.2", UnitSystem.Millimeters, false, column);
+                Assert.Equal(-400, tapered.Min.Z, 6);
+                Assert.Equal(3200, tapered.Max.Z, 6);
+                BoundingBox slab = Drawn("400x250", UnitSystem.Meters, false, new[] { 1, 5, 6, 7 });
+                Assert.Equal(new Point3d(0, 0, -0.1), slab.Min);
+                Assert.Equal(new Point3d(4, 3, 0.1), slab.Max);
+                // Two collinear members drawn as one mesh along both.
+                BoundingBox run = Drawn("400x250", UnitSystem.Meters, true, new[] { 1, 3 }, new[] { 3, 4 });
+                Assert.Equal(0, run.Min.X, 9);
+                Assert.Equal(6, run.Max.X, 9);
+            }
+            finally
+            {
+                StructureModel.DocOptions = options;
+                SolviFen.SolviFen.setScales(UnitSystem.Meters);
+            }
         }
     }
 }

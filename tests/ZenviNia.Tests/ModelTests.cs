@@ -38,9 +38,9 @@ namespace ZenviNia.Tests
         public void ReportFileHoldsNodesBeamsSectionMaterialAndLoadCase()
         {
             StructureAnalysisModel model = new StructureAnalysisModel(0.001);
-            Point3d[] points = { new Point3d(0, 0, 0), new Point3d(0, 0, 3), new Point3d(4, 0, 3), new Point3d(4, 0, 0) };
+            Point3d[] points = { new Point3d(0, 0, 0), new Point3d(0, 0, 3.5), new Point3d(4, 0, 3), new Point3d(4, 0, 0) };
             StructNode[] nodes = points.Select(p => model.AnalysisModel.FindOrAddNode(p)).ToArray();
-            LorvilorGeometryLine section = new LorvilorGeometryLine("IPE 300", null);
+            LorvilorGeometryLine section = new LorvilorGeometryLine("IPE 300", ZenviNia.Structure.Props.StructBaseProperties.Parse("IPE300x150x11x7"));
             StructMaterialElasticIso material = new StructMaterialElasticIso(1, "S355", 2.1E11, 0.3, 8.1E10, 7850, 1.2E-5, 0);
             ExportableAnalysisCase analysis = new ExportableAnalysisCase("Design");
             for (int i = 0; i < 3; i++)
@@ -48,13 +48,26 @@ namespace ZenviNia.Tests
                 EdgeLine beam = new EdgeLine(i + 1, new LineCurve(points[i], points[i + 1]), nodes[i], nodes[i + 1]);
                 new LineMemberRelation(analysis, section, beam);
                 new MaterialLineRelation(analysis, material, beam);
+                beam.LorvilorLine = new LorvilorMeshLine("Beam mesh", 0.25, true, LineElementType.ThickBeam);
             }
+            AnalysisFace slab = AnalysisFace.CreateFaces(Brep.CreateFromCornerPoints(new Point3d(0, 0, 3.5), new Point3d(0, 2.5, 3.5), new Point3d(4, 2.5, 3), new Point3d(4, 0, 3), 0.001), model).Single();
+            slab.mesh = new LorvilorMeshSurface("Slab mesh", 0.5, true, SurfaceElementType.ThickShell, true, true);
+            new SurfaceMemberRelation(analysis, new LorvilorGeometrySurface("Slab", 0.25), slab);
+            new NodeGroupRelation(analysis, new LorvilorNodeSupport("Spring", null, new StructNodeSupport(1.5e6, 0, 2.5e6, 0, 0, 0.5)), nodes[0]);
+            new AssignLocalCoords(analysis, new LorvilorLocalCoordinateSystem(new Plane(new Point3d(0.5, 0, 3.5), new Vector3d(0.6, 0.8, 0), Vector3d.ZAxis)), nodes[1]);
             analysis.Loads.Add(new LoadCaseExport(1, "Dead"));
             model.exportables.Add(analysis);
-            string path = Path.GetTempFileName();
-            model.WriteReportFile(path, null, null);
-            string text = File.ReadAllText(path);
-            File.Delete(path);
+            // The file (but its date line) is the same under a comma-decimal culture: every number is written with the dot.
+            string Written(string cultureName)
+            {
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultureName);
+                try { return string.Join("\n", GhDocumentTest.Report(model).Split('\n').Where(line => !line.StartsWith("# Created"))); }
+                finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            }
+            string text = Written("");
+            Assert.Equal(text, Written("de-DE"));
+            Assert.Contains(" A = 0.005246", text);
             Assert.Contains("NCLD GEOMETRIC Node_4,XYZ(1,2)=4#", text);
             Assert.Contains("#$COORDINATES X=\"4\" Y=\"0\" Z=\"3\"", text);
             Assert.Contains("SURFACE LINE3 ATTACH NAME NODE 3 NODE 4", text);

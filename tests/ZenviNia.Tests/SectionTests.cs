@@ -1,4 +1,6 @@
+using System;
 using Xunit;
+using ZenviNia.Structure;
 using ZenviNia.Structure.Props;
 
 namespace ZenviNia.Tests
@@ -56,6 +58,33 @@ namespace ZenviNia.Tests
             StructRectProperties shs = Assert.IsType<StructRectProperties>(StructBaseProperties.Parse("SHS100x100x5"));
             Assert.Equal(0.1, shs.h, 12);
             Assert.Equal(0.1, shs.b, 12);
+            // PFC: depth x width x thickness, as U.
+            StructChannelProperties pfc = Assert.IsType<StructChannelProperties>(StructBaseProperties.Parse("PFC200x90x6"));
+            Assert.Equal(0.2, pfc.h, 12);
+            Assert.Equal(0.09, pfc.b, 12);
+            Assert.Equal(0.006, pfc.tw, 12);
+            Assert.Equal(0.006, pfc.tf, 12);
+            Assert.Equal(0.002208, pfc.A, 12);
+        }
+
+        [Fact]
+        public void TitleKeywordsSetExtensionsAndChordRatio()
+        {
+            StructureModelBuilder builder = new StructureAnalysisModel(0.001).AnalysisModel;
+            AnalysisResult Flags(string title)
+            {
+                StructPropSec section = builder.GetOrAddSection(title, null, null, Guid.Empty);
+                section.initSection(false);
+                return section.AnalysisFlags;
+            }
+            Assert.Equal(0, Flags("400x250").StartExtension);
+            Assert.Equal(0, Flags("300x150x10.7x7.1").StartExtension);
+            Assert.Equal(0, Flags("D168").StartExtension);
+            Assert.Equal(0.4, Flags("300x200 START0.4").StartExtension, 12);
+            Assert.Equal(-0.5, Flags("300x200 RELATIVE0.5").StartExtension, 12);
+            Assert.Equal(-0.3, Flags("300x200 RELABOVE0.3").EndExtension, 12);
+            Assert.Equal(0.8, Flags("300x200 CHORDRATIO0.8").ChordRatio, 12);
+            Assert.Equal(0.2, Flags("300x200 TAPER0.2").EndExtension, 12);
         }
     }
 }

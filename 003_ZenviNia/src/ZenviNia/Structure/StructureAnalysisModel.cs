@@ -509,7 +509,7 @@ namespace ZenviNia.Structure
 					streamWriter.WriteLine("#NODAL_CLOUD ATTRIBUTES");
 					streamWriter.WriteLine("#$USER DEFAULTS=YES");
 					streamWriter.WriteLine("#$USER PROPERTIES=\"Node_" + node.Index + "\"");
-					streamWriter.WriteLine("#$COORDINATES X=\"" + point3d.X + "\" Y=\"" + point3d.Y + "\" Z=\"" + point3d.Z + "\"");
+					streamWriter.WriteLine("#$COORDINATES X=\"" + point3d.X.ToString(ggBasic.niDOT) + "\" Y=\"" + point3d.Y.ToString(ggBasic.niDOT) + "\" Z=\"" + point3d.Z.ToString(ggBasic.niDOT) + "\"");
 					streamWriter.WriteLine(StringTable.ppk(31680));
 					streamWriter.WriteLine("NCLD GEOMETRIC " + node.mLabel + ",XYZ(1,2)=" + node.Index + "#");
 					streamWriter.WriteLine(" #|YOUNGS=1.00E11 #|POISSON=0.0 #|#");

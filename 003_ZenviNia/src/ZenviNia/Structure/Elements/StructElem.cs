@@ -252,6 +252,7 @@ namespace ZenviNia.Structure.Elements
                 nodeIds = new int[count];
                 for (int i = 0; i < count; i++)
                     nodeIds[i] = int.Parse(fields[pos++]);
+                elemType = (count == 2 ? ELEMTYPE.CURVE : ELEMTYPE.AREA);
             }
             propId = int.Parse(fields[pos++]);
             mGroup = int.Parse(fields[pos++]);
@@ -812,7 +813,7 @@ namespace ZenviNia.Structure.Elements
 
                 // With the mLocalAxesFromGlobal flag, the axes come from global Z, or from global X when the normal
                 // lies close to X.
-                if (Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vz)) > Host.AngleCosineTolerance)
+                if (Math.Abs(Math.Cos(BasicOpenNurbs.calcAngleBetweenVectors(Vector3d.XAxis, vz))) > Host.AngleCosineTolerance)
                 {
                     Vector3d vz2 = Vector3d.CrossProduct(vz, Vector3d.ZAxis);
                     vz2.Unitize();
@@ -1500,6 +1501,7 @@ namespace ZenviNia.Structure.Elements
                     Point3d pt = Host.AnalysisModel.Nodes[nodeIds[i]].RawPoint;
                     pts2.Add(pt);
                 }
+                pts2.Add(pts2[0]);
                 Brep br = Brep.CreatePlanarBreps(new PolylineCurve(pts2), tol)[0];
                 if (br != null)
                 {
@@ -1688,7 +1690,6 @@ namespace ZenviNia.Structure.Elements
             }
             GetOrientationTransform(SolviFen.SolviFen.mScaleToCAD);
             length = axis.GetLength();
-            length += scale * (pf.StartExtension + pf.EndExtension);
             if (length == 0)
                 return false;
             if (StructureModel.DocOptions.aho)
@@ -1916,6 +1917,7 @@ namespace ZenviNia.Structure.Elements
                     return false;
                 if (mSectTransform.IsValid)
                     m.Transform(mSectTransform);
+                m.Transform(Transform.Scale(Plane.WorldXY, len, 1, 1));
                 m.Transform(xfUCS);
                 m.Transform(SolviFen.SolviFen.mXformToCAD);
                 Guid = dr.Objects.AddMesh(m, attr);
@@ -1953,8 +1955,8 @@ namespace ZenviNia.Structure.Elements
         {
             StructPropSec prop = Host.AnalysisModel.PropSections[this.propId];
 
-            double startOffsetLen = prop.AnalysisFlags.StartExtension * SolviFen.SolviFen.mScaleToCAD;
-            double endOffsetLen = prop.AnalysisFlags.EndExtension * SolviFen.SolviFen.mScaleToCAD;
+            double startOffsetLen = prop.AnalysisFlags.StartExtension;
+            double endOffsetLen = prop.AnalysisFlags.EndExtension;
 
             List<Curve> crvs = prop.GetProfileCurvesAt(pos);
             if (crvs == null)

@@ -16,7 +16,7 @@ namespace ZenviNia.Structure.Lorvilor
         internal override string write(TextWriter tw, double scale, int groupID)
         {
             string label = "GeometryLine" + groupID.ToString();
-            string values = _props == null ? "" : $" A = {_props.A * scale * scale} Iyy = {_props.Iyy * Math.Pow(scale, 4)} Izz = {_props.Izz * Math.Pow(scale, 4)} J = {_props.It * Math.Pow(scale, 4)} Asy = {_props.Asy * scale * scale} Asz = {_props.Asz * scale * scale}";
+            string values = _props == null ? "" : FormattableString.Invariant($" A = {_props.A * scale * scale} Iyy = {_props.Iyy * Math.Pow(scale, 4)} Izz = {_props.Izz * Math.Pow(scale, 4)} J = {_props.It * Math.Pow(scale, 4)} Asy = {_props.Asy * scale * scale} Asz = {_props.Asz * scale * scale}");
             tw.WriteLine($"ggSet Type = NewGeometryLine Name = {label} Title = \"{_title}\"{values};");
             return label;
         }
@@ -29,7 +29,7 @@ namespace ZenviNia.Structure.Lorvilor
         internal string WriteLorvilorSurface(TextWriter tw, double scale, int id)
         {
             string label = "GeometrySurface" + id.ToString();
-            tw.WriteLine($"ggSet Type = NewGeometrySurface Name = {label} Title = \"{Name}\" Thickness = {mThickness * scale};");
+            tw.WriteLine(FormattableString.Invariant($"ggSet Type = NewGeometrySurface Name = {label} Title = \"{Name}\" Thickness = {mThickness * scale};"));
             return label;
         }
     }
@@ -50,7 +50,7 @@ namespace ZenviNia.Structure.Lorvilor
             if (isReference)
                 return Name;
             string label = "MeshLine" + id.ToString();
-            string spacing = divisions > 0 ? "Divisions = " + divisions.ToString() : "Size = " + (size * scale).ToString();
+            string spacing = divisions > 0 ? "Divisions = " + divisions.ToString() : "Size = " + (size * scale).ToString(ggBasic.niDOT);
             tw.WriteLine($"ggSet Type = NewLineMesh Name = {label} Title = \"{Name}\" Element = {elementType} {spacing} DOF = {(linearDOF ? "Linear" : "Quadratic")} Isoparametric = {(isoParametric ? "Yes" : "No")};");
             return label;
         }
@@ -67,7 +67,7 @@ namespace ZenviNia.Structure.Lorvilor
         internal string WriteMeshSurface(TextWriter tw, double scale, int id)
         {
             string label = "MeshSurface" + id.ToString();
-            tw.WriteLine($"ggSet Type = NewSurfaceMesh Name = {label} Title = \"{Name}\" Element = {elementType} Size = {size * scale} Mesh = {(regular ? "Regular" : "Irregular")} Integration = {(reducedIntegration ? "Reduced" : "Full")} DOF = {(linearDOF ? "Linear" : "Quadratic")};");
+            tw.WriteLine(FormattableString.Invariant($"ggSet Type = NewSurfaceMesh Name = {label} Title = \"{Name}\" Element = {elementType} Size = {size * scale} Mesh = {(regular ? "Regular" : "Irregular")} Integration = {(reducedIntegration ? "Reduced" : "Full")} DOF = {(linearDOF ? "Linear" : "Quadratic")};"));
             return label;
         }
     }
@@ -92,7 +92,7 @@ namespace ZenviNia.Structure.Lorvilor
         internal string WriteMeshVolume(TextWriter tw, double scale, int id)
         {
             string label = "MeshVolume" + id.ToString();
-            tw.WriteLine($"ggSet Type = NewVolumeMesh Name = {label} Title = \"{Name}\" Element = {elementType} Shape = {shape} Size = {size * scale} DOF = {(linearDOF ? "Linear" : "Quadratic")};");
+            tw.WriteLine(FormattableString.Invariant($"ggSet Type = NewVolumeMesh Name = {label} Title = \"{Name}\" Element = {elementType} Shape = {shape} Size = {size * scale} DOF = {(linearDOF ? "Linear" : "Quadratic")};"));
             return label;
         }
     }
@@ -110,7 +110,7 @@ namespace ZenviNia.Structure.Lorvilor
         internal string WriteLorvilorNode(TextWriter tw, double scale, int id)
         {
             string label = "Support" + id.ToString();
-            string springs = Springs == null ? "" : $" Springs = {Springs.X / scale} {Springs.Y / scale} {Springs.Z / scale} {Springs.XX * scale} {Springs.YY * scale} {Springs.ZZ * scale} {WarpingStiffness} {LocalStiffness}";
+            string springs = Springs == null ? "" : FormattableString.Invariant($" Springs = {Springs.X / scale} {Springs.Y / scale} {Springs.Z / scale} {Springs.XX * scale} {Springs.YY * scale} {Springs.ZZ * scale} {WarpingStiffness} {LocalStiffness}");
             string options = (Warping ? " Warping" : "") + (LocalAxes ? " Axes = Local" : "") + (Partial ? " Partial" : "");
             tw.WriteLine($"ggSet Type = NewSupport Name = {label} Title = \"{Name}\" Fixity = {Restraint}{options}{springs};");
             return label;

@@ -29,7 +29,7 @@ namespace ZenviNia.Structure.Lorvilor
         {
             string label = "LocalCoords" + id.ToString();
             Point3d o = Plane.Origin * ZenviNia.SolviFen.SolviFen.mScaleFromCAD * scale;
-            tw.WriteLine($"ggSet Type = NewLocalCoordinates Name = {label} Title = \"{Name}\" Origin = {o.X} {o.Y} {o.Z} XAxis = {Plane.XAxis.X} {Plane.XAxis.Y} {Plane.XAxis.Z} YAxis = {Plane.YAxis.X} {Plane.YAxis.Y} {Plane.YAxis.Z};");
+            tw.WriteLine(FormattableString.Invariant($"ggSet Type = NewLocalCoordinates Name = {label} Title = \"{Name}\" Origin = {o.X} {o.Y} {o.Z} XAxis = {Plane.XAxis.X} {Plane.XAxis.Y} {Plane.XAxis.Z} YAxis = {Plane.YAxis.X} {Plane.YAxis.Y} {Plane.YAxis.Z};"));
             return label;
         }
     }

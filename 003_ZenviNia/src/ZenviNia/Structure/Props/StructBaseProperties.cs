@@ -348,9 +348,7 @@ namespace ZenviNia.Structure.Props
                         if (sDims.Length == 3)
                         {
                             double dp = 0, wd = 0, wb = 0;
-                            // sDims[1] is read into both wd and wb, so the third token is checked
-                            // as a number but its value is never used.
-                            if (double.TryParse(sDims[0], out dp) && double.TryParse(sDims[1], out wd) && double.TryParse(sDims[1], out wb))
+                            if (double.TryParse(sDims[0], out dp) && double.TryParse(sDims[1], out wd) && double.TryParse(sDims[2], out wb))
                                 return new StructChannelProperties("", dp * 1e-3, wd * 1e-3, wb * 1e-3, wb * 1e-3);
                         }
                     }

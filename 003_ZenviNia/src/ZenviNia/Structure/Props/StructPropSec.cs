@@ -307,9 +307,7 @@ namespace ZenviNia.Structure.Props
                     
                 } 
             }
-            // An empty search string always matches at index 0, so this value is always read from
-            // the title starting at its sixth character.
-            i = str.IndexOf("",  System.StringComparison.InvariantCultureIgnoreCase);
+            i = str.IndexOf("START",  System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
@@ -332,26 +330,26 @@ namespace ZenviNia.Structure.Props
             if (i >= 0)
                 AnalysisFlags.Region = true;
             // The value is negated here and overwrites the one set above; the number is read from
-            // 5 characters past the match.
+            // 8 characters past the match.
             i = str.IndexOf("RELATIVE", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.StartExtension = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.StartExtension = -1 * ggBasic.extractInitialNumber(str.Substring(i + 8), ref d);
             }
             i = str.IndexOf("RELABOVE", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.EndExtension = -1 * ggBasic.extractInitialNumber(str.Substring(i + 5), ref d);
+                AnalysisFlags.EndExtension = -1 * ggBasic.extractInitialNumber(str.Substring(i + 8), ref d);
             }
-            // This value sets the lofted end scale in the block definition; only 4 characters are
-            // skipped past the match.
+            // This value sets the lofted end scale in the block definition; the number is read
+            // from past the keyword.
             i = str.IndexOf("CHORDRATIO", System.StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
             {
                 int d = 0;
-                AnalysisFlags.ChordRatio = ggBasic.extractInitialNumber(str.Substring(i + 4), ref d);
+                AnalysisFlags.ChordRatio = ggBasic.extractInitialNumber(str.Substring(i + 10), ref d);
             }
             if (str.IndexOf("SHOWAXIS", StringComparison.InvariantCultureIgnoreCase) >= 0)
                 AnalysisFlags.ShowAxis = true;
