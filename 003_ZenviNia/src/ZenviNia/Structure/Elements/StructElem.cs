@@ -1654,12 +1654,10 @@ namespace ZenviNia.Structure.Elements
 
         private bool AddSingleRepresentation(RhinoDoc dr, Curve axis, double tol)
         {
-            double scale = SolviFen.SolviFen.mScaleToCAD;
             StructPropSec prop = Host.AnalysisModel.PropSections[propId];
             if (prop == null)
                 return false;
 
-            AnalysisResult pf = prop.AnalysisFlags;
             ObjectAttributes attr = CreateAttributes(Index);
             attr.LayerIndex = prop.get3DLayer();
             double length;
