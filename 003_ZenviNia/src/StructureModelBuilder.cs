@@ -138,10 +138,11 @@ internal class StructureModelBuilder
 		{
 			element.Reset(this.AnalysisModel, reset);
 		}
-		// The spatial index is rebuilt after the arrays are cleared so it cannot return indices of
-		// nodes that no longer exist.
+		// The spatial indexes are rebuilt after the arrays are cleared so they cannot return indices
+		// of nodes that no longer exist.
 		nodeIndex = new SpatialIndex(this, true);
-		nodeIndex.Tolerance = Rhino.RhinoDoc.ActiveDoc == null ? .001 : Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+		nodeIndex.Tolerance = Rhino.RhinoDoc.ActiveDoc == null ? .001 : Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * SolviFen.SolviFen.mScaleFromCAD;
+		secondaryNodeIndex = new SpatialIndex(this, false);
 	}
 
 	internal StructNode FindOrAddNode(Rhino.Geometry.Point3d point)
@@ -306,22 +307,22 @@ internal class StructureModelBuilder
 			{
 				IfcPropertySingleValue value = properties["Area"] as IfcPropertySingleValue;
 				if (value != null)
-					section.BaseProperties.A = Convert.ToDouble(value.NominalValue.ValueString);
+					section.BaseProperties.A = Convert.ToDouble(value.NominalValue.ValueString, ggBasic.ci);
 				value = properties["ShearareaY"] as IfcPropertySingleValue;
 				if (value != null)
-					section.BaseProperties.Asy = Convert.ToDouble(value.NominalValue.ValueString);
+					section.BaseProperties.Asy = Convert.ToDouble(value.NominalValue.ValueString, ggBasic.ci);
 				value = properties["ShearareaZ"] as IfcPropertySingleValue;
 				if (value != null)
-					section.BaseProperties.Asz = Convert.ToDouble(value.NominalValue.ValueString);
+					section.BaseProperties.Asz = Convert.ToDouble(value.NominalValue.ValueString, ggBasic.ci);
 				value = properties["SecondMomentOfAreaYY"] as IfcPropertySingleValue;
 				if (value != null)
-					section.BaseProperties.Iyy = Convert.ToDouble(value.NominalValue.ValueString);
+					section.BaseProperties.Iyy = Convert.ToDouble(value.NominalValue.ValueString, ggBasic.ci);
 				value = properties["SecondMomentOfAreaZZ"] as IfcPropertySingleValue;
 				if (value != null)
-					section.BaseProperties.Izz = Convert.ToDouble(value.NominalValue.ValueString);
+					section.BaseProperties.Izz = Convert.ToDouble(value.NominalValue.ValueString, ggBasic.ci);
 				value = properties["SecondMomentOfAreaXZ"] as IfcPropertySingleValue;
 				if (value != null)
-					section.BaseProperties.It = Convert.ToDouble(value.NominalValue.ValueString);
+					section.BaseProperties.It = Convert.ToDouble(value.NominalValue.ValueString, ggBasic.ci);
 			}
 		}
 		// An empty Guid leaves the section's own Guid unchanged.
@@ -393,7 +394,7 @@ internal class StructureModelBuilder
 			{
 				node.elements.Add(element);
 			}
-			nodeIndex.RemoveNode(existing);
+			nodeIndex?.RemoveNode(existing);
 		}
 		if (nodeIndex == null)
 			nodeIndex = new SpatialIndex(this, true);
@@ -410,7 +411,7 @@ internal class StructureModelBuilder
 			node.elementIndices.AddRange(existing.elementIndices);
 			foreach (EdgeLine element in existing.elements)
 				node.elements.Add(element);
-			nodeIndex.RemoveNode(existing);
+			secondaryNodeIndex.RemoveNode(existing);
 		}
 		secondaryNodeIndex.InsertNode(node);
 		return SecondaryNodes.Add(node);

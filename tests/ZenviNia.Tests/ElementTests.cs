@@ -24,6 +24,11 @@ namespace ZenviNia.Tests
             Assert.Equal(7, n.Index);
             Assert.Equal(new Point3d(2.5, -1, 0.325), n.RawPoint);
             Assert.Null(StructNode.FromFields(null, new List<string> { "ELEMENT", "7", "0", "0", "0" }));
+            // The record a node writes reads back under a culture with the decimal comma.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.Equal(n.RawPoint, StructNode.Parse(null, n.ToString()).RawPoint); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -98,8 +103,8 @@ namespace ZenviNia.Tests
             StructDocOptions options = StructureModel.DocOptions;
             try
             {
-                // The drawn extent of the first element (two nodes: a 400x250 member whose section has the title; four: a 0.2 slab).
-                BoundingBox Drawn(string title, UnitSystem units, bool meshes, params int[][] elements)
+                // Draws the first element (two nodes: a 400x250 member whose section has the title; four: a 0.2 slab).
+                StructElem Draw(string title, UnitSystem units, bool meshes, params int[][] elements)
                 {
                     RhinoDoc.ActiveDoc = RhinoDoc.Create(null);
                     RhinoDoc.ActiveDoc.ModelUnitSystem = units;
@@ -107,7 +112,7 @@ namespace ZenviNia.Tests
                     StructureAnalysisModel model = new StructureAnalysisModel(0.001);
                     StructureModel.DocOptions.aho = meshes;
                     StructureModel.Exporter.BuildLayers(model, true, false);
-                    Point3d[] points = { new Point3d(0, 0, 0), new Point3d(0, 0, 3), new Point3d(3, 0, 0), new Point3d(6, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 3, 0), new Point3d(0, 3, 0) };
+                    Point3d[] points = { new Point3d(0, 0, 0), new Point3d(0, 0, 3), new Point3d(3, 0, 0), new Point3d(6, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 3, 0), new Point3d(0, 3, 0), new Point3d(6, 3, 0) };
                     for (int i = 0; i < points.Length; i++)
                         model.AnalysisModel.AddNode(new StructNode(i + 1, points[i]));
                     model.AnalysisModel.Props2D[1] = new Struct2DProp(1, "Slab", 0.2, null, null);
@@ -116,6 +121,11 @@ namespace ZenviNia.Tests
                         model.AnalysisModel.AddElement(new StructElem(i + 1, elements[i].Length == 4 ? 1 : 2, elements[i]));
                     StructElem first = model.AnalysisModel.Elements[1];
                     first.Add3DRepresentation(RhinoDoc.ActiveDoc);
+                    return first;
+                }
+                BoundingBox Drawn(string title, UnitSystem units, bool meshes, params int[][] elements)
+                {
+                    StructElem first = Draw(title, units, meshes, elements);
                     return RhinoDoc.ActiveDoc.Objects.Find(first.Guid).Geometry.GetBoundingBox(true);
                 }
                 int[] column = { 1, 2 };
@@ -133,6 +143,13 @@ namespace ZenviNia.Tests
                 BoundingBox run = Drawn("400x250", UnitSystem.Meters, true, new[] { 1, 3 }, new[] { 3, 4 });
                 Assert.Equal(0, run.Min.X, 9);
                 Assert.Equal(6, run.Max.X, 9);
+                // The run's end is cut on the bisector of its last member and the member that turns from it.
+                StructElem cut = Draw("400x250 REGION", UnitSystem.Meters, false, new[] { 1, 3 }, new[] { 3, 4 }, new[] { 4, 8 });
+                Assert.NotEqual(0, ((Extrusion)RhinoDoc.ActiveDoc.Objects.Find(cut.Guid).Geometry).MiterPlaneNormalAtEnd.IsParallelTo(new Vector3d(1, 1, 0)));
+                // A section drawn as a mesh has no solid.
+                StructElem meshed = Draw("400x250", UnitSystem.Meters, false, column);
+                meshed.Host.AnalysisModel.PropSections[meshed.propId].Mesh = true;
+                Assert.Null(meshed.GetBrep(true));
             }
             finally
             {

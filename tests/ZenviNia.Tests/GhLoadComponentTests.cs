@@ -23,6 +23,15 @@ namespace ZenviNia.Tests
 
         ggCreateLorvilorModel Model() => Add(new ggCreateLorvilorModel(), "Frame");
 
+        // The assignment's data is cleared, a second assignment gives the same member, and the next clear of the first leaves it there.
+        void KeptAfterTheNextClear<T>(GH_Component assign, GH_Component second, HashSet<T> members, T member)
+        {
+            assign.ClearData();
+            doc.NewSolution(false);
+            assign.ClearData();
+            Assert.Contains(member, members);
+        }
+
         [Fact]
         public void NodeLoadCarriesItsForceAndMomentVectors()
         {
@@ -157,6 +166,7 @@ namespace ZenviNia.Tests
             Assert.Contains("FILE CONTENTS LOADID 'Dead' CASE 'Static'", text);
             Assert.Contains(K(28288) + label + K(25910), text);
             Assert.Contains("\t\tCURVE " + label + " NDX " + edge.Reference + "\n", text);
+            KeptAfterTheNextClear(assign, Add(new seldaFenAssignDistributedLoadLine(), loadCase, load, line), relation.Aggregate.BeamLoads[relation.Target], edge);
         }
 
         [Fact]
@@ -174,6 +184,7 @@ namespace ZenviNia.Tests
             Assert.Same(node, Value<LoadNodeRelation>(assign).Member);
             string text = Report(ModelOf(model));
             Assert.Contains(" NDX Node_" + node.Index, text);
+            KeptAfterTheNextClear(assign, Add(new seldaFenAssignPointLoad(), loadCase, force, point), Value<LoadCaseExport>(loadCase).NodeLoads[Value<StructLoadNode>(force)], node);
         }
 
         [Fact]
@@ -189,6 +200,7 @@ namespace ZenviNia.Tests
             AnalysisFace face = Value<AnalysisFace>(surface);
             Assert.Equal(new[] { face }, Value<LoadCaseExport>(loadCase).FaceLoads[Value<StructLoad2DFace>(pressure)]);
             Assert.Same(face, Value<FaceLoadRelation>(assign).Member);
+            KeptAfterTheNextClear(assign, Add(new seldaFenAssignLoadSurface(), loadCase, pressure, surface), Value<LoadCaseExport>(loadCase).FaceLoads[Value<StructLoad2DFace>(pressure)], face);
         }
     }
 }

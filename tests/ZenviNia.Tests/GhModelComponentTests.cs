@@ -157,7 +157,14 @@ namespace ZenviNia.Tests
             seldaFenCreateVolume volume = Add(new seldaFenCreateVolume(), model, Box());
             seldaFenCreateVolume open = Add(new seldaFenCreateVolume(), Model(0.01), Square(0));
             doc.NewSolution(false);
-            StructVolume solid = (StructVolume)((GH_StructObj)Out(volume).Single()).Value;
+            GH_StructObj goo = (GH_StructObj)Out(volume).Single();
+            StructVolume solid = (StructVolume)goo.Value;
+            // A downstream integer input takes the volume's id in any width.
+            short id16 = 0;
+            long id64 = 0;
+            Assert.True(goo.CastTo(ref id16) && goo.CastTo(ref id64));
+            Assert.Equal(solid.Index, id16);
+            Assert.Equal(solid.Index, id64);
             Assert.Equal(ModelOf(model).AnalysisModel.Areas.ToArray(), solid.Faces.ToArray());
             Assert.Same(solid, ModelOf(model).AnalysisModel.Misc.Single());
             Assert.Empty(Out(open));

@@ -31,6 +31,15 @@ namespace ZenviNia.Tests
 
         static string Report(StructureAnalysisModel model) => GhDocumentTest.Report(model);
 
+        // The component's data is cleared, another component assigns the same member, and the next clear of the first leaves it there.
+        static void KeptAfterTheNextClear<T>(GH_Component component, System.Func<System.Collections.Generic.HashSet<T>> members, T member, GH_Component other, params object[] inputs)
+        {
+            component.ClearData();
+            Solve(other, inputs);
+            component.ClearData();
+            Assert.Contains(member, members());
+        }
+
         // A model with one analysis case, a rectangular face and the line along its first edge.
         class Setup
         {
@@ -89,7 +98,7 @@ namespace ZenviNia.Tests
             Assert.Equal("IPE 300", section.Name);
             StringWriter writer = new StringWriter();
             section.WriteLorvilorLine(writer, 1, 2);
-            Assert.Contains("GROUP \"line_2 Girder European IPE 300", writer.ToString());
+            Assert.Contains("GROUP \"line_2\" Girder European IPE 300", writer.ToString());
         }
 
         [Fact]
@@ -235,8 +244,10 @@ namespace ZenviNia.Tests
         {
             Setup s = new Setup();
             StructConstraint link = new StructConstraint() { Name = "Diaphragm" };
-            Solve(new seldaFenAssignRigidLink(), s.Case, link, s.Node);
+            seldaFenAssignRigidLink assign = new seldaFenAssignRigidLink();
+            Solve(assign, s.Case, link, s.Node);
             Assert.Contains("ggSet Type = Diaphragm, Node_" + s.Node.Index + ";", Report(s.Model));
+            KeptAfterTheNextClear(assign, () => s.Case.NodesByConstraint[link], s.Node, new seldaFenAssignRigidLink(), s.Case, link, s.Node);
         }
 
         [Fact]
@@ -244,20 +255,25 @@ namespace ZenviNia.Tests
         {
             Setup s = new Setup();
             StructMaterial material = new StructMaterialElasticIso(1, "C30/37", 3.3E10, 0.2, double.NaN, 25000, double.NaN, double.NaN);
-            Solve(new seldaFenAssignSurfaceMaterial(), s.Case, material, s.Face);
+            seldaFenAssignSurfaceMaterial assign = new seldaFenAssignSurfaceMaterial();
+            Solve(assign, s.Case, material, s.Face);
             string text = Report(s.Model);
             Assert.Contains("C30/37", text);
             Assert.Contains(", " + s.Face.Reference + ";", text);
             Assert.Contains(s.Face, s.Case.SurfacesByMaterial[material]);
+            KeptAfterTheNextClear(assign, () => s.Case.SurfacesByMaterial[material], s.Face, new seldaFenAssignSurfaceMaterial(), s.Case, material, s.Face);
         }
 
         [Fact]
         public void SurfaceGeometryAssignmentReachesTheFile()
         {
             Setup s = new Setup();
-            Solve(new seldaFenAssignSurfaceGeometry(), s.Case, new LorvilorGeometrySurface("Slab 250", 0.25), s.Face);
+            LorvilorGeometrySurface geometry = new LorvilorGeometrySurface("Slab 250", 0.25);
+            seldaFenAssignSurfaceGeometry assign = new seldaFenAssignSurfaceGeometry();
+            Solve(assign, s.Case, geometry, s.Face);
             string text = Report(s.Model);
             Assert.Contains("ggSet Type = GeometrySurface1, " + s.Face.Reference + ";", text);
+            KeptAfterTheNextClear(assign, () => s.Case.SurfaceMembersByGeometry[geometry], s.Face, new seldaFenAssignSurfaceGeometry(), s.Case, geometry, s.Face);
         }
 
         [Fact]
@@ -265,10 +281,12 @@ namespace ZenviNia.Tests
         {
             Setup s = new Setup();
             LorvilorNodeSupport support = new LorvilorNodeSupport("Pin", new StructNodeRestraint(true, true, true, false, false, false), null);
-            Solve(new seldaFenAssignPointSupport(), s.Case, support, s.Node);
+            seldaFenAssignPointSupport assign = new seldaFenAssignPointSupport();
+            Solve(assign, s.Case, support, s.Node);
             string text = Report(s.Model);
             Assert.Contains("Title = \"Pin\" Fixity = RRRFFF;", text);
             Assert.Contains("ggSet Type = Support1, Node_" + s.Node.Index + ";", text);
+            KeptAfterTheNextClear(assign, () => s.Case.NodesByLoadGroup[support], s.Node, new seldaFenAssignPointSupport(), s.Case, support, s.Node);
         }
 
         [Fact]
@@ -276,20 +294,25 @@ namespace ZenviNia.Tests
         {
             Setup s = new Setup();
             StructMaterial material = new StructMaterialElasticIso(1, "S275", 2.1E11, 0.3, double.NaN, 78500, double.NaN, double.NaN);
-            Solve(new seldaFenAssignLineMaterial(), s.Case, material, s.Line);
+            seldaFenAssignLineMaterial assign = new seldaFenAssignLineMaterial();
+            Solve(assign, s.Case, material, s.Line);
             string text = Report(s.Model);
             Assert.Contains("S275", text);
             Assert.Contains(", " + s.Line.Reference + ";", text);
+            KeptAfterTheNextClear(assign, () => s.Case.MemberLinesByMaterial[material], s.Line, new seldaFenAssignLineMaterial(), s.Case, material, s.Line);
         }
 
         [Fact]
         public void LineGeometryAssignmentReachesTheFile()
         {
             Setup s = new Setup();
-            Solve(new seldaFenAssignLineGeometry(), s.Case, new LorvilorGeometryLine("HEB 200", null), s.Line);
+            LorvilorGeometryLine geometry = new LorvilorGeometryLine("HEB 200", null);
+            seldaFenAssignLineGeometry assign = new seldaFenAssignLineGeometry();
+            Solve(assign, s.Case, geometry, s.Line);
             string text = Report(s.Model);
             Assert.Contains("Title = \"HEB 200\"", text);
             Assert.Contains("ggSet Type = GeometryLine1, " + s.Line.Reference + ";", text);
+            KeptAfterTheNextClear(assign, () => s.Case.LineMembersByGeometry[geometry], s.Line, new seldaFenAssignLineGeometry(), s.Case, geometry, s.Line);
         }
 
         [Fact]
@@ -297,10 +320,12 @@ namespace ZenviNia.Tests
         {
             Setup s = new Setup();
             LorvilorLocalCoordinateSystem coords = new LorvilorLocalCoordinateSystem(Plane.WorldYZ) { Name = "Wall" };
-            Solve(new seldaFenAssignLocalCoords(), s.Case, coords, s.Node);
+            seldaFenAssignLocalCoords assign = new seldaFenAssignLocalCoords();
+            Solve(assign, s.Case, coords, s.Node);
             string text = Report(s.Model);
             Assert.Contains("Title = \"Wall\" Origin = 0 0 0 XAxis = 0 1 0 YAxis = 0 0 1;", text);
             Assert.Contains("ggSet Type = LocalCoords1, Node_" + s.Node.Index + ";", text);
+            KeptAfterTheNextClear(assign, () => s.Case.NodesByLocalCoords[coords], s.Node, new seldaFenAssignLocalCoords(), s.Case, coords, s.Node);
         }
 
         [Fact]

@@ -75,6 +75,8 @@ namespace ZenviNia.Tests
 			StructRHSProperties p = Assert.IsType<StructRHSProperties>(StructBaseProperties.Parse("#12= IFCRECTANGLEHOLLOWPROFILEDEF(.AREA.,'SHS 100x5',$,100.,100.,5.,$,7.5)"));
 			Assert.Equal("SHS 100x5", p.Title);
 			Assert.Equal(5 * SolviFen.SolviFen.mScaleFromCAD, p.tw, 9);
+			// A profile of no shape the section knows, and not in the catalogue, gives no section.
+			Assert.Null(StructBaseProperties.Parse("#13= IFCPROFILEDEF(.AREA.,'Special')"));
 		}
 
 		[Fact]
@@ -84,6 +86,23 @@ namespace ZenviNia.Tests
 			StructIProperties i = Assert.IsType<StructIProperties>(StructBaseProperties.Parse(profile.getJson(null, new BaseClassIfc.SetJsonOptions()).ToString()));
 			Assert.Equal("IPE 200", i.Title);
 			Assert.Equal(5.6 * SolviFen.SolviFen.mScaleFromCAD, i.tw, 9);
+			// An outline that gives no curve, of a name not in the catalogue, gives no section.
+			DatabaseIfc db = new DatabaseIfc(false, ModelView.Ifc4NotAssigned);
+			IfcArbitraryClosedProfileDef outline = new IfcArbitraryClosedProfileDef() { Name = "Outline", OuterCurve = new IfcCompositeCurve() };
+			db.Add(outline);
+			db.Add(outline.OuterCurve);
+			Assert.Null(StructBaseProperties.Parse(outline.getJson(null, new BaseClassIfc.SetJsonOptions()).ToString()));
+		}
+
+		[Fact]
+		public void SectionTakesTheValuesOfItsProfilePropertiesUnderAnyCulture()
+		{
+			IfcRectangleProfileDef profile = new IfcRectangleProfileDef(new DatabaseIfc(false, ModelView.Ifc4NotAssigned), "Plate", 400, 20);
+			new IfcProfileProperties(StringTable.Get(31095), profile).mProperties.Add(new IfcPropertySingleValue(profile.Database, "Area", new IfcAreaMeasure(0.0123)));
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try { Assert.Equal(0.0123, new ZenviNia.Structure.StructureAnalysisModel(0.001).AnalysisModel.GetOrAddSection(null, profile, null, Guid.Empty).BaseProperties.A, 9); }
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 		}
 	}
 }

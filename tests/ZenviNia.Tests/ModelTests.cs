@@ -35,6 +35,23 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void NodeAddedAtAnOccupiedIndexTakesTheOldOnesPlace()
+        {
+            StructureAnalysisModel model = new StructureAnalysisModel(0.001);
+            model.AnalysisModel.AddNode(new StructNode(1, new Point3d(1, 0, 0)));
+            // A copy builds its index on first use.
+            StructureAnalysisModel copy = new StructureAnalysisModel(model);
+            StructNode moved = new StructNode(1, new Point3d(2, 0, 0));
+            copy.AnalysisModel.AddNode(moved);
+            Assert.Same(moved, copy.AnalysisModel.FindNode(new Point3d(2, 0, 0)));
+            // Secondary nodes have an index of their own.
+            StructNode first = model.AnalysisModel.FindOrAddSecondaryNode(new Point3d(1, 0, 0));
+            model.AnalysisModel.AddSecondaryNode(new StructNode(first.Index, new Point3d(2, 0, 0)));
+            Assert.Null(model.AnalysisModel.FindSecondaryNode(new Point3d(1, 0, 0)));
+            Assert.Equal(1, model.AnalysisModel.FindNode(new Point3d(1, 0, 0)).Index);
+        }
+
+        [Fact]
         public void ReportFileHoldsNodesBeamsSectionMaterialAndLoadCase()
         {
             StructureAnalysisModel model = new StructureAnalysisModel(0.001);

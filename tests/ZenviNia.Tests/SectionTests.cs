@@ -65,6 +65,8 @@ namespace ZenviNia.Tests
             Assert.Equal(0.006, pfc.tw, 12);
             Assert.Equal(0.006, pfc.tf, 12);
             Assert.Equal(0.002208, pfc.A, 12);
+            // ASTM A500 grade B: the dimensions follow the ten-letter prefix.
+            Assert.Equal(0.2, Assert.IsType<StructRHSProperties>(StructBaseProperties.Parse("ASTMA500-B200x100x8x8")).h, 12);
         }
 
         [Fact]

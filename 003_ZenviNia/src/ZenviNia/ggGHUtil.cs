@@ -527,9 +527,9 @@ namespace ZenviNia
             e.AddToDocument(StructureModel.Exporter.ElementLayer.LayerIndex);
             if (StructureModel.DocOptions.mbBakeSectionProfiles)
             {
-                if(ActiveModel.AnalysisModel.PropSections[e.propId] == null)
+                if(ActiveModel.AnalysisModel.PropSections[e.propId] == null && ((StructObj)elem).Host?.AnalysisModel.PropSections[e.propId] is StructPropSec source)
                 {
-                    StructPropSec p = new StructPropSec(ActiveModel.AnalysisModel.PropSections[e.propId]);
+                    StructPropSec p = new StructPropSec(source);
                     ActiveModel.AnalysisModel.PropSections.Add(p);
                 }
                 e.Add3DRepresentation(rhinoDoc);

@@ -33,7 +33,7 @@ namespace ZenviNia.GH.Structure
 			}
 			else if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_int16))
 			{
-				object obj = Value.Index;
+				object obj = (short)Value.Index;
 				target = (T)obj;
 				return true;
 			}
@@ -45,7 +45,7 @@ namespace ZenviNia.GH.Structure
 			}
 			else if (typeof(T).IsAssignableFrom(Grasshopper.Kernel.GH_TypeLib.t_int64))
 			{
-				object obj = Value.Index;
+				object obj = (long)Value.Index;
 				target = (T)obj;
 				return true;
 			}

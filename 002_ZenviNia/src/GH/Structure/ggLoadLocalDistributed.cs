@@ -69,8 +69,8 @@ namespace ZenviNia.GH.Structure
     public class seldaFenAssignDistributedLoadLine : ggGHComp
     {
         /// <summary>
-        /// One entry is added for each successful solve, and entries are never removed from this
-        /// list, so it grows across recomputes.
+        /// One entry is added for each successful solve; ClearData undoes the entries and empties
+        /// the list before the next one.
         /// </summary>
         private List<BeamUdlRelation> m_lRefs = new List<BeamUdlRelation>();
         public seldaFenAssignDistributedLoadLine()
@@ -152,6 +152,7 @@ namespace ZenviNia.GH.Structure
                 if (d.Aggregate.BeamLoads.TryGetValue(d.Target, out hs))
                     hs.Remove(d.Member);
             }
+            m_lRefs.Clear();
         }
         public override Guid ComponentGuid { get { return new Guid("e38214cf-6663-454f-8d22-9e4fee965621"); } }
         protected override Bitmap Icon { get { return ggGH._ggDefaultIcon_; } }
@@ -429,6 +430,7 @@ namespace ZenviNia.GH.Structure
                 if (d.Aggregate.FaceLoads.TryGetValue(d.Target, out hs))
                     hs.Remove(d.Member);
             }
+            m_lRefs.Clear();
         }
         public override Guid ComponentGuid { get { return new Guid("0ecdc033-94b5-41fc-935f-10d660fa82bb"); } }
         protected override Bitmap Icon { get { return ggGH._ggDefaultIcon_; } }

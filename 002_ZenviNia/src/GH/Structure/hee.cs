@@ -477,8 +477,8 @@ namespace ZenviNia.GH.Structure
 				{
 					AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Load Case is not defined");
 					// Each run records its assignment here so that ClearData can later take the
-					// node out of the load case again. The list is only appended to, so it holds
-					// one entry for every successful solve since the component was created.
+					// node out of the load case again. ClearData empties the list, so it holds the
+					// assignment of the last solve only.
 					return;
 				}
 				ZenviNia.Structure.StructNode str = gh_struc.Value;
@@ -522,6 +522,7 @@ namespace ZenviNia.GH.Structure
 				if (v.Aggregate.NodeLoads.TryGetValue(v.Target, out hs))
 					hs.Remove(v.Member);
 			}
+			mLoads.Clear();
 		}
 		public override Guid ComponentGuid
 		{

@@ -97,6 +97,7 @@ namespace ZenviNia.GH.Structure
                 if (gg.Aggregate.NodesByConstraint.TryGetValue(gg.Target, out HashSet<StructNode> nodes))
                     nodes.Remove(gg.Member);
             }
+            maGGsToClear.Clear();
         }
         public override Guid ComponentGuid => new Guid("{88bec202-2c5f-437f-9b3a-7680228c5ad9}");
         
@@ -197,6 +198,7 @@ namespace ZenviNia.GH.Structure
                 if (gg.Aggregate.SurfacesByMaterial.TryGetValue(gg.Target, out HashSet<AnalysisFace> areas))
                     areas.Remove(gg.Member);
             }
+            maGGsToClear.Clear();
         }
         public override Guid ComponentGuid => new Guid("{6191617b-b14b-4428-a5e0-7b5f9332cdbd}");
         
@@ -296,6 +298,7 @@ namespace ZenviNia.GH.Structure
                 if (gg.Aggregate.SurfaceMembersByGeometry.TryGetValue(gg.Target, out HashSet<AnalysisFace> areas))
                     areas.Remove(gg.Member);
             }
+            maGGsToClear.Clear();
         }
         public override Guid ComponentGuid => new Guid("{3b7c6e54-fca2-4df4-978b-2decf1585ffd}");
         

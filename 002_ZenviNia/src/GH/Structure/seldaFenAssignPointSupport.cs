@@ -105,13 +105,12 @@ namespace ZenviNia.GH.Structure
         public override void ClearData()
         {
            base.ClearData();
-            // The list is never emptied, so entries from earlier solves are visited again on every
-            // clear; removing from a HashSet is harmless when the node is already gone.
             foreach (NodeGroupRelation gg in maGGsToClear)
             {
                 if (gg.Aggregate.NodesByLoadGroup.TryGetValue(gg.Target, out HashSet<StructNode> nodes))
                     nodes.Remove(gg.Member);
             }
+            maGGsToClear.Clear();
         }
         public override Guid ComponentGuid => new Guid("{985a0fc3-aa68-4e97-bb92-79848e1924c6}");
         

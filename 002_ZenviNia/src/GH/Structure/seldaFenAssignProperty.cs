@@ -17,8 +17,7 @@ namespace ZenviNia.GH.Structure
     public class seldaFenAssignLineMaterial : ggGHCompStructureAttributes
     {
         /// <summary>
-        /// This list holds every assignment made by this component and is never emptied here.
-        /// ClearData walks all of it.
+        /// This list holds the assignments of the last solve. ClearData undoes them and empties it.
         /// </summary>
         private List<MaterialLineRelation> lstAssignMat= new List<MaterialLineRelation>();
         public seldaFenAssignLineMaterial() : base("seldaFenAssignLineMaterial", "Assign Line Material", "Set material for Lorvilor beam, beam group ar slab group.") { }
@@ -99,6 +98,7 @@ namespace ZenviNia.GH.Structure
             foreach (MaterialLineRelation ag in lstAssignMat)
                 if (ag.Aggregate.MemberLinesByMaterial.TryGetValue(ag.Target, out HashSet<EdgeLine> lines))
                     lines.Remove(ag.Member);
+            lstAssignMat.Clear();
         }
         public override Guid ComponentGuid
         {
@@ -194,6 +194,7 @@ namespace ZenviNia.GH.Structure
             foreach (LineMemberRelation ag in lstAssignGeom)
                 if (ag.Aggregate.LineMembersByGeometry.TryGetValue(ag.Target, out HashSet<EdgeLine> lines))
                     lines.Remove(ag.Member);
+            lstAssignGeom.Clear();
         }
         public override Guid ComponentGuid
         {
@@ -285,6 +286,7 @@ namespace ZenviNia.GH.Structure
             foreach (AssignLocalCoords ag in lstAssignLocalCoords)
                 if (ag.Aggregate.NodesByLocalCoords.TryGetValue(ag.Target, out HashSet<StructNode> h))
                     h.Remove(ag.Member);
+            lstAssignLocalCoords.Clear();
         }
         public override Guid ComponentGuid
         {

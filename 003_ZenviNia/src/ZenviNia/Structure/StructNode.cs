@@ -155,7 +155,7 @@ namespace ZenviNia.Structure
             return n;
         }
 
-        public override string ToString()  { return "NODE" + " " + Index.ToString() + " " + RawPoint.X.ToString() + " " + RawPoint.Y.ToString() + " " + RawPoint.Z.ToString(); }
+        public override string ToString()  { return "NODE" + " " + Index.ToString() + " " + RawPoint.X.ToString(ggBasic.ci) + " " + RawPoint.Y.ToString(ggBasic.ci) + " " + RawPoint.Z.ToString(ggBasic.ci); }
 
         protected string restraintToString()
         {

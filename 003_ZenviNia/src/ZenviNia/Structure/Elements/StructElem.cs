@@ -997,7 +997,7 @@ namespace ZenviNia.Structure.Elements
                 g.Transform(this.mSectTransform);
             Brep rc = g as Brep;
             // Solids facing inward are flipped so their normals point outward.
-            if (rc.SolidOrientation == BrepSolidOrientation.Inward)
+            if (rc != null && rc.SolidOrientation == BrepSolidOrientation.Inward)
                 rc.Flip();
             return g as Brep;
         }
@@ -1606,7 +1606,7 @@ namespace ZenviNia.Structure.Elements
                             }
                             if (Host.AnalysisModel.PropSections[Host.AnalysisModel.Elements[lastElem].propId].AnalysisFlags.Region)
                             {
-                                endOffset = GetEndCut(false);
+                                endOffset = Host.AnalysisModel.Elements[lastElem].GetEndCut(false);
                             }
                             AddExtendedRepresentation(dr, lastElem, startOffset, endOffset);
                             done = true;
@@ -1843,7 +1843,7 @@ namespace ZenviNia.Structure.Elements
             if (n != null)
                 pt = n.RawPoint;
             RotationAngleCore = e3.RotationAngleCore;
-            Plane pln = GetPlaneAt(c1.Domain.Max, pt, c);
+            Plane pln = GetPlaneAt(c1.Domain.Max, pt, c1);
             RotationAngleCore = angPrev;
             Transform xfEnd = Transform.ChangeBasis(pln, Plane.WorldXY);
             Point3d epc = c1.PointAtEnd;

@@ -16,7 +16,7 @@ namespace ZenviNia.Structure.Lorvilor
 		{
 			// Every command below reuses this exact string, so all assignments land on the same
 			// line group.
-			string ans = "GROUP \"line_" + groupID.ToString();
+			string ans = "GROUP \"line_" + groupID.ToString() + "\"";
 			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 "+ ans + " " + _title + " /");
 			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 " + ans + " ");
 			tw.WriteLine("ASSIGN ATTRIBUTE _USER_1 " + ans + " " + _mattype + " " + _catalog + " " + _title + " ");

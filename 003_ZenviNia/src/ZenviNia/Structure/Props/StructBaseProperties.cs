@@ -112,7 +112,9 @@ namespace ZenviNia.Structure.Props
                     if (bp == null)
                     {
                         bp = CreateFromProfile(prof);
-                        bp = bp.scale(ZenviNia.SolviFen.SolviFen.mScaleFromCAD);
+                        bp = bp?.scale(ZenviNia.SolviFen.SolviFen.mScaleFromCAD);
+                        if (bp == null)
+                            return null;
                     }
                     else
                         bp.mIsCatalogue = true;
@@ -131,7 +133,7 @@ namespace ZenviNia.Structure.Props
                         if (prof != null)
                         {
                             StructBaseProperties bp = CreateFromProfile(prof);
-                            bp = bp.scale(ZenviNia.SolviFen.SolviFen.mScaleFromCAD);
+                            bp = bp?.scale(ZenviNia.SolviFen.SolviFen.mScaleFromCAD);
                             if (bp == null)
                             {
                                 bp = StructureModel.mCatalogue.FindSectionProperties(prof.Name);
@@ -154,7 +156,7 @@ namespace ZenviNia.Structure.Props
             // '200x100'.
             string input = def.Replace(":", "x");
             if (input.EndsWith("_CHS"))
-                input = StringTable.ppk(22200) + input.Substring(0, input.Length - 5);
+                input = StringTable.ppk(22200) + input.Substring(0, input.Length - 4);
             if (input.EndsWith("C%E2%80%94C"))
                 input = StringTable.ppk(22182) + input.Substring(0, input.Length - 5);
             input = input.Replace("%E2%80%94", "x");
@@ -295,7 +297,7 @@ namespace ZenviNia.Structure.Props
                     }
                     if (input.StartsWith("ASTMA500-B"))
                     {
-                        string[] sDims = input.Substring(2).Split("x".ToCharArray());
+                        string[] sDims = input.Substring(10).Split("x".ToCharArray());
                         if (sDims.Length == 4 || (sDims.Length > 4 && sDims[4] == "x1/8"))
                             return new StructRHSProperties("", double.Parse(sDims[0]) * 1e-3, double.Parse(sDims[3]) * 1e-3, double.Parse(sDims[1]) * 1e-3, double.Parse(sDims[3]) * 1e-3);
                     }
