@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
@@ -32,7 +34,7 @@ namespace ZenviNia.Tests
         static string Report(StructureAnalysisModel model) => GhDocumentTest.Report(model);
 
         // The component's data is cleared, another component assigns the same member, and the next clear of the first leaves it there.
-        static void KeptAfterTheNextClear<T>(GH_Component component, System.Func<System.Collections.Generic.HashSet<T>> members, T member, GH_Component other, params object[] inputs)
+        static void KeptAfterTheNextClear<T>(GH_Component component, Func<HashSet<T>> members, T member, GH_Component other, params object[] inputs)
         {
             component.ClearData();
             Solve(other, inputs);
