@@ -25,10 +25,7 @@ namespace ZenviNia.Tests
             Assert.Equal(new Point3d(2.5, -1, 0.325), n.RawPoint);
             Assert.Null(StructNode.FromFields(null, new List<string> { "ELEMENT", "7", "0", "0", "0" }));
             // The record a node writes reads back under a culture with the decimal comma.
-            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try { Assert.Equal(n.RawPoint, StructNode.Parse(null, n.ToString()).RawPoint); }
-            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(n.RawPoint, GhDocumentTest.UnderCulture("de-DE", () => StructNode.Parse(null, n.ToString())).RawPoint);
         }
 
         [Fact]

@@ -43,5 +43,14 @@ namespace ZenviNia.Tests
             File.Delete(path);
             return text;
         }
+
+        // What read gives while the thread runs under the named culture (e.g. "de-DE", whose decimal separator is the comma).
+        internal static T UnderCulture<T>(string cultureName, System.Func<T> read)
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultureName);
+            try { return read(); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
     }
 }

@@ -96,11 +96,8 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { 2, 3 }, load.Faces);
             Assert.Empty(Out(incomplete));
             // Written with a dot under a German locale, as the rest of the file.
-            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             StringWriter writer = new StringWriter();
-            try { load.WriteToFile(writer, new ModelWriter(StructureAnalysisModel.ModelUnits.kN_mm_kt_s_C)); }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            UnderCulture("de-DE", () => load.WriteToFile(writer, new ModelWriter(StructureAnalysisModel.ModelUnits.kN_mm_kt_s_C)));
             Assert.Contains("Point = 1000 0 0 Coefficient = 0.5;", writer.ToString());
         }
 

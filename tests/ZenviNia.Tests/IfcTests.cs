@@ -99,10 +99,8 @@ namespace ZenviNia.Tests
 		{
 			IfcRectangleProfileDef profile = new IfcRectangleProfileDef(new DatabaseIfc(false, ModelView.Ifc4NotAssigned), "Plate", 400, 20);
 			new IfcProfileProperties(StringTable.Get(31095), profile).mProperties.Add(new IfcPropertySingleValue(profile.Database, "Area", new IfcAreaMeasure(0.0123)));
-			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-			try { Assert.Equal(0.0123, new ZenviNia.Structure.StructureAnalysisModel(0.001).AnalysisModel.GetOrAddSection(null, profile, null, Guid.Empty).BaseProperties.A, 9); }
-			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+			ZenviNia.Structure.StructureAnalysisModel model = new ZenviNia.Structure.StructureAnalysisModel(0.001);
+			Assert.Equal(0.0123, GhDocumentTest.UnderCulture("de-DE", () => model.AnalysisModel.GetOrAddSection(null, profile, null, Guid.Empty)).BaseProperties.A, 9);
 		}
 	}
 }

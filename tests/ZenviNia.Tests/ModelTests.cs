@@ -75,13 +75,7 @@ namespace ZenviNia.Tests
             analysis.Loads.Add(new LoadCaseExport(1, "Dead"));
             model.exportables.Add(analysis);
             // The file (but its date line) is the same under a comma-decimal culture: every number is written with the dot.
-            string Written(string cultureName)
-            {
-                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(cultureName);
-                try { return string.Join("\n", GhDocumentTest.Report(model).Split('\n').Where(line => !line.StartsWith("# Created"))); }
-                finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
-            }
+            string Written(string cultureName) => GhDocumentTest.UnderCulture(cultureName, () => string.Join("\n", GhDocumentTest.Report(model).Split('\n').Where(line => !line.StartsWith("# Created"))));
             string text = Written("");
             Assert.Equal(text, Written("de-DE"));
             Assert.Contains(" A = 0.005246", text);
