@@ -143,6 +143,16 @@ namespace ZenviNia.Tests
                 // The run's end is cut on the bisector of its last member and the member that turns from it.
                 StructElem cut = Draw("400x250 REGION", UnitSystem.Meters, false, new[] { 1, 3 }, new[] { 3, 4 }, new[] { 4, 8 });
                 Assert.NotEqual(0, ((Extrusion)RhinoDoc.ActiveDoc.Objects.Find(cut.Guid).Geometry).MiterPlaneNormalAtEnd.IsParallelTo(new Vector3d(1, 1, 0)));
+                // A member that runs straight on into the next one has no end cut.
+                Assert.Null(Draw("400x250", UnitSystem.Meters, false, new[] { 1, 3 }, new[] { 3, 4 }).GetEndCut(false));
+                // A member whose section is unknown is left undrawn as a mesh.
+                StructElem unknown = Draw("400x250", UnitSystem.Meters, true, column);
+                unknown.Host.AnalysisModel.PropSections.Add(StructPropSec.Parse("CONTINUE,2,Unknown,,,ZZZ,YES,ROLLED,0"));
+                Assert.Equal(1, unknown.Add3DRepresentation(RhinoDoc.ActiveDoc));
+                // The axis is set and read in document units.
+                SolviFen.SolviFen.setScales(UnitSystem.Millimeters);
+                unknown.Curve = new LineCurve(new Point3d(0, 0, 0), new Point3d(3000, 0, 0));
+                Assert.Equal(3000, unknown.Curve.PointAtEnd.X, 9);
                 // A section drawn as a mesh has no solid.
                 StructElem meshed = Draw("400x250", UnitSystem.Meters, false, column);
                 meshed.Host.AnalysisModel.PropSections[meshed.propId].Mesh = true;

@@ -65,6 +65,12 @@ namespace ZenviNia.Tests
             Assert.Equal(0.006, pfc.tw, 12);
             Assert.Equal(0.006, pfc.tf, 12);
             Assert.Equal(0.002208, pfc.A, 12);
+            // The PFC suffix gives a channel of depth x thickness, TS260 and the numeric CHS codes a tube, in millimetres.
+            StructChannelProperties suffixed = Assert.IsType<StructChannelProperties>(StructBaseProperties.Parse("100x8PFC"));
+            Assert.Equal(0.1, suffixed.h, 12);
+            Assert.Equal(0.008, suffixed.tw, 12);
+            Assert.Equal(0.1683, Assert.IsType<StructCHSProperties>(StructBaseProperties.Parse("168.3x5TS260")).d, 12);
+            Assert.Equal(0.1683, Assert.IsType<StructCHSProperties>(StructBaseProperties.Parse("000168.3/5")).d, 12);
             // ASTM A500 grade B: the dimensions follow the ten-letter prefix.
             Assert.Equal(0.2, Assert.IsType<StructRHSProperties>(StructBaseProperties.Parse("ASTMA500-B200x100x8x8")).h, 12);
         }

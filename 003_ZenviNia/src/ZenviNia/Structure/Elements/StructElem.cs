@@ -132,7 +132,7 @@ namespace ZenviNia.Structure.Elements
                     // The curve is copied before transforming, so the caller's curve is left
                     // unchanged.
                     mAxisCurve = value.DuplicateCurve();
-                    mAxisCurve.Transform(ZenviNia.SolviFen.SolviFen.mXformToCAD);
+                    mAxisCurve.Transform(ZenviNia.SolviFen.SolviFen.mXformFromCAD);
                 }
                 else
                     mAxisCurve = null;
@@ -1332,7 +1332,7 @@ namespace ZenviNia.Structure.Elements
                 brs[1] = CreateFaceBrep(tmp);
                 tmp = new List<int>(new int[] { nodeIds[1], nodeIds[2], nodeIds[4] });
                 brs[2] = CreateFaceBrep(tmp);
-                tmp = new List<int>(new int[] { nodeIds[2], nodeIds[3], nodeIds[4] });
+                tmp = new List<int>(new int[] { nodeIds[2], nodeIds[0], nodeIds[4] });
                 brs[3] = CreateFaceBrep(tmp);
                 br = Brep.JoinBreps(brs, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)[0];
             }
@@ -1693,6 +1693,8 @@ namespace ZenviNia.Structure.Elements
             if (StructureModel.DocOptions.aho)
             {
                 Mesh m = get3DRepresentation();
+                if (m == null)
+                    return false;
                 m.Transform(SolviFen.SolviFen.mXformToCAD);
                 Guid = dr.Objects.AddMesh(m, attr);
                 if(dr.Objects.Find(Guid) == null)
@@ -1777,7 +1779,7 @@ namespace ZenviNia.Structure.Elements
             Curve c01 = Host.AnalysisModel.Elements[Index + 1].ElementCurve;
             Point3d p0Mid = c01.PointAt(c01.Domain.Mid);
             double tot = c0.PointAt(c0.Domain.Mid).DistanceTo(p0Mid);
-            double sub = c1.PointAtStart.DistanceTo(Host.AnalysisModel.Elements[Index + 1].ElementCurve.PointAt(0.5));
+            double sub = c1.PointAtStart.DistanceTo(p0Mid);
             Curve cStart = null;
             StructBaseProperties sp = prop.BaseProperties;
             e2 = Host.AnalysisModel.Elements[Index + 1];
@@ -1847,9 +1849,11 @@ namespace ZenviNia.Structure.Elements
             RotationAngleCore = angPrev;
             Transform xfEnd = Transform.ChangeBasis(pln, Plane.WorldXY);
             Point3d epc = c1.PointAtEnd;
-            Point3d c10 = e3.ElementCurve.PointAt(0.5);
+            Curve ce3 = e3.ElementCurve;
+            Point3d c10 = ce3.PointAt(ce3.Domain.Mid);
             StructElem e1 = Host.AnalysisModel.Elements[last_elem_ptr - 1];
-            Point3d c11 = e1.ElementCurve.PointAt(0.5);
+            Curve ce1 = e1.ElementCurve;
+            Point3d c11 = ce1.PointAt(ce1.Domain.Mid);
 
             tot = c10.DistanceTo(c11);
             sub = epc.DistanceTo(c11);
@@ -2328,9 +2332,10 @@ namespace ZenviNia.Structure.Elements
             v1.Unitize();
             v2.Unitize();
             Vector3d v4 = v1 - v2;
-            // v1 and v2 are equal only when the neighbour folds straight back over this element.
-            // That joint has no usable bisector, so no end cut is produced.
-            if (v4.IsTiny(tol))
+            // v1 and v2 are equal when the neighbour folds straight back over this element, and
+            // opposite when it runs straight on. Neither joint has a usable bisector, so no end cut
+            // is produced.
+            if (v4.IsTiny(tol) || (v1 + v2).IsTiny(tol))
             {
                 return null;
             }

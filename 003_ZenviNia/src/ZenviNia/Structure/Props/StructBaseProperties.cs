@@ -315,7 +315,7 @@ namespace ZenviNia.Structure.Props
 
                             double od = 0, thk = 0;
                             if (double.TryParse(split[0], out od) && double.TryParse(split[1], out thk))
-                                return new StructCHSProperties("", od, thk); 
+                                return new StructCHSProperties("", od * 1e-3, thk * 1e-3); 
                         }
                     }
                     if (input[0] == 'U' && char.IsDigit(input[1]))
@@ -356,12 +356,12 @@ namespace ZenviNia.Structure.Props
                     }
                     if (input.EndsWith("PFC", StringComparison.CurrentCulture))
                     {
-                        string[] sDims = input.Substring(0, input.Length - 2).Split('x');
+                        string[] sDims = input.Substring(0, input.Length - 3).Split('x');
                         if (sDims.Length == 2)
                         {
                             double depth = 0, width = 0;
                             if (double.TryParse(sDims[0], out depth) && double.TryParse(sDims[1], out width))
-                                return new StructAngleProperties(input, depth * 1e-3, depth * 1e-3, width * 1e-3, width * 1e-3);
+                                return new StructChannelProperties(input, depth * 1e-3, depth * 1e-3, width * 1e-3, width * 1e-3);
                         }
                     }
                     if (input.StartsWith("UC"))
@@ -486,7 +486,7 @@ namespace ZenviNia.Structure.Props
                     }
                     if (input.EndsWith("TS260"))
                     {
-                        split = input.Substring(0, input.Length - 3).Split('x');
+                        split = input.Substring(0, input.Length - 5).Split('x');
                         if (split.Length > 1)
                         {
                             try
@@ -892,7 +892,7 @@ namespace ZenviNia.Structure.Props
                     (double.IsNaN(asi.mTopFlangeThickness) ? asi.mBottomFlangeThickness : asi.mTopFlangeThickness) * scale,
                     asi.mBottomFlangeThickness * scale);
                 if (!double.IsNaN(asi.BottomFlangeEdgeRadius))
-                    aip.erb = asi.BottomFlangeEdgeRadius;
+                    aip.erb = asi.BottomFlangeEdgeRadius * scale;
                 return aip;
             }
             else if (prof is IfcIShapeProfileDef)
