@@ -2332,15 +2332,15 @@ namespace ZenviNia.Structure.Elements
             v1.Unitize();
             v2.Unitize();
             Vector3d v4 = v1 - v2;
+            Vector3d v5 = v1 + v2;
             // v1 and v2 are equal when the neighbour folds straight back over this element, and
             // opposite when it runs straight on. Neither joint has a usable bisector, so no end cut
             // is produced.
-            if (v4.IsTiny(tol) || (v1 + v2).IsTiny(tol))
+            if (v4.IsTiny(tol) || v5.IsTiny(tol))
             {
                 return null;
             }
             Vector3d v3 = Vector3d.CrossProduct(v1, v2);
-            Vector3d v5 = v1 + v2;
             // The half angle is (π − acos(v1·v2)) / 2, where v1 points back along this element and
             // v2 points forward along the neighbour. For a right-angle joint the dot product is 0
             // and acos gives π/2, so the angle is π/4 (45°). The cut plane has its X axis on the
